@@ -1,0 +1,12 @@
+#if !ANDROID
+#endif
+
+namespace Daldevel.Utils
+{
+    public enum CompressionUtilsMode
+    {
+        None,
+        DotNetGZipStream,
+        DotNetDeflateStream,
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxdaZo
+{
+    public abstract class BaseClientBuilder
+    {
+        public abstract IIxdaZoClient ProtocolConnection();
+    }
+}

@@ -1,0 +1,10 @@
+namespace IxdaZo
+{
+    public enum ConnectionState
+    {
+        Disconnected,
+        Connecting,
+        Connected,
+        Disconnecting
+    }
+}

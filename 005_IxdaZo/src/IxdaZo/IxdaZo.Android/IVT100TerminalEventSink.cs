@@ -1,0 +1,9 @@
+namespace IxdaZo
+{
+    public interface IVT100TerminalEventSink
+    {
+        void AltUsed();
+
+        void ControlUsed();
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace IxdaZo
+{
+    public delegate IxdaZo.SecretString NeedSecretStringHandler(Object sender);
+}

@@ -1,0 +1,7 @@
+namespace IxdaZo
+{
+    public class IxdaZoPath
+    {
+        public const string DllPath = "IxdaZo";
+    }
+}

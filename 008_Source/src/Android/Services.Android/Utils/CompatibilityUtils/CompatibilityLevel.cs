@@ -1,0 +1,10 @@
+namespace Services.Android.Utils.CompatibilityUtils
+{
+    public enum CompatibilityLevel
+    {
+        FullCompatibility,
+        Warning,
+        SilentWarning,
+        Error
+    }
+}

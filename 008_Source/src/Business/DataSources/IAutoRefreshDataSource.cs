@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+  public interface IAutoRefreshDataSource
+  {
+    void StopDataSourceAutoRefresh();
+    void StartDataSourceAutoRefresh();
+  }
+}

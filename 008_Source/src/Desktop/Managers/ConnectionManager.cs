@@ -1,0 +1,470 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static partial class ConnectionManager
+    {
+        #region Methods
+
+        private static bool CheckMaximalVersion(string maximalVersion, string maximalVersionLink)
+        {
+            if (!VersionUtils.IsValid(maximalVersion))
+            {
+                return true;
+            }
+
+            if (!string.IsNullOrEmpty(maximalVersion))
+            {
+                if (new Version(SystemService.AssemblyVersion) > new Version(maximalVersion))
+                {
+                    if (string.IsNullOrEmpty(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage))
+                    {
+                        UIService.ShowWarningMessage(string.Format(MsgResources.DataSourceMaximalVersionCheckFailed, maximalVersion, DataSource.Name), false);
+                    }
+                    else
+                    {
+                        UIService.ShowWarningMessage(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage, false);
+                    }
+
+                    Uri linkUri;
+                    if (!string.IsNullOrEmpty(maximalVersionLink)
+                        && Uri.TryCreate(maximalVersionLink, UriKind.Absolute, out linkUri)
+                        && (linkUri.Scheme == Uri.UriSchemeHttp || linkUri.Scheme == Uri.UriSchemeHttps))
+                    {
+                        try
+                        {
+                            Process.Start(linkUri.AbsoluteUri);
+                        }
+                        catch
+                        {
+                        }
+                    }
+
+                    if (!SecurityManager.IsAdministrator)
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            return true;
+        }
+
+        private static void CheckDataSource(BaseConnectionDataSource expectedDataSource)
+        {
+            if (expectedDataSource == null)
+            {
+                return;
+            }
+
+            if (!DataSourceManager.IsDataSourceOnline(expectedDataSource))
+            {
+                if (OfflineManager.OfflineModeAvailable(expectedDataSource))
+                {
+                    if (expectedDataSource.AutoGoOffline || UIService.ShowYesNoQuestionMessage(MsgResources.TheDataSourceIsOfflineDoYouWantToConnectInOfflineMode) == DialogResult.Yes)
+                    {
+                        expectedDataSource.HasVerifiedPromptForOfflineMode = true;
+                        OfflineManager.GoOffline(expectedDataSource, true);
+                        if (OfflineManager.IsOffline)
+                        {
+                            IsReady = true;
+                        }
+
+                        throw new UserCancelConnectionException();
+                    }
+                }
+
+                UIService.ShowErrorMessage(MsgResources.TheDataSourceIsOffline, false);
+                throw new UserCancelConnectionException();
+            }
+
+            if (IsTokenNeeded(expectedDataSource))
+            {
+                throw new UserCancelConnectionException();
+            }
+        }
+
+        private static bool IsSameDataSource(BaseConnectionDataSource inputSource)
+        {
+            if (inputSource == null)
+            {
+                return false;
+            }
+
+            if (string.IsNullOrEmpty(cc3d35228bfedc7fff78b1bbe7211c464))
+            {
+                return false;
+            }
+            if (!string.Equals(cc3d35228bfedc7fff78b1bbe7211c464, inputSource.ID.ToString(), StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            if (!string.Equals(c8b972822ac9a1b7edb55b5c74ab7cb4d, inputSource.RepositoryID, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        public static void ClearLoadedDataSource()
+        {
+            cc3d35228bfedc7fff78b1bbe7211c464 = String.Empty;
+            c8b972822ac9a1b7edb55b5c74ab7cb4d = String.Empty;
+        }
+
+        /// <summary>
+        ///     load the connections of the database and populate the ROOT connection
+        /// </summary>
+        public static bool LoadConnections(BaseConnectionDataSource dataSource)
+        {
+            using (DebugStopwatchManager.Create($"{nameof(LoadConnections)} datasource = {dataSource} type {dataSource.TypeName} assembly {GetAssemblyVersion()}", true, ProfilerLevel.Normal))
+            {
+                try
+                {
+                    c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = false;
+
+                    System.Collections.Generic.List<OfflineChange> offLineData = null;
+                    bool needRefreshConnectionList = false;
+
+                    try
+                    {
+                        needRefreshConnectionList = !IsSameDataSource(dataSource);
+
+                        if (needRefreshConnectionList)
+                        {
+                            SecurityProviderManager.Clear();
+                            DataSourceManager.DataSource.ClearSecurityProvider();
+                            ceae785bdc2c065f20c54d51de2361b9e = null;
+                        }
+
+                        if (IsTokenNeeded(dataSource))
+                        {
+                            return needRefreshConnectionList;
+                        }
+
+                        if (OfflineManager.IsOffline)
+                        {
+                            if ((!SameDataSource(dataSource) && needRefreshConnectionList) || (c62273871ea77f8b16084f29ff92180a6 == null || c62273871ea77f8b16084f29ff92180a6.Count == 0))
+                            {
+                                ClearOldDataSource(true);
+                                ClearLoadedDataSource();
+                                return NormalLoadingOfTheConnectionTree(dataSource, true);
+                            }
+
+                            return false;
+                        }
+
+                        cleanUpOldCacheFile();
+
+                        if (needRefreshConnectionList || (!dataSource.SupportIntelligentCaching || dataSource.VersionEqual(BaseConnectionDataSource.MinVersion)))
+                        {
+                            ClearOldDataSource(true);
+                            TemplateManager.SharedTemplates.Clear();
+                            RootConnectionManager.Clear();
+                        }
+
+                        var canReloadConnectionTree = true;
+                        var offLineDataChanged = false;
+
+                        if (!dataSource.IsEnterpriseDataSource || RegistrationInfo.CanLoadEnterpriseDataSource)
+                        {
+                            var isCloudDataSource = IsCloudDataSource(dataSource);
+
+                            var mustCheckProvider = isCloudDataSource || IsLocalFileDataSource(dataSource);
+
+                            LogManager.LogDebug($"Refresh connection session null {needRefreshConnectionList}, cloud {isCloudDataSource == true}, mustCheckProvider {mustCheckProvider}", DebugLevel.Information, false);
+
+                            if (needRefreshConnectionList || mustCheckProvider)
+                            {
+                                offLineData = GetOfflineData(dataSource);
+
+                                offLineDataChanged = !ArrayUtils.IsNullOrEmpty(offLineData);
+
+                                if (SameDataSource(dataSource) == false && isCloudDataSource)
+                                {
+                                    if (dataSource.IsAdvancedDataSource)
+                                    {
+                                        SecurityManager.ResetUserSecurityContextAndCaches();
+                                        OfflineManager.Reset(dataSource);
+                                        ClearOldDataSource(true);
+                                    }
+                                }
+
+                                if (!dataSource.OtherActivitiesPreventsLoading())
+                                {
+                                    return false;
+                                }
+                            }
+                            else
+                            {
+                                canReloadConnectionTree = false;
+                            }
+
+                            if (RefreshConnectionOverrides(dataSource))
+                            {
+                                canReloadConnectionTree = true;
+                            }
+                        }
+                        else
+                        {
+                            ClearOldDataSource(true);
+                        }
+
+                        return canReloadConnectionTree || offLineDataChanged;
+                    }
+                    catch (Exception ex)
+                    {
+                        if (!DataSourceManager.DataSource.HandleLoadError(ex))
+                        {
+                            throw;
+                        }
+
+                        return needRefreshConnectionList || !IsReady || OfflineManager.IsOffline;
+                    }
+                    finally
+                    {
+                        if (IsReady)
+                        {
+                            cc3d35228bfedc7fff78b1bbe7211c464 = dataSource.ID.ToString();
+                            c8b972822ac9a1b7edb55b5c74ab7cb4d = dataSource.RepositoryID.ToLowerInvariant();
+
+                            //repositories can be different
+                            RepositoryManager.InvokeRepositoryChanged(null);
+
+                            if (c62273871ea77f8b16084f29ff92180a6 != null)
+                            {
+                                var connections = AttachCachedRecordings(c62273871ea77f8b16084f29ff92180a6.GetConnections(), OfflineManager.IsOffline);
+                                connections = SecurityRoleManager.FilterSecurity(connections);
+                                connections = FilterByRepositoryPermission(connections);
+                                ClearOldDataSource(false);
+
+                                if (!ArrayUtils.IsNullOrEmpty(connections))
+                                {
+                                    c62273871ea77f8b16084f29ff92180a6.Load(connections);
+                                }
+                            }
+
+                            ApplyOfflineChangesToDataSourceEntries(offLineData);
+                            FavoriteManager.LoadFolders(dataSource);
+                            RefreshTemplateCache();
+                            //refresh access to update favorites
+                            SecurityManager.ApplyDataSourceSettings();
+                            UpdateDataSourceStatus(dataSource, false);
+
+                            NotificationManager.Refresh();
+
+                            if (IsReady)
+                            {
+                                OfflineManager.ProcessOfflineData();
+                                RunStartupTasks();
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    dataSource.IsGoingOnline = false;
+                }
+            }
+        }
+
+        private static bool RefreshConnectionOverrides(BaseConnectionDataSource dataSource)
+        {
+            if (!HasConnectionOverrides(dataSource))
+            {
+                return false;
+            }
+
+            using (DebugStopwatchManager.Create(StringDecryptor.Get(13219), true, ProfilerLevel.Normal))
+            {
+                ConnectionOverrideCache.Overrides = dataSource.Security.GetConnectionOverrides();
+                c62273871ea77f8b16084f29ff92180a6.Connections.ForEach(ApplyConnectionOverride);
+                return true;
+            }
+        }
+
+        private static void LoadDataSource(BaseConnectionDataSource dataSource, bool loadConnections)
+        {
+            using (DebugStopwatchManager.Create(StringDecryptor.Get(13274), true, ProfilerLevel.Normal))
+            {
+                IsReady = false;
+
+                if (!CanLoadDataSource())
+                {
+                    return;
+                }
+
+                if (loadConnections)
+                {
+                    using (DebugStopwatchManager.Create(StringDecryptor.Get(13333), true, ProfilerLevel.Normal))
+                    {
+                        ConnectDataSource(dataSource);
+                    }
+
+                    if (OfflineManager.IsOffline)
+                    {
+                        return;
+                    }
+
+                    if (!ValidateDataSource(dataSource))
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    using (DebugStopwatchManager.Create(StringDecryptor.Get(13406), true, ProfilerLevel.Normal))
+                    {
+                        if (DataSourceSettings == null)
+                        {
+                            DataSourceSettings = dataSource.GetDataSourceSettings();
+                        }
+                    }
+
+                    if (!DataSourceManager.ApplyPolicies(DataSourceSettings))
+                    {
+                        throw new UserCancelConnectionException();
+                    }
+                }
+
+                if (dataSource.IsTwoFactorLocked && !TwoFactorManager.Validate())
+                {
+                    return;
+                }
+
+                if (dataSource.IsAdvancedDataSource && RegistrationInfo.IsTrialExpired)
+                {
+                    UIService.ShowValidationMessage(string.Format(MsgResources.TheDataSourceXCantBeLoadedWithAnExpiredTrial, dataSource.Name));
+                    return;
+                }
+
+                if (dataSource.DataSourceType == DataSourceType.SQLite)
+                {
+                    if (!CheckSQLiteDatabase(dataSource))
+                    {
+                        return;
+                    }
+                }
+
+                if (!dataSource.Initialize())
+                {
+                    return;
+                }
+
+                if (!DataSourceManager.UpgradeDatabase())
+                {
+                    return;
+                }
+
+                if (!SecurityManager.LoadSecurity(dataSource))
+                {
+                    throw new UserSecurityConnectionException(string.Format(
+                        MsgResources.InvalidUserNameOrPasswordPleaseVerifyYourCredentials + StringDecryptor.Get(13471),
+                        UIResources.lblUserName + StringDecryptor.Get(13486) + SecurityManager.SecurityDataSource.CurrentLoggedUserName));
+                }
+
+                if (DataSourceSettings != null)
+                {
+                    if (!SecurityProviderManager.Provider.Initialize(dataSource, DataSourceSettings.SecurityProviderSettings))
+                    {
+                        LogManager.LogDebug(MsgResources.UnableToInitializeTheSecurityProvider + StringDecryptor.Get(13491) + SecurityProviderManager.Provider.Name, DebugLevel.Error, false);
+                        return;
+                    }
+                }
+
+                LogOfflineMode();
+
+                UserEntity currentUser = SecurityManager.GetCurrentLoggedInUser();
+                UserHasAccessMode accessMode = ApplicationService.IsVault ? UserHasAccessMode.Vault : UserHasAccessMode.Default;
+                if (!SecurityManager.UserHasAccess(currentUser, accessMode))
+                {
+                    UIService.ShowMessage(MsgResources.AccessToTheDataSourceRefusedPleaseContactYourAdministrator);
+                    return;
+                }
+
+                if (!RepositoryManager.HasAccessToRepository(DataSource.RepositoryID) && ArrayUtils.IsNullOrEmpty(RepositoryManager.Repositories))
+                {
+                    RepositoryEntity repository = DataSource.Security.GetRepository(DataSource.RepositoryID);
+                    string repositoryName = repository != null
+                        ? repository.Name
+                        : string.IsNullOrEmpty(DataSource.RepositoryID) ? UIResources.lblDefault : StringDecryptor.Get(13500);
+                    string message = string.Format(MsgResources.UserXHasNotBeenGrantedAccessRightsToRepositoryYPleaseContactYourSystemAdministrator, SecurityManager.CurrentLoggedUserName, repositoryName);
+                    UIService.ShowErrorMessage(message, false);
+                    throw new UserCancelConnectionException();
+                }
+
+                if (loadConnections)
+                {
+                    Connection[] connections;
+                    using (DebugStopwatchManager.Create(StringDecryptor.Get(13507), true, ProfilerLevel.Normal))
+                    {
+                        connections = dataSource.GetConnections();
+                        Connection rootConnection = connections.FirstOrDefault(IsRootConnection);
+                        if (rootConnection != null)
+                        {
+                            RootConnectionManager.RootConnection = rootConnection;
+                        }
+                    }
+
+                    IsReady = true;
+
+                    if (dataSource.CachingEnabled)
+                    {
+                        using (DebugStopwatchManager.Create(StringDecryptor.Get(13536), true, ProfilerLevel.Normal))
+                        {
+                            LoadCachedConnections(dataSource, connections, true);
+                        }
+                    }
+                    else
+                    {
+                        using (DebugStopwatchManager.Create(StringDecryptor.Get(13573), true, ProfilerLevel.Normal))
+                        {
+                            LoadConnectionTree(dataSource, connections);
+                        }
+                    }
+                }
+                else
+                {
+                    IsReady = true;
+                }
+
+                OfflineManager.Save(dataSource);
+            }
+        }
+
+        private static void LogOfflineMode()
+        {
+            if (DataSource.SupportOfflineMode)
+            {
+                LogManager.LogDebug(DebugStopwatchManager.IndentMessage(StringDecryptor.Get(13606), OfflineManager.OfflineMode), DebugLevel.Verbose, false);
+                LogManager.LogDebug(DebugStopwatchManager.IndentMessage(StringDecryptor.Get(13677), DataSource.OfflineMode), DebugLevel.Verbose, false);
+
+                string settingsFormat = StringDecryptor.Get(13776);
+                string settingsOfflineMode;
+                if (DataSourceSettings != null)
+                {
+                    settingsOfflineMode = DataSourceSettings.OfflineMode.ToString();
+                }
+                else
+                {
+                    settingsOfflineMode = string.Empty;
+                }
+
+                LogManager.LogDebug(DebugStopwatchManager.IndentMessage(settingsFormat, settingsOfflineMode), DebugLevel.Verbose, false);
+                LogManager.LogDebug(DebugStopwatchManager.IndentMessage(StringDecryptor.Get(13891), SecurityManager.CustomSecurity.OfflineMode), DebugLevel.Verbose, false);
+            }
+        }
+        #endregion
+    }
+}

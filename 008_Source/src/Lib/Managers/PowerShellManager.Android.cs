@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    using System;
+
+    public static class PowerShellManager
+    {
+        public static bool IsPowerShell { get; set; }
+
+        public static void OpenCmdLet()
+        {
+            throw new PlatformNotSupportedException();
+        }
+    }
+}

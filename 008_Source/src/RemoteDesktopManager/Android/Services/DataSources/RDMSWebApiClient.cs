@@ -1,0 +1,447 @@
+using System;
+using System.Net;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connections;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Business.Results;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Server.ApiWrapper;
+using Daldevel.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public sealed partial class RDMSWebApiClient : IRDMSClient
+    {
+        public ConnectionHandbookPage UpdateConnectionHandbookPage(ConnectionHandbookPage connectionHandbookPage)
+        {
+            return RetrieveData(() => cf6928a59974f06f9967db300a34c2127.UpdateConnectionHandbookPage(connectionHandbookPage));
+        }
+
+        public BaseResultEntity UpdateLogEntry(LogEntryEntity logEntry)
+        {
+            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.SaveLogEntry(logEntry));
+        }
+
+        public BaseResultEntity UpdateLogEntryEnd(LogConnectionClosedInfo logEntryId, DateTime endDateTime, string closePrompt)
+        {
+            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.SaveLogEntryEnd(logEntryId));
+        }
+
+        public BaseResultEntity UpdateUserName(UserEntity user)
+        {
+            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UpdateUserName(user));
+        }
+
+        public BaseResultEntity UploadAttachmentDocument(Guid attachmentID, byte[] data)
+        {
+            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UploadAttachmentDocument(attachmentID, data));
+        }
+
+        static void LogServerProfiles(RDMSLoginInfo loginInfo)
+        {
+            if (loginInfo == null)
+            {
+                return;
+            }
+
+            if (!ProfileService.IsRemoteEnabled)
+            {
+                return;
+            }
+
+            if (!loginInfo.ProfilerLogs.IsNullOrEmpty())
+            {
+                loginInfo.ProfilerLogs.ForEach(LogManager.LogBlock);
+            }
+        }
+
+        void UpdateWebClientProfiler()
+        {
+            if (webClient == null)
+            {
+                return;
+            }
+
+            webClient.ProfilerEnabled = ProfileService.IsRemoteEnabled;
+        }
+
+        #region TryAndRetury
+
+        T RetrieveValue<T>(Func<T> afunc, ExecuteActionLogMode logLevel = ExecuteActionLogMode.Event) where T : BaseResultEntity
+        {
+            if (UserCanceled)
+            {
+                return null;
+            }
+
+            string message = "";
+
+            if (DebugStopwatchManager.IsProfilingEnabled)
+            {
+                message = string.Format("{0}: {1}", message, afunc.ExtractDelegateMethodName());
+            }
+
+            using (DebugStopwatchManager.Create(message, true))
+            {
+                T val;
+
+                try
+                {
+                    val = afunc();
+
+                    if (val == null)
+                    {
+                        return null;
+                    }
+
+                    if (cf77b944a4186f67ff927828ba26a5749)
+                    {
+                        if (val.Result == SaveResult.AccessDenied)
+                        {
+                            DataSource.IsLogged = false;
+                            return this.RetryConnection(afunc, message);
+                        }
+                    }
+
+                    if (val.ErrorMessage == "UserCanceled")
+                    {
+                        if (!cf77b944a4186f67ff927828ba26a5749)
+                        {
+                            throw new UserCancelConnectionException();
+                        }
+
+                        return this.RetryConnection(afunc, message);
+                    }
+
+                    return val;
+                }
+                catch (UserCancelConnectionException)
+                {
+                    throw;
+                }
+                catch (WebException ex)
+                {
+                    var httpResponse = ex.Response as HttpWebResponse;
+                    if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        return this.RetryConnection(afunc, message);
+                    }
+                    switch (logLevel)
+                    {
+                        case ExecuteActionLogMode.Event:
+                            if (LogManager.LogSilentError(ex))
+                            {
+                                throw new UserCancelConnectionException(ex.Message);
+                            }
+                            break;
+                        case ExecuteActionLogMode.Profiler:
+                            LogManager.LogDebug(ex);
+                            break;
+                    }
+
+                    if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.ServiceUnavailable)
+                    {
+                        throw new TryGoOfflineException(ex.Message);
+                    }
+
+                    return this.RetryConnection(afunc, message);
+                }
+                catch (System.Exception ex)
+                {
+                    if (!UserCanceled)
+                    {
+                        LogManager.LogSilentError(ex);
+                    }
+
+                    System.Threading.Thread.Sleep(300);
+                }
+
+                if (UserCanceled)
+                {
+                    return null;
+                }
+                try
+                {
+                    return this.RetryConnection(afunc, message);
+                }
+                catch (UserCancelConnectionException)
+                {
+                    throw;
+                }
+                catch (WebException ex)
+                {
+                    var httpResponse = ex.Response as HttpWebResponse;
+                    if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.ServiceUnavailable)
+                    {
+                        throw new TryGoOfflineException(ex.Message);
+                    }
+                    else
+                    {
+                        throw;
+                    }
+                    
+                }
+                catch
+                {
+                    if (UserCanceled)
+                    {
+                        return null;
+                    }
+                    throw;
+                }
+            }
+        }
+
+        T[] RetrieveArray<T>(Func<InfoMultipleDataEntity<T>> afunc) 
+        {
+            InfoMultipleDataEntity<T> retVal = RetrieveValue(afunc);
+            if (retVal == null)
+            {
+                PrepareToRetryConnection(afunc);
+                return new T[0];
+            }
+
+            return retVal.Data;
+        }
+
+        T RetrieveData<T>(Func<InfoDataEntity<T>> afunc)
+        {
+            InfoDataEntity<T> retVal = RetrieveValue(afunc);
+            if (retVal == null)
+            {
+                PrepareToRetryConnection(afunc);
+                return default(T);
+            }
+            return retVal.Data;
+        }
+
+        BaseResultEntity RetrieveResult<T>(Func<T> afunc) where T : BaseResultEntity
+        {
+            BaseResultEntity result = RetrieveValue(afunc);
+            if (result == null)
+            {
+                PrepareToRetryConnection(afunc);
+                result = new BaseResultEntity();
+                result.Result = SaveResult.Failed;
+            }
+            return result;
+        }
+
+        T TryAndRetury<T>(Func<T> func) where T : BaseResultEntity
+        {
+            PrepareLogin();
+            return func();
+        }
+
+        void PrepareToRetryConnection<T>(Func<T> func)
+        {
+            string message = "";
+
+            if (DebugStopwatchManager.IsProfilingEnabled)
+            {
+                message = string.Format("{0}: {1}", message, func.ExtractDelegateMethodName());
+            }
+
+            LogManager.LogSilentError(string.Format("{0}: No data available on this server, retrying to connect", message));
+        }
+
+
+        T RetryConnection<T>(Func<T> func, string message) where T : BaseResultEntity
+        {
+            System.Threading.Thread.Sleep(300);
+            Application.DoEvents();
+
+            DataSource.Logoff(false);
+            using (DebugStopwatchManager.Create(message + ": RetryConnection", true))
+            {
+                T result;
+                try
+                {
+                    result = func();
+                }
+                catch (NullReferenceException)
+                {
+                    if (webClient == null)
+                    {
+                        return null;
+                    }
+
+                    throw;
+                }
+                if (result == null)
+                {
+                    return null;
+                }
+
+                if (result.Result == SaveResult.AccessDenied)
+                {
+                    throw new UserCancelConnectionException();
+                }
+
+                return result;
+            }
+        }
+
+        #endregion TryAndRetury
+
+
+            #region Backup
+
+            InfoDataEntity<bool> BackupDatabaseSettings()
+            {
+                cf6928a59974f06f9967db300a34c2127.BackupNow();
+                return null;
+            }
+
+            InfoDataEntity<string[]> GetAlternateBackupCodes()
+            {
+                return cf6928a59974f06f9967db300a34c2127.GenerateAlternateBackupCodes();
+            }
+
+            #endregion Backup
+
+
+        #region 
+
+        InfoDataEntity<bool> LoginAndGenerateSendAlternateEmailValidationCode()
+        {
+            return TryAndRetury(CallGenerateSendAlternateEmailValidationCode);
+        }
+
+        InfoDataEntity<bool> CallGenerateSendAlternateEmailValidationCode()
+        {
+            return webClient.GenerateSendAlternateEmailValidationCode();
+        }
+
+        InfoDataEntity<AccountInfoEntity> LoginAndGetAccountInfo()
+        {
+            return TryAndRetury(CallGetAccountInfo);
+        }
+
+        InfoDataEntity<AccountInfoEntity> CallGetAccountInfo()
+        {
+            return webClient.GetAccountInfo();
+        }
+
+        InfoMultipleDataEntity<ConnectionStateInformation> CallGetAllConnectionStates()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetAllConnectionStates();
+        }
+
+
+        InfoDataEntity<AuthAnvilSettingsEntity> CallGetAuthAnvilSettings()
+        {
+            return webClient.GetAuthAnvilSettings();
+        }
+
+        InfoDataEntity<BackupJobEntity> CallGetBackupJob()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetBackupJob();
+        }
+
+        InfoDataEntity<string> CallGetConnectionCacheID()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetConnectionCacheID();
+        }
+
+
+        InfoDataEntity<string> CallGetConnectionOverridesHash()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetConnectionOverridesHash();
+        }
+
+        InfoDataEntity<DataSourceInfoEntity> CallGetDataSourceInfo()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetDataSourceInfo();
+        }
+
+        InfoMultipleDataEntity<DataSourceSettingHistoryEntity> CallGetDataSourceSettingHistories()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetDataSourceSettingHistories();
+        }
+
+
+        InfoDataEntity<DuoSettingsEntity> LoginAndGetDuoSettings()
+        {
+            return TryAndRetury(CallGetDuoSettings);
+        }
+
+        InfoDataEntity<DuoSettingsEntity> CallGetDuoSettings()
+        {
+            return webClient.GetDuoSettings(DataSource.ServerInfo.SupportsEncryptedDuoFields);
+        }
+
+
+        InfoDataEntity<bool> LoginAndGetForcePublicIPValidation()
+        {
+            return TryAndRetury(CallGetForcePublicIPValidation);
+        }
+
+        InfoDataEntity<bool> CallGetForcePublicIPValidation()
+        {
+            return webClient.GetForcePublicIPValidation();
+        }
+
+        InfoMultipleDataEntity<GroupInfoEntity> CallGetGroupInfos()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetGroupInfos();
+        }
+
+        InfoMultipleDataEntity<string> CallGetGroupNames()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetGroupNames();
+        }
+
+        InfoMultipleDataEntity<ConnectionHistoryEntity> CallGetHistoryDeleted()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetHistoryDeleted();
+        }
+
+        InfoMultipleDataEntity<string> CallGetLoggedUserNames()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetLoggedUserNames();
+        }
+
+        InfoMultipleDataEntity<string> CallGetLogProfilers()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetLogProfilers();
+        }
+
+        InfoMultipleDataEntity<string> CallGetMachineNames()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetMachineNames();
+        }
+
+        InfoMultipleDataEntity<ConnectionLogEntity> CallGetOpenedConnections()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetOpenedConnections();
+        }
+
+        InfoDataEntity<string> CallGetPersonnalConnectionCacheID()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetPersonnalConnectionCacheID();
+        }
+
+        InfoDataEntity<string> CallGetPersonnalConnections()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetPersonnalConnections();
+        }
+
+        InfoMultipleDataEntity<RepositoryEntity> CallGetRepositories()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetRepositories();
+        }
+
+        InfoMultipleDataEntity<RoleInfoEntity> CallGetRoleInfos()
+        {
+            return cf6928a59974f06f9967db300a34c2127.GetRoleInfos();
+        }
+
+
+    #endregion
+    }
+}

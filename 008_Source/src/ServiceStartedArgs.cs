@@ -1,0 +1,4 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public delegate void ServiceStartedHandler(ServiceStartedArgs args);
+}

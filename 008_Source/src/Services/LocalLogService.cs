@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public class LocalLogService : ILocalLogService
+    {
+        public LocalLogService()
+        {
+        }
+
+        public string ServiceName { get { return TR.LocalLogService; } }
+
+        public void InsertLog(LocalLogType logType, string logMessage)
+        {
+            LocalLogManager.InsertLog(logType, logMessage);
+        }
+    }
+}

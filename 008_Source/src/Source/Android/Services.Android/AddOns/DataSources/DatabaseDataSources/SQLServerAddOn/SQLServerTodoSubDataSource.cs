@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer
+{
+	public class SQLServerTodoSubDataSource : DatabaseTodoSubDataSource
+	{
+		#region Constructors
+
+		public SQLServerTodoSubDataSource()
+		{
+
+		}
+
+		#endregion
+
+	}
+}

@@ -1,0 +1,46 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public class FavoriteService : IFavoriteService
+    {
+        public FavoriteService()
+        {
+        }
+
+
+        public string ServiceName { get { return "FavoriteService"; } }
+
+        public bool IsCurrent { get { return Managers.FavoriteManager.IsCurrent; } }
+
+        public void AddToFavorite(Connection connection, string folderName)
+        {
+            Managers.FavoriteManager.AddToFavorite(connection, folderName);
+        }
+
+        public Connection[] GetFavorites(FavoriteView favoriteUI)
+        {
+            return Managers.FavoriteManager.GetFavorites(favoriteUI);
+        }
+
+        public bool IsFavorite(Connection connection, FavoriteView favoriteUI)
+        {
+            return Managers.FavoriteManager.IsFavorite(connection, favoriteUI);
+        }
+
+        public bool IsLocalFavorite(Connection connection)
+        {
+            return Managers.FavoriteManager.IsLocalFavorite(connection);
+        }
+
+        public bool IsSharedFavorite(Connection connection)
+        {
+            return Managers.FavoriteManager.IsSharedFavorite(connection);
+        }
+
+        public void RemoveFromFavorite(Connection connection)
+        {
+            Managers.FavoriteManager.RemoveFromFavorite(connection);
+        }
+    }
+}

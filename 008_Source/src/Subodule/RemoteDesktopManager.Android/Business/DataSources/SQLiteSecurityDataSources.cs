@@ -1,0 +1,23 @@
+using Daldevel.RemoteDesktopManager.Data;
+using Android.Util;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+	public class SQLiteSecuritySubDataSource : DatabaseSecuritySubDataSource
+	{
+		public SQLiteSecuritySubDataSource() 
+		{
+		}
+
+		public override bool IsSecurityGroupSupported => false;
+
+		public override bool IsSupported => false;
+
+		public override bool IsSystemAdministrator => true;
+
+		public override bool IsUserSupported => false;
+
+		public override bool IsWindowsAuthenticationSupported => false;
+
+	}
+}
