@@ -35,11 +35,11 @@ namespace TeamPassManagement
             string data = label + ";" + password + ";" + description + ";" + folderId + ";" + login + ";" + email + ";" + url + ";";
             string tagsString = string.Empty;
 
-            Array.ForEach(tags, tag => tagsString += tag + "','");
+            Array.ForEach(tags, tag => tagsString += tag + ",");
             if (tagsString.Length > 0)
                 tagsString = tagsString.Substring(0, tagsString.Length - 1);
 
-            data = Base64Encode(data + tagsString + ";" + (modifiedByAnyOne ? "True" : "False"));
+            data = System.Uri.EscapeDataString(Base64Encode(data + tagsString + ";" + (modifiedByAnyOne ? "True" : "False")));
 
             string result = string.Empty;
             try
@@ -77,7 +77,7 @@ namespace TeamPassManagement
             string result = string.Empty;
             try
             {
-                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{5}&json={4}", Uri, TeamPassApiPath, AddAction, category, Base64Encode(data), ApiKey));
+                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{5}&json={4}", Uri, TeamPassApiPath, AddAction, category, System.Uri.EscapeDataString(Base64Encode(data)), ApiKey));
                 var obj = JObject.Parse(a);
                 result = (string)obj.Properties().ElementAt(0).Value;
             }
@@ -349,7 +349,7 @@ namespace TeamPassManagement
             string result = string.Empty;
             try
             {
-                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{5}&json={4}", Uri, TeamPassApiPath, AddAction, category, Base64Encode(tmp), ApiKey));
+                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{5}&json={4}", Uri, TeamPassApiPath, AddAction, category, System.Uri.EscapeDataString(Base64Encode(tmp)), ApiKey));
                 var obj = JObject.Parse(a);
                 result = (string)obj.Properties().ElementAt(1).Value;
             }
@@ -369,7 +369,7 @@ namespace TeamPassManagement
             string result = string.Empty;
             try
             {
-                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{4}&{6}&json={5}", Uri, TeamPassApiPath, UpdateAction, category, folderId, Base64Encode(tmp), ApiKey));
+                var a = await Client.GetStringAsync(string.Format("{0}?{1}={2}&{3}&{4}&{6}&json={5}", Uri, TeamPassApiPath, UpdateAction, category, folderId, System.Uri.EscapeDataString(Base64Encode(tmp)), ApiKey));
                 var obj = JObject.Parse(a);
                 result = (string)obj.Properties().ElementAt(0).Value;
             }
@@ -388,12 +388,12 @@ namespace TeamPassManagement
             string tagsString = string.Empty;
 
             foreach (string tag in tags)
-                tagsString += tag + "','";
+                tagsString += tag + ",";
 
             if (tagsString.Length > 0)
                 tagsString = tagsString.Substring(0, tagsString.Length - 1);
 
-            data = Base64Encode(data + tagsString + ";" + (modifiedByAnyOne ? "True" : "False"));
+            data = System.Uri.EscapeDataString(Base64Encode(data + tagsString + ";" + (modifiedByAnyOne ? "True" : "False")));
 
             string result = string.Empty;
             try
