@@ -3,7 +3,7 @@ using Android.Runtime;
 
 namespace Com.Valsalin.Valsalincore.Utils {
 	[global::Android.Runtime.Register ("com/valsalin/valsalincore/utils/KeyboardMapper", DoNotGenerateAcw=true)]
-	public class KeyboardMapper : global::Java.Lang.Object {
+	public partial class KeyboardMapper : global::Java.Lang.Object {
 
 		[global::Android.Runtime.Register ("KEYBOARD_TYPE_CURSOR")]
 		public const int KeyboardTypeCursor = (int) (3);

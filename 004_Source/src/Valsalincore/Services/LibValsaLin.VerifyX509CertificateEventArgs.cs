@@ -1,0 +1,27 @@
+using System;
+using Android.Runtime;
+
+namespace Com.Valsalin.Valsalincore.Services
+{
+    public partial class LibValsaLin
+    {
+        public partial class VerifyX509CertificateEventArgs : EventArgs
+        {
+            public VerifyX509CertificateEventArgs(bool handled, string p0, int p1, string p2)
+            {
+                Handled = handled;
+                P0 = p0;
+                P1 = p1;
+                P2 = p2;
+            }
+
+            public bool Handled { get; set; }
+
+            public string P0 { get; }
+
+            public int P1 { get; }
+
+            public string P2 { get; }
+        }
+    }
+}

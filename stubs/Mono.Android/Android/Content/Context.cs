@@ -1,0 +1,30 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+using System;
+using System.IO;
+using Android.App;
+using Android.Runtime;
+
+namespace Android.Content
+{
+    // The app's context: its files folder lies under $RDM_ANDROID_HOME (default the user's home).
+    [Register("android/content/Context", DoNotGenerateAcw = true)]
+    public class Context : Java.Lang.Object
+    {
+        public virtual Java.IO.File FilesDir => new Java.IO.File(Folder("files"));
+
+        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
+        {
+            return new SharedPreferencesImpl(Path.Combine(FilesDir.Path, "shared_prefs", name + ".xml"));
+        }
+
+        static string Folder(string name)
+        {
+            string home = Environment.GetEnvironmentVariable("RDM_ANDROID_HOME");
+            if (string.IsNullOrEmpty(home))
+            {
+                home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            }
+            return Directory.CreateDirectory(Path.Combine(home, name)).FullName;
+        }
+    }
+}

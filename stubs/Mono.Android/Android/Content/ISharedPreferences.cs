@@ -1,0 +1,25 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.Content
+{
+    public interface ISharedPreferences : IJavaObject
+    {
+        IDictionary<string, object> All { get; }
+
+        bool Contains(string key);
+
+        bool GetBoolean(string key, bool defValue);
+
+        float GetFloat(string key, float defValue);
+
+        int GetInt(string key, int defValue);
+
+        long GetLong(string key, long defValue);
+
+        string GetString(string key, string defValue);
+
+        ISharedPreferencesEditor Edit();
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+using Android.Runtime;
+
+namespace Android.OS
+{
+    public interface IParcelable : IJavaObject
+    {
+        int DescribeContents();
+
+        void WriteToParcel(Parcel dest, ParcelableWriteFlags flags);
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+namespace Android.Views
+{
+    public enum KeyEventFlags
+    {
+        None = 0,
+    }
+}

@@ -1,0 +1,20 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+namespace Android.Views
+{
+    public enum Keycode
+    {
+        Unknown = 0,
+        Num0 = 7, Num1, Num2, Num3, Num4, Num5, Num6, Num7, Num8, Num9,
+        DpadUp = 19, DpadDown, DpadLeft, DpadRight,
+        A = 29, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        AltLeft = 57,
+        ShiftLeft = 59,
+        Tab = 61,
+        Space = 62,
+        Enter = 66,
+        Del = 67,
+        Escape = 111,
+        CtrlLeft = 113,
+        F1 = 131, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+    }
+}
