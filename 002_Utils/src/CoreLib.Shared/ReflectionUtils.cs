@@ -102,7 +102,7 @@ namespace Daldevel.Utils
 
         public static Version AssemblyVersion => Assembly.GetExecutingAssembly().GetName().Version;
 
-        public static string ExtractDelegateMethodName(MulticastDelegate delegateMethod)
+        public static string ExtractDelegateMethodName(this MulticastDelegate delegateMethod)
         {
             if (delegateMethod == null)
             {

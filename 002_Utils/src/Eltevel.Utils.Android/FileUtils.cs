@@ -82,7 +82,7 @@ namespace Daldevel.Utils
 
                 foreach (string entry in entries)
                 {
-                    CopyFiles(entry, destinationFileOrDirectoryPath + @"\" + Path.GetFileName(entry));
+                    CopyFiles(entry, destinationFileOrDirectoryPath + "/" + Path.GetFileName(entry));
                 }
             }
 
@@ -201,7 +201,7 @@ namespace Daldevel.Utils
                 return directory;
             }
             
-            return directory.TrimEnd('\\');
+            return directory.TrimEnd('/');
         }
 
 
@@ -494,15 +494,15 @@ namespace Daldevel.Utils
         {
             if (String.IsNullOrEmpty(path))
             {
-                return @"\";
+                return "/";
             }
 
-            if (path.StartsWith(@"\"))
+            if (path.StartsWith("/"))
             {
                 return path;
             }
 
-            path = @"\" + path;
+            path = "/" + path;
 
             return path;
         }
@@ -512,15 +512,15 @@ namespace Daldevel.Utils
         {
             if (String.IsNullOrEmpty(path))
             {
-                return @"\";
+                return "/";
             }
 
-            if (path.EndsWith(@"\"))
+            if (path.EndsWith("/"))
             {
                 return path;
             }
 
-            path = path + @"\";
+            path = path + "/";
 
             return path;
         }
@@ -579,7 +579,7 @@ namespace Daldevel.Utils
 
         }
 
-        public static bool IsFilePathValid(string filePath)
+        public static bool IsFilePathValid(this string filePath)
         {
             try
             {
@@ -762,7 +762,7 @@ namespace Daldevel.Utils
         }
 
 
-        public static string TrimIllegalChars(string value, string token = "")
+        public static string TrimIllegalChars(this string value, string token = "")
         {
             string illegalChars = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
 
@@ -789,7 +789,7 @@ namespace Daldevel.Utils
         }
 
 
-        public static string TrimIllegalPathChars(string value)
+        public static string TrimIllegalPathChars(this string value)
         {
             string invalidChars = new string(Path.GetInvalidPathChars());
 

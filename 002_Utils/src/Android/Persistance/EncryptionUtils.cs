@@ -660,7 +660,6 @@ namespace Daldevel.Utils
             
             if (hasSalt)
             {
-                System.Console.WriteLine("Salt: {0}", StringUtils.ByteArrayToHexString(salt));
 				
                 int cipherLength = data.Length - c_SaltSizeBytes;
                 cipherTextBytes = new byte[cipherLength];

@@ -16,6 +16,8 @@ namespace Daldevel.Utils
 {
     public static class StringUtils
     {
+        public const string SLASH = "/";
+
         #region Secure String Manipulation
 
         private static SecureString _emptySecureString;
@@ -37,7 +39,7 @@ namespace Daldevel.Utils
             }
         }
 
-        public static bool AreCaseInsensitiveEquals(string value1, string value2)
+        public static bool AreCaseInsensitiveEquals(this string value1, string value2)
         {
             return string.Compare(value1, value2, StringComparison.InvariantCultureIgnoreCase) == 0;
         }
@@ -85,7 +87,7 @@ namespace Daldevel.Utils
         }
         #endregion
 
-        public static string ByteArrayToHexString(byte[] array)
+        public static string ByteArrayToHexString(this byte[] array)
         {
             if (array == null)
                 return null;
@@ -268,7 +270,7 @@ namespace Daldevel.Utils
             return EnsureTraillingString(str, "/");
         }
 
-        public static string EnsureTraillingString(string str, string trail)
+        public static string EnsureTraillingString(this string str, string trail)
         {
             if (string.IsNullOrEmpty(str))
             {
@@ -394,13 +396,13 @@ namespace Daldevel.Utils
             string days;
             if (timeSpan.Days > 1)
             {
-                days = timeSpan.Days + " day(s)";
+                days = timeSpan.Days + " day(s) ";
             }
             else
             {
                 if (timeSpan.Days > 0)
                 {
-                    days = "1 day";
+                    days = "1 day ";
                 }
                 else
                 {
@@ -411,13 +413,13 @@ namespace Daldevel.Utils
             string hours;
             if (timeSpan.Hours > 1)
             {
-                hours = timeSpan.Hours + " hour(s)";
+                hours = timeSpan.Hours + " hour(s) ";
             }
             else
             {
                 if (timeSpan.Hours > 0)
                 {
-                    hours = "1 hour";
+                    hours = "1 hour ";
                 }
                 else
                 {
@@ -428,13 +430,13 @@ namespace Daldevel.Utils
             string minutes;
             if (timeSpan.Minutes > 1)
             {
-                minutes = timeSpan.Minutes + " min";
+                minutes = timeSpan.Minutes + " min ";
             }
             else
             {
                 if (timeSpan.Minutes > 0)
                 {
-                    minutes = "1 min";
+                    minutes = "1 min ";
                 }
                 else
                 {
@@ -445,13 +447,13 @@ namespace Daldevel.Utils
             string seconds;
             if (timeSpan.Seconds > 1)
             {
-                seconds = timeSpan.Seconds + " sec";
+                seconds = timeSpan.Seconds + " sec ";
             }
             else
             {
                 if (timeSpan.Seconds > 0)
                 {
-                    seconds = "1 sec";
+                    seconds = "1 sec ";
                 }
                 else
                 {
@@ -472,46 +474,46 @@ namespace Daldevel.Utils
             var day = seconds / (24 * 3600);
             if (day > 1)
             {
-                days = day + " day(s)";
+                days = day + " day(s) ";
                 seconds = seconds - (day * 60 * 60 * 24);
             }
             else if (day > 0)
             {
-                days = day + " jour";
+                days = day + " day ";
                 seconds = seconds - (day * 60 * 60 * 24);
             }
 
             var hour = seconds / (3600);
             if (hour > 1)
             {
-                hours = hour + " hour(s)";
+                hours = hour + " hour(s) ";
                 seconds = seconds - (hour * 60 * 60);
             }
             else if (hour > 0)
             {
-                hours = hour + " hour(s)";
+                hours = hour + " hour(s) ";
                 seconds = seconds - (hour * 60 * 60);
             }
 
             var min = seconds / 60;
             if (min > 1)
             {
-                minutes = min + " min";
+                minutes = min + " min ";
                 seconds = seconds - (min * 60);
             }
             else if (min > 0)
             {
-                minutes = min + " min";
+                minutes = min + " min ";
                 seconds = seconds - (min * 60);
             }
 
             if (seconds == 1)
             {
-                sec = "1 sec";
+                sec = "1 sec ";
             }
             else if (seconds > 0)
             {
-                sec = seconds + " sec";
+                sec = seconds + " sec ";
             }
 
             return (days + hours + minutes + sec).TrimEnd();
@@ -532,7 +534,7 @@ namespace Daldevel.Utils
             return Encoding.UTF8.GetString(data);
         }
 
-        public static string FromSecureString(SecureString value)
+        public static string FromSecureString(this SecureString value)
         {
             if (value == null)
             {
@@ -690,7 +692,7 @@ namespace Daldevel.Utils
             }
         }
 
-        public static bool IsGuid(string value)
+        public static bool IsGuid(this string value)
         {
             try
             {
@@ -750,7 +752,7 @@ namespace Daldevel.Utils
             return false;
         }
 
-        public static bool IsNullOrEmpty(SecureString value)
+        public static bool IsNullOrEmpty(this SecureString value)
         {
             if (value == null)
             {
@@ -772,7 +774,7 @@ namespace Daldevel.Utils
             return false;
         }
 
-        public static bool IsNullOrEmptyTrim(string value)
+        public static bool IsNullOrEmptyTrim(this string value)
         {
             if (value == null)
             {
@@ -792,7 +794,7 @@ namespace Daldevel.Utils
             return value.StartsWith(@"{\rtf");
         }
 
-        public static string NullToEmpty(string str)
+        public static string NullToEmpty(this string str)
         {
             if (str == null)
             {
@@ -858,7 +860,7 @@ namespace Daldevel.Utils
             return result.ToArray();
         }
 
-        public static string RemoveQuotes(string str)
+        public static string RemoveQuotes(this string str)
         {
             if (string.IsNullOrEmpty(str))
             {
@@ -911,7 +913,7 @@ namespace Daldevel.Utils
                 .Replace("\n", "<br/>");
         }
 
-        public static string ReplaceFirst(string value, string match, string replacement)
+        public static string ReplaceFirst(this string value, string match, string replacement)
         {
             if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(match))
             {
@@ -988,7 +990,7 @@ namespace Daldevel.Utils
             return new string(chars);
         }
 
-        public static string SecureStringToString(SecureString value)
+        public static string SecureStringToString(this SecureString value)
         {
             if (value == null)
             {
@@ -1137,7 +1139,7 @@ namespace Daldevel.Utils
             return head.ToString(CultureInfo.InvariantCulture).ToUpper() + value.Substring(1);
         }
 
-        public static Guid ToGuid(object guid)
+        public static Guid ToGuid(this object guid)
         {
             if (guid == null)
             {
@@ -1211,7 +1213,7 @@ namespace Daldevel.Utils
             return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(str);
         }
 
-        public static SecureString ToSecureString(string s)
+        public static SecureString ToSecureString(this string s)
         {
             if (s == null)
             {
@@ -1284,7 +1286,7 @@ namespace Daldevel.Utils
         {
             string result = NullToEmpty(str);
 
-            int index = str.IndexOf(seperator, StringComparison.Ordinal);
+            int index = result.IndexOf(seperator, StringComparison.Ordinal);
             if (index > -1)
             {
                 result = SubString(str, 0, index);
@@ -1352,7 +1354,7 @@ namespace Daldevel.Utils
             return value;
         }
 
-        public static string TrimStart(string value, string toTrim)
+        public static string TrimStart(this string value, string toTrim)
         {
             return TrimStart(value, toTrim, true);
         }

@@ -168,9 +168,9 @@ namespace Daldevel.Utils
 
 		public static string ToStringWithDaySuffix(DateTime dateTime)
 		{
-			string before = dateTime.ToString("dddd the "); 
+			string before = dateTime.ToString("dddd 'the'"); 
 			string dayOrdinal = dateTime.Day + GetDaySuffix(dateTime.Day); 
-			string after = dateTime.ToString(" of MMMM, yyyy"); 
+			string after = dateTime.ToString("'of' MMMM, yyyy"); 
 			return before + " " + dayOrdinal + " " + after;
 		}
 		

@@ -593,7 +593,7 @@ namespace Daldevel.Utils
                     DataSet ds = new DataSet();
                     SqlCommand sqlCommand = connection.CreateCommand();
                     sqlCommand.CommandText = "SELECT name, session_id FROM sys.databases LEFT OUTER JOIN sys.dm_exec_sessions ON sys.databases.database_id = sys.dm_exec_sessions.database_id";
-                    sqlCommand.CommandType = CommandType.StoredProcedure;
+                    sqlCommand.CommandType = CommandType.Text;
                     SqlDataAdapter sda = new SqlDataAdapter();
                     sda.SelectCommand = sqlCommand;
                     int rowsAffected = sda.Fill(ds);

@@ -8,5 +8,7 @@ namespace Daldevel.Utils
         None,
         DotNetGZipStream,
         DotNetDeflateStream,
+        GZip = DotNetGZipStream,
+        gzip = DotNetGZipStream,
     }
 }
