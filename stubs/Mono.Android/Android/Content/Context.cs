@@ -6,11 +6,15 @@ using Android.Runtime;
 
 namespace Android.Content
 {
-    // The app's context: its files folder lies under $RDM_ANDROID_HOME (default the user's home).
+    // The app's context: its files and cache folders lie under $RDM_ANDROID_HOME (default the user's home).
     [Register("android/content/Context", DoNotGenerateAcw = true)]
     public class Context : Java.Lang.Object
     {
+        public virtual Context ApplicationContext => Android.App.Application.Context;
+
         public virtual Java.IO.File FilesDir => new Java.IO.File(Folder("files"));
+
+        public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
