@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
 using Tie.Wayk;
+using static WaykSharee.WaykSharee;
 
 namespace WaykSharee
 {

@@ -124,7 +124,7 @@ namespace Tie.FreeVnc
         public static extern void RequestServerClipboard(IntPtr context);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate uint DisplayInfo2Callback(IntPtr context, IntPtr updateRect, ref FreeVncDisplayInfo2 displayInfo2);
+        public delegate uint DisplayInfo2Callback(IntPtr context, IntPtr updateRect, ref FreeVncDisplay2 displayInfo2);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void VncDisplayChangeCallback(IntPtr context, IntPtr updateRect);

@@ -1,0 +1,7 @@
+namespace WaykView
+{
+    public interface IRendered
+    {
+        void InitializeRender(int width, int height);
+    }
+}
