@@ -7,7 +7,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Text;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 
 namespace Daldevel.RemoteDesktopManager.Managers

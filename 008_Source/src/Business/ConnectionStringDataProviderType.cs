@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ConnectionStringDataProviderType
+    {
+        OdbcProvider,
+        OleDbProvider,
+        OracleProvider,
+        SqlProvider,
+        SqlCePrivider
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ConnectionStringDataSourceType
+    {
+        AccessDataSource,
+        OdbcDataSource,
+        OracleDataSource,
+        SqlDataSource,
+        SqlFileDataSource,
+        SqlCeDataSource
+    }
+}

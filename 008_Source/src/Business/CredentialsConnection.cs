@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class CredentialsConnection
+    {
+        public CredentialResolverConnectionType CredentialType { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DebugLevel
+    {
+        GENERAL,
+        NONE,
+        Debug,
+        GetConnections,
+        ConnectionData,
+        Error,
+        Status,
+        Diagnostics,
+        Info,
+        Informations,
+        Connection,
+        IntelligentCache,
+        OfflineManager,
+        General,
+        Performance,
+        Information,
+        Verbose,
+        SharedTemplate,
+        Release,
+        Full,
+        Profiling,
+        Encryption,
+        Assert,
+        Warning,
+        Middle,
+        Diagnostic
+    }
+}

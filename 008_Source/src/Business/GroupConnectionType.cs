@@ -1,0 +1,32 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum GroupConnectionType
+    {
+        ValidateConnectionStringGroup,
+        StandardFolder,
+        Keepass,
+        LastPass,
+        Dropbox,
+        OnePassword,
+        RdmOffline,
+        RDCloudConnect,
+        Parallels,
+        Azure,
+        UnmanagedGroup,
+        Rdp,
+        Active,
+        Jump,
+        Bounce,
+        Distribute,
+        Repeat,
+        Batch,
+        Wait,
+        Folder,
+        Company,
+        Customer,
+        Database,
+        Domain,
+        Server,
+        MultiRDPConnections
+    }
+}

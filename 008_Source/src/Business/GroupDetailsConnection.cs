@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class GroupDetailsConnection
+    {
+        public GroupConnectionType GroupType { get; set; }
+    }
+}

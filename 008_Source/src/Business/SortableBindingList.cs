@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class SortableBindingList<T> : BindingList<T>
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Services;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Hands out the registered application services.
+    /// </summary>
+    public static class Kernel
+    {
+        public static ILogService LogService => ServiceContainer.Resolve<ILogService>();
+
+        public static IEncryptionService EncryptionService => ServiceContainer.Resolve<IEncryptionService>();
+
+        public static ISystemService SystemService => ServiceContainer.Resolve<ISystemService>();
+
+        public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LocalLogType
+    {
+        Information,
+        Warning,
+        Error,
+        Fatal
+    }
+}

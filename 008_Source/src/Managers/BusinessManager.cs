@@ -1,0 +1,14 @@
+using Daldevel.RemoteDesktopManager.Services;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Hands out the registered services used by the business layer.
+    /// </summary>
+    public static class BusinessManager
+    {
+        public static IEncryptionService EncryptionService => ServiceContainer.Resolve<IEncryptionService>();
+
+        public static ILogService LogService => ServiceContainer.Resolve<ILogService>();
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using Daldevel.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// XML serialization of the application's objects, over SerializationUtils.
+    /// </summary>
+    public static class SerializationManager
+    {
+        public static bool IsXml(string content)
+        {
+            return SerializationUtils.IsXml(content);
+        }
+
+        public static T LoadObjectFromBytes<T>(byte[] bytes, bool createAnInstanceIfNotExists = true)
+        {
+            return SerializationUtils.LoadObjectFromBytes<T>(bytes, createAnInstanceIfNotExists);
+        }
+
+        public static object LoadObjectFromFile(string fileName, Type type, bool createAnInstanceIfNotExists = true)
+        {
+            return SerializationUtils.LoadObjectFromFile(fileName, type, createAnInstanceIfNotExists);
+        }
+
+        public static T LoadObjectFromFile<T>(string fileName, bool createAnInstanceIfNotExists = true)
+        {
+            return (T)LoadObjectFromFile(fileName, typeof(T), createAnInstanceIfNotExists);
+        }
+
+        public static object LoadObjectFromString(string str, Type type, bool createAnInstanceIfNotExists = true)
+        {
+            return SerializationUtils.LoadObjectFromString(str, type, createAnInstanceIfNotExists);
+        }
+
+        public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists = true)
+        {
+            return (T)LoadObjectFromString(str, typeof(T), createAnInstanceIfNotExists);
+        }
+
+        public static byte[] SaveObjectToBytes(object value)
+        {
+            return SerializationUtils.SaveObjectToBytes(value);
+        }
+
+        public static void SaveObjectToFile(string fileName, object value)
+        {
+            SerializationUtils.SaveObjectToFile(fileName, value);
+        }
+
+        public static string SaveObjectToString(object value)
+        {
+            return SerializationUtils.SaveObjectToString(value);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Services;
+
+namespace RemoteDesktopManager.Tests
+{
+    // Registers the services of the core as ServiceInitializer does, with the app's folders under a temporary home.
+    public static class CoreServices
+    {
+        private static readonly object locker = new object();
+        private static bool initialized;
+
+        public static void Initialize()
+        {
+            lock (locker)
+            {
+                if (initialized)
+                {
+                    return;
+                }
+                var home = Path.Combine(Path.GetTempPath(), "rdm-core-tests-" + Guid.NewGuid().ToString("N"));
+                Environment.SetEnvironmentVariable("RDM_ANDROID_HOME", home);
+                ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
+                ServiceContainer.Register(typeof(ICountryService), new CountryService());
+                ServiceContainer.Register(typeof(ILogService), new LogService());
+                ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
+                ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
+                initialized = true;
+            }
+        }
+    }
+}
