@@ -3,7 +3,6 @@ using System;
 
 using System.Collections.Generic;
 
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using System.Globalization;
 using System.Threading;

@@ -12,72 +12,72 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string CalculateMD5(byte[] image)
         {
-            return Managers.EncryptionManager.CalculateMD5(image);
+            return RemoteDesktopManager.Managers.EncryptionManager.CalculateMD5(image);
         }
 
         public string CalculateMD5(string value)
         {
-            return Managers.EncryptionManager.CalculateMD5(value);
+            return RemoteDesktopManager.Managers.EncryptionManager.CalculateMD5(value);
         }
 
         public string CreateHash(string value)
         {
-            return Managers.EncryptionManager.CreateHash(value);
+            return RemoteDesktopManager.Managers.EncryptionManager.CreateHash(value);
         }
 
         public byte[] DecryptBasic(byte[] data, string passPhrase)
         {
-            return Managers.EncryptionManager.DecryptBasic(data, passPhrase);
+            return RemoteDesktopManager.Managers.EncryptionManager.DecryptBasic(data, passPhrase);
         }
 
         public string DecryptBasic(string cipherText, string passPhrase)
         {
-            return Managers.EncryptionManager.DecryptBasic(cipherText, passPhrase);
+            return RemoteDesktopManager.Managers.EncryptionManager.DecryptBasic(cipherText, passPhrase);
         }
 
         public string DecryptWithSalt(string cipherText, string passPhrase, string saltValue)
         {
-            return Managers.EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
+            return RemoteDesktopManager.Managers.EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
         }
 
         public byte[] DecryptWithSalt(byte[] cipherText, string passPhrase, string saltValue)
         {
-            return Managers.EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
+            return RemoteDesktopManager.Managers.EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
         }
 
         public string EncryptBasic(string plainText, string passPhrase)
         {
-            return Managers.EncryptionManager.EncryptBasic(plainText, passPhrase);
+            return RemoteDesktopManager.Managers.EncryptionManager.EncryptBasic(plainText, passPhrase);
         }
 
         public Stream EncryptBasic(Stream plainText, string passPhrase)
         {
-            return Managers.EncryptionManager.EncryptBasic(plainText, passPhrase);
+            return RemoteDesktopManager.Managers.EncryptionManager.EncryptBasic(plainText, passPhrase);
         }
 
         public string EncryptWithSalt(string plainText, string passPhrase, string saltValue)
         {
-            return Managers.EncryptionManager.EncryptWithSalt(plainText, passPhrase, saltValue);
+            return RemoteDesktopManager.Managers.EncryptionManager.EncryptWithSalt(plainText, passPhrase, saltValue);
         }
 
         public byte[] EncryptWithSalt(byte[] plainText, string passPhrase, string saltValue)
         {
-            return Managers.EncryptionManager.EncryptWithSalt(plainText, passPhrase, saltValue);
+            return RemoteDesktopManager.Managers.EncryptionManager.EncryptWithSalt(plainText, passPhrase, saltValue);
         }
 
         public byte[] GenerateKey()
         {
-            return Managers.EncryptionManager.GenerateKey();
+            return RemoteDesktopManager.Managers.EncryptionManager.GenerateKey();
         }
 
         public T LoadObjectFromEncryptedFile<T>(string fileName, bool createAnInstanceIfNotExists, string machineName = null)
         {
-            return Managers.EncryptionManager.LoadObjectFromEncryptedFile<T>(fileName, createAnInstanceIfNotExists, machineName);
+            return RemoteDesktopManager.Managers.EncryptionManager.LoadObjectFromEncryptedFile<T>(fileName, createAnInstanceIfNotExists, machineName);
         }
 
         public void SaveObjectToEncryptedFile(string fileName, object value, string salt, bool ntfsEncrypt)
         {
-            Managers.EncryptionManager.SaveObjectToEncryptedFile(fileName, value, salt, ntfsEncrypt);
+            RemoteDesktopManager.Managers.EncryptionManager.SaveObjectToEncryptedFile(fileName, value, salt, ntfsEncrypt);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public bool HandleError(Exception exception)
         {
-            return Managers.ErrorManager.HandleError(exception);
+            return RemoteDesktopManager.Managers.ErrorManager.HandleError(exception);
         }
     }
 }
