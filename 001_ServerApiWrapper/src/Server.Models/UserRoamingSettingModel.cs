@@ -1,0 +1,6 @@
+namespace Daldevel.Server.Models
+{
+    public class UserRoamingSettingModel
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class AttachmentItem
+    {
+        public Guid ID { get; set; }
+        public Guid ConnectionID { get; set; }
+        public string FileName { get; set; }
+        public bool IsPrivate { get; set; }
+    }
+}

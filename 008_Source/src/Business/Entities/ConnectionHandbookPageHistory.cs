@@ -1,0 +1,11 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class ConnectionHandbookPageHistory
+    {
+        public int ID { get; set; }
+        public Guid PageID { get; set; }
+        public string Title { get; set; }
+    }
+}

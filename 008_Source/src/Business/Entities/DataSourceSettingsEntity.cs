@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class DataSourceSettingsEntity
+    {
+        public ConnectionInfoEntity[] Connections { get; set; }
+    }
+}

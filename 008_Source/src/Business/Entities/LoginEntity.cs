@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class LoginEntity
+    {
+        public string TokenId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class RemoteCommandBatchInput
+    {
+        public RemoteCommandInput[] Commands { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class RemoteCommandBatchResult
+    {
+        public RemoteCommandResult[] Results { get; set; }
+    }
+}

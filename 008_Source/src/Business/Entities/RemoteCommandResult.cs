@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class RemoteCommandResult
+    {
+        public bool Success { get; set; }
+        public string Output { get; set; }
+    }
+}

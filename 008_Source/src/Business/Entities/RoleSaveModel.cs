@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class RoleSaveModel
+    {
+        public RoleEntity[] Roles { get; set; }
+        public SaveRoleElement SavedElement { get; set; }
+    }
+}

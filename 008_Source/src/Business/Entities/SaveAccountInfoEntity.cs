@@ -1,0 +1,8 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class SaveAccountInfoEntity
+    {
+    }
+}

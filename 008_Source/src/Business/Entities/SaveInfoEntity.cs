@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class SaveInfoEntity : BaseResultEntity
+    {
+        public SaveInfoEntity()
+        {
+        }
+
+        public SaveInfoEntity(SaveResult result)
+        {
+            Result = result;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public enum ServerCacheElement
+    {
+        None,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class ServerInformation
+    {
+        public PublicKey PublicKey { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public class UserEntity
+    {
+        public UserSecurityEntity UserSecurity { get; set; }
+        public UserAccountEntity UserAccount { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Business.Twilio.Model
+{
+    public class Message
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A user's second-factor settings, kept on the server as XML.
+    /// </summary>
+    public class TwoFactorInfo
+    {
+        public TwoFactorAuthenticationType AuthenticationType { get; set; }
+        public bool IsConfigured { get; set; }
+        public string AccountName { get; set; }
+    }
+}
