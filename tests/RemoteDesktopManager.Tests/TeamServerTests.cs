@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -12,32 +11,6 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
-    public sealed class TeamServerFixture : IDisposable
-    {
-        public TeamServerFixture()
-        {
-            Server = Start(true);
-        }
-
-        public TeamServer.TeamServer Server { get; }
-
-        public static TeamServer.TeamServer Start(bool publishPublicKey)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new TeamServer.TeamServer(port, "admin", "s3cret") { PublishPublicKey = publishPublicKey };
-            server.Start();
-            return server;
-        }
-
-        public void Dispose()
-        {
-            Server.Dispose();
-        }
-    }
-
     public class TeamServerTests : IClassFixture<TeamServerFixture>
     {
         private readonly TeamServer.TeamServer _server;
