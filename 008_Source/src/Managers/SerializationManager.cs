@@ -18,6 +18,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SerializationUtils.LoadObjectFromBytes<T>(bytes, createAnInstanceIfNotExists);
         }
 
+        public static object LoadObjectFromBytes(byte[] bytes, Type type)
+        {
+            if (ArrayUtils.IsNullOrEmpty(bytes))
+            {
+                return null;
+            }
+
+            return SerializationUtils.LoadObjectFromString(StringUtils.RemoveBOM(System.Text.Encoding.UTF8.GetString(bytes)), type, false);
+        }
+
         public static object LoadObjectFromFile(string fileName, Type type, bool createAnInstanceIfNotExists = true)
         {
             return SerializationUtils.LoadObjectFromFile(fileName, type, createAnInstanceIfNotExists);

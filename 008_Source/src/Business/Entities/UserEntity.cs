@@ -2,5 +2,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
     public class UserEntity
     {
+        public UserSecurityEntity UserSecurity { get; set; }
+        public UserAccountEntity UserAccount { get; set; }
     }
 }
