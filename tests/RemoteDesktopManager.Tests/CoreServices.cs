@@ -21,11 +21,13 @@ namespace RemoteDesktopManager.Tests
                 }
                 var home = Path.Combine(Path.GetTempPath(), "rdm-core-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("RDM_ANDROID_HOME", home);
+                Environment.SetEnvironmentVariable("RDM_WAKEONLAN_BROADCAST", "127.0.0.1");
                 ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
                 ServiceContainer.Register(typeof(ICountryService), new CountryService());
                 ServiceContainer.Register(typeof(ILogService), new LogService());
                 ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
                 ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
+                ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
                 initialized = true;
             }
         }

@@ -161,6 +161,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblOverdue => ResourceManager.GetString("lblOverdue", Culture);
         public static string lblPassword => ResourceManager.GetString("lblPassword", Culture);
         public static string lblPasswordLengthX => ResourceManager.GetString("lblPasswordLengthX", Culture);
+        public static string lblPasswordQualityMedium => ResourceManager.GetString("lblPasswordQualityMedium", Culture);
+        public static string lblPasswordQualityStrong => ResourceManager.GetString("lblPasswordQualityStrong", Culture);
+        public static string lblPasswordQualityVeryStrong => ResourceManager.GetString("lblPasswordQualityVeryStrong", Culture);
+        public static string lblPasswordQualityVeryWeak => ResourceManager.GetString("lblPasswordQualityVeryWeak", Culture);
+        public static string lblPasswordQualityWeak => ResourceManager.GetString("lblPasswordQualityWeak", Culture);
         public static string lblPingOnlineMethod => ResourceManager.GetString("lblPingOnlineMethod", Culture);
         public static string lblPleaseDontSpecifyExecutableName => ResourceManager.GetString("lblPleaseDontSpecifyExecutableName", Culture);
         public static string lblPleaseEnterThePassword => ResourceManager.GetString("lblPleaseEnterThePassword", Culture);

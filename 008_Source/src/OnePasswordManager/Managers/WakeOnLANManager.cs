@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		// Default count
 		private const int DefaultSendCount = 3;
 
+		private static readonly IPAddress BroadcastAddress = IPAddress.TryParse(Environment.GetEnvironmentVariable("RDM_WAKEONLAN_BROADCAST"), out var address) ? address : IPAddress.Broadcast;
+
 		#region Magic
 
 		/// <summary>
@@ -28,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			Byte[] magicPacketBuffer = GetMagicPacketBuffer(macAddress);
 			UdpClient udpClient = new UdpClient();
 
-			broadcastIPAddress = broadcastIPAddress ?? IPAddress.Broadcast;
+			broadcastIPAddress = broadcastIPAddress ?? BroadcastAddress;
 			udpClient.EnableBroadcast = true;
 
 			udpClient.Connect(broadcastIPAddress, port);
@@ -63,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			udpClient.EnableBroadcast = true;
 
-			udpClient.Connect(IPAddress.Broadcast, port);
+			udpClient.Connect(BroadcastAddress, port);
 
 
 			try

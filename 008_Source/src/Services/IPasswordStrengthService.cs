@@ -1,0 +1,18 @@
+using System.Drawing;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IPasswordStrengthService : IService
+    {
+        PasswordQualityEstimator GetQuality(int score);
+
+        Color GetQualityColor(int score);
+
+        Color GetQualityColor(PasswordQualityEstimator passwordQuality);
+
+        string GetQualityText(int score);
+
+        string GetQualityText(PasswordQualityEstimator passwordQuality);
+    }
+}
