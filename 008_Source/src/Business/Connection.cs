@@ -13,5 +13,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public CredentialsConnection Credentials { get; set; } = new CredentialsConnection();
 
         public GroupDetailsConnection GroupDetails { get; set; } = new GroupDetailsConnection();
+
+        public string Host { get; set; }
+
+        public string Group { get; set; }
     }
 }

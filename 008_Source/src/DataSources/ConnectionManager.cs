@@ -19,7 +19,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities.Shell;
 using Daldevel.RemoteDesktopManager.Business.Services.PasswordList;
 using Daldevel.RemoteDesktopManager.Entities;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers.VaultDrivers;
 using Daldevel.RemoteDesktopManager.Managers.VaultDrivers.Cloud.Business;
 using Daldevel.RemoteDesktopManager.Managers.VaultDrivers.OneDrive;

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -16,5 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ShowWaitProgress(string message, Action action, Action completed = null);
 
         void Sleep(int milliseconds);
+
+        DialogResult ShowYesNoQuestionMessage(string message);
+
+        DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Text;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -6,6 +6,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static bool IsPowerShell { get; set; }
 
+        public static char CurrentDriveChar { get; set; } = 'P';
+
         public static void OpenCmdLet()
         {
             throw new PlatformNotSupportedException();

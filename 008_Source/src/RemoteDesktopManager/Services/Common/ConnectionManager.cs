@@ -17,7 +17,7 @@ using Daldevel.RemoteDesktopManager.Business.Exceptions;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using global::RemoteDesktopManager.AddOn;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Services.Common.Extensions;

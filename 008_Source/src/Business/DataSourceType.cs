@@ -1,0 +1,22 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DataSourceType
+    {
+        Xml,
+        File,
+        SQLite,
+        SQL,
+        SQLServer,
+        MariaDB,
+        RDMS,
+        RDMOnline,
+        DaldevelOnlineDrive,
+        Ftp,
+        SFTP,
+        WebDavFile,
+        DropBox,
+        AddOn,
+        Demo,
+        Off,
+    }
+}

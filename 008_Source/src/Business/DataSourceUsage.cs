@@ -1,0 +1,16 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DataSourceUsage
+    {
+        None,
+        Database,
+        Connection,
+        Connections,
+        Team,
+        UserSpecific,
+        Everyone,
+        Production,
+        Both,
+        FilePerDataSourceWithMerge,
+    }
+}

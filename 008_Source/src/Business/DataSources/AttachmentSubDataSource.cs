@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public class AttachmentSubDataSource : SubDataSource
+    {
+        public AttachmentSubDataSource(BaseConnectionDataSource parent) : base(parent)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public class LogSubDataSource : SubDataSource
+    {
+        public LogSubDataSource(BaseConnectionDataSource parent) : base(parent)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// Users, repositories and the user's private vault of a data source; a file data source has none.
+    /// </summary>
+    public class SecuritySubDataSource : SubDataSource
+    {
+        public SecuritySubDataSource(BaseConnectionDataSource parent) : base(parent)
+        {
+        }
+
+        public virtual bool IsPrivateVaultSupported => false;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    public class StateSubDataSource : SubDataSource
+    {
+        public StateSubDataSource(BaseConnectionDataSource parent) : base(parent)
+        {
+        }
+    }
+}

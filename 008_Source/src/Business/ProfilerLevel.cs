@@ -1,0 +1,22 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ProfilerLevel
+    {
+        NONE,
+        Default,
+        Normal,
+        Low,
+        Medium,
+        Progress,
+        Detail,
+        Detailed,
+        Diagnostic,
+        Debug,
+        Critical,
+        SLOW,
+        EXCESSIVE,
+        Statistics,
+        LoadUnload,
+        OfflineManager,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum SessionCachingType
+    {
+        None,
+        RamCache,
+        IntelligentCache,
+        Intelligent,
+        IntelligentCaching,
+    }
+}

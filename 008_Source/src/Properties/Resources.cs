@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Properties
+{
+    /// <summary>
+    /// The names of the application's images.
+    /// </summary>
+    public static class Resources
+    {
+        public static string DashboardXmlLarge => "DashboardXmlLarge";
+
+        public static string DataSourceXMLLarge => "DataSourceXMLLarge";
+
+        public static string DataSourceXMLSmall => "DataSourceXMLSmall";
+    }
+}
