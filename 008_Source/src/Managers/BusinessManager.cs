@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static IEncryptionService EncryptionService => ServiceContainer.Resolve<IEncryptionService>();
 
         public static ILogService LogService => ServiceContainer.Resolve<ILogService>();
+
+        public static IOptionService OptionService => ServiceContainer.Resolve<IOptionService>();
     }
 }

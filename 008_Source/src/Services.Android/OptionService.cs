@@ -1,6 +1,7 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Runtime.CompilerServices;
+using System.Security;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -155,6 +156,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 		public bool VNCUseOpenGL => true;
 
         public bool WaykUseOpenGL => true;
+
+        public SecureString ApplicationPassword { get; set; }
+
+        public string EncryptionInfo
+        {
+            get => OptionManager.Options.EncryptionInfo;
+            set => OptionManager.Options.EncryptionInfo = value;
+        }
 
         public bool IsDebugLevel(DebugLevel level)
 		{

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataEntryAction
+    {
+        INTERACTION_REQUIRED
+    }
+}

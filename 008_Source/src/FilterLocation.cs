@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum FilterLocation
+    {
+        IN_THE_FILTER_SECTION
+    }
+}

@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LocalLogRecordType
+    {
+        ALL,
+        ERROR_AND_FATAL
+    }
+}

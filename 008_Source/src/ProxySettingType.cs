@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ProxySettingType
+    {
+        IE_PROXY,
+        NoProxy,
+        CustomProxy
+    }
+}

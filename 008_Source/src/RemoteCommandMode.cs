@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RemoteCommandMode
+    {
+        JUST_MY_COMMAND,
+        None
+    }
+}

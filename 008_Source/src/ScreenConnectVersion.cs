@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ScreenConnectVersion
+    {
+        V6_WINDOWS_1
+    }
+}
