@@ -2,6 +2,21 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum ProfilerLevel
     {
-        NONE
+        NONE,
+        Default,
+        Normal,
+        Low,
+        Medium,
+        Progress,
+        Detail,
+        Detailed,
+        Diagnostic,
+        Debug,
+        Critical,
+        SLOW,
+        EXCESSIVE,
+        Statistics,
+        LoadUnload,
+        OfflineManager,
     }
 }
