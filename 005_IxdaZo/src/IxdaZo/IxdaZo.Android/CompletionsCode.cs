@@ -97,5 +97,5 @@ namespace IxdaZo
         SCP_FAIL = -4001
     }
 
-    public delegate void CompletedHandler(Object sender, IxdaZo.CompletionCode code);
+    public delegate void CompletedHandler(Object sender, global::IxdaZo.CompletionCode code);
 }

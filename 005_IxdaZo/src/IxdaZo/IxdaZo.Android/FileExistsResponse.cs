@@ -6,8 +6,9 @@ namespace IxdaZo
         FILE_EXISTS_SKIP,
         FILE_EXISTS_ABORT,
         FILE_EXISTS_OVERWRITE,
-        FILE_EXISTS_OVERWRITE_ALL
+        FILE_EXISTS_OVERWRITE_ALL,
+        RESPONSE_SKIP = FILE_EXISTS_SKIP
     }
 
-    public delegate IxdaZo.FileExistsResponse FileExistsEventHandler(Object sender, String fileName);
+    public delegate global::IxdaZo.FileExistsResponse FileExistsEventHandler(Object sender, String fileName);
 }

@@ -10,5 +10,5 @@ namespace IxdaZo
         LOG_TYPE_VERBOSE
     }
 
-    public delegate void LogEventHandler(Object sender, IxdaZo.LogType type, String message);
+    public delegate void LogEventHandler(Object sender, global::IxdaZo.LogType type, String message);
 }

@@ -2,5 +2,5 @@ using System;
 
 namespace IxdaZo
 {
-    public delegate IxdaZo.SecretString NeedSecretStringHandler(Object sender);
+    public delegate global::IxdaZo.SecretString NeedSecretStringHandler(Object sender);
 }

@@ -32,6 +32,9 @@ namespace IxdaZo
         [DllImport("IxdaZo", EntryPoint = "WebDavGetToMem", CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr GetToMem(IntPtr context, IntPtr buffer, UInt32 bufferSize, IntPtr sourcePath);
 
+        [DllImport("IxdaZo", EntryPoint = "WebDavGetHomeDir", CallingConvention = CallingConvention.Cdecl)]
+        internal static extern IntPtr GetHomeDir();
+
         [DllImport("IxdaZo", EntryPoint = "WebDavGetListItem", CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr GetListItem(IntPtr transfer, UInt32 index);
 
