@@ -14,5 +14,7 @@ namespace Daldevel.RemoteDesktopManager
         public static ISystemService SystemService => ServiceContainer.Resolve<ISystemService>();
 
         public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
+
+        public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
     }
 }

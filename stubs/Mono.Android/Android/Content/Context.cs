@@ -16,6 +16,8 @@ namespace Android.Content
 
         public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));
 
+        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager" };
+
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
             return new SharedPreferencesImpl(Path.Combine(FilesDir.Path, "shared_prefs", name + ".xml"));

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ApplicationEdition
+    {
+        Trial,
+        Free,
+        Standard,
+        Enterprise
+    }
+}

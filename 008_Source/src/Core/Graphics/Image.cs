@@ -1,0 +1,20 @@
+namespace Core.Graphics
+{
+    /// <summary>
+    /// An image named by one of the application's image resources.
+    /// </summary>
+    public class Image : IImage
+    {
+        private Image(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public static IImage ImageNamed(string name)
+        {
+            return string.IsNullOrEmpty(name) ? null : new Image(name);
+        }
+    }
+}

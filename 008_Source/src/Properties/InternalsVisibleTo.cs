@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Start")]
+[assembly: InternalsVisibleTo("RemoteDesktopManager.Tests")]

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RegistrationError
+    {
+        LicenseOK,
+        InvalidLicense,
+        BlackListedLicense,
+        DaldevelServerLicenseNotSupported
+    }
+}

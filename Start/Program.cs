@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Daldevel.RemoteDesktopManager.Services;
+
+namespace Daldevel.RemoteDesktopManager.Start
+{
+    /// <summary>
+    /// Starts the application on the console, reports what started and shuts it down at the end of the input.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            return Run(Console.In, Console.Out);
+        }
+
+        public static int Run(TextReader input, TextWriter output)
+        {
+            var client = new ConsoleClient();
+            RegisterServices(input, output);
+
+            Kernel.RegistrationService.CheckTrial();
+
+            ApplicationDescriptor descriptor = client.ApplicationDescriptor;
+            IRegistrationService registration = Kernel.RegistrationService;
+            output.WriteLine("{0} {1} started", descriptor.ApplicationName, descriptor.LicenseProductVersion);
+            output.WriteLine("Edition: {0}", registration.CurrentEditionLabel);
+            output.WriteLine("{0} (started {1:yyyy-MM-dd HH:mm:ss})", registration.GetTrialRemainingDaysLabel(), Managers.RegistrationManager.TrialStartDate);
+            output.WriteLine("Options file: {0}", Path.Combine(descriptor.LocalApplicationSubDirectory, descriptor.OptionFileName));
+
+            var ui = (ConsoleUIService)Kernel.UIService;
+            while (ui.Ask("Command (end of input to quit):") != null)
+            {
+            }
+
+            client.Shutdown();
+            output.WriteLine("{0} shut down", descriptor.ApplicationName);
+            return 0;
+        }
+
+        // The services of the build, with the classes that ServiceInitializer names, and the host's user interface.
+        private static void RegisterServices(TextReader input, TextWriter output)
+        {
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(input, output));
+            ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
+            ServiceContainer.Register(typeof(ICountryService), new CountryService());
+            ServiceContainer.Register(typeof(ILogService), new LogService());
+            ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
+            ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
+            ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for the Android host's Android.Content.PM.ApplicationInfo: the installed package's name.
+namespace Android.Content.PM
+{
+    public class ApplicationInfo
+    {
+        public string PackageName { get; set; }
+    }
+}

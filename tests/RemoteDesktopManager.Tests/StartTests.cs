@@ -1,0 +1,78 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Start;
+using Xunit;
+
+namespace RemoteDesktopManager.Tests
+{
+    // The start as Start.exe does it, and the trial state it keeps between starts.
+    public class StartTests
+    {
+        private static string Start()
+        {
+            var output = new StringWriter();
+            Assert.Equal(0, Program.Run(new StringReader(string.Empty), output));
+            return output.ToString();
+        }
+
+        private static void StoreTrialStart(DateTime? start)
+        {
+            CoreServices.Initialize();
+            File.Delete(RegistrationManager.StateFile);
+            if (start.HasValue)
+            {
+                File.WriteAllLines(RegistrationManager.StateFile, new[] { start.Value.ToString("o", CultureInfo.InvariantCulture), "False" });
+            }
+            RegistrationManager.Reset();
+        }
+
+        [Fact]
+        public void StartsAndShutsDownAndTheSecondStartFindsTheTrialTheFirstBegan()
+        {
+            StoreTrialStart(null);
+            string first = Start();
+            Assert.Contains("Remote Desktop Manager 5.0 started", first);
+            Assert.Contains("30 day(s) left", first);
+            Assert.Contains("Remote Desktop Manager shut down", first);
+            Assert.True(File.Exists(RegistrationManager.StateFile));
+
+            DateTime began = RegistrationManager.TrialStartDate;
+            RegistrationManager.Reset();
+            string second = Start();
+            Assert.Equal(began, RegistrationManager.TrialStartDate);
+            Assert.Contains(began.ToString("yyyy-MM-dd HH:mm:ss"), second);
+        }
+
+        [Theory]
+        [InlineData(0, 30, false)]
+        [InlineData(-12, 18, false)]
+        [InlineData(-30, 0, true)]
+        [InlineData(-400, 0, true)]
+        public void TrialDaysLeftAndExpiryFollowTheStoredStartDate(int startDays, int daysLeft, bool expired)
+        {
+            StoreTrialStart(DateTime.Now.AddDays(startDays).AddMinutes(-1));
+            Start();
+            Assert.Equal(daysLeft, Kernel.RegistrationService.TrialRemainingDays);
+            Assert.Equal(expired, Kernel.RegistrationService.IsTrialExpired);
+            Assert.Equal(expired ? RegistrationError.InvalidLicense : RegistrationError.LicenseOK, Kernel.RegistrationService.CheckRegistration());
+            Assert.False(Kernel.RegistrationService.IsEnterpriseEdition);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("XXXXX-XXXXX-XXXXX-XXXXX-XXXXX")]
+        [InlineData("RDM-ENTERPRISE-0000-0000")]
+        public void NoSerialIsValid(string serial)
+        {
+            StoreTrialStart(DateTime.Now.AddDays(-40));
+            Start();
+            Assert.False(Kernel.RegistrationService.IsValidLicense(serial));
+            Assert.Null(Kernel.RegistrationService.GetExpirationDateFromSerial(serial));
+            Assert.False(Kernel.RegistrationService.ValidateEnterprise());
+            Assert.True(Kernel.RegistrationService.IsTrialExpired);
+        }
+    }
+}
