@@ -1,0 +1,16 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Describes one type of entry: its type value (an entry-type enum member) and sub-type.
+    /// </summary>
+    public interface IConnectionTypeDescriptor
+    {
+        object TypeValue { get; }
+
+        string SubType { get; }
+
+        string[] ConnectionSubTypeValues { get; }
+
+        bool IsOfType(object type, string subType);
+    }
+}

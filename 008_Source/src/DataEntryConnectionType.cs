@@ -1,0 +1,33 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataEntryConnectionType
+    {
+        Address,
+        AlarmCode,
+        Application,
+        BankInformation,
+        Certificate,
+        Credential,
+        CreditCard,
+        Database,
+        DriverLicense,
+        Email,
+        EmailAccount,
+        File,
+        Key,
+        Passport,
+        Password,
+        PhoneNumber,
+        PowerShellCodeEntry,
+        SecureNote,
+        SoftwareLicense,
+        SqlCodeEntry,
+        SshExecCodeEntry,
+        SshKey,
+        Text,
+        Web,
+        WebBrowserPanel,
+        Website,
+        WifiKey
+    }
+}

@@ -1,0 +1,9 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IBaseConnectionTypeService : IService
+    {
+        IConnectionTypeDescriptor[] Descriptors { get; }
+    }
+}
