@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Start
@@ -46,6 +47,30 @@ namespace Daldevel.RemoteDesktopManager.Start
             output.WriteLine(message);
             action();
             completed?.Invoke();
+        }
+
+        /// <summary>
+        /// Yes when the answer starts with y, no for any other answer or at the end of the input.
+        /// </summary>
+        public DialogResult ShowYesNoQuestionMessage(string message)
+        {
+            string answer = Ask(message + " [y/N]");
+            return answer != null && answer.Trim().StartsWith("y", StringComparison.OrdinalIgnoreCase) ? DialogResult.Yes : DialogResult.No;
+        }
+
+        /// <summary>
+        /// Yes or no by the answer's first letter; cancel for any other answer or at the end of the input.
+        /// </summary>
+        public DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText)
+        {
+            string answer = Ask(string.Format("{0} [y: {1} / n: {2} / other: cancel]", message, yesText, noText))?.Trim();
+            if (string.IsNullOrEmpty(answer))
+            {
+                return DialogResult.Cancel;
+            }
+
+            char first = char.ToLowerInvariant(answer[0]);
+            return first == 'y' ? DialogResult.Yes : first == 'n' ? DialogResult.No : DialogResult.Cancel;
         }
 
         public void Sleep(int milliseconds)

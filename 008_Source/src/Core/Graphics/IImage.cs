@@ -1,7 +1,7 @@
 namespace Core.Graphics
 {
     /// <summary>
-    /// An image of the application, known by its resource name.
+    /// An image of the application, named by its resource.
     /// </summary>
     public interface IImage
     {

@@ -1,8 +1,5 @@
 namespace Core.Graphics
 {
-    /// <summary>
-    /// An image named by one of the application's image resources.
-    /// </summary>
     public class Image : IImage
     {
         private Image(string name)
