@@ -10,5 +10,24 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceXMLLarge => "DataSourceXMLLarge";
 
         public static string DataSourceXMLSmall => "DataSourceXMLSmall";
+
+        public static string Application48x48 => "Application48x48";
+
+        public static string ApplicationLarge => "ApplicationLarge";
+
+        public static string ApplicationSmall => "ApplicationSmall";
+
+        public static string ApplicationVault48x48 => "ApplicationVault48x48";
+
+        public static string ApplicationVaultLarge => "ApplicationVaultLarge";
+
+        public static string ApplicationVaultSmall => "ApplicationVaultSmall";
+
+        public static string Header => "Header";
+
+        public static class Strings
+        {
+            public static string CurrentApplication_Application => "Application";
+        }
     }
 }
