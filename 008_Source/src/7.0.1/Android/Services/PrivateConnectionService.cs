@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string GetPrivateConnectionCacheID()
         {
-            return Kernel.PrivateConnectionService.GetPrivateConnectionCacheID();
+            return PrivateConnectionManager.GetPrivateConnectionCacheID();
         }
 
         public bool IsPrivateConnection(Business.Connection connection)
