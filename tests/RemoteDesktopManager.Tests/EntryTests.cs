@@ -42,5 +42,19 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ds.DeleteConnection(ssh));
             Assert.Equal("Server", new XmlConnectionDataSource { FileName = file }.GetConnections().Single().Name);
         }
+
+        [Fact]
+        public void RoyalTsFileIsReadAsReadOnlyEntries()
+        {
+            var file = Path.ChangeExtension(TempFile(), ".rtsx");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<RoyalDocument><RoyalFolder><Name>Lab</Name><RoyalRDSConnection><Name>DC</Name><URI>10.1.1.1</URI></RoyalRDSConnection></RoyalFolder></RoyalDocument>");
+
+            var ds = new XmlConnectionDataSource { FileName = file };
+            var entry = ds.GetConnections().Single();
+
+            Assert.Equal(new[] { "DC", "10.1.1.1", "Lab" }, new[] { entry.Name, entry.Host, entry.Group });
+            Assert.True(ds.IsReadOnly);
+        }
     }
 }

@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     finally
                     {
-                        DataSourceManager.OnSelectedDataSourceChanged(c684b64fed12191844efbce9842bc1320, EventArgs.Empty);
+                        DataSourceManager.OnDataSourceChanged(c684b64fed12191844efbce9842bc1320, EventArgs.Empty);
                     }
                 }
             }
