@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum ConnectionCategory
     {
-        SHARED_DATA_SOURCE
+        SHARED_DATA_SOURCE,
+        None
     }
 }

@@ -16,5 +16,6 @@ namespace Daldevel.RemoteDesktopManager
         public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
+
     }
 }

@@ -8,16 +8,16 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
-namespace Daldevel.RemoteDesktopManager
+namespace Daldevel.RemoteDesktopManager.Managers
 {
-    internal static class StructAccessorHelper
+    internal static partial class ConnectionTypeManager
     {
         private static readonly List<ConnectionTypeDescriptor> _list = new List<ConnectionTypeDescriptor>();
         private static RDPConnectionTypeDescriptor _rdpConnectionTypeDescriptor = null;
 
-        static StructAccessorHelper()
+        static ConnectionTypeManager()
         {
             LoadConnectionTypes();
         }

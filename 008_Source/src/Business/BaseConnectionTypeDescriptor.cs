@@ -1,0 +1,28 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// An entry type of one of the catalogues: its type value, sub-type and name.
+    /// </summary>
+    public abstract class BaseConnectionTypeDescriptor : IConnectionTypeDescriptor
+    {
+        public abstract object TypeValue { get; }
+
+        public virtual string SubType => null;
+
+        public virtual string[] ConnectionSubTypeValues => new[] { SubType ?? string.Empty };
+
+        public abstract string Name { get; }
+
+        public virtual bool IsOfType(object type, string subType)
+        {
+            return Equals(TypeValue, type) && string.Equals(SubType ?? string.Empty, subType ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public virtual string TypeName(Connection connection)
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The connection string an entry carries.
+    /// </summary>
+    public class DataConnectionString
+    {
+    }
+}

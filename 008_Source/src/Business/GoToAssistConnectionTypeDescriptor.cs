@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The GoToAssist entry type.
+    /// </summary>
+    public class GoToAssistConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        public override ConnectionType ConnectionType => ConnectionType.GoToAssist;
+
+        public override string Name => "GoToAssist";
+    }
+}

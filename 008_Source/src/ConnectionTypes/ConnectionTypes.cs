@@ -1,0 +1,3 @@
+namespace Daldevel.RemoteDesktopManager.ConnectionTypes
+{
+}

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The folder entry-type catalogue: the folder types, and the host and credentials a folder holds.
+    /// </summary>
+    public static class GroupConnectionTypeManager
+    {
+        private static readonly List<GroupConnectionTypeDescriptor> _descriptors = new List<GroupConnectionTypeDescriptor>
+        {
+            new GroupConnectionTypeDescriptor(GroupConnectionType.StandardFolder, "Folder", false),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.Company, "Company", false),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.Customer, "Customer", false),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.Database, "Database", true),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.Domain, "Domain", true),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.Server, "Server", true),
+            new GroupConnectionTypeDescriptor(GroupConnectionType.MultiRDPConnections, "Multi RDP Connections", true),
+        };
+
+        public static GroupConnectionTypeDescriptor[] Descriptors
+        {
+            get { return _descriptors.ToArray(); }
+        }
+
+        public static GroupConnectionTypeDescriptor Find(GroupConnectionType groupType, string connectionSubType)
+        {
+            foreach (GroupConnectionTypeDescriptor desc in _descriptors)
+            {
+                if (desc.IsOfType(groupType, connectionSubType))
+                    return desc;
+            }
+
+            return null;
+        }
+
+        public static bool IsSupported(GroupDetailsConnection groupDetails)
+        {
+            return groupDetails != null && Find(groupDetails.GroupType, groupDetails.ConnectionSubType) != null;
+        }
+
+        public static DataConnectionString GetConnectionString(Connection connection)
+        {
+            return null;
+        }
+
+        public static void SetConnectionString(Connection connection, DataConnectionString value)
+        {
+        }
+
+        public static string GetHost(Connection connection)
+        {
+            return SupportHost(connection) ? connection.Url ?? string.Empty : string.Empty;
+        }
+
+        public static void SetHost(Connection connection, string value)
+        {
+            if (SupportHost(connection))
+                connection.Url = value;
+        }
+
+        public static string GetHostWithPort(Connection connection)
+        {
+            string host = GetHost(connection);
+            return connection.HostPort > 0 && !string.IsNullOrEmpty(host) ? host + ":" + connection.HostPort : host;
+        }
+
+        public static void SetHostWithPort(Connection connection, string value)
+        {
+            int index = value == null ? -1 : value.LastIndexOf(':');
+            if (index > 0 && value.IndexOf(':') == index && int.TryParse(value.Substring(index + 1), out int port))
+            {
+                SetHost(connection, value.Substring(0, index));
+                if (SupportHost(connection))
+                    connection.HostPort = port;
+                return;
+            }
+
+            SetHost(connection, value);
+        }
+
+        public static string GetHostUserName(Connection connection)
+        {
+            return connection.UserName;
+        }
+
+        public static bool SetHostUserName(Connection connection, string value)
+        {
+            connection.UserName = value;
+            return true;
+        }
+
+        public static string GetHostDomain(Connection connection)
+        {
+            return connection.Domain;
+        }
+
+        public static void SetHostDomain(Connection connection, string value)
+        {
+            connection.Domain = value;
+        }
+
+        public static string GetHostPassword(Connection connection)
+        {
+            return connection.Password;
+        }
+
+        public static bool SetHostPassword(Connection connection, string value)
+        {
+            connection.Password = value;
+            return true;
+        }
+
+        private static bool SupportHost(Connection connection)
+        {
+            GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
+            return desc != null && desc.SupportHost;
+        }
+    }
+}
