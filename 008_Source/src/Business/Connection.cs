@@ -17,5 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Host { get; set; }
 
         public string Group { get; set; }
+
+        public static ConnectionConstructorType ConnectionConstructorType { get; set; }
     }
 }

@@ -43,6 +43,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SerializationUtils.LoadObjectFromString(str, type, createAnInstanceIfNotExists);
         }
 
+        public static object LoadObjectFromString(string str, Type type, bool createAnInstanceIfNotExists, Type[] extraTypes)
+        {
+            if (extraTypes == null || string.IsNullOrEmpty(str))
+            {
+                return LoadObjectFromString(str, type, createAnInstanceIfNotExists);
+            }
+
+            using (var reader = new System.IO.StringReader(str))
+            {
+                return new System.Xml.Serialization.XmlSerializer(type, extraTypes).Deserialize(reader);
+            }
+        }
+
         public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists = true)
         {
             return (T)LoadObjectFromString(str, typeof(T), createAnInstanceIfNotExists);

@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceXMLLarge => "DataSourceXMLLarge";
 
         public static string DataSourceXMLSmall => "DataSourceXMLSmall";
+
+        public static string TYP_FORM_SESSION_SOURCE_UNKNOWN => "Unknown data source type";
     }
 }

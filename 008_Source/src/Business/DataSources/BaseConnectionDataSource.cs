@@ -299,6 +299,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return Name;
         }
 
+        public string VersionStamp { get; set; }
+
+        public bool Yubikey { get; set; }
+
+        public bool GoogleAuthenticator { get; set; }
+
+        public bool Duo { get; set; }
+
         /// <summary>
         /// Where a data source's file goes when the edition changes, and the copy itself.
         /// </summary>

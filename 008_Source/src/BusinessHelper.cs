@@ -1,0 +1,71 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Reads and writes the settings of a business object by name.
+    /// </summary>
+    public static class BusinessHelper
+    {
+        /// <summary>
+        /// The value of the property <paramref name="propertyName"/> of the object found at <paramref name="containerName"/>
+        /// (a dotted property path from <paramref name="source"/>, empty for the object itself); null when there is none.
+        /// </summary>
+        public static object GetProperty(object source, string containerName, string propertyName)
+        {
+            var container = FindContainer(source, containerName);
+            var property = FindProperty(container, propertyName);
+            return property != null && property.CanRead ? property.GetValue(container, null) : null;
+        }
+
+        /// <summary>
+        /// Sets the property <paramref name="propertyName"/> of the object found at <paramref name="path"/>, converting
+        /// <paramref name="value"/> to its type. Returns true when the property was set.
+        /// </summary>
+        public static bool SetProperty(object source, string path, string propertyName, object value)
+        {
+            var container = FindContainer(source, path);
+            var property = FindProperty(container, propertyName);
+            if (property == null || !property.CanWrite)
+            {
+                return false;
+            }
+
+            var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            object converted = value;
+            if (value != null && !type.IsInstanceOfType(value))
+            {
+                var converter = TypeDescriptor.GetConverter(type);
+                converted = value is string text && converter.CanConvertFrom(typeof(string))
+                    ? converter.ConvertFromInvariantString(text)
+                    : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            }
+
+            property.SetValue(container, converted, null);
+            return true;
+        }
+
+        private static object FindContainer(object source, string path)
+        {
+            var container = source;
+            if (!string.IsNullOrEmpty(path))
+            {
+                foreach (var name in path.Split('.'))
+                {
+                    var property = FindProperty(container, name);
+                    container = property != null && property.CanRead ? property.GetValue(container, null) : null;
+                }
+            }
+            return container;
+        }
+
+        private static PropertyInfo FindProperty(object container, string name)
+        {
+            return container == null || string.IsNullOrEmpty(name)
+                ? null
+                : container.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+        }
+    }
+}
