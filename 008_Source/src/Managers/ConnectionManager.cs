@@ -35,7 +35,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static event Action CurrentConnectionChanged;
 
-        public static BaseConnectionDataSource DataSource { get; set; }
 
         static readonly UIConnectionList _loadedEntries = new UIConnectionList();
 
