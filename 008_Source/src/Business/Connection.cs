@@ -29,5 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Domain { get; set; }
 
         public string Password { get; set; }
+
+        public static ConnectionConstructorType ConnectionConstructorType { get; set; }
     }
 }
