@@ -31,5 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Password { get; set; }
 
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
+
+        public DocumentConnection Document { get; set; } = new DocumentConnection();
     }
 }
