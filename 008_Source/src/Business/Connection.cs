@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -19,5 +23,261 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Group { get; set; }
 
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
+
+        [XmlIgnore]
+        public static bool IsLoading { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public string DataSourceID { get; set; }
+
+        public string RepositoryID { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime CreationDateTime { get; set; }
+
+        public string UpdatedBy { get; set; }
+
+        public DateTime UpdateDateTime { get; set; }
+
+        public string Status { get; set; }
+
+        public string GroupTab { get; set; }
+
+        public int SortPriority { get; set; }
+
+        public int SubMode { get; set; }
+
+        public string SecurityGroup { get; set; }
+
+        public bool SecurityGroupInherited { get; set; }
+
+        public bool SharedTemplate { get; set; }
+
+        public string SharedTemplateId { get; set; }
+
+        public string CredentialConnectionID { get; set; }
+
+        public string PersonalConnectionID { get; set; }
+
+        public bool IsPrivate { get; set; }
+
+        public bool IsQuickConnect { get; set; }
+
+        public bool OpenEmbedded { get; set; }
+
+        public bool PromptCredentials { get; set; }
+
+        public bool AllowPasswordVariable { get; set; }
+
+        public bool ExludeFromOpenedSession { get; set; }
+
+        public bool UsesSerialPorts { get; set; }
+
+        public bool DesktopComposition { get; set; }
+
+        public bool DomainHostOverride { get; set; }
+
+        public DomainOverrideType DomainOverrideType { get; set; }
+
+        public ConnectionUserNameFormat UserNameFormat { get; set; }
+
+        public ConnectionDisplayMode DisplayMode { get; set; }
+
+        public DisplayMonitor DisplayMonitor { get; set; }
+
+        public WebBrowserApplication WebBrowserApplication { get; set; }
+
+        public AlternateHostMode AlternateHostMode { get; set; }
+
+        public bool AlternateHostAllowCustomHost { get; set; }
+
+        public bool AlternalteHostVPNBefore { get; set; }
+
+        public string[] AlternateHostList { get; set; }
+
+        public Connection[] Templates { get; set; }
+
+        public Connection[] Children { get; set; } = new Connection[0];
+
+        public DataEntryConnection DataEntry { get; set; } = new DataEntryConnection();
+
+        public DocumentConnection Document { get; set; } = new DocumentConnection();
+
+        public MetaInformationConnection MetaInformation { get; set; } = new MetaInformationConnection();
+
+        public EventsConnection Events { get; set; } = new EventsConnection();
+
+        public SecurityConnection Security { get; set; } = new SecurityConnection();
+
+        public AddOnConnection AddOn { get; set; } = new AddOnConnection();
+
+        public RDPConnection RDP { get; set; } = new RDPConnection();
+
+        public VNCConnection VNC { get; set; } = new VNCConnection();
+
+        public FtpConnection Ftp { get; set; } = new FtpConnection();
+
+        public LogMeInConnection LogMeIn { get; set; } = new LogMeInConnection();
+
+        public PuttyConnection Putty { get; set; } = new PuttyConnection();
+
+        public ToolsConnection Tools { get; set; } = new ToolsConnection();
+
+        public VPNConnection VPN { get; set; } = new VPNConnection();
+
+        public JumpConnection Jump { get; set; } = new JumpConnection();
+
+        [XmlIgnore]
+        public JumpCommandConnection JumpCommand { get; set; } = new JumpCommandConnection();
+
+        [XmlIgnore]
+        public EmbeddedDataInfo EmbeddedDataInfo { get; set; }
+
+        [XmlIgnore]
+        public Connection Parent { get; set; }
+
+        [XmlIgnore]
+        public IntelligentCacheAction IntelligentCacheAction { get; set; }
+
+        [XmlIgnore]
+        public OfflineAction OfflineAction { get; set; }
+
+        [XmlIgnore]
+        public bool PermissionChanged { get; set; }
+
+        [XmlIgnore]
+        public bool IsMerged { get; set; }
+
+        [XmlIgnore]
+        public string OldPassword { get; set; }
+
+        [XmlIgnore]
+        public string ClearTextPassword { get; set; }
+
+        [XmlIgnore]
+        public string HostUserName { get; set; }
+
+        [XmlIgnore]
+        public string HostPassword { get; set; }
+
+        [XmlIgnore]
+        public string HostDomain { get; set; }
+
+        [XmlIgnore]
+        public string HostFull
+        {
+            get { return Host; }
+            set { Host = value; }
+        }
+
+        [XmlIgnore]
+        public string[] Groups
+        {
+            get { return string.IsNullOrEmpty(Group) ? new string[0] : Group.Split(';'); }
+            set { Group = value == null ? null : string.Join(";", value); }
+        }
+
+        [XmlIgnore]
+        public string GroupMain => Groups.FirstOrDefault() ?? string.Empty;
+
+        [XmlIgnore]
+        public string NameFormatted => Name;
+
+        [XmlIgnore]
+        public bool ContainsChildren => Children != null && Children.Length > 0;
+
+        [XmlIgnore]
+        public bool IsChild => Parent != null;
+
+        [XmlIgnore]
+        public bool IsJump => Jump != null && Jump.JumpType != JumpType.Disable;
+
+        [XmlIgnore]
+        public bool IsSession => ConnectionType != ConnectionType.Group && ConnectionType != ConnectionType.Credential && ConnectionType != ConnectionType.DataEntry && ConnectionType != ConnectionType.Contact && ConnectionType != ConnectionType.Document;
+
+        [XmlIgnore]
+        public bool IsConnection => ConnectionType != ConnectionType.Group;
+
+        public void AddChild(Connection child)
+        {
+            child.Parent = this;
+            if (!Children.Contains(child))
+            {
+                Children = Children.Concat(new[] { child }).ToArray();
+            }
+        }
+
+        public void Initialize()
+        {
+            if (ID == Guid.Empty)
+            {
+                ID = Guid.NewGuid();
+            }
+
+            foreach (var child in Children)
+            {
+                child.Parent = this;
+            }
+        }
+
+        public Connection Clone(bool cloneSubConnections)
+        {
+            return Clone(cloneSubConnections, true);
+        }
+
+        public Connection Clone(bool cloneSubConnections, bool keepID)
+        {
+            var serializer = new XmlSerializer(typeof(Connection));
+            Connection clone;
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, this);
+                using (var reader = new StringReader(writer.ToString()))
+                {
+                    clone = (Connection)serializer.Deserialize(reader);
+                }
+            }
+
+            clone.Parent = Parent;
+            clone.EmbeddedDataInfo = EmbeddedDataInfo;
+            clone.ClearTextPassword = ClearTextPassword;
+            clone.OldPassword = OldPassword;
+            if (!cloneSubConnections)
+            {
+                clone.Children = new Connection[0];
+            }
+
+            if (!keepID)
+            {
+                clone.ID = Guid.NewGuid();
+            }
+
+            clone.Initialize();
+            return clone;
+        }
+
+        public Connection Copy(ConnectionCopyParameters parameters)
+        {
+            var copy = Clone(true, false);
+            foreach (var child in copy.Children)
+            {
+                child.ID = Guid.NewGuid();
+            }
+
+            if (parameters != null && parameters.ResetGroupName)
+            {
+                copy.Group = null;
+            }
+
+            return copy;
+        }
+
+        public void Dispose()
+        {
+            Parent = null;
+            EmbeddedDataInfo = null;
+        }
     }
 }

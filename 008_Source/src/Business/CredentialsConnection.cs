@@ -3,5 +3,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class CredentialsConnection
     {
         public CredentialResolverConnectionType CredentialType { get; set; }
+
+        public string CredentialConnectionID { get; set; }
+
+        public PasswordListItem[] PasswordList { get; set; }
     }
 }

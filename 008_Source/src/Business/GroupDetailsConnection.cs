@@ -3,5 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class GroupDetailsConnection
     {
         public GroupConnectionType GroupType { get; set; }
+
+        public bool IsVirtual { get; set; }
     }
 }

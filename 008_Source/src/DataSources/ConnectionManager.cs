@@ -3,32 +3,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Timers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.CredentialNotFound;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Security;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Entities.Contacts;
-using Daldevel.RemoteDesktopManager.Business.Entities.Credentials;
-using Daldevel.RemoteDesktopManager.Business.Entities.DataEntries;
-using Daldevel.RemoteDesktopManager.Business.Entities.Documents;
-using Daldevel.RemoteDesktopManager.Business.Entities.Groups;
-using Daldevel.RemoteDesktopManager.Business.Entities.SessionScriptTool;
-using Daldevel.RemoteDesktopManager.Business.Entities.Shell;
-using Daldevel.RemoteDesktopManager.Business.Services.PasswordList;
-using Daldevel.RemoteDesktopManager.Entities;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Managers.VaultDrivers;
-using Daldevel.RemoteDesktopManager.Managers.VaultDrivers.Cloud.Business;
-using Daldevel.RemoteDesktopManager.Managers.VaultDrivers.OneDrive;
-using Daldevel.RemoteDesktopManager.Managers.VaultDrivers.Onethird;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager;
-using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -5,29 +5,9 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Content;
 using IxdaZo;
-using IxdaZo.Types.General;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.SKs.ZohoVaultManagement;
-using Daldevel.RemoteDesktopManager.SKs.StickyPasswordManagement;
-using Daldevel.RemoteDesktopManager.SKs.TeamPasswordManagement;
-using Daldevel.RemoteDesktopManager.SKs.PasswordBoxManagement;
-using Daldevel.RemoteDesktopManager.SKs.LastPassManagement;
 using System.Timers;
-using Daldevel.RemoteDesktopManager.Business.Sharing;
-using Daldevel.RemoteDesktopManager.RdpWrapper;
-using Dropbox.Api;
-using Dropbox.Api.Users;
-using Dropbox.Api.Files;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Caches;
-using Dropbox.Api.TeamLog;
-using static Daldevel.RemoteDesktopManager.Business.ConnectionSessionScriptBase;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Cloud;
-using Daldevel.RemoteDesktopManager.Business.DataSources.OfflineFiles;
-using Daldevel.RemoteDesktopManager.Menus;
-using Daldevel.RemoteDesktopManager.SKs.OnePasswordManagement;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Server;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -11,7 +11,6 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using RemoteDesktopManager.AddOn;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -1,14 +1,10 @@
 using Android.Content;
 using AndroidApp = Android.App;
-using Daldevel.RemoteDesktopManager.AddOn.Business;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSources.DaldevelServer;
-using Daldevel.RemoteDesktopManager.Business.Security;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
 using Daldevel.Utils.Android;
-using Daldevel.Utils.Cryptography;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class ConnectionManager
     {
-        internal class ConnectionBag
+        internal partial class ConnectionBag
         {
             private Connection[] _connectionArray;
             private Dictionary<string, Connection> _dictionaryByPath;

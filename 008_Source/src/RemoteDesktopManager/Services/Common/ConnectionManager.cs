@@ -5,22 +5,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 using System;
 using System.IO;
 using System.Linq;
-using Services.Common.Extensions;
 using System.Linq;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Business.Exceptions;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using global::RemoteDesktopManager.AddOn;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Services.Common.Extensions;
 
     public static partial class ConnectionManager
     {

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class AddOnConnection
+    {
+        public string Properties { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum AlternateHostMode
+    {
+        AlternateHost,
+        AllowUserToSelect,
+        SelectOnlineHost,
+        SelectOnlineHostFast
+    }
+}

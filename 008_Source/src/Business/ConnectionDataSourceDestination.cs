@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ConnectionDataSourceDestination
+    {
+        Default,
+        ConfiguredDataSource,
+        Datasource,
+        None,
+        Private,
+        SpecificDataSource,
+        Trash
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
+{
+    public class ConnectionResult
+    {
+        public bool IsClosed { get; set; }
+    }
+}

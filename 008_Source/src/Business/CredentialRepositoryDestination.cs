@@ -1,0 +1,23 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum CredentialRepositoryDestination
+    {
+        Default,
+        All,
+        ApplicationSendKey,
+        Connection,
+        DataEntry,
+        DataEntrySendKey,
+        Entry,
+        Gateway,
+        Host,
+        Jump,
+        Putty,
+        PuttyProxy,
+        RDPGateway,
+        UserDepot,
+        UserName,
+        VPN,
+        Vpn
+    }
+}

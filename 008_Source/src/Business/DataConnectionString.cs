@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class DataConnectionString
+    {
+        public string ConnectionString { get; set; }
+    }
+}

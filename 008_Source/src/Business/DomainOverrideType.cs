@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DomainOverrideType
+    {
+        None,
+        ConnectionDomainGroup,
+        ConnectionUserName,
+        WindowsHostDomain
+    }
+}

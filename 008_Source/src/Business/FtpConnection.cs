@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class FtpConnection
+    {
+        public FtpApplication Application { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum IntelligentCacheAction
+    {
+        None,
+        Add,
+        AddAndSave,
+        Delete,
+        DisposeOnly,
+        GetFromConnection,
+        Normal,
+        Remove,
+        Shared,
+        Unchanged
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class LogMeInConnection
+    {
+        public WebBrowserApplication WebBrowserApplication { get; set; }
+    }
+}

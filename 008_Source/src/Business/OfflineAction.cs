@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum OfflineAction
+    {
+        None,
+        Add,
+        Added,
+        Delete,
+        Edit,
+        MissingGroupMethod,
+        Update,
+        Updated
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum RDMOSubscriptionType
+    {
+        None,
+        BaseBusiness,
+        Cloud,
+        Free,
+        Internal,
+        Personal,
+        Pro,
+        Server
+    }
+}

@@ -1,0 +1,25 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class RDPConnection
+    {
+        public string Domain { get; set; }
+
+        public string GatewayCredentialConnectionID { get; set; }
+
+        public string GatewayPrivateVaultSearchString { get; set; }
+
+        public RDPGatewayProfileUsageMethod GatewayProfileUsageMethod { get; set; }
+
+        public RDPGatewayUsageMethod GatewayUsageMethod { get; set; }
+
+        public bool NetworkLevelAuthentication { get; set; }
+
+        public bool PingForGateway { get; set; }
+
+        public bool RedirectDirectX { get; set; }
+
+        public string UserName { get; set; }
+
+        public RDPVideoPlaybackMode VideoPlaybackMode { get; set; }
+    }
+}

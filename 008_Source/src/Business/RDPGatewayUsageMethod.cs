@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum RDPGatewayUsageMethod
+    {
+        Default,
+        Always,
+        Detect,
+        Never,
+        NoneDetect,
+        UseTheseGatewayServerSettings
+    }
+}

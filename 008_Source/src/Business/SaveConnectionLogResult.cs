@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum SaveConnectionLogResult
+    {
+        None,
+        NoChange,
+        Created,
+        Updated,
+        PasswordChanged,
+        UpdatedAndPasswordChanged,
+        SaveSucceed,
+        SaveSucceedPasswordChanged,
+        SaveFailed
+    }
+}

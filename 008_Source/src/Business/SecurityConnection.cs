@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class SecurityConnection
+    {
+        public AllowOffline AllowOffline { get; set; }
+
+        public CheckOutCommentMode CheckOutCommentMode { get; set; }
+
+        public string GetPermissionStamp()
+        {
+            return AllowOffline + "|" + CheckOutCommentMode;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class VNCConnection
+    {
+        public VNCEmbeddedType VNCEmbeddedType { get; set; }
+
+        public VNCType VNCType { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum VPNApplication
+    {
+        Default,
+        CustomVPN,
+        ExistingGateway,
+        ExistingGlobalSession,
+        ExistingSession,
+        ExistingSessionFromConnection,
+        FromPackageOrGroup,
+        Offline,
+        OpenVPN,
+        OpenVPN_CE,
+        PulseSecure
+    }
+}

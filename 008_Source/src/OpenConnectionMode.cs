@@ -1,0 +1,29 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OpenConnectionMode
+    {
+        Default,
+        Normal,
+        ApplyEntry,
+        BuildForm,
+        BuildFormBackground,
+        Clone,
+        CopyAndOpenLink,
+        CopyHostAndPasswordAndBuildFormBackground,
+        CopyHostPasswordAndOpenLink,
+        Duplicate,
+        ExecuteMacro,
+        ForcedResolve,
+        FullCredentialResolve,
+        JumpMode,
+        OpenAs,
+        OpenEmbedded,
+        OpenEmbeddedWithCredentials,
+        OpenExternalWithCredentials,
+        OpenInWindow,
+        OpenWithAlternateHost,
+        OpenWithCredentials,
+        Skip,
+        Template
+    }
+}
