@@ -13,5 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string IntelAMTKVMCredentialConnectionID { get; set; }
 
         public CredentialsConnection SpiceworksCredentials { get; set; } = new CredentialsConnection();
+
+        public SessionToolConnectionType ConnectionType { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Password { get; set; }
     }
 }

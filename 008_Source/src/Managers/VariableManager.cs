@@ -11,5 +11,40 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return string.IsNullOrEmpty(value) ? value : Environment.ExpandEnvironmentVariables(value);
         }
+
+        /// <summary>
+        /// Replaces the entry variables ($NAME$, $HOST$, $PORT$, $USERNAME$, $DOMAIN$, $GROUP$) in a value with the
+        /// entry's own values, XML-escaped when the value is XML, then the environment variables.
+        /// </summary>
+        public static string ReplaceVariables(string value, Business.Connection connection, int level = 0, bool xmlEncode = false)
+        {
+            if (string.IsNullOrEmpty(value) || connection == null)
+            {
+                return value;
+            }
+
+            var values = new System.Collections.Generic.Dictionary<string, string>
+            {
+                { "$NAME$", connection.Name },
+                { "$HOST$", connection.Url },
+                { "$PORT$", connection.HostPort > 0 ? connection.HostPort.ToString() : string.Empty },
+                { "$USERNAME$", connection.UserName },
+                { "$DOMAIN$", connection.Domain },
+                { "$GROUP$", connection.Group },
+            };
+
+            foreach (var pair in values)
+            {
+                string replacement = pair.Value ?? string.Empty;
+                if (xmlEncode)
+                {
+                    replacement = System.Security.SecurityElement.Escape(replacement);
+                }
+
+                value = value.Replace(pair.Key, replacement);
+            }
+
+            return ExpandEnvironmentVariables(value);
+        }
     }
 }

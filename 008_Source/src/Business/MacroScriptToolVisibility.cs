@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Where a macro, script or tool entry is offered.
+    /// </summary>
+    public enum MacroScriptToolVisibility
+    {
+        Invisible,
+        Visible
+    }
+}
