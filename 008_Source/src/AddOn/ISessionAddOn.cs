@@ -8,5 +8,7 @@ namespace RemoteDesktopManager.AddOn
     public interface ISessionAddOn
     {
         Guid AddOnID { get; }
+
+        string Name { get; }
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic; 
 using System.Linq; 
 using Daldevel.RemoteDesktopManager.Business; 
-using Daldevel.RemoteDesktopManager.Server; 
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils; 
 
 namespace Daldevel.RemoteDesktopManager.Managers 
@@ -115,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return desc.IsQuickScriptSupported;
 		}
 
-		public static bool IsSupported(ToolConnection connection)
+		public static bool IsSupported(ToolsConnection connection)
 		{
 			SessionToolConnectionTypeDescriptor desc = Find(connection.ConnectionType, connection.ConnectionSubType);
 			if (desc != null)
