@@ -7,11 +7,11 @@ using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    internal static class ContactTypeDescriptorCatalogue
+    internal static class ContactTypeManager
     {
         static readonly List<ContactTypeDescriptor> _vault = new List<ContactTypeDescriptor>();
 
-        static ContactTypeDescriptorCatalogue()
+        static ContactTypeManager()
         {
             _vault.Add(new ContactTypeDefaultDescriptor());
             _vault.Add(new ContactTypeEmployeeDescriptor());

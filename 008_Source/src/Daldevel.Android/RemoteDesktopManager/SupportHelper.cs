@@ -109,7 +109,7 @@ namespace RemoteDesktopManager
             }
             if (connectionType == ConnectionType.Contact)
             {
-                return ContactConnectionTypeManager.Descriptors.Where(x => x.ConnectionType == connection.MetaInformation.ContactType).Cast<IConnectionTypeDescriptor>().ToArray();
+                return ContactTypeManager.Descriptors.Where(x => x.ConnectionType == connection.MetaInformation.ContactType).Cast<IConnectionTypeDescriptor>().ToArray();
             }
             if (connectionType == ConnectionType.Document)
             {

@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string GetTypeID(ContactConnectionType connectionType, string connectionSubType)
         {
-            return ContactTypeManager.GetTypeID(connectionType, connectionSubType);
+            return ContactTypeManager.GetStringForContactImageSource(connectionType, connectionSubType);
         }
     }
 }

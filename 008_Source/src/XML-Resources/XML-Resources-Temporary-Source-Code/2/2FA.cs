@@ -5,13 +5,13 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    internal static class TwoFactor
+    internal static class TwoFactorManager
     {
         #region static Properties
 
         static readonly List<BaseTwoFactorDescriptor> _descriptors = new List<BaseTwoFactorDescriptor>();
 
-        static TwoFactor()
+        static TwoFactorManager()
         {
             _descriptors.Add(new NoTwoFactorDescriptor());
             _descriptors.Add(GoogleAuthenticatorDescriptor = new GoogleAuthenticatorTwoFactorDescriptor());

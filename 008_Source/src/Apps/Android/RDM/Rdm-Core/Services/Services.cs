@@ -212,21 +212,21 @@ namespace Daldevel.RemoteDesktopManager.Services
 
     public class TwoFactorService : ITwoFactorService
     {
-        public BaseTwoFactorDescriptor[] Descriptors => ServiceTwoFactors.Descriptors;
+        public BaseTwoFactorDescriptor[] Descriptors => TwoFactorManager.TwoFactorDescriptors;
 
         public System.String ServiceName => RDResourceStrings.GetValue("TwoFactor"); 
         public BaseTwoFactorDescriptor Find(Daldevel.RemoteDesktopManager.TwoFactorAuthenticationType authenticationType)
         {
-          return ServiceTwoFactors.Find(authenticationType);
+          return TwoFactorManager.FindDescriptor(authenticationType);
         } 
 
         public BaseTwoFactorDescriptor FindByName(System.String name)
         {
-            return ServiceTwoFactors.FindByName(name);
+            return TwoFactorManager.FindDescriptor(name);
         }
         public System.Boolean ValidateDataSourceMode(Daldevel.RemoteDesktopManager.Business.TwoFactorInfo info, Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource)
         {
-          return ServiceTwoFactors.ValidateDataSourceMode(info, dataSource);
+          return TwoFactorManager.IsCompatibleWithDataSource(info, dataSource);
         }
     }
 

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ContactTypeDefaultDescriptor : ContactTypeDescriptor
+    {
+        public override ContactConnectionType ConnectionType
+        {
+            get { return ContactConnectionType.None; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ContactTypeEmployeeDescriptor : ContactTypeDescriptor
+    {
+        public override ContactConnectionType ConnectionType
+        {
+            get { return ContactConnectionType.SubContractor; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ContactTypeFamillyDescriptor : ContactTypeDescriptor
+    {
+        public override ContactConnectionType ConnectionType
+        {
+            get { return ContactConnectionType.Personal; }
+        }
+    }
+}

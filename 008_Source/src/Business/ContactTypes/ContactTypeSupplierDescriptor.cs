@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ContactTypeSupplierDescriptor : ContactTypeDescriptor
+    {
+        public override ContactConnectionType ConnectionType
+        {
+            get { return ContactConnectionType.SellerContact; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ContactTypeSupportDescriptor : ContactTypeDescriptor
+    {
+        public override ContactConnectionType ConnectionType
+        {
+            get { return ContactConnectionType.ITContact; }
+        }
+    }
+}
