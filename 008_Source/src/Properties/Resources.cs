@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string DataSourceXMLSmall => "DataSourceXMLSmall";
 
+        public static string TYP_FORM_SESSION_SOURCE_UNKNOWN => "Unknown data source type";
+
         public static string Application48x48 => "Application48x48";
 
         public static string ApplicationLarge => "ApplicationLarge";
