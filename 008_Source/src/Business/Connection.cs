@@ -18,6 +18,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Group { get; set; }
 
+        public string ConnectionSubType { get; set; }
+
+        public string Url { get; set; }
+
+        public int HostPort { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Password { get; set; }
+
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
     }
 }
