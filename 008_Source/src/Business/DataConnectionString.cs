@@ -5,5 +5,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class DataConnectionString
     {
+        public string ConnectionString { get; set; }
     }
 }
