@@ -28,6 +28,9 @@ namespace Daldevel.RemoteDesktopManager
         Web,
         WebBrowserPanel,
         Website,
-        WifiKey
+        WifiKey,
+        Other,
+        SafeDeposit,
+        Wallet
     }
 }

@@ -43,6 +43,16 @@ namespace Daldevel.RemoteDesktopManager
         None,
         PrivateKey,
         Null,
-        StarPassword
+        StarPassword,
+        OTP,
+        AppleKeyChain,
+        Firefox,
+        GoogleChrome,
+        PasswordSafe,
+        Passwordstate,
+        PleasantPasswordServer,
+        Dashlane,
+        TrueKey,
+        RoboForm
     }
 }

@@ -7,5 +7,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CredentialConnectionID { get; set; }
 
         public PasswordListItem[] PasswordList { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Password { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public bool CanUseInsecure { get; set; }
+
+        public bool PromptForPassword { get; set; }
     }
 }

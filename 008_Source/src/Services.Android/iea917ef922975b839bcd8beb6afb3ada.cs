@@ -1,4 +1,4 @@
-namespace A
+namespace Daldevel.RemoteDesktopManager.Managers
 {
 	using System;
 	using System.Collections.Generic;
@@ -15,11 +15,11 @@ namespace A
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
 
-	internal static class CredentialResolverService
+	internal static partial class CredentialTypeManager
 	{
         private static readonly List<CredentialResolverConnectionTypeDescriptor> descriptors = new List<CredentialResolverConnectionTypeDescriptor>();
 
-        static CredentialResolverService()
+        static CredentialTypeManager()
         {
             RegisterDescriptors();
         }

@@ -6,5 +6,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return ContactConnectionType.Business; }
         }
+
+        public override string Name
+        {
+            get { return "Company"; }
+        }
     }
 }

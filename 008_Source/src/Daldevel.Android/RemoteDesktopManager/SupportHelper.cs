@@ -101,7 +101,7 @@ namespace RemoteDesktopManager
             }
             if (connectionType == ConnectionType.CredentialResolver)
             {
-                return CredentialResolverConnectionTypeManager.Descriptors.Where(x => x.ConnectionType == connection.Credentials.CredentialType).Cast<IConnectionTypeDescriptor>().ToArray();
+                return CredentialTypeManager.Descriptors.Where(x => x.ConnectionType == connection.Credentials.CredentialType).Cast<IConnectionTypeDescriptor>().ToArray();
             }
             if (connectionType == ConnectionType.Group)
             {

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             ServiceContainer.Register(typeof(IStickyPasswordService), new StickyPasswordService());
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(INameIDService), new NameIDService());
-            ServiceContainer.Register(typeof(ISupportService), new SupportService());
+            ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
             ServiceContainer.Register(typeof(IWebBrowserService), new WebBrowserService());
             ServiceContainer.Register(typeof(ITeamPassService), new TeamPassService());
             ServiceContainer.Register(typeof(IAddOnService), new AddOnService());

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class KeePassCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialResolverConnectionType ConnectionType
+        {
+            get { return CredentialResolverConnectionType.KeePass; }
+        }
+
+        public override string Name
+        {
+            get { return "KeePass"; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class LastPassCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialResolverConnectionType ConnectionType
+        {
+            get { return CredentialResolverConnectionType.LastPass; }
+        }
+
+        public override string Name
+        {
+            get { return "LastPass"; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class PasswordBoxCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialResolverConnectionType ConnectionType
+        {
+            get { return CredentialResolverConnectionType.PasswordBox; }
+        }
+
+        public override string Name
+        {
+            get { return "PasswordBox"; }
+        }
+    }
+}

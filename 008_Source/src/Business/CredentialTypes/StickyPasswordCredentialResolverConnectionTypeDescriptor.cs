@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class StickyPasswordCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialResolverConnectionType ConnectionType
+        {
+            get { return CredentialResolverConnectionType.StickyPassword; }
+        }
+
+        public override string Name
+        {
+            get { return "Sticky Password"; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class ZohoVaultCredentialResolverConnectionTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+    {
+        public override CredentialResolverConnectionType ConnectionType
+        {
+            get { return CredentialResolverConnectionType.ZohoVaultCredentialResolver; }
+        }
+
+        public override string Name
+        {
+            get { return "Zoho Vault"; }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Describes one kind of data entry and the values of it that can be copied to the clipboard.
+    /// </summary>
+    public abstract class DataEntryConnectionTypeDescriptor : BaseConnectionTypeDescriptor
+    {
+        public abstract DataEntryConnectionType ConnectionType { get; }
+
+        public override object TypeValue
+        {
+            get { return ConnectionType; }
+        }
+
+        public virtual ConnectionCustomAction[] ClipboardCustomActions
+        {
+            get { return new ConnectionCustomAction[0]; }
+        }
+    }
+}
