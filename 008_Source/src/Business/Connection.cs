@@ -37,8 +37,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public static bool IsLoading { get; set; }
 
-        public string ConnectionSubType { get; set; }
-
         public string DataSourceID { get; set; }
 
         public string RepositoryID { get; set; }
