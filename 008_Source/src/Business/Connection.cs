@@ -22,6 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Group { get; set; }
 
+        public string ConnectionSubType { get; set; }
+
         public string Url { get; set; }
 
         public int HostPort { get; set; }
