@@ -2,7 +2,7 @@ using System;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
-	public class ServiceMediator
+	public partial class ServiceMediator
 	{
 		#region Events
 
