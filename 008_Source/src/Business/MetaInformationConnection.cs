@@ -31,5 +31,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             var item = new PasswordHistoryItem { Password = password, ModifiedDateTime = isInitialPassword ? DateTime.MinValue : DateTime.UtcNow };
             PasswordHistory = PasswordHistory.Concat(new[] { item }).ToArray();
         }
+
+        public ContactConnectionType ContactType { get; set; }
+
+        public string ConnectionSubType { get; set; }
     }
 }

@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string Header => "Header";
 
+        public static string AmmyyAdminLarge => "AmmyyAdminLarge";
+
+        public static string AmmyyAdminSmall => "AmmyyAdminSmall";
+
+        public static string SessionAzureStorageLarge => "SessionAzureStorageLarge";
+
+        public static string SessionAzureStorageSmall => "SessionAzureStorageSmall";
+
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";

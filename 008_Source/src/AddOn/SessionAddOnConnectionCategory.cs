@@ -1,0 +1,11 @@
+namespace RemoteDesktopManager.AddOn
+{
+    public enum SessionAddOnConnectionCategory
+    {
+        General,
+        Document,
+        Terminal,
+        VNC,
+        OtherTool
+    }
+}

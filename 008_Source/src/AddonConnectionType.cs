@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AddonConnectionType
+    {
+        Daldevel,
+        DaldevelICP,
+        Leecherspot,
+        SchedulingErrorLogTask,
+        AmmyyAdminAddOn,
+        AzureStorageExplorerAddOn
+    }
+}
