@@ -2,6 +2,13 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum DataEntryAction
     {
-        INTERACTION_REQUIRED
+        INTERACTION_REQUIRED,
+        DataEntry,
+        FillForm,
+        OpenLink,
+        OpenLinkBackground,
+        CopyAndOpenLink,
+        CopyHostPasswordAndOpenLink,
+        CopyHostAndPasswordAndOpenLinkBackground
     }
 }

@@ -31,6 +31,7 @@ namespace Daldevel.RemoteDesktopManager
         WifiKey,
         Other,
         SafeDeposit,
-        Wallet
+        Wallet,
+        AddOn
     }
 }

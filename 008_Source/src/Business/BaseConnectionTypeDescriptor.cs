@@ -24,5 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Name;
         }
+
+        public bool IsAddOn { get; set; }
     }
 }

@@ -21,5 +21,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string WebDomain { get; set; }
 
         public string WebPassword { get; set; }
+
+        public System.Collections.Generic.List<DataEntryConnectionTypeInfo> ConnectionTypes { get; set; } = new System.Collections.Generic.List<DataEntryConnectionTypeInfo>();
+
+        public DataEntryConnectionTypeInfo[] ConnectionTypeInfos => ConnectionTypes.ToArray();
+
+        public bool HasType(DataEntryConnectionType dataEntryConnectionType)
+        {
+            return ConnectionTypes.Exists(info => info.DataEntryConnectionType == dataEntryConnectionType);
+        }
+
+        public DataEntryAction DefaultAction { get; set; }
+
+        public string Url { get; set; }
+
+        public string UrlMain => Url;
     }
 }

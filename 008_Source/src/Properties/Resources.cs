@@ -35,6 +35,118 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string SessionAzureStorageSmall => "SessionAzureStorageSmall";
 
+        public static string AdsenseLarge => "AdsenseLarge";
+
+        public static string AmazonLarge => "AmazonLarge";
+
+        public static string AolLarge => "AolLarge";
+
+        public static string AppleLarge => "AppleLarge";
+
+        public static string BankofAmericaLarge => "BankofAmericaLarge";
+
+        public static string BarclaysLarge => "BarclaysLarge";
+
+        public static string BloggerLarge => "BloggerLarge";
+
+        public static string CIBCLarge => "CIBCLarge";
+
+        public static string ChaseLarge => "ChaseLarge";
+
+        public static string CitigroupLarge => "CitigroupLarge";
+
+        public static string CraigslistLarge => "CraigslistLarge";
+
+        public static string DailyMotionLarge => "DailyMotionLarge";
+
+        public static string DellLarge => "DellLarge";
+
+        public static string DiggLarge => "DiggLarge";
+
+        public static string DropBoxLarge => "DropBoxLarge";
+
+        public static string EbayLarge => "EbayLarge";
+
+        public static string EvernoteLarge => "EvernoteLarge";
+
+        public static string FacebookLarge => "FacebookLarge";
+
+        public static string FlickrLarge => "FlickrLarge";
+
+        public static string GMailLarge => "GMailLarge";
+
+        public static string GoDaddyLarge => "GoDaddyLarge";
+
+        public static string GoldmanSachsLarge => "GoldmanSachsLarge";
+
+        public static string GoogleAppsLarge => "GoogleAppsLarge";
+
+        public static string HSBCLarge => "HSBCLarge";
+
+        public static string ICloudLarge => "ICloudLarge";
+
+        public static string INGLarge => "INGLarge";
+
+        public static string ImdbLarge => "ImdbLarge";
+
+        public static string ItuneLarge => "ItuneLarge";
+
+        public static string LastFmLarge => "LastFmLarge";
+
+        public static string LinkedInLarge => "LinkedInLarge";
+
+        public static string LiveLarge => "LiveLarge";
+
+        public static string LiveMailLarge => "LiveMailLarge";
+
+        public static string LogMeInLarge => "LogMeInLarge";
+
+        public static string MSDNLarge => "MSDNLarge";
+
+        public static string MetlifeLarge => "MetlifeLarge";
+
+        public static string MorganStanleyLarge => "MorganStanleyLarge";
+
+        public static string MySpaceLarge => "MySpaceLarge";
+
+        public static string NetflixLarge => "NetflixLarge";
+
+        public static string Office365Large => "Office365Large";
+
+        public static string PandoraLarge => "PandoraLarge";
+
+        public static string PaypalLarge => "PaypalLarge";
+
+        public static string PicasaLarge => "PicasaLarge";
+
+        public static string RedditLarge => "RedditLarge";
+
+        public static string RegnowLarge => "RegnowLarge";
+
+        public static string RoyalBankLarge => "RoyalBankLarge";
+
+        public static string SalesforceLarge => "SalesforceLarge";
+
+        public static string ShareitLarge => "ShareitLarge";
+
+        public static string SkypeLarge => "SkypeLarge";
+
+        public static string SteamLarge => "SteamLarge";
+
+        public static string StumbleUponLarge => "StumbleUponLarge";
+
+        public static string TDBankLarge => "TDBankLarge";
+
+        public static string TumblrLarge => "TumblrLarge";
+
+        public static string TwitterLarge => "TwitterLarge";
+
+        public static string VimeoLarge => "VimeoLarge";
+
+        public static string WellsFargoLarge => "WellsFargoLarge";
+
+        public static string YahooLarge => "YahooLarge";
+
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";

@@ -1,0 +1,14 @@
+using System;
+
+namespace RemoteDesktopManager.AddOn
+{
+    /// <summary>
+    /// An add-on that adds a kind of data entry.
+    /// </summary>
+    public interface IDataEntryAddOn
+    {
+        Guid AddOnID { get; }
+
+        string Name { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DataEntryTemplateGroup
+    {
+        Bank,
+        Corporate,
+        EmailAccount,
+        Media,
+        Misc,
+        Shopping
+    }
+}
