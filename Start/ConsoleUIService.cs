@@ -77,5 +77,15 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             Thread.Sleep(milliseconds);
         }
+
+        /// <summary>
+        /// Asks for the ID of the credential entry to use; none when the answer is not an ID or at the end of the input.
+        /// </summary>
+        public Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault)
+        {
+            string answer = Ask(string.Format("Credential entry ID{0}:", string.IsNullOrEmpty(group) ? string.Empty : " (folder " + group + ")"));
+            Guid id;
+            return Guid.TryParse(answer?.Trim(), out id) ? new Business.Connection { ID = id } : null;
+        }
     }
 }

@@ -2,6 +2,12 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum CredentialEntryAction
     {
-        INTERACTION_REQUIRED
+        INTERACTION_REQUIRED,
+        Inherited,
+        ApplyEntry,
+        Skip,
+        Normal,
+        ForcedResolve,
+        FullCredentialResolve
     }
 }

@@ -5,5 +5,25 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class BaseConnectionOverride
     {
+
+        public Connection CredentialsConnection { get; set; }
+
+        public CredentialsConnection Credentials { get; set; } = new CredentialsConnection();
+
+        public string CredentialConnectionID { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
+
+        public string CredentialDynamicDescription { get; set; }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string PersonalCredentialConnectionID { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Password { get; set; }
     }
 }

@@ -289,5 +289,52 @@ namespace Daldevel.RemoteDesktopManager.Business
             Parent = null;
             EmbeddedDataInfo = null;
         }
+
+        public string CredentialPrivateVaultSearchString { get; set; }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string CredentialDynamicDescription { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
+
+        public void ClearCredential()
+        {
+            Credentials = new CredentialsConnection { CredentialType = Credentials.CredentialType, ConnectionSubType = Credentials.ConnectionSubType };
+            HostUserName = string.Empty;
+            HostDomain = string.Empty;
+            HostPassword = string.Empty;
+        }
+
+        public const string CREDENTIAL_ID_ATTACHED = "{00000000-0000-0000-0000-000000000001}";
+
+        public const string CREDENTIAL_ID_MY_PERSONAL_CREDENTIAL = "{00000000-0000-0000-0000-000000000002}";
+
+        public const string CREDENTIAL_ID_PERSONAL_CREDENTIAL = "{00000000-0000-0000-0000-000000000003}";
+
+        public const string CREDENTIAL_ID_NONE = "{00000000-0000-0000-0000-000000000004}";
+
+        public const string CREDENTIAL_ID_INHERITED = "{00000000-0000-0000-0000-000000000005}";
+
+        public const string CREDENTIAL_ID_PARENT = "{00000000-0000-0000-0000-000000000006}";
+
+        public const string CREDENTIAL_ID_PRIVATE_VAULT = "{00000000-0000-0000-0000-000000000007}";
+
+        public static bool IsStaticCredentialID(string credentialConnectionID)
+        {
+            switch (credentialConnectionID)
+            {
+                case CREDENTIAL_ID_ATTACHED:
+                case CREDENTIAL_ID_MY_PERSONAL_CREDENTIAL:
+                case CREDENTIAL_ID_PERSONAL_CREDENTIAL:
+                case CREDENTIAL_ID_NONE:
+                case CREDENTIAL_ID_INHERITED:
+                case CREDENTIAL_ID_PARENT:
+                case CREDENTIAL_ID_PRIVATE_VAULT:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

@@ -19,5 +19,36 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool CanUseInsecure { get; set; }
 
         public bool PromptForPassword { get; set; }
+
+        public CredentialEntryAction DefaultAction { get; set; }
+
+        public DataPrivateKey PrivateKey { get; set; }
+
+        public DataConnectionString ConnectionString { get; set; }
+
+        public DataPrivateKey ToPrivateKey()
+        {
+            return PrivateKey ?? new DataPrivateKey();
+        }
+
+        public void SetPrivateKey(DataPrivateKey privateKey)
+        {
+            PrivateKey = privateKey;
+        }
+
+        public DataConnectionString ToConnectionString()
+        {
+            return ConnectionString ?? new DataConnectionString();
+        }
+
+        public void SetConnectionString(DataConnectionString connectionString)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public CredentialsConnection Clone()
+        {
+            return (CredentialsConnection)MemberwiseClone();
+        }
     }
 }

@@ -36,5 +36,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Url { get; set; }
 
         public string UrlMain => Url;
+
+        public string PersonalConnectionID { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
+
+        public string ApplicationSendKeyUsername { get; set; }
+
+        public string ApplicationSendKeyPassword { get; set; }
     }
 }

@@ -21,5 +21,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string UserName { get; set; }
 
         public RDPVideoPlaybackMode VideoPlaybackMode { get; set; }
+
+        public string GatewayPersonalConnectionID { get; set; }
+
+        public string GatewayCredentialDynamicValue { get; set; }
+
+        public string GatewayCredentialConnectionGroup { get; set; }
+
+        public string GatewayUserName { get; set; }
+
+        public string GatewayDomain { get; set; }
+
+        public string GatewayPassword { get; set; }
     }
 }

@@ -23,5 +23,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Domain { get; set; }
 
         public string Password { get; set; }
+
+        public string PersonalConnectionID { get; set; }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
     }
 }

@@ -23,5 +23,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string VPNCredentialConnectionID { get; set; }
 
         public string VPNGroupName { get; set; }
+
+        public string PersonalConnectionID { get; set; }
+
+        public string ApplicationSubType { get; set; }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
     }
 }

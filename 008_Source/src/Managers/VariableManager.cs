@@ -46,5 +46,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return ExpandEnvironmentVariables(value);
         }
+
+        /// <summary>
+        /// Replaces, in the serialized credentials an entry uses, the variables of that entry (the owner).
+        /// </summary>
+        public static string ResolveLinkedOwnerVariables(string value, Business.Connection owner)
+        {
+            return owner == null ? value : ReplaceVariables(value, owner, 0, true);
+        }
     }
 }
