@@ -112,6 +112,71 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
+        public static string GetTypeID(GroupConnectionType groupType, string connectionSubType)
+        {
+            if (string.IsNullOrEmpty(connectionSubType))
+                return groupType.ToString();
+
+            return groupType + connectionSubType;
+        }
+
+        /// <summary>
+        /// A folder shown only because entries name it becomes a folder of its own.
+        /// </summary>
+        public static void EnsureNonVirtualGroup(Connection connection)
+        {
+            if (connection != null && connection.ConnectionType == ConnectionType.Group)
+                connection.GroupDetails.IsVirtual = false;
+        }
+
+        /// <summary>
+        /// The folders an entry is kept in: its group names them separated by ';'.
+        /// </summary>
+        public static string[] GetMultiGroups(string groupName)
+        {
+            if (string.IsNullOrEmpty(groupName))
+                return new string[0];
+
+            return groupName.Split(new[] { MultiGroupSeparator }, System.StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        public static void SetMultiGroups(Connection currentConnection, string[] groupList)
+        {
+            currentConnection.Group = groupList == null ? null : string.Join(MultiGroupSeparator.ToString(), groupList);
+        }
+
+        /// <summary>
+        /// Whether the group names more than one folder.
+        /// </summary>
+        public static bool IsCrossDepartment(string groupName)
+        {
+            return GetMultiGroups(groupName).Length > 1;
+        }
+
+        /// <summary>
+        /// The folder names along a folder path (folders are separated by a backslash).
+        /// </summary>
+        public static string[] SplitGroup(string groupName)
+        {
+            if (string.IsNullOrEmpty(groupName))
+                return new string[0];
+
+            return groupName.Split(new[] { PathSeparator }, System.StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        public static string GetParentGroup(string group)
+        {
+            if (string.IsNullOrEmpty(group))
+                return string.Empty;
+
+            int index = group.TrimEnd(PathSeparator).LastIndexOf(PathSeparator);
+            return index < 0 ? string.Empty : group.Substring(0, index);
+        }
+
+        private const char PathSeparator = '\\';
+
+        private const char MultiGroupSeparator = ';';
+
         private static bool SupportHost(Connection connection)
         {
             GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
