@@ -49,6 +49,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
+            ServiceContainer.Register(typeof(IContactTypeService), new ContactTypeService());
+            ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
         }
     }
 }

@@ -17,5 +17,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
     }
 }

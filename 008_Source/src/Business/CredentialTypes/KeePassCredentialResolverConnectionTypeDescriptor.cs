@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialResolverConnectionType ConnectionType
         {
-            get { return CredentialResolverConnectionType.KeePass; }
+            get { return CredentialResolverConnectionType.KeePassCredentialResolver; }
         }
 
         public override string Name

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialResolverConnectionType ConnectionType
         {
-            get { return CredentialResolverConnectionType.LastPass; }
+            get { return CredentialResolverConnectionType.LastPassCredentialResolver; }
         }
 
         public override string Name

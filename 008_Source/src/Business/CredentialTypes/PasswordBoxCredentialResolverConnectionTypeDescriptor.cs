@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialResolverConnectionType ConnectionType
         {
-            get { return CredentialResolverConnectionType.PasswordBox; }
+            get { return CredentialResolverConnectionType.PasswordBoxCredentialResolver; }
         }
 
         public override string Name

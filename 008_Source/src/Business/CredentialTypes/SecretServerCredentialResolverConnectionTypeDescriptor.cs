@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialResolverConnectionType ConnectionType
         {
-            get { return CredentialResolverConnectionType.DelineaSecretServer; }
+            get { return CredentialResolverConnectionType.DelineaSecretServerCredentialResolver; }
         }
 
         public override string Name

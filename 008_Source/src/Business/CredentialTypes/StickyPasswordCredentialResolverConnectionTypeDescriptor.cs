@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public override CredentialResolverConnectionType ConnectionType
         {
-            get { return CredentialResolverConnectionType.StickyPassword; }
+            get { return CredentialResolverConnectionType.StickyPasswordCredentialResolver; }
         }
 
         public override string Name
