@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Start
@@ -76,6 +78,94 @@ namespace Daldevel.RemoteDesktopManager.Start
         public void Sleep(int milliseconds)
         {
             Thread.Sleep(milliseconds);
+        }
+
+        public IMainForm FrmMain => null;
+
+        public void ShowMessage(string message)
+        {
+            output.WriteLine(message);
+        }
+
+        public void ShowWarningMessage(string message, bool showDetails = false)
+        {
+            output.WriteLine("Warning: " + message);
+        }
+
+        /// <summary>
+        /// Yes by the answer's first letter; the default at the end of the input or for an empty answer.
+        /// </summary>
+        public bool ShowConfirmationMessage(string message, bool defaultYes)
+        {
+            string answer = Ask(message + (defaultYes ? " [Y/n]" : " [y/N]"))?.Trim();
+            return string.IsNullOrEmpty(answer) ? defaultYes : answer.StartsWith("y", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool ShowFeatureNotSupported(string message = null)
+        {
+            output.WriteLine("Not supported in this edition" + (string.IsNullOrEmpty(message) ? "." : ": " + message));
+            return false;
+        }
+
+        public bool ShowExpiredSubscriptionMessage()
+        {
+            output.WriteLine("The subscription has expired.");
+            return false;
+        }
+
+        /// <summary>
+        /// Asks the user name, domain and password, one line each; cancelled at the end of the input.
+        /// </summary>
+        public UserLoginResult ShowUserLogin(string userName, string domain, string password)
+        {
+            string user = Ask(string.Format("User name [{0}]:", userName));
+            if (user == null)
+            {
+                return new UserLoginResult { Cancel = true };
+            }
+
+            string dom = Ask(string.Format("Domain [{0}]:", domain));
+            string pwd = Ask("Password:");
+            return new UserLoginResult
+            {
+                UserName = user.Length == 0 ? userName : user,
+                Domain = string.IsNullOrEmpty(dom) ? domain : dom,
+                Password = pwd ?? password,
+                Cancel = pwd == null
+            };
+        }
+
+        /// <summary>
+        /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
+        /// </summary>
+        public string ShowSelectFromStringList(string icon, string title, string[] items)
+        {
+            output.WriteLine(title);
+            for (int i = 0; i < items.Length; i++)
+            {
+                output.WriteLine("{0}. {1}", i + 1, items[i]);
+            }
+
+            int index;
+            return int.TryParse(input.ReadLine(), out index) && index >= 1 && index <= items.Length ? items[index - 1] : null;
+        }
+
+        public bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler)
+        {
+            return ShowConfirmationMessage(string.Format("{0} is already opened by {1} on {2} since {3}. Open it anyway?", connection.Name, openByUserName, machineName, openDate), false);
+        }
+
+        public void ExecuteEntry(Connection connection, OpenConnectionMode mode)
+        {
+            output.WriteLine("Open {0} ({1}) {2}", connection.Name, connection.ConnectionType, connection.Host);
+        }
+
+        public void LoadAllConnectionView(bool refresh)
+        {
+        }
+
+        public void RefreshView(bool reload)
+        {
         }
     }
 }

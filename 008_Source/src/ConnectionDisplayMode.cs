@@ -3,6 +3,8 @@ namespace Daldevel.RemoteDesktopManager
     public enum ConnectionDisplayMode
     {
         DEFAULT,
-        EMBEDDED
+        EMBEDDED,
+        EmbeddedIntegrated,
+        None
     }
 }

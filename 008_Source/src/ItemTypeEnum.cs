@@ -3,6 +3,14 @@ namespace Daldevel.RemoteDesktopManager
     public enum ItemTypeEnum
     {
         PASSWORD,
-        RDP
+        RDP,
+        Connection,
+        ConnectionGroup,
+        Credential,
+        DataEntry,
+        Document,
+        SessionTool,
+        TemplateConnection,
+        VPN
     }
 }

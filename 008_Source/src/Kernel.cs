@@ -16,5 +16,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
+
+        public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
+
+        public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
     }
 }

@@ -2,6 +2,8 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum PingConnectionMethod
     {
-        ARP
+        ARP,
+        Ping,
+        Tcp
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -29,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ConnectionSubType { get; set; }
 
-        public string DataSourceID { get; set; }
+        public Guid DataSourceID { get; set; }
 
         public string RepositoryID { get; set; }
 
@@ -74,6 +75,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ExludeFromOpenedSession { get; set; }
 
         public bool UsesSerialPorts { get; set; }
+
+        public bool AllowConnectionSharingSource { get; set; }
 
         public bool DesktopComposition { get; set; }
 
@@ -129,6 +132,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public JumpConnection Jump { get; set; } = new JumpConnection();
 
+        public DomainConnection Domain { get; set; } = new DomainConnection();
+
         [XmlIgnore]
         public JumpCommandConnection JumpCommand { get; set; } = new JumpCommandConnection();
 
@@ -180,7 +185,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         [XmlIgnore]
-        public string GroupMain => Groups.FirstOrDefault() ?? string.Empty;
+        public string GroupMain
+        {
+            get { return Groups.FirstOrDefault() ?? string.Empty; }
+            set { Groups = new[] { value }.Concat(Groups.Skip(1)).ToArray(); }
+        }
+
+        [XmlIgnore]
+        public string PathName => string.IsNullOrEmpty(GroupMain) ? Name : GroupMain + "\\" + Name;
 
         [XmlIgnore]
         public string NameFormatted => Name;
@@ -196,6 +208,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [XmlIgnore]
         public bool IsSession => ConnectionType != ConnectionType.Group && ConnectionType != ConnectionType.Credential && ConnectionType != ConnectionType.DataEntry && ConnectionType != ConnectionType.Contact && ConnectionType != ConnectionType.Document;
+
+        [XmlIgnore]
+        public bool IsRoot => ConnectionType == ConnectionType.RootConnection;
 
         [XmlIgnore]
         public bool IsConnection => ConnectionType != ConnectionType.Group;
@@ -272,6 +287,39 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             return copy;
+        }
+
+        public IsOnlineParameter ToIsOnlineParameter()
+        {
+            return new IsOnlineParameter { Host = Host };
+        }
+
+        public CredentialsConnection GetOverrideCredential(OverrideMode mode)
+        {
+            return Credentials;
+        }
+
+        public bool HasPasswordOverride(OverrideMode mode)
+        {
+            return false;
+        }
+
+        public void ApplyOverrideCredential(OverrideMode mode, bool apply)
+        {
+            if (apply)
+            {
+                CredentialManager.ApplyCredential(this, GetOverrideCredential(mode).CredentialConnectionID, CredentialRepositoryDestination.Default, null, CredentialResolveMode.Standard);
+            }
+        }
+
+        public void ApplyCredential(string credentialConnectionID, CredentialRepositoryDestination destination, string privateVaultSearchString, CredentialResolveMode resolveMode)
+        {
+            CredentialManager.ApplyCredential(this, credentialConnectionID, destination, privateVaultSearchString, resolveMode);
+        }
+
+        public void ApplyExistingGateway(string gatewayID)
+        {
+            VPN.ExistingGatewayID = gatewayID;
         }
 
         public void Dispose()

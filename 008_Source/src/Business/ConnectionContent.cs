@@ -20,6 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         StoreCredentialsAndCredentialDataEntries,
         Sync,
         Templates,
-        VPN
+        VPN,
+        Shared_Templates,
+        Sync_Configuration
     }
 }

@@ -6,6 +6,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string CredentialConnectionID { get; set; }
 
+        public string PersonalCredentialConnectionID { get; set; }
+
         public PasswordListItem[] PasswordList { get; set; }
     }
 }

@@ -17,5 +17,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool DisablePrivateVault { get; set; }
 
         public string SystemMessage { get; set; }
+
+        public bool AllowAccessAndroidRDM { get; set; } = true;
+
+        public bool AllowAccessAndroidPVM { get; set; } = true;
+
+        public string MaximalMacVersionMessage { get; set; }
+
+        public OfflineMode OfflineMode { get; set; }
+
+        public string SecurityProviderSettings { get; set; }
+
+        public string Serial { get; set; }
+
+        public bool DisableRdmAgentAndJump { get; set; }
+
+        public string[] ExcludedTypes { get; set; } = new string[0];
+
+        public bool IsExludedType(string typeID)
+        {
+            return Array.IndexOf(ExcludedTypes, typeID) >= 0;
+        }
     }
 }

@@ -12,5 +12,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         string[] ConnectionSubTypeValues { get; }
 
         bool IsOfType(object type, string subType);
+
+        string TypeID { get; }
+
+        bool IsSupported { get; }
     }
 }

@@ -1,8 +1,10 @@
+using System;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
     public class JumpConnection
     {
-        public string ConnectionID { get; set; }
+        public Guid ConnectionID { get; set; }
 
         public JumpType JumpType { get; set; }
     }

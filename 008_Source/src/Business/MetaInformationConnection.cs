@@ -31,5 +31,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             var item = new PasswordHistoryItem { Password = password, ModifiedDateTime = isInitialPassword ? DateTime.MinValue : DateTime.UtcNow };
             PasswordHistory = PasswordHistory.Concat(new[] { item }).ToArray();
         }
+
+        public bool IsJumpHost { get; set; }
+
+        public bool JumpForceNewSession { get; set; }
+
+        public DefaultBoolean AllowMultipleConnections { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
@@ -10,6 +11,94 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         internal partial class ConnectionBag
         {
+            public List<Connection> Connections => List;
+
+            public List<Connection> ConnectionList => List;
+
+            public List<Connection> c2604c915f10561d93567c75c97b8e73a => List;
+
+            public Connection[] Items => ToArray();
+
+            public Dictionary<string, Connection> AllGroups => GroupDictionary;
+
+            public bool IsForcedDirty { get; private set; }
+
+            public void AddConnection(Connection connection)
+            {
+                Add(connection);
+            }
+
+            public void AddConnections(Connection[] connections)
+            {
+                AddRange(connections);
+            }
+
+            public void Load(Connection[] connections)
+            {
+                Clear();
+                AddRange(connections);
+            }
+
+            public void SetConnections(Connection[] connections)
+            {
+                Load(connections);
+            }
+
+            public void RemoveConnection(Connection connection)
+            {
+                Remove(connection);
+            }
+
+            public void RemoveConnection(Predicate<Connection> match)
+            {
+                RemoveAll(match);
+            }
+
+            public void cb5a892ddf6982ddb208fd5959697b2b4(Connection connection)
+            {
+                Remove(connection);
+            }
+
+            public void ClearConnections()
+            {
+                Clear();
+            }
+
+            public Connection[] GetConnections()
+            {
+                return ToArray();
+            }
+
+            public Connection[] GetEntries()
+            {
+                return ToArray();
+            }
+
+            public void Lock(bool force)
+            {
+                Sort(force);
+            }
+
+            public void ValidateConnections(bool force)
+            {
+                Sort(force);
+            }
+
+            public void SetDirty()
+            {
+                IsForcedDirty = true;
+                UpdateConnectionTime();
+            }
+
+            public void ConnectionOutsideWhiteList(Connection connection)
+            {
+                Remove(connection);
+            }
+
+            private void ResetDictionary()
+            {
+                _dictionaryByPath = null;
+            }
         }
 
         internal class ConnectionCache : ConnectionBag
@@ -23,5 +112,579 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal class DeserializerConnection : ConnectionCache
         {
         }
+
+        internal class GroupConnectionCache
+        {
+            private readonly Dictionary<string, Connection> _groups = new Dictionary<string, Connection>(StringComparer.OrdinalIgnoreCase);
+
+            public Connection Get(string groupName)
+            {
+                Connection connection;
+                return _groups.TryGetValue(groupName ?? string.Empty, out connection) ? connection : null;
+            }
+
+            public void Add(string groupName, Connection connection)
+            {
+                _groups[groupName ?? string.Empty] = connection;
+            }
+
+            public void Clear()
+            {
+                _groups.Clear();
+            }
+        }
+
+        #region State
+
+        /// <summary>The loaded entries; one cache reached under the names the fragments use.</summary>
+        private static UIConnectionList c62273871ea77f8b16084f29ff92180a6 => _loadedEntries;
+
+        private static BaseConnectionDataSource c684b64fed12191844efbce9842bc1320;
+
+        private static string cc3d35228bfedc7fff78b1bbe7211c464;
+
+        private static string c8b972822ac9a1b7edb55b5c74ab7cb4d;
+
+        private static readonly System.Timers.Timer c7173c39c36a58f9bdb3f485a69e77ee1 = new System.Timers.Timer();
+
+        private static readonly Dictionary<BaseConnectionDataSource, bool> cd80c2dd97b3d6acaf4a15ba0623dd576 = new Dictionary<BaseConnectionDataSource, bool>();
+
+        private static bool c1c39e8ac0069a0a70e26b984edb97428;
+
+        private static int ccce20c266dea363ea056a79337965103;
+
+        private static readonly Dictionary<string, WeakReference> c4795ea774b61ec4b58467ee862c226b7 = new Dictionary<string, WeakReference>();
+
+        private static readonly Dictionary<string, WeakReference> c681ab36b7b823304003fceb538ec46ee = new Dictionary<string, WeakReference>();
+
+        private static Connection ce6beac59da79e6a6bdad174e0ddb87f6;
+
+        private static DataSourceSettings ceae785bdc2c065f20c54d51de2361b9e
+        {
+            get { return _dataSourceSettings; }
+            set { _dataSourceSettings = value; }
+        }
+
+        private static DataSourceSettings dataSourceSettingsCache => _dataSourceSettings;
+
+        private static UIConnectionList connectionsCache
+        {
+            get { return _loadedEntries; }
+            set
+            {
+                if (value == null)
+                {
+                    _loadedEntries.Clear();
+                }
+            }
+        }
+
+        private static readonly GroupConnectionCache groupConnections = new GroupConnectionCache();
+
+        private static readonly object refreshConnectionLock = new object();
+
+        public static event Action ConnectionsChanged;
+
+        #endregion
+
+        #region Members other parts call
+
+        public static void AddConnection(BaseConnectionDataSource connectionDataSource, Connection connection)
+        {
+            AddConnection(connectionDataSource, connection, false);
+        }
+
+        public static void DeleteConnections(BaseConnectionDataSource dataSource, Connection[] connections, bool confirm)
+        {
+            foreach (var connection in connections ?? new Connection[0])
+            {
+                DeleteConnection(dataSource, connection);
+            }
+        }
+
+        public static void DeleteConnections(Guid connectionID)
+        {
+            var connection = FindConnection(connectionID);
+            if (connection != null)
+            {
+                DeleteConnection(DataSource, connection);
+            }
+        }
+
+        public static void DoMergeConnections(BaseConnectionDataSource dataSource, List<Connection> connections, bool save)
+        {
+            foreach (var connection in connections)
+            {
+                var existing = FindConnection(connection.ID);
+                if (existing != null)
+                {
+                    c62273871ea77f8b16084f29ff92180a6.Remove(existing);
+                }
+
+                c62273871ea77f8b16084f29ff92180a6.Add(connection);
+                if (save)
+                {
+                    Save(connection, existing, dataSource);
+                }
+            }
+        }
+
+        public static void RemoveConnectionByID(Guid connectionID)
+        {
+            c62273871ea77f8b16084f29ff92180a6.RemoveAll(c => c.ID == connectionID);
+        }
+
+        public static void RemoveConnectionsInGroup(string group, List<Connection> result, bool dispose)
+        {
+            var inGroup = c62273871ea77f8b16084f29ff92180a6.List.Where(c => c.Groups.Contains(group)).ToArray();
+            c62273871ea77f8b16084f29ff92180a6.RemoveAll(c => inGroup.Contains(c));
+            foreach (var connection in inGroup)
+            {
+                result?.Add(connection);
+                if (dispose)
+                {
+                    connection.Dispose();
+                }
+            }
+        }
+
+        public static bool LoadConnections(bool reconnect)
+        {
+            IsInLogOffState = false;
+            return LoadConnections(DataSource);
+        }
+
+        #endregion
+
+        #region Helpers called under another name than the one they are written under
+
+        private static void DoPropertiesChange(Connection connection, Connection original, BaseConnectionDataSource dataSource)
+        {
+            Save(connection, original, dataSource);
+        }
+
+        private static void DoDataSource_Changed(Connection connection, Connection original, BaseConnectionDataSource dataSource)
+        {
+            Save(connection, original, dataSource);
+        }
+
+        private static bool UpdateDocumentIfNecessary(Connection connection, EmbeddedDataInfo data, BaseConnectionDataSource dataSource)
+        {
+            return SaveEmbeddedAttachment(connection, data, dataSource);
+        }
+
+        private static bool DoDataProvider_Changed(Connection connection, EmbeddedDataInfo data, BaseConnectionDataSource dataSource)
+        {
+            return SaveEmbeddedAttachment(connection, data, dataSource);
+        }
+
+        private static void LogEventSaveConnection(SaveConnectionLogResult result, Connection connection)
+        {
+            LogConnectionSaved(result, connection);
+        }
+
+        private static void RefreshGroupCounts()
+        {
+            RefreshSessionNumber();
+        }
+
+        private static void SortConnections(List<Connection> connections)
+        {
+            SortList(connections);
+        }
+
+        private static Connection GetCachedGroup(Dictionary<string, WeakReference> cache, string name)
+        {
+            return TryGetConnection(cache, name);
+        }
+
+        private static void SetCachedGroup(Dictionary<string, WeakReference> cache, string name, Connection connection)
+        {
+            RegisterSessionEvent(cache, name, connection);
+        }
+
+        private static bool SameDataSource(BaseConnectionDataSource dataSource)
+        {
+            return IsSameDataSource(dataSource);
+        }
+
+        private static bool IsRootConnection(Connection connection)
+        {
+            return connection.IsRoot;
+        }
+
+        private static List<OfflineChange> GetOfflineData(BaseConnectionDataSource dataSource)
+        {
+            return RefreshOfflineChanges(dataSource);
+        }
+
+        private static bool HasConnectionOverrides(BaseConnectionDataSource dataSource)
+        {
+            return HasConnectionOverridesChanged(dataSource);
+        }
+
+        private static Connection[] FilterLoadedConnections(Connection[] connections, bool isOffline)
+        {
+            return FilterOfflineConnection(connections, isOffline);
+        }
+
+        private static void LoadConnectionTree(BaseConnectionDataSource dataSource, Connection[] connections)
+        {
+            InitializeSource(dataSource, connections);
+        }
+
+        private static void LoadCachedConnections(BaseConnectionDataSource dataSource, Connection[] connections, bool reload)
+        {
+            InitializeSource(dataSource, connections);
+        }
+
+        private static bool NormalLoadingOfTheConnectionTree(BaseConnectionDataSource dataSource, bool loadConnections)
+        {
+            LoadDataSource(dataSource, loadConnections);
+            return IsReady;
+        }
+
+        private static void RefreshConnection(bool force)
+        {
+            RefreshConnections();
+        }
+
+        private static bool IsTokenNeeded(BaseConnectionDataSource dataSource)
+        {
+            return PreventBeginReload(dataSource);
+        }
+
+        #endregion
+
+        #region Small helpers no fragment holds
+
+        private static bool AddConnectionToConnectionCollection(Connection connection)
+        {
+            if (connection == null)
+            {
+                return false;
+            }
+
+            if (!c62273871ea77f8b16084f29ff92180a6.List.Contains(connection))
+            {
+                c62273871ea77f8b16084f29ff92180a6.Add(connection);
+            }
+
+            return true;
+        }
+
+        private static void AddConnectionToConnectionCollection(Connection connection, bool isMainGroup)
+        {
+            if (isMainGroup)
+            {
+                AddConnectionToConnectionCollection(connection);
+            }
+        }
+
+        private static void ClearOldDataSource(bool clearConnections)
+        {
+            if (clearConnections)
+            {
+                Clear(false);
+            }
+        }
+
+        private static void BeginLoadConnectionCache(bool clear)
+        {
+            if (clear)
+            {
+                Clear(false);
+            }
+        }
+
+        private static bool IsCloudDataSource(BaseConnectionDataSource dataSource)
+        {
+            return dataSource.DataSourceType == DataSourceType.DaldevelOnlineDrive || dataSource.DataSourceType == DataSourceType.RDMOnline;
+        }
+
+        private static bool IsLocalFileDataSource(BaseConnectionDataSource dataSource)
+        {
+            return dataSource.DataSourceType == DataSourceType.Xml || dataSource.DataSourceType == DataSourceType.SQLite;
+        }
+
+        private static string GetAssemblyVersion()
+        {
+            return typeof(ConnectionManager).Assembly.GetName().Version.ToString();
+        }
+
+        private static void cleanUpOldCacheFile()
+        {
+        }
+
+        private static Connection[] AttachCachedRecordings(Connection[] connections, bool isOffline)
+        {
+            return connections;
+        }
+
+        private static Connection[] FilterByRepositoryPermission(Connection[] connections)
+        {
+            return connections;
+        }
+
+        private static void ApplyOfflineChangesToDataSourceEntries(List<OfflineChange> changes)
+        {
+        }
+
+        private static void RefreshTemplateCache()
+        {
+        }
+
+        private static void UpdateDataSourceStatus(BaseConnectionDataSource dataSource, bool isOffline)
+        {
+        }
+
+        private static void RunStartupTasks()
+        {
+        }
+
+        private static bool CanLoadDataSource()
+        {
+            return true;
+        }
+
+        private static void ConnectDataSource(BaseConnectionDataSource dataSource)
+        {
+            if (DataSourceSettings == null || !IsSameDataSource(dataSource))
+            {
+                SetDataSourceConfigToFile(dataSource);
+            }
+        }
+
+        private static bool ValidateDataSource(BaseConnectionDataSource dataSource)
+        {
+            return dataSource != null;
+        }
+
+        private static bool CheckSQLiteDatabase(BaseConnectionDataSource dataSource)
+        {
+            return true;
+        }
+
+        private static void RestoreConnectionActions(BaseConnectionDataSource dataSource, Connection[] connections)
+        {
+        }
+
+        private static void AddDataSourceBackground(BaseConnectionDataSource dataSource)
+        {
+        }
+
+        private static void ApplyDataSourceToRoles(BaseConnectionDataSource dataSource)
+        {
+        }
+
+        private static void ButtonBackupSignificantVariables()
+        {
+        }
+
+        private static void EndOperation()
+        {
+            InvokeConnectionChanged();
+        }
+
+        private static void LogSaveConnection(BaseConnectionDataSource dataSource, Connection connection)
+        {
+            LogManager.LogDebug($"Save {connection.Name} ({connection.ID}) to {dataSource?.Name}", DebugLevel.Information, false);
+        }
+
+        private static bool PopulatePermissionChanged(Connection connection, Connection oldConnection)
+        {
+            return oldConnection != null && PermissionStampHasChanged(oldConnection, connection);
+        }
+
+        private static void SaveConnectionOffline(BaseConnectionDataSource dataSource, Connection connection, bool refreshTree)
+        {
+            OfflineManager.AddOrUpdate(connection, dataSource);
+        }
+
+        private static Connection[] RebuildConnectionFromCache(Connection[] connections, bool rebuild)
+        {
+            return connections;
+        }
+
+        private static Connection[] RebuildTree(Connection[] connections, bool isOffline)
+        {
+            return connections;
+        }
+
+        private static object SortConnectionByDataSource(Connection connection)
+        {
+            return connection.DataSourceID;
+        }
+
+        private static Connection[] NeedCreateVaultFile(Connection[] connections, bool create)
+        {
+            return connections;
+        }
+
+        private static bool LoadFromCache(BaseConnectionDataSource dataSource)
+        {
+            return IsSameDataSource(dataSource) && c62273871ea77f8b16084f29ff92180a6.Count > 0;
+        }
+
+        private static Connection[] DispatchGroups(Connection[] connections)
+        {
+            return connections;
+        }
+
+        private static Connection[] SetPathToConnectionName(Connection[] connections)
+        {
+            return connections;
+        }
+
+        private static Connection[] ProcessMultiGroups(IEnumerable<Connection> connections)
+        {
+            return connections.ToArray();
+        }
+
+        private static void HideChildConnections(Connection group, List<Connection> connections, bool remove)
+        {
+            var prefix = group.GroupMain + "\\";
+            connections.RemoveAll(c => c.GroupMain.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static void HideChildConnections(Connection group, ConnectionBag connections, bool remove)
+        {
+            var prefix = group.GroupMain + "\\";
+            connections.RemoveAll(c => c.GroupMain.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static void FetchConnections(Connection connection)
+        {
+            RefreshConnections(connection);
+        }
+
+        private static bool CanMergeTemplates(Connection template, Connection other)
+        {
+            return template.ConnectionType == other.ConnectionType;
+        }
+
+        private static void SaveFile(BaseConnectionDataSource dataSource, bool force)
+        {
+            dataSource.RestoreConnections(c62273871ea77f8b16084f29ff92180a6.ToArray());
+        }
+
+        private static Connection FindPrimitiveJumpConnection(Connection connection)
+        {
+            var jump = connection;
+            while (jump != null && jump.IsJump)
+            {
+                var next = FindConnection(jump.Jump.ConnectionID);
+                if (next == null || next == jump)
+                {
+                    break;
+                }
+
+                jump = next;
+            }
+
+            return jump == connection ? FindConnection(connection.Jump.ConnectionID) : jump;
+        }
+
+        private static string DetectDomainForHostName(string host)
+        {
+            var index = host?.IndexOf('.') ?? -1;
+            return index > 0 ? host.Substring(index + 1) : string.Empty;
+        }
+
+        private static string GetIsOpenOnAndroidMessage(Connection connection)
+        {
+            return null;
+        }
+
+        private static bool IsOpenWithCredentialsMode(OpenConnectionMode mode)
+        {
+            return mode == OpenConnectionMode.OpenWithCredentials || mode == OpenConnectionMode.OpenEmbeddedWithCredentials || mode == OpenConnectionMode.OpenExternalWithCredentials;
+        }
+
+        private static bool ValidateBeforeConnect(Connection connection)
+        {
+            return !string.IsNullOrEmpty(connection.Host) || !connection.IsSession;
+        }
+
+        private static Connection[] OpenConnectionAs(Connection[] connections)
+        {
+            return connections;
+        }
+
+        private static bool PrepareGatewayAndAlternateAddress(Connection connection)
+        {
+            return true;
+        }
+
+        private static void ApplyPuttyCredentialModePassword(Connection connection)
+        {
+        }
+
+        private static void ApplyVPNHostSubstitution(Connection connection)
+        {
+        }
+
+        private static void ApplyEnvironmentVariables(Connection connection)
+        {
+            connection.Host = Environment.ExpandEnvironmentVariables(connection.Host ?? string.Empty);
+        }
+
+        private static void ApplyMacroSubstitution(Connection connection)
+        {
+        }
+
+        private static void ApplyConnectionOverride(Connection connection)
+        {
+        }
+
+        private static Connection SelectConnection(Connection connection, bool prompt, bool resolve)
+        {
+            return connection;
+        }
+
+        private static bool TryOpenIPSecVPN(Connection connection, ref VpnResult vpnResult)
+        {
+            return false;
+        }
+
+        #endregion
+
+        #region Forms called with other arguments than written
+
+        private static void RegisterSessionEvent(Connection connection)
+        {
+            RegisterSessionEvent(c681ab36b7b823304003fceb538ec46ee, connection.ID.ToString(), connection);
+        }
+
+        private static bool ConnectVpnForConnection(Connection connection)
+        {
+            VpnResult vpnResult = null;
+            return ConnectVpnForConnection(connection, ref vpnResult);
+        }
+
+        private static Connection[] SetPopertieConnectionSourceInParameters(Connection[] connections, bool applyToChildren)
+        {
+            return SetPopertieConnectionSourceInParameters(connections);
+        }
+
+        private static bool ConnectionListChanged(Connection connection, List<Connection> connections, bool force)
+        {
+            return force || !connections.Contains(connection);
+        }
+
+        private static void AddConnection(Connection connection, bool allowMigration, bool isNew)
+        {
+            if (isNew)
+            {
+                AddConnectionToCache(connection, allowMigration);
+            }
+            else
+            {
+                var parent = c62273871ea77f8b16084f29ff92180a6.List.FirstOrDefault(c => c.ID == connection.ID);
+                parent?.AddChild(connection);
+            }
+        }
+
+        #endregion
     }
 }

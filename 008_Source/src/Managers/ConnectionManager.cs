@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsReady { get; set; }
 
-        public static bool IsReadyOrOffline => CurrentApp.IsLoading && (IsReady || OfflineManager.IsOffline);
+        public static bool IsReadyOrOffline => !CurrentApp.IsLoading && (IsReady || OfflineManager.IsOffline);
 
         public static int ItemCount { get; private set; }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -11,36 +10,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static bool IsProfilingEnabled { get; set; }
 
-        public static IDisposable Create(string name, bool logOnlyWhenProfiling)
+        public static DebugStopwatch Create(string name = null, bool logOnlyWhenProfiling = true, ProfilerLevel priority = ProfilerLevel.Normal)
         {
-            return Create(name, logOnlyWhenProfiling, ProfilerLevel.Normal);
+            return new DebugStopwatch(name, !logOnlyWhenProfiling || IsProfilingEnabled);
         }
 
-        public static IDisposable Create(string name, bool logOnlyWhenProfiling, ProfilerLevel level)
+        public static DebugStopwatch Create(string name, DebugStopwatch parent, bool logOnlyWhenProfiling, bool running, ProfilerLevel priority)
         {
-            return new Block(name, !logOnlyWhenProfiling || IsProfilingEnabled);
+            var stopwatch = Create(name, logOnlyWhenProfiling, priority);
+            if (!running)
+            {
+                stopwatch.Pause();
+            }
+
+            return stopwatch;
         }
 
-        private sealed class Block : IDisposable
+        public static string IndentMessage(string message, params object[] values)
         {
-            private readonly string name;
-            private readonly bool log;
-            private readonly Stopwatch stopwatch = Stopwatch.StartNew();
-
-            public Block(string name, bool log)
+            if (values.Length == 0)
             {
-                this.name = name;
-                this.log = log;
+                return "    " + message;
             }
 
-            public void Dispose()
-            {
-                stopwatch.Stop();
-                if (log)
-                {
-                    LocalLogManager.InsertLog(LocalLogType.Information, string.Format("{0}: {1} ms", name, stopwatch.ElapsedMilliseconds));
-                }
-            }
+            return "    " + (message != null && message.Contains("{0}") ? string.Format(message, values) : message + string.Join(" ", values));
         }
     }
 }

@@ -195,5 +195,35 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 string.Format("{0} ({1}): {2}", connection == null ? string.Empty : connection.Name,
                     connection == null ? Guid.Empty : connection.ID, message));
         }
+
+        public static void LogConnectionAdded(Connection connection)
+        {
+            LogConnection(connection, "Added");
+        }
+
+        public static void LogConnectionEdited(Connection connection)
+        {
+            LogConnection(connection, "Edited");
+        }
+
+        public static void LogConnectionPasswordChanged(Connection connection)
+        {
+            LogConnection(connection, "Password changed");
+        }
+
+        public static void LogConnectionDeleted(Connection connection)
+        {
+            LogConnection(connection, "Deleted");
+        }
+
+        public static void LogConnectionShortcutDeleted(Connection connection)
+        {
+            LogConnection(connection, "Shortcut deleted");
+        }
+
+        public static void LogConnectionClosedManual(Guid connectionID)
+        {
+            LocalLogManager.InsertLog(LocalLogType.Information, string.Format("Connection {0} closed by the user", connectionID));
+        }
     }
 }

@@ -3,5 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface ISystemService : IService
     {
         bool IsThreeFingerTouchSupported { get; }
+
+        string AssemblyVersion { get; }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -21,5 +23,29 @@ namespace Daldevel.RemoteDesktopManager.Services
         DialogResult ShowYesNoQuestionMessage(string message);
 
         DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText);
+
+        IMainForm FrmMain { get; }
+
+        void ShowMessage(string message);
+
+        void ShowWarningMessage(string message, bool showDetails = false);
+
+        bool ShowConfirmationMessage(string message, bool defaultYes);
+
+        bool ShowFeatureNotSupported(string message = null);
+
+        bool ShowExpiredSubscriptionMessage();
+
+        UserLoginResult ShowUserLogin(string userName, string domain, string password);
+
+        string ShowSelectFromStringList(string icon, string title, string[] items);
+
+        bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);
+
+        void ExecuteEntry(Connection connection, OpenConnectionMode mode);
+
+        void LoadAllConnectionView(bool refresh);
+
+        void RefreshView(bool reload);
     }
 }

@@ -307,6 +307,69 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public bool Duo { get; set; }
 
+        public static byte[] MinVersion => new byte[0];
+
+        public virtual bool CachingEnabled => false;
+
+        public virtual bool SupportIntelligentCaching => false;
+
+        public virtual bool NeedsAutoRefresh => false;
+
+        public virtual bool UserCancelled { get; set; }
+
+        public bool AutoGoOffline { get; set; }
+
+        public bool PromptForOfflineMode { get; set; }
+
+        public bool HasVerifiedPromptForOfflineMode { get; set; }
+
+        public bool IsGoingOnline { get; set; }
+
+        public virtual bool IsTwoFactorLocked => false;
+
+        public ClearTextPasswordMode ClearTextPasswordMode { get; set; }
+
+        public ConnectionFilters Filters { get; } = new ConnectionFilters();
+
+        public virtual void RestUserCache()
+        {
+        }
+
+        public virtual void ClearSecurityProvider()
+        {
+        }
+
+        public virtual Connection[] GetSecureConnectionGroups()
+        {
+            return GetConnections().Where(c => c.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(c.SecurityGroup)).ToArray();
+        }
+
+        public virtual bool HasConnectionOverridesChanged()
+        {
+            return false;
+        }
+
+        public virtual string GetClearTextPassword(Connection connection)
+        {
+            return connection.ClearTextPassword;
+        }
+
+        /// <summary>
+        /// True when nothing else holds the data source, so its entries can be loaded.
+        /// </summary>
+        public virtual bool OtherActivitiesPreventsLoading()
+        {
+            return !IsInBatch;
+        }
+
+        /// <summary>
+        /// Whether a load error is handled here (true) or goes to the caller.
+        /// </summary>
+        public virtual bool HandleLoadError(Exception exception)
+        {
+            return false;
+        }
+
         /// <summary>
         /// Where a data source's file goes when the edition changes, and the copy itself.
         /// </summary>

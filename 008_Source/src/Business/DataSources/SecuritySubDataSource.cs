@@ -1,3 +1,5 @@
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
@@ -10,5 +12,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual bool IsPrivateVaultSupported => false;
+
+        public virtual string CurrentLoggedUserName => System.Environment.UserName;
+
+        public virtual string GetConnectionOverrides()
+        {
+            return null;
+        }
+
+        public virtual RepositoryEntity GetRepository(string repositoryID)
+        {
+            return null;
+        }
     }
 }

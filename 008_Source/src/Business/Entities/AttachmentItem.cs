@@ -8,5 +8,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public Guid ConnectionID { get; set; }
         public string FileName { get; set; }
         public bool IsPrivate { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string Filename
+        {
+            get { return FileName; }
+            set { FileName = value; }
+        }
+
+        public string PrivateSubType { get; set; }
     }
 }

@@ -1,6 +1,21 @@
+using System;
+
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
     public class ConnectionLogEntity
     {
+        public Guid? ConnectionID { get; set; }
+
+        public string Username { get; set; }
+
+        public string LoggedUserName { get; set; }
+
+        public string ConnectionUsername { get; set; }
+
+        public string MachineName { get; set; }
+
+        public DateTime? StartDateTime { get; set; }
+
+        public string Prompt { get; set; }
     }
 }

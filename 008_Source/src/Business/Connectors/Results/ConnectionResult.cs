@@ -1,7 +1,26 @@
+using System;
+using System.Diagnostics;
+
 namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
 {
+    /// <summary>
+    /// What opening an entry produced: the session's id, the entry it opened and, for an outside program, its process.
+    /// </summary>
     public class ConnectionResult
     {
+        public Guid ID { get; set; } = Guid.NewGuid();
+
+        public Connection Connection { get; set; }
+
+        public Process Process { get; set; }
+
         public bool IsClosed { get; set; }
+
+        public event EventHandler AfterConnected;
+
+        public void AfterConnect()
+        {
+            AfterConnected?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

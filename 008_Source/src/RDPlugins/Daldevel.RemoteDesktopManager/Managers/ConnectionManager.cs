@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Connection[] ConnectionsNoMultiGroup()
         {
             List<Connection> list = new List<Connection>();
-            list.AddRange(Connections.Where(x => x.GroupDetails.GroupType != ConnectionType.MultiGroup));
+            list.AddRange(Connections.Where(x => x.ConnectionType != ConnectionType.MultiGroup));
             return list.ToArray();
         }
 

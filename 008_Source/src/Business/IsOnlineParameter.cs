@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// What a reachability check needs to know of an entry.
+    /// </summary>
+    public class IsOnlineParameter
+    {
+        public string Host { get; set; }
+
+        public int Port { get; set; }
+    }
+}

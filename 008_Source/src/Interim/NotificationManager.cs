@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The members of the notifications (Managers/NotificationManager.cs) that the entry manager calls.
+    /// </summary>
+    public static class NotificationManager
+    {
+        public static void Refresh()
+        {
+        }
+    }
+}

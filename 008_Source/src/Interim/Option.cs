@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager;
+
+namespace Daldevel.RemoteDesktopManager.Business.Options
+{
+    /// <summary>
+    /// The options the entry manager reads (Binaries/Services.Android/Business/Options/Option.cs holds them all).
+    /// </summary>
+    public class Option
+    {
+        private readonly List<string> excludedTypes = new List<string>();
+
+        public SortableBindingList<BaseConnectionDataSource> DataSourceList { get; set; } = new SortableBindingList<BaseConnectionDataSource>();
+
+        public BaseConnectionDataSource[] DataSources => DataSourceList.ToArray();
+
+        public SortableBindingList<Connection> Templates { get; set; } = new SortableBindingList<Connection>();
+
+        public bool AutoFocusTabOnItemSelect { get; set; }
+
+        public int BatchOpenWaitInterval { get; set; }
+
+        public bool ClearFilterOnOpenConnection { get; set; }
+
+        public bool DefaultBrowserEmbedded { get; set; }
+
+        public FtpApplication DefaultFtpApplication { get; set; }
+
+        public WebBrowserApplication DefaultLogMeInApplication { get; set; }
+
+        public bool DefaultOpenEmbedded { get; set; }
+
+        public VNCType DefaultVNCApplication { get; set; }
+
+        public WebBrowserApplication DefaultWebBrowserApplication { get; set; }
+
+        public string DuplicateEntrySuffix { get; set; } = "- Copy";
+
+        public bool MultiOpenConnectionWarning { get; set; }
+
+        public int MultiOpenConnectionWarningCount { get; set; }
+
+        public OfflineEngineType OfflineEngineType { get; set; }
+
+        public ConnectionDisplayMode RDPDisplayMode { get; set; }
+
+        public DisplayMonitor RDPDisplayMonitor { get; set; }
+
+        public bool RDPOpenPromptCredentialHandleByHost { get; set; }
+
+        public string RegistrationSerial { get; set; }
+
+        public bool UseDefaultSort { get; set; } = true;
+
+        public DebugLevel DebugLevel { get; set; }
+
+        public bool IsDebugLevel(DebugLevel level)
+        {
+            return DebugLevel == level;
+        }
+
+        public bool IsExludedType(string id)
+        {
+            return excludedTypes.Contains(id);
+        }
+    }
+}

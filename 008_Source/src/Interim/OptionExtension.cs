@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Options kept beside the main options; saving of the UI states can be suspended.
+    /// </summary>
+    public class OptionExtension
+    {
+        public bool SaveStatesEnabled { get; private set; } = true;
+
+        public void DisableSaveStates()
+        {
+            SaveStatesEnabled = false;
+        }
+
+        public void EnableSaveStates()
+        {
+            SaveStatesEnabled = true;
+        }
+    }
+}

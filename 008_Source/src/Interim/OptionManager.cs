@@ -1,0 +1,20 @@
+using Daldevel.RemoteDesktopManager.Business.Options;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The members of OptionManager (RemoteDesktopManager/Android/Managers/OptionManager.cs) that the entry manager calls: the options in memory.
+    /// </summary>
+    public static class OptionManager
+    {
+        private static Option options;
+
+        public static Option Options
+        {
+            get { return options ?? (options = new Option()); }
+            set { options = value; }
+        }
+
+        public static OptionExtension OptionExtension { get; } = new OptionExtension();
+    }
+}

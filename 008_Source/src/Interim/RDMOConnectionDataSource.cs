@@ -1,0 +1,12 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// The online data source (Services/Android/DataSources/RDMOConnectionDataSource.cs); here, its subscription only.
+    /// </summary>
+    public abstract class RDMOConnectionDataSource : BaseConnectionDataSource
+    {
+        public RDMOSubscriptionType SubscriptionType { get; set; }
+    }
+}

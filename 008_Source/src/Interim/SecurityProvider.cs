@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Encrypts the entries of a data source; the default provider adds nothing to the data source's own encryption.
+    /// </summary>
+    public class SecurityProvider
+    {
+        public string Name => "Default";
+
+        public bool Initialize(BaseConnectionDataSource dataSource, string settings)
+        {
+            return true;
+        }
+    }
+}

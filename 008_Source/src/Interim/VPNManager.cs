@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The members of VPNManager (Managers/VPNManager.cs) that the entry manager calls.
+    /// </summary>
+    public static class VPNManager
+    {
+        public static IConnectionTypeDescriptor[] Descriptors => new IConnectionTypeDescriptor[0];
+
+        public static bool IsOpened(Connection connection)
+        {
+            return false;
+        }
+
+        public static void ApplyInheritedVPN(Connection connection)
+        {
+            var group = connection.Parent ?? ConnectionManager.FindConnectionGroup(connection.GroupMain);
+            if (group != null)
+            {
+                connection.VPN = group.VPN;
+            }
+        }
+    }
+}

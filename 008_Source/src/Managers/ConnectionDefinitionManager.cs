@@ -1,0 +1,50 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Which family an entry belongs to, from its type.
+    /// </summary>
+    public static class ConnectionDefinitionManager
+    {
+        public static bool IsGroupType(Connection connection, bool includeVirtual = false)
+        {
+            return connection != null && (connection.ConnectionType == ConnectionType.Group || (includeVirtual && connection.ConnectionType == ConnectionType.VirtualGroup));
+        }
+
+        public static bool IsVPNType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.VPN;
+        }
+
+        public static bool IsContactType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.Contact;
+        }
+
+        public static bool IsCredentialType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.Credential;
+        }
+
+        public static bool IsDataEntryType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.DataEntry;
+        }
+
+        public static bool IsDocumentType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.Document;
+        }
+
+        public static bool IsSessionScriptToolType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.SessionTool;
+        }
+
+        public static bool IsSessionType(Connection connection, bool strict = false)
+        {
+            return connection != null && connection.IsSession;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The security state loaded for the selected data source.
+    /// </summary>
+    public class CustomSecurityInfo
+    {
+        public bool Invalidated { get; set; }
+
+        public OfflineMode OfflineMode { get; set; }
+    }
+}

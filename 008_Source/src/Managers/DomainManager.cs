@@ -1,0 +1,49 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Reads and writes the domain part of a user name (DOMAIN\user or user@domain).
+    /// </summary>
+    public static class DomainManager
+    {
+        public static string GetDomain(string userName)
+        {
+            if (string.IsNullOrEmpty(userName))
+            {
+                return string.Empty;
+            }
+
+            var slash = userName.IndexOf('\\');
+            if (slash > 0)
+            {
+                return userName.Substring(0, slash);
+            }
+
+            var at = userName.IndexOf('@');
+            return at > 0 ? userName.Substring(at + 1) : string.Empty;
+        }
+
+        public static string ReplaceDomain(string userName, string domain, ConnectionUserNameFormat format)
+        {
+            if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(domain) || format == ConnectionUserNameFormat.None)
+            {
+                return userName;
+            }
+
+            var slash = userName.IndexOf('\\');
+            if (slash >= 0)
+            {
+                return domain + "\\" + userName.Substring(slash + 1);
+            }
+
+            var at = userName.IndexOf('@');
+            if (at >= 0)
+            {
+                return userName.Substring(0, at) + "@" + domain;
+            }
+
+            return domain + "\\" + userName;
+        }
+    }
+}

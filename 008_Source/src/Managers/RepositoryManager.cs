@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The repositories (vaults) of the selected data source. A data source without repositories has the default one only.
+    /// </summary>
+    public static class RepositoryManager
+    {
+        private static RepositoryEntity[] repositories;
+
+        public static event EventHandler RepositoryChanged;
+
+        public static RepositoryEntity[] Repositories => repositories ?? (repositories = new RepositoryEntity[0]);
+
+        public static bool HasAccessToRepository(string repositoryID)
+        {
+            Guid id;
+            return string.IsNullOrEmpty(repositoryID) || !Guid.TryParse(repositoryID, out id) || id == Guid.Empty || Repositories.Any(r => r.ID == id);
+        }
+
+        public static void InvokeRepositoryChanged(EventArgs e)
+        {
+            RepositoryChanged?.Invoke(null, e ?? EventArgs.Empty);
+        }
+
+        public static void ResetCache()
+        {
+            repositories = null;
+        }
+    }
+}

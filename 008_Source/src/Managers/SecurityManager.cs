@@ -1,0 +1,80 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The security of the selected data source. A data source without its own user security (local files) leaves
+    /// the user administrator of every entry.
+    /// </summary>
+    public static class SecurityManager
+    {
+        public static CustomSecurityInfo CustomSecurity { get; } = new CustomSecurityInfo();
+
+        public static SecuritySubDataSource SecurityDataSource => ConnectionManager.DataSource?.Security;
+
+        public static string CurrentWindowsUserName => Environment.UserName;
+
+        public static string CurrentLoggedUserName => SecurityDataSource?.CurrentLoggedUserName ?? CurrentWindowsUserName;
+
+        public static Guid? UserInfoID { get; set; }
+
+        public static bool IsAdministrator => !UserInfoID.HasValue;
+
+        public static bool LoadSecurity(BaseConnectionDataSource dataSource)
+        {
+            CustomSecurity.Invalidated = false;
+            CustomSecurity.OfflineMode = dataSource.OfflineMode;
+            return true;
+        }
+
+        public static void ApplyDataSourceSettings()
+        {
+            CustomSecurity.Invalidated = false;
+        }
+
+        public static void ResetUserSecurityContextAndCaches()
+        {
+            UserInfoID = null;
+            CustomSecurity.Invalidated = true;
+        }
+
+        public static UserEntity GetCurrentLoggedInUser()
+        {
+            return new UserEntity();
+        }
+
+        public static bool UserHasAccess(UserEntity user, UserHasAccessMode mode)
+        {
+            return user != null;
+        }
+
+        public static Guid[] GetUserGroupInfos(Guid userInfoID, bool includeInherited)
+        {
+            return new Guid[0];
+        }
+
+        public static bool HasAccess(string securityGroup, Guid[] userGroups)
+        {
+            if (IsAdministrator || string.IsNullOrEmpty(securityGroup))
+            {
+                return true;
+            }
+
+            Guid group;
+            return Guid.TryParse(securityGroup, out group) && Array.IndexOf(userGroups, group) >= 0;
+        }
+
+        public static bool EnableEdit(Connection connection)
+        {
+            return IsAdministrator || HasAccess(connection.SecurityGroup, UserInfoID.HasValue ? GetUserGroupInfos(UserInfoID.Value, true) : new Guid[0]);
+        }
+
+        public static string GetConnectionPassword(Connection connection, bool decrypt)
+        {
+            return connection.ClearTextPassword ?? string.Empty;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Keeps the entries the current user may see.
+    /// </summary>
+    public static class SecurityRoleManager
+    {
+        public static Connection[] FilterSecurity(Connection[] connections)
+        {
+            if (connections == null)
+            {
+                return new Connection[0];
+            }
+
+            if (SecurityManager.IsAdministrator)
+            {
+                return connections;
+            }
+
+            var groups = SecurityManager.GetUserGroupInfos(SecurityManager.UserInfoID.Value, true);
+            return connections.Where(c => SecurityManager.HasAccess(c.SecurityGroup, groups)).ToArray();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// Which application runs: the remote-desktop manager or the password vault.
+    /// </summary>
+    public interface IApplicationService : IService
+    {
+        bool IsRemoteDesktopManager { get; }
+
+        bool IsVault { get; }
+    }
+}
