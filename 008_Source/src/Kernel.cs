@@ -20,5 +20,11 @@ namespace Daldevel.RemoteDesktopManager
         public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
 
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+
+        public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
+
+        public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
     }
 }

@@ -26,5 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public bool IsAddOn { get; set; }
+
+        public virtual string TypeID => TypeValue + (SubType ?? string.Empty);
+
+        public virtual bool IsSupported => Kernel.SupportService == null || Kernel.SupportService.IsSupported(this);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -30,8 +31,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string UserName { get; set; }
 
-        public string Domain { get; set; }
-
         public string Password { get; set; }
 
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
@@ -39,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public static bool IsLoading { get; set; }
 
-        public string DataSourceID { get; set; }
+        public Guid DataSourceID { get; set; }
 
         public string RepositoryID { get; set; }
 
@@ -84,6 +83,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ExludeFromOpenedSession { get; set; }
 
         public bool UsesSerialPorts { get; set; }
+
+        public bool AllowConnectionSharingSource { get; set; }
 
         public bool DesktopComposition { get; set; }
 
@@ -139,6 +140,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public JumpConnection Jump { get; set; } = new JumpConnection();
 
+        public DomainConnection Domain { get; set; } = new DomainConnection();
+
         [XmlIgnore]
         public JumpCommandConnection JumpCommand { get; set; } = new JumpCommandConnection();
 
@@ -190,7 +193,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         [XmlIgnore]
-        public string GroupMain => Groups.FirstOrDefault() ?? string.Empty;
+        public string GroupMain
+        {
+            get { return Groups.FirstOrDefault() ?? string.Empty; }
+            set { Groups = new[] { value }.Concat(Groups.Skip(1)).ToArray(); }
+        }
+
+        [XmlIgnore]
+        public string PathName => string.IsNullOrEmpty(GroupMain) ? Name : GroupMain + "\\" + Name;
 
         [XmlIgnore]
         public string NameFormatted => Name;
@@ -206,6 +216,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [XmlIgnore]
         public bool IsSession => ConnectionType != ConnectionType.Group && ConnectionType != ConnectionType.Credential && ConnectionType != ConnectionType.DataEntry && ConnectionType != ConnectionType.Contact && ConnectionType != ConnectionType.Document;
+
+        [XmlIgnore]
+        public bool IsRoot => ConnectionType == ConnectionType.RootConnection;
 
         [XmlIgnore]
         public bool IsConnection => ConnectionType != ConnectionType.Group;
@@ -282,6 +295,39 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             return copy;
+        }
+
+        public IsOnlineParameter ToIsOnlineParameter()
+        {
+            return new IsOnlineParameter { Host = Host };
+        }
+
+        public CredentialsConnection GetOverrideCredential(OverrideMode mode)
+        {
+            return Credentials;
+        }
+
+        public bool HasPasswordOverride(OverrideMode mode)
+        {
+            return false;
+        }
+
+        public void ApplyOverrideCredential(OverrideMode mode, bool apply)
+        {
+            if (apply)
+            {
+                CredentialManager.ApplyCredential(this, GetOverrideCredential(mode).CredentialConnectionID, CredentialRepositoryDestination.Default, null, CredentialResolveMode.Standard);
+            }
+        }
+
+        public void ApplyCredential(string credentialConnectionID, CredentialRepositoryDestination destination, string privateVaultSearchString, CredentialResolveMode resolveMode)
+        {
+            CredentialManager.ApplyCredential(this, credentialConnectionID, destination, privateVaultSearchString, resolveMode);
+        }
+
+        public void ApplyExistingGateway(string gatewayID)
+        {
+            VPN.ExistingGatewayID = gatewayID;
         }
 
         public void Dispose()

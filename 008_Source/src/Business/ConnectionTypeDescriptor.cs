@@ -231,13 +231,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual string GetHostDomain(Connection connection)
         {
-            return SupportCredentials ? connection.Domain : string.Empty;
+            return SupportCredentials ? connection.HostDomain : string.Empty;
         }
 
         public virtual void SetHostDomain(Connection connection, string value)
         {
             if (SupportCredentials)
-                connection.Domain = value;
+                connection.HostDomain = value;
         }
 
         public virtual string GetHostPassword(Connection connection)
@@ -252,6 +252,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             connection.Password = value;
             return true;
+        }
+
+        public virtual bool SupportPrivateKey => false;
+
+        public virtual void PreparePrivateKey(Connection connection)
+        {
         }
     }
 }

@@ -38,5 +38,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 && first.PrivateKeyPromptForPassPhrase == second.PrivateKeyPromptForPassPhrase
                 && first.PrivateKeyType == second.PrivateKeyType;
         }
+
+        public string PrivateKey { get; set; }
+
+        public string Passphrase { get; set; }
     }
 }

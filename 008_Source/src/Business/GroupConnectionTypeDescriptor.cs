@@ -20,5 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool SupportHost { get; }
 
         public override object TypeValue => GroupType;
+
+        public GroupConnectionType ConnectionType => GroupType;
     }
 }

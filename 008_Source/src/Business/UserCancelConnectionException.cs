@@ -3,7 +3,7 @@ using System;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// Thrown when the user cancels the opening of an entry or a data source.
+    /// The user cancelled the connection to the data source.
     /// </summary>
     public class UserCancelConnectionException : Exception
     {
@@ -11,8 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
         }
 
-        public UserCancelConnectionException(string message)
-            : base(message)
+        public UserCancelConnectionException(string message) : base(message)
         {
         }
     }

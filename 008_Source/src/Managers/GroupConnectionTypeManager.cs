@@ -93,12 +93,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHostDomain(Connection connection)
         {
-            return connection.Domain;
+            return connection.HostDomain;
         }
 
         public static void SetHostDomain(Connection connection, string value)
         {
-            connection.Domain = value;
+            connection.HostDomain = value;
         }
 
         public static string GetHostPassword(Connection connection)
@@ -181,6 +181,41 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
             return desc != null && desc.SupportHost;
+        }
+
+        public static void NormalizeGroup(Connection connection)
+        {
+            if (connection.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(connection.Group))
+            {
+                connection.Group = connection.Group.Trim('\\');
+            }
+        }
+
+        public static void DeleteMultiGroups(Connection connection, string groupMain)
+        {
+            connection.Groups = new[] { groupMain };
+        }
+
+        /// <summary>
+        /// The folders above the entry, from the top one down to the nearest.
+        /// </summary>
+        public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
+        {
+            var groups = new List<Connection>();
+            string path = connection.GroupMain;
+            while (!string.IsNullOrEmpty(path))
+            {
+                Connection group = ConnectionManager.FindConnectionGroup(path);
+                if (group != null && (includeSelf || group != connection))
+                {
+                    groups.Insert(0, group);
+                }
+
+                int index = path.LastIndexOf('\\');
+                path = index > 0 ? path.Substring(0, index) : null;
+            }
+
+            return groups.ToArray();
         }
     }
 }

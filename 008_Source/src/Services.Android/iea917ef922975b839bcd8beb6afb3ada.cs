@@ -605,7 +605,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (!DataPrivateKey.IsEqual(key, new DataPrivateKey()))
                 {
-                    var privateKey = ConnectionTypeDescriptors.GetDescriptor(connection);
+                    var privateKey = TypeDescriptorManager.GetConnectionTypeDescriptorInfo(connection);
 
                     privateKey.SetPrivateKey(connection, key);
                 }

@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Connection[] ConnectionsNoMultiGroup()
         {
             List<Connection> list = new List<Connection>();
-            list.AddRange(Connections.Where(x => x.GroupDetails.GroupType != ConnectionType.MultiGroup));
+            list.AddRange(Connections.Where(x => x.ConnectionType != ConnectionType.MultiGroup));
             return list.ToArray();
         }
 
@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            foreach (var conn in CredentialResolverConnectionTypeManager.Descriptors)
+            foreach (var conn in CredentialTypeManager.Descriptors)
             {
                 if (string.Equals(conn.Name, connectionTypeName, StringComparison.CurrentCultureIgnoreCase))
                 {
