@@ -92,6 +92,22 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Theory]
+        [InlineData(typeof(CitrixConnectionTypeDescriptor), true, true, true)]
+        [InlineData(typeof(RDPConnectionTypeDescriptor), false, false, false)]
+        [InlineData(typeof(DataEntryCreditCardConnectionTypeDescriptor), true, true, false)]
+        [InlineData(typeof(DataEntryWifiConnectionTypeDescriptor), false, false, false)]
+        [InlineData(typeof(ContactTypeFamillyDescriptor), true, true, false)]
+        [InlineData(typeof(PasswordListResolverConnectionTypeDescriptor), false, false, false)]
+        public void SupportHelperTellsWhichTypesAreSupportedEditableAndOpenableHere(Type descriptorType, bool supported, bool editable, bool openable)
+        {
+            var descriptor = (IConnectionTypeDescriptor)Activator.CreateInstance(descriptorType);
+
+            Assert.Equal(supported, global::RemoteDesktopManager.SupportHelper.IsSupported(descriptor));
+            Assert.Equal(editable, global::RemoteDesktopManager.SupportHelper.SupportEdit(descriptor));
+            Assert.Equal(openable, global::RemoteDesktopManager.SupportHelper.SupportOpen(descriptor));
+        }
+
+        [Theory]
         [InlineData(TwoFactorAuthenticationType.None, false, true)]
         [InlineData(TwoFactorAuthenticationType.Yubikey, false, true)]
         [InlineData(TwoFactorAuthenticationType.GoogleAuthenticator, true, true)]

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class DataEntryConnectionTypeManager
     {
-        public static IConnectionTypeDescriptor[] Descriptors => new IConnectionTypeDescriptor[0];
+        public static DataEntryConnectionTypeDescriptor[] Descriptors => new DataEntryConnectionTypeDescriptor[0];
 
         public static void TouchCredentialUsed(Connection credential, Connection connection, CredentialRepositoryDestination destination)
         {
