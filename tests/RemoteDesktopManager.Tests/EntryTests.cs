@@ -4,6 +4,9 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
@@ -55,6 +58,83 @@ namespace RemoteDesktopManager.Tests
 
             Assert.Equal(new[] { "DC", "10.1.1.1", "Lab" }, new[] { entry.Name, entry.Host, entry.Group });
             Assert.True(ds.IsReadOnly);
+        }
+
+        private sealed class ApplicationKind : IApplicationService
+        {
+            public string ServiceName => "Application";
+
+            public bool IsRemoteDesktopManager => true;
+
+            public bool IsVault => false;
+        }
+
+        private static XmlConnectionDataSource SelectXmlDataSource(string file)
+        {
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
+            var ds = new XmlConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", FileName = file };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.Same(ds, ConnectionManager.DataSource);
+            return ds;
+        }
+
+        [Fact]
+        public void ConnectionManagerKeepsEntriesOfAnXmlDataSource()
+        {
+            var file = TempFile();
+            var ds = SelectXmlDataSource(file);
+            Assert.True(ConnectionManager.IsReady);
+
+            var office = ConnectionManager.CreateGroupConnection("Office");
+            office.Name = "Office";
+            ConnectionManager.AddConnection(ds, office);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Host = "10.0.0.1";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+            var note = ConnectionManager.CreateConnectionInstance(ConnectionType.DataEntry);
+            note.Name = "Wifi";
+            ConnectionManager.AddConnection(ds, note);
+
+            Assert.Same(rdp, ConnectionManager.FindConnection(rdp.ID.ToString()));
+            Assert.Equal(2, ConnectionManager.SessionCount);
+
+            rdp.Group = "Office";
+            ConnectionManager.SaveConnection(ds, rdp);
+            var lab = ConnectionManager.CreateGroupConnection("Office\\Lab");
+            lab.Name = "Lab";
+            ConnectionManager.AddConnection(ds, lab);
+            Assert.Same(lab, ConnectionManager.FindConnectionGroup("Office\\Lab"));
+            Assert.Equal(new[] { "Office", "Server" }, ConnectionManager.FindConnectionsInGroup("Office").Select(c => c.Name).OrderBy(n => n));
+
+            Assert.True(ConnectionManager.DeleteConnection(ds, ssh));
+            Assert.Null(ConnectionManager.FindConnection(ssh.ID));
+
+            var reloaded = SelectXmlDataSource(file);
+            Assert.Equal(new[] { "Lab", "Office", "Server", "Wifi" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+            Assert.Equal("Office", ConnectionManager.FindConnection(rdp.ID).Group);
+            Assert.Equal(ConnectionType.DataEntry, ConnectionManager.FindConnection(note.ID).ConnectionType);
+        }
+
+        [Fact]
+        public void AddingAnEntryTwiceKeepsOneCopy()
+        {
+            var file = TempFile();
+            var ds = SelectXmlDataSource(file);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            ConnectionManager.AddConnection(ds, rdp);
+
+            Assert.Single(ConnectionManager.Connections, c => c.ID == rdp.ID);
+            Assert.Single(new XmlConnectionDataSource { FileName = file }.GetConnections(), c => c.ID == rdp.ID);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class Connection
     {
-        public Guid ID { get; set; }
+        public Guid ID { get; set; } = Guid.NewGuid();
 
         public string Name { get; set; }
 

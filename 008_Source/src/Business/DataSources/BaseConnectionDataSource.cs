@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual string Description { get; set; }
 
-        public string RepositoryID { get; set; }
+        public string RepositoryID { get; set; } = string.Empty;
 
         public abstract string TypeName { get; }
 

@@ -205,6 +205,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 {
                                     return false;
                                 }
+
+                                LoadDataSource(dataSource, true);
                             }
                             else
                             {
