@@ -112,6 +112,7 @@ namespace RemoteDesktopManager.Tests
             lab.Name = "Lab";
             ConnectionManager.AddConnection(ds, lab);
             Assert.Same(lab, ConnectionManager.FindConnectionGroup("Office\\Lab"));
+            Assert.Equal("Office", ConnectionManager.FindParentGroup(lab.GroupMain));
             Assert.Equal(new[] { "Office", "Server" }, ConnectionManager.FindConnectionsInGroup("Office").Select(c => c.Name).OrderBy(n => n));
 
             Assert.True(ConnectionManager.DeleteConnection(ds, ssh));

@@ -230,13 +230,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (string.IsNullOrEmpty(currentGroup))
                 return currentGroup;
-            string[] parts = currentGroup.Split(new[] { "\\\\" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = currentGroup.Split(new[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 2)
                 return string.Empty;
             var list = new List<string>(parts);
             list.RemoveAt(list.Count - 1);
 
-            return StringUtils.Concat(list.ToArray(), "\\\\");
+            return StringUtils.Concat(list.ToArray(), "\\");
         }
 
 		/// <summary>
@@ -427,7 +427,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsGroupAllowed(string group, List<Connection> badGroups)
         {
-            string groupSub = group + "\\\\";
+            string groupSub = group + "\\";
 
             if (badGroups.Any((bg) => { return bg.GroupMain == groupSub; }))
             {
