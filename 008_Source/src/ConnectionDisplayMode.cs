@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager
         DEFAULT,
         EMBEDDED,
         Embedded,
-        Popup
+        Popup,
+        EmbeddedIntegrated,
+        None
     }
 }

@@ -17,5 +17,10 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
+        public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
+
+        public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
     }
 }

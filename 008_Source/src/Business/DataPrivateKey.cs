@@ -5,5 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class DataPrivateKey
     {
+        public string PrivateKey { get; set; }
+
+        public string Passphrase { get; set; }
     }
 }

@@ -8,17 +8,17 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public GroupConnectionTypeDescriptor(GroupConnectionType groupType, string name, bool supportHost)
         {
-            GroupType = groupType;
+            ConnectionType = groupType;
             Name = name;
             SupportHost = supportHost;
         }
 
-        public GroupConnectionType GroupType { get; }
+        public GroupConnectionType ConnectionType { get; }
 
         public override string Name { get; }
 
         public bool SupportHost { get; }
 
-        public override object TypeValue => GroupType;
+        public override object TypeValue => ConnectionType;
     }
 }

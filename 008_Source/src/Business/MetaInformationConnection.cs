@@ -35,5 +35,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ContactConnectionType ContactType { get; set; }
 
         public string ConnectionSubType { get; set; }
+
+        public bool IsJumpHost { get; set; }
+
+        public bool JumpForceNewSession { get; set; }
+
+        public DefaultBoolean AllowMultipleConnections { get; set; }
     }
 }

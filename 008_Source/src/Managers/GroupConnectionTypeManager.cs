@@ -51,13 +51,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHost(Connection connection)
         {
-            return SupportHost(connection) ? connection.Url ?? string.Empty : string.Empty;
+            return SupportHost(connection) ? connection.Host ?? string.Empty : string.Empty;
         }
 
         public static void SetHost(Connection connection, string value)
         {
             if (SupportHost(connection))
-                connection.Url = value;
+                connection.Host = value;
         }
 
         public static string GetHostWithPort(Connection connection)
@@ -82,33 +82,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHostUserName(Connection connection)
         {
-            return connection.UserName;
+            return connection.HostUserName;
         }
 
         public static bool SetHostUserName(Connection connection, string value)
         {
-            connection.UserName = value;
+            connection.HostUserName = value;
             return true;
         }
 
         public static string GetHostDomain(Connection connection)
         {
-            return connection.Domain;
+            return connection.HostDomain;
         }
 
         public static void SetHostDomain(Connection connection, string value)
         {
-            connection.Domain = value;
+            connection.HostDomain = value;
         }
 
         public static string GetHostPassword(Connection connection)
         {
-            return connection.Password;
+            return connection.HostPassword;
         }
 
         public static bool SetHostPassword(Connection connection, string value)
         {
-            connection.Password = value;
+            connection.HostPassword = value;
             return true;
         }
 
@@ -171,6 +171,54 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             int index = group.TrimEnd(PathSeparator).LastIndexOf(PathSeparator);
             return index < 0 ? string.Empty : group.Substring(0, index);
+        }
+
+        public static void NormalizeGroup(Connection connection)
+        {
+            if (connection.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(connection.Group))
+                connection.Group = connection.Group.Trim(PathSeparator);
+        }
+
+        public static void DeleteMultiGroups(Connection connection, string groupMain)
+        {
+            connection.Groups = new[] { groupMain };
+        }
+
+        /// <summary>
+        /// The folders above an entry, nearest first (the entry itself too when it is a folder and
+        /// <paramref name="includeSelf"/> is set).
+        /// </summary>
+        public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
+        {
+            var groups = new List<Connection>();
+            string path = connection.GroupMain;
+            while (!string.IsNullOrEmpty(path))
+            {
+                Connection group = ConnectionManager.FindConnectionGroup(path);
+                if (group != null && (includeSelf || group != connection))
+                    groups.Add(group);
+
+                path = GetParentGroup(path);
+            }
+
+            return groups.ToArray();
+        }
+
+        /// <summary>
+        /// The folder entries along a folder path, from the top; a folder without an entry of its own is a null
+        /// (with <paramref name="allowNull"/>) or a virtual folder.
+        /// </summary>
+        public static Connection[] SplitInGroupConnections(string groupName, bool allowNull, bool isPrivateVaultConnection = false)
+        {
+            var groups = new List<Connection>();
+            string path = null;
+            foreach (string name in SplitGroup(groupName))
+            {
+                path = path == null ? name : path + PathSeparator + name;
+                groups.Add(ConnectionManager.FindConnectionGroup(path, allowNull));
+            }
+
+            return groups.ToArray();
         }
 
         private const char PathSeparator = '\\';

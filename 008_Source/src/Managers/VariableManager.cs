@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Business;
 using System;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -13,38 +14,48 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Replaces the entry variables ($NAME$, $HOST$, $PORT$, $USERNAME$, $DOMAIN$, $GROUP$) in a value with the
-        /// entry's own values, XML-escaped when the value is XML, then the environment variables.
+        /// Replaces the entry variables ($HOST$, $NAME$, $USERNAME$, $DOMAIN$, $GROUP$) and the environment variables.
         /// </summary>
-        public static string ReplaceVariables(string value, Business.Connection connection, int level = 0, bool xmlEncode = false)
+        public static string ReplaceVariables(string value, Connection connection)
+        {
+            return ReplaceVariables(value, connection, 0, false);
+        }
+
+        /// <summary>
+        /// Replaces the entry variables as above, each value XML-escaped when the value is XML.
+        /// </summary>
+        public static string ReplaceVariables(string value, Connection connection, int depth, bool xmlEncode)
         {
             if (string.IsNullOrEmpty(value) || connection == null)
             {
-                return value;
+                return ExpandEnvironmentVariables(value);
             }
 
-            var values = new System.Collections.Generic.Dictionary<string, string>
-            {
-                { "$NAME$", connection.Name },
-                { "$HOST$", connection.Url },
-                { "$PORT$", connection.HostPort > 0 ? connection.HostPort.ToString() : string.Empty },
-                { "$USERNAME$", connection.UserName },
-                { "$DOMAIN$", connection.Domain },
-                { "$GROUP$", connection.Group },
-            };
-
-            foreach (var pair in values)
-            {
-                string replacement = pair.Value ?? string.Empty;
-                if (xmlEncode)
-                {
-                    replacement = System.Security.SecurityElement.Escape(replacement);
-                }
-
-                value = value.Replace(pair.Key, replacement);
-            }
-
+            Func<string, string> text = v => xmlEncode ? System.Security.SecurityElement.Escape(v ?? string.Empty) : v ?? string.Empty;
+            value = value.Replace("$HOST$", text(connection.Host))
+                .Replace("$NAME$", text(connection.Name))
+                .Replace("$USERNAME$", text(connection.HostUserName))
+                .Replace("$DOMAIN$", text(connection.HostDomain))
+                .Replace("$GROUP$", text(connection.GroupMain));
             return ExpandEnvironmentVariables(value);
+        }
+
+        public static string FormatAddhoc(string value, bool escape, Connection connection, int depth)
+        {
+            return ReplaceVariables(value, connection);
+        }
+
+        /// <summary>
+        /// A copy of the entry with its variables replaced in the host.
+        /// </summary>
+        public static Connection ApplyVariables(bool escape, bool keepPassword, Connection connection, int depth)
+        {
+            var copy = connection.Clone(true, true);
+            copy.HostUserName = connection.HostUserName;
+            copy.HostPassword = connection.HostPassword;
+            copy.HostDomain = connection.HostDomain;
+            copy.Host = ReplaceVariables(connection.Host, connection);
+            return copy;
         }
     }
 }
