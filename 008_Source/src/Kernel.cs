@@ -21,6 +21,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
 
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
     }
 }
