@@ -28,6 +28,10 @@ namespace Daldevel.RemoteDesktopManager
         Web,
         WebBrowserPanel,
         Website,
-        WifiKey
+        WifiKey,
+        Other,
+        SafeDeposit,
+        Wallet,
+        AddOn
     }
 }

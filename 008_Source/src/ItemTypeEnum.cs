@@ -7,10 +7,21 @@ namespace Daldevel.RemoteDesktopManager
         Connection,
         ConnectionGroup,
         Credential,
+        CredentialEntry,
         DataEntry,
         Document,
+        EventLogsEnumerator,
+        HttpActions,
+        LocalSystem,
+        NetmonTraffic,
+        ProtocolTab,
         SessionTool,
+        SystemTools,
         TemplateConnection,
-        VPN
+        VPN,
+        Vault,
+        VaultAccount,
+        VaultFile,
+        WebBrowser
     }
 }

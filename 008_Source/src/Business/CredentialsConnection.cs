@@ -9,5 +9,48 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PersonalCredentialConnectionID { get; set; }
 
         public PasswordListItem[] PasswordList { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Password { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
+        public bool CanUseInsecure { get; set; }
+
+        public bool PromptForPassword { get; set; }
+
+        public CredentialEntryAction DefaultAction { get; set; }
+
+        public DataPrivateKey PrivateKey { get; set; }
+
+        public DataConnectionString ConnectionString { get; set; }
+
+        public DataPrivateKey ToPrivateKey()
+        {
+            return PrivateKey ?? new DataPrivateKey();
+        }
+
+        public void SetPrivateKey(DataPrivateKey privateKey)
+        {
+            PrivateKey = privateKey;
+        }
+
+        public DataConnectionString ToConnectionString()
+        {
+            return ConnectionString ?? new DataConnectionString();
+        }
+
+        public void SetConnectionString(DataConnectionString connectionString)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public CredentialsConnection Clone()
+        {
+            return (CredentialsConnection)MemberwiseClone();
+        }
     }
 }

@@ -32,6 +32,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             PasswordHistory = PasswordHistory.Concat(new[] { item }).ToArray();
         }
 
+        public ContactConnectionType ContactType { get; set; }
+
+        public string ConnectionSubType { get; set; }
+
         public bool IsJumpHost { get; set; }
 
         public bool JumpForceNewSession { get; set; }
