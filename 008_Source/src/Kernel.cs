@@ -20,5 +20,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
     }
 }

@@ -1,5 +1,8 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
+    /// <summary>
+    /// How the close of an opened entry is logged.
+    /// </summary>
     public enum ConnectionLogCloseMode
     {
         None,

@@ -11,6 +11,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class CredentialResolverConnectionTypeManager
     {
-        public static CredentialResolverConnectionTypeDescriptor[] Descriptors { get; } = Enum.GetValues(typeof(CredentialResolverConnectionType)).Cast<CredentialResolverConnectionType>().Select(t => new CredentialResolverConnectionTypeDescriptor(t, t.ToString())).ToArray();
+        public static CredentialResolverConnectionTypeDescriptor[] Descriptors { get; } = Enum.GetValues(typeof(CredentialResolverConnectionType)).Cast<CredentialResolverConnectionType>().Select(t => (CredentialResolverConnectionTypeDescriptor)new EnumTypeDescriptor(t)).ToArray();
+
+        private sealed class EnumTypeDescriptor : CredentialResolverConnectionTypeDescriptor
+        {
+            private readonly CredentialResolverConnectionType connectionType;
+
+            public EnumTypeDescriptor(CredentialResolverConnectionType connectionType)
+            {
+                this.connectionType = connectionType;
+            }
+
+            public override CredentialResolverConnectionType ConnectionType => connectionType;
+
+            public override string Name => connectionType.ToString();
+        }
     }
 }
