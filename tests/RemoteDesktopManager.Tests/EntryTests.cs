@@ -107,6 +107,7 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(2, ConnectionManager.SessionCount);
 
             rdp.Group = "Office";
+            rdp.HostUserName = "admin";
             ConnectionManager.SaveConnection(ds, rdp);
             var lab = ConnectionManager.CreateGroupConnection("Office\\Lab");
             lab.Name = "Lab";
@@ -120,7 +121,7 @@ namespace RemoteDesktopManager.Tests
 
             var reloaded = SelectXmlDataSource(file);
             Assert.Equal(new[] { "Lab", "Office", "Server", "Wifi" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
-            Assert.Equal("Office", ConnectionManager.FindConnection(rdp.ID).Group);
+            Assert.Equal(new[] { "Office", "admin" }, new[] { ConnectionManager.FindConnection(rdp.ID).Group, ConnectionManager.FindConnection(rdp.ID).HostUserName });
             Assert.Equal(ConnectionType.DataEntry, ConnectionManager.FindConnection(note.ID).ConnectionType);
         }
 

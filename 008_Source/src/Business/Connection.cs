@@ -163,13 +163,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string ClearTextPassword { get; set; }
 
-        [XmlIgnore]
         public string HostUserName { get; set; }
 
-        [XmlIgnore]
         public string HostPassword { get; set; }
 
-        [XmlIgnore]
         public string HostDomain { get; set; }
 
         [XmlIgnore]
