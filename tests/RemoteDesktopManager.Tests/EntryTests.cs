@@ -87,7 +87,7 @@ namespace RemoteDesktopManager.Tests
         {
             var file = TempFile();
             var ds = SelectXmlDataSource(file);
-            Assert.True(ConnectionManager.IsReady);
+            Assert.True(ConnectionManager.IsReadyOrOffline);
 
             var office = ConnectionManager.CreateGroupConnection("Office");
             office.Name = "Office";

@@ -253,7 +253,7 @@ using Daldevel.Utils;
         {
         }
 
-        private static Connection Prepare(Connection connection, bool addToCollection, bool isSilent)
+        internal static Connection Prepare(Connection connection, bool addToCollection, bool isSilent)
         {
             if (connection == null)
             {
