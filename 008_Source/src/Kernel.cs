@@ -17,13 +17,13 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
-        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
-
-        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
-
         public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
     }

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class Connection
     {
-        public Guid ID { get; set; }
+        public Guid ID { get; set; } = Guid.NewGuid();
 
         public string Name { get; set; }
 
@@ -25,13 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ConnectionSubType { get; set; }
 
-        public string Url { get; set; }
-
         public int HostPort { get; set; }
-
-        public string UserName { get; set; }
-
-        public string Password { get; set; }
 
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
 
@@ -169,13 +163,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string ClearTextPassword { get; set; }
 
-        [XmlIgnore]
         public string HostUserName { get; set; }
 
-        [XmlIgnore]
         public string HostPassword { get; set; }
 
-        [XmlIgnore]
         public string HostDomain { get; set; }
 
         [XmlIgnore]

@@ -5,8 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// A session entry type: where its host, port and credentials are kept in an entry, and what it supports.
-    /// The host is the entry's Url (a whole address for the types whose host is a URL), the port its HostPort
-    /// (the type's default port when none is set), the credentials its UserName, Domain and Password.
+    /// The host is the entry's Host (a whole address for the types whose host is a URL), the port its HostPort
+    /// (the type's default port when none is set), the credentials its HostUserName, HostDomain and HostPassword.
     /// </summary>
     public abstract class ConnectionTypeDescriptor : BaseConnectionTypeDescriptor
     {
@@ -133,15 +133,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual string GetHost(Connection connection)
         {
-            if (HostIsUrl && Uri.TryCreate(connection.Url, UriKind.Absolute, out Uri uri))
+            if (HostIsUrl && Uri.TryCreate(connection.Host, UriKind.Absolute, out Uri uri))
                 return uri.Host;
 
-            return connection.Url ?? string.Empty;
+            return connection.Host ?? string.Empty;
         }
 
         public virtual void SetHost(Connection connection, string value)
         {
-            connection.Url = value;
+            connection.Host = value;
         }
 
         public virtual string GetHostExtended(Connection connection)
@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (connection.HostPort > 0)
                 return connection.HostPort;
 
-            if (HostIsUrl && Uri.TryCreate(connection.Url, UriKind.Absolute, out Uri uri))
+            if (HostIsUrl && Uri.TryCreate(connection.Host, UriKind.Absolute, out Uri uri))
                 return uri.Port;
 
             return GetDefaultPort(connection);
@@ -200,7 +200,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual string GetUrl(Connection connection)
         {
-            return connection.Url ?? string.Empty;
+            return connection.Host ?? string.Empty;
         }
 
         public virtual string GetHostUrl(Connection connection)
@@ -215,18 +215,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual void SetHostUrl(Connection connection, string value)
         {
-            connection.Url = value;
+            connection.Host = value;
         }
 
         public virtual string GetHostUserName(Connection connection)
         {
-            return SupportCredentials ? connection.UserName : string.Empty;
+            return SupportCredentials ? connection.HostUserName : string.Empty;
         }
 
         public virtual void SetHostUserName(Connection connection, string value)
         {
             if (SupportCredentials)
-                connection.UserName = value;
+                connection.HostUserName = value;
         }
 
         public virtual string GetHostDomain(Connection connection)
@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual string GetHostPassword(Connection connection)
         {
-            return SupportCredentials ? connection.Password : string.Empty;
+            return SupportCredentials ? connection.HostPassword : string.Empty;
         }
 
         public virtual bool SetHostPassword(Connection connection, string value)
@@ -250,7 +250,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (!SupportCredentials)
                 return false;
 
-            connection.Password = value;
+            connection.HostPassword = value;
             return true;
         }
 

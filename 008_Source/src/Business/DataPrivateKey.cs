@@ -5,6 +5,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class DataPrivateKey
     {
+        public string PrivateKey { get; set; }
+
+        public string Passphrase { get; set; }
 
         public string PrivateKeyConnectionID { get; set; }
 
@@ -38,9 +41,5 @@ namespace Daldevel.RemoteDesktopManager.Business
                 && first.PrivateKeyPromptForPassPhrase == second.PrivateKeyPromptForPassPhrase
                 && first.PrivateKeyType == second.PrivateKeyType;
         }
-
-        public string PrivateKey { get; set; }
-
-        public string Passphrase { get; set; }
     }
 }

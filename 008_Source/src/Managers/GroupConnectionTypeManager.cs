@@ -51,13 +51,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHost(Connection connection)
         {
-            return SupportHost(connection) ? connection.Url ?? string.Empty : string.Empty;
+            return SupportHost(connection) ? connection.Host ?? string.Empty : string.Empty;
         }
 
         public static void SetHost(Connection connection, string value)
         {
             if (SupportHost(connection))
-                connection.Url = value;
+                connection.Host = value;
         }
 
         public static string GetHostWithPort(Connection connection)
@@ -82,12 +82,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHostUserName(Connection connection)
         {
-            return connection.UserName;
+            return connection.HostUserName;
         }
 
         public static bool SetHostUserName(Connection connection, string value)
         {
-            connection.UserName = value;
+            connection.HostUserName = value;
             return true;
         }
 
@@ -103,12 +103,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetHostPassword(Connection connection)
         {
-            return connection.Password;
+            return connection.HostPassword;
         }
 
         public static bool SetHostPassword(Connection connection, string value)
         {
-            connection.Password = value;
+            connection.HostPassword = value;
             return true;
         }
 
@@ -173,22 +173,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return index < 0 ? string.Empty : group.Substring(0, index);
         }
 
-        private const char PathSeparator = '\\';
-
-        private const char MultiGroupSeparator = ';';
-
-        private static bool SupportHost(Connection connection)
-        {
-            GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
-            return desc != null && desc.SupportHost;
-        }
-
         public static void NormalizeGroup(Connection connection)
         {
             if (connection.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(connection.Group))
-            {
-                connection.Group = connection.Group.Trim('\\');
-            }
+                connection.Group = connection.Group.Trim(PathSeparator);
         }
 
         public static void DeleteMultiGroups(Connection connection, string groupMain)
@@ -197,7 +185,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// The folders above the entry, from the top one down to the nearest.
+        /// The folders above an entry, nearest first (the entry itself too when it is a folder and
+        /// <paramref name="includeSelf"/> is set).
         /// </summary>
         public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
         {
@@ -207,15 +196,39 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 Connection group = ConnectionManager.FindConnectionGroup(path);
                 if (group != null && (includeSelf || group != connection))
-                {
-                    groups.Insert(0, group);
-                }
+                    groups.Add(group);
 
-                int index = path.LastIndexOf('\\');
-                path = index > 0 ? path.Substring(0, index) : null;
+                path = GetParentGroup(path);
             }
 
             return groups.ToArray();
+        }
+
+        /// <summary>
+        /// The folder entries along a folder path, from the top; a folder without an entry of its own is a null
+        /// (with <paramref name="allowNull"/>) or a virtual folder.
+        /// </summary>
+        public static Connection[] SplitInGroupConnections(string groupName, bool allowNull, bool isPrivateVaultConnection = false)
+        {
+            var groups = new List<Connection>();
+            string path = null;
+            foreach (string name in SplitGroup(groupName))
+            {
+                path = path == null ? name : path + PathSeparator + name;
+                groups.Add(ConnectionManager.FindConnectionGroup(path, allowNull));
+            }
+
+            return groups.ToArray();
+        }
+
+        private const char PathSeparator = '\\';
+
+        private const char MultiGroupSeparator = ';';
+
+        private static bool SupportHost(Connection connection)
+        {
+            GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
+            return desc != null && desc.SupportHost;
         }
     }
 }

@@ -14,63 +14,29 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Replaces the entry variables ($NAME$, $HOST$, $PORT$, $USERNAME$, $DOMAIN$, $GROUP$) in a value with the
-        /// entry's own values, XML-escaped when the value is XML, then the environment variables.
-        /// </summary>
-        public static string ReplaceVariables(string value, Business.Connection connection, int level = 0, bool xmlEncode = false)
-        {
-            if (string.IsNullOrEmpty(value) || connection == null)
-            {
-                return value;
-            }
-
-            var values = new System.Collections.Generic.Dictionary<string, string>
-            {
-                { "$NAME$", connection.Name },
-                { "$HOST$", connection.Url },
-                { "$PORT$", connection.HostPort > 0 ? connection.HostPort.ToString() : string.Empty },
-                { "$USERNAME$", connection.UserName },
-                { "$DOMAIN$", connection.HostDomain },
-                { "$GROUP$", connection.Group },
-            };
-
-            foreach (var pair in values)
-            {
-                string replacement = pair.Value ?? string.Empty;
-                if (xmlEncode)
-                {
-                    replacement = System.Security.SecurityElement.Escape(replacement);
-                }
-
-                value = value.Replace(pair.Key, replacement);
-            }
-
-            return ExpandEnvironmentVariables(value);
-        }
-
-        /// <summary>
-        /// Replaces, in the serialized credentials an entry uses, the variables of that entry (the owner).
-        /// </summary>
-        public static string ResolveLinkedOwnerVariables(string value, Business.Connection owner)
-        {
-            return owner == null ? value : ReplaceVariables(value, owner, 0, true);
-        }
-
-        /// <summary>
         /// Replaces the entry variables ($HOST$, $NAME$, $USERNAME$, $DOMAIN$, $GROUP$) and the environment variables.
         /// </summary>
         public static string ReplaceVariables(string value, Connection connection)
+        {
+            return ReplaceVariables(value, connection, 0, false);
+        }
+
+        /// <summary>
+        /// Replaces the entry variables as above, each value XML-escaped when the value is XML.
+        /// </summary>
+        public static string ReplaceVariables(string value, Connection connection, int depth, bool xmlEncode)
         {
             if (string.IsNullOrEmpty(value) || connection == null)
             {
                 return ExpandEnvironmentVariables(value);
             }
 
-            value = value.Replace("$HOST$", connection.Host ?? string.Empty)
-                .Replace("$NAME$", connection.Name ?? string.Empty)
-                .Replace("$USERNAME$", connection.HostUserName ?? string.Empty)
-                .Replace("$DOMAIN$", connection.HostDomain ?? string.Empty)
-                .Replace("$GROUP$", connection.GroupMain);
+            Func<string, string> text = v => xmlEncode ? System.Security.SecurityElement.Escape(v ?? string.Empty) : v ?? string.Empty;
+            value = value.Replace("$HOST$", text(connection.Host))
+                .Replace("$NAME$", text(connection.Name))
+                .Replace("$USERNAME$", text(connection.HostUserName))
+                .Replace("$DOMAIN$", text(connection.HostDomain))
+                .Replace("$GROUP$", text(connection.GroupMain));
             return ExpandEnvironmentVariables(value);
         }
 
@@ -90,6 +56,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             copy.HostDomain = connection.HostDomain;
             copy.Host = ReplaceVariables(connection.Host, connection);
             return copy;
+        }
+
+        /// <summary>
+        /// Replaces, in the serialized credentials an entry uses, the variables of that entry (the owner).
+        /// </summary>
+        public static string ResolveLinkedOwnerVariables(string value, Business.Connection owner)
+        {
+            return owner == null ? value : ReplaceVariables(value, owner, 0, true);
         }
     }
 }

@@ -24,8 +24,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText);
 
-        Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
-
         IMainForm FrmMain { get; }
 
         void ShowMessage(string message);
@@ -49,5 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         void LoadAllConnectionView(bool refresh);
 
         void RefreshView(bool reload);
+
+        Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
     }
 }
