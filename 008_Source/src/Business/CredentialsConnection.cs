@@ -28,6 +28,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DataConnectionString ConnectionString { get; set; }
 
+        public bool PromptForCredential { get; set; }
+
         public DataPrivateKey ToPrivateKey()
         {
             return PrivateKey ?? new DataPrivateKey();

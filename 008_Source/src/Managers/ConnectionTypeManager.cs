@@ -60,5 +60,55 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionTypeDescriptor desc = GetConnectionTypeDescriptor(connectionType, connectionSubType);
             return desc != null ? desc.SupportUserSettings : false;
         }
+
+        public static bool IsMacroSupported(Connection connection)
+        {
+            return connection.IsSession && GetConnectionTypeDescriptor(connection) != null;
+        }
+
+        public static ConnectionLogCloseMode GetModeSendCloseActionLogAudit(ConnectionType connectionType, string connectionSubType)
+        {
+            return SupportLogCloseExternal(connectionType, connectionSubType);
+        }
+
+        public static string ExtractHostName(Connection connection)
+        {
+            return GetHost(connection);
+        }
+
+        public static string ExtractUrl(Connection connection)
+        {
+            return GetUrl(connection);
+        }
+
+        public static string ExtractUserName(Connection connection, bool applyCredentials)
+        {
+            return GetHostUserName(connection, applyCredentials);
+        }
+
+        public static string ExtractPassword(Connection connection, bool applyCredentials)
+        {
+            return GetHostPassword(connection, applyCredentials);
+        }
+
+        public static string ExtractDomain(Connection connection, bool applyCredentials)
+        {
+            return GetHostDomain(connection, applyCredentials);
+        }
+
+        public static CredentialInfo ExtractCredentials(Connection connection, bool resolve)
+        {
+            return GetHostCredential(connection, resolve);
+        }
+
+        public static DataConnectionString ExtractDataConnectionString(Connection connection, bool applyCredentials)
+        {
+            return GetConnectionString(connection, applyCredentials);
+        }
+
+        public static DataPrivateKey ExtractDataPrivateKey(Connection connection, bool applyCredentials)
+        {
+            return GetPrivateKey(connection, applyCredentials);
+        }
     }
 }
