@@ -44,5 +44,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ApplicationSendKeyUsername { get; set; }
 
         public string ApplicationSendKeyPassword { get; set; }
+
+        /// <summary>
+        /// The type of the information entry (its first type when it has several).
+        /// </summary>
+        public DataEntryConnectionType CommonConnectionType()
+        {
+            return ConnectionTypes.Count > 0 ? ConnectionTypes[0].DataEntryConnectionType : default(DataEntryConnectionType);
+        }
+
+        public string CommonConnectionSubType()
+        {
+            return ConnectionTypes.Count > 0 ? ConnectionTypes[0].SubConnectionType : string.Empty;
+        }
     }
 }
