@@ -34,5 +34,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return null;
         }
+
+        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability = false)
+        {
+            if (!IsSupported)
+            {
+                return null;
+            }
+
+            Connection connection = ConnectionsCache.FirstOrDefault(c => string.Equals(c.Name, name ?? string.Empty, StringComparison.OrdinalIgnoreCase));
+            return connection == null ? null : connection.ID.ToString();
+        }
     }
 }
