@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface INameIDService : IService
+    {
+        string GetNameID(CredentialResolverConnectionType connectionType, string connectionSubType);
+        string GetNameID(GroupConnectionType connectionType, string connectionSubType);
+        string GetNameID(DataEntryConnectionType connectionType, string connectionSubType);
+        string GetNameID(ConnectionType connectionType, string connectionSubType);
+        string GetNameID(DocumentConnectionType connectionType, string connectionSubType);
+        string GetNameID(SyncConnectionType connectionType, string connectionSubType);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SyncConnectionType
+    {
+        Undefined,
+        EC2,
+        SqlServer
+    }
+}
