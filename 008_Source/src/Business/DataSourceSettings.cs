@@ -17,5 +17,33 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool DisablePrivateVault { get; set; }
 
         public string SystemMessage { get; set; }
+
+        public bool DisableDataSourcePassword { get; set; }
+
+        public bool ForceApplicationPasswordWindows { get; set; }
+
+        public bool HideRegistration { get; set; }
+
+        public DefaultBoolean AutoLockOnIdle { get; set; }
+
+        public DefaultBoolean AutoLockOnWindowsLock { get; set; }
+
+        public DefaultBoolean AutoLockOnStandby { get; set; }
+
+        public DefaultBoolean AutoLockOnMinimize { get; set; }
+
+        public int AutoLockTimeOut { get; set; }
+
+        public bool ForceDataSourceTwoFactor { get; set; }
+
+        public bool ForceApplicationGoogleAuthentification { get; set; }
+
+        public bool LoadCredentialsInSessions { get; set; }
+
+        public bool DisableAutoUpdate { get; set; }
+
+        public bool DisableStackTrace { get; set; }
+
+        public string SecurityProviderName { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public TwoFactorAuthenticationType AuthenticationType { get; set; }
         public bool IsConfigured { get; set; }
         public string AccountName { get; set; }
+        public string Key { get; set; }
     }
 }

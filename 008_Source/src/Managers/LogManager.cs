@@ -189,6 +189,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             File.WriteAllText(fileName, text);
         }
 
+        public delegate void LogMessageDelegate(string message);
+
         private static void LogConnection(Connection connection, string message)
         {
             LocalLogManager.InsertLog(LocalLogType.Information,

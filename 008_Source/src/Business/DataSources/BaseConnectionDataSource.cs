@@ -294,6 +294,32 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return new StateSubDataSource(this);
         }
 
+        public virtual string DBID { get; set; }
+
+        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+
+        public BackupConnectionType BackupConnectionType { get; set; }
+
+        public string OnlineBackupDataSourceName { get; set; }
+
+        public virtual bool SupportPingOnline => false;
+
+        public virtual bool PingOnline()
+        {
+            return true;
+        }
+
+        public virtual bool Upgrade(bool silent = false, Managers.LogManager.LogMessageDelegate logMessage = null)
+        {
+            return true;
+        }
+
+        public bool HasTwoFactorConfigured { get; set; }
+
+        public virtual void DisableDataSourcePassword()
+        {
+        }
+
         public override string ToString()
         {
             return Name;

@@ -10,5 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual bool IsPrivateVaultSupported => false;
+
+        public virtual bool IsTwoFactorServerSideSupported => false;
+
+        public virtual void SaveUserSettings()
+        {
+        }
     }
 }

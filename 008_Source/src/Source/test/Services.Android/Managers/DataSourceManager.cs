@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (DataSource.DataSourceType == DataSourceType.RDMS)
                     return true;
-                else if (DataSource.DataSourceType == DataSourceType.SQL_Server)
+                else if (DataSource.DataSourceType == DataSourceType.SQLServer)
                     return ((SQLServerConnectionDataSource)DataSource).AllowBetaDatabaseUpgrade;
                 else
                     return false;

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Credentials handed in by a PowerShell session for a data source.
+    /// </summary>
+    public class DataSourcePowerShellCredentials
+    {
+        public string DataSourceId { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PrivateVaultConnectionType
+    {
+        No,
+        SharedOnServer,
+        LocalPrivateVault,
+        PublicVault,
+        DaldevelOnlineDrive,
+        Custom
+    }
+}
