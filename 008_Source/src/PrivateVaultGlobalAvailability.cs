@@ -2,6 +2,8 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum PrivateVaultGlobalAvailability
     {
-        ALLOW_ALL
+        ALLOW_ALL,
+        Default,
+        Limited
     }
 }

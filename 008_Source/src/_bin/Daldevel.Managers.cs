@@ -365,7 +365,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (!privateKeyDataSources.Contains(DataSourceManager.DataSourceID))
                 {
                     privateKeyDataSources[DataSourceManager.DataSourceID] =
-                        DataSourceManager.DataSource.CreatePrivateVaultDataSource();
+                        DataSourceService.CreatePrivateVaultXmlDataSource();
                 }
 
                 return privateKeyDataSources[DataSourceManager.DataSourceID] as Business.DataSources.BaseConnectionDataSource;

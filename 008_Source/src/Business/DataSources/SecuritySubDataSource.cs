@@ -16,5 +16,20 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void SaveUserSettings()
         {
         }
+
+        public virtual string GetPrivateConnectionCacheID()
+        {
+            return null;
+        }
+
+        public virtual string GetPrivateConnections()
+        {
+            return null;
+        }
+
+        public virtual bool SavePersonalConnections(string content)
+        {
+            return false;
+        }
     }
 }
