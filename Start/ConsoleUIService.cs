@@ -42,6 +42,11 @@ namespace Daldevel.RemoteDesktopManager.Start
             output.WriteLine(message);
         }
 
+        public void ShowMessage(string message)
+        {
+            output.WriteLine(message);
+        }
+
         public void ShowWaitProgress(string message, Action action, Action completed = null)
         {
             output.WriteLine(message);

@@ -21,5 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         DialogResult ShowYesNoQuestionMessage(string message);
 
         DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText);
+
+        void ShowMessage(string message);
     }
 }
