@@ -16,5 +16,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
+
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
     }
 }

@@ -320,6 +320,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
+        public Guid PersonalDataSourceID { get; set; } = Guid.NewGuid();
+
+        public PrivateVaultConnectionType PrivateVaultConnectionType { get; set; }
+
+        public string PrivateVaultFileName { get; set; }
+
+        public string PrivateVaultMasterKeyPassword { get; set; }
+
+        public bool PrivateVaultPromptForMasterKeyPassword { get; set; }
+
         public override string ToString()
         {
             return Name;

@@ -1,0 +1,9 @@
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IDataSourceTypeService : IService
+    {
+        BaseConnectionDataSource[] DataSourceTypes { get; }
+    }
+}
