@@ -18,5 +18,13 @@ namespace Daldevel.RemoteDesktopManager
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
         public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
+
+        public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
+
+        public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
     }
 }

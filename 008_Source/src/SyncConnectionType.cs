@@ -2,8 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum SyncConnectionType
     {
-        Undefined,
-        EC2,
-        SqlServer
+        SqlServer,
+        EC2
     }
 }

@@ -1,3 +1,5 @@
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
@@ -30,6 +32,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool SavePersonalConnections(string content)
         {
             return false;
+        }
+
+        public virtual string CurrentLoggedUserName => System.Environment.UserName;
+
+        public virtual string GetConnectionOverrides()
+        {
+            return null;
+        }
+
+        public virtual RepositoryEntity GetRepository(string repositoryID)
+        {
+            return null;
         }
     }
 }

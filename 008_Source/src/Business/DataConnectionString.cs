@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The connection string an entry carries.
+    /// </summary>
+    public class DataConnectionString
+    {
+        public string ConnectionString { get; set; }
+    }
+}
