@@ -17,6 +17,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
+
         public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();

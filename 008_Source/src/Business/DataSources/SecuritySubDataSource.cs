@@ -13,6 +13,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsPrivateVaultSupported => false;
 
+        public virtual bool IsTwoFactorServerSideSupported => false;
+
+        public virtual void SaveUserSettings()
+        {
+        }
+
+        public virtual string GetPrivateConnectionCacheID()
+        {
+            return null;
+        }
+
+        public virtual string GetPrivateConnections()
+        {
+            return null;
+        }
+
+        public virtual bool SavePersonalConnections(string content)
+        {
+            return false;
+        }
+
         public virtual string CurrentLoggedUserName => System.Environment.UserName;
 
         public virtual string GetConnectionOverrides()
