@@ -12,6 +12,7 @@ namespace RemoteDesktopManager.Tests
 {
     // The contact, data-entry, credential and second-factor catalogues and the support flags, through the services
     // the start registers.
+    [Collection("ConnectionManager")]
     public class CredentialTests
     {
         private static void Start()

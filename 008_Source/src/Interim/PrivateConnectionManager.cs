@@ -35,10 +35,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return null;
         }
 
-        public static string FindConnectionIDByName(string name, bool exactMatch = false)
+        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability = false)
         {
-            Connection connection = Connections.FirstOrDefault(c => string.Equals(c.Name, name, exactMatch ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
-            return connection == null ? string.Empty : connection.ID.ToString();
+            if (!IsSupported)
+            {
+                return null;
+            }
+
+            Connection connection = ConnectionsCache.FirstOrDefault(c => string.Equals(c.Name, name ?? string.Empty, StringComparison.OrdinalIgnoreCase));
+            return connection == null ? null : connection.ID.ToString();
         }
     }
 }
