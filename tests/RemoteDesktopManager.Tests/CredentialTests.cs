@@ -37,7 +37,11 @@ namespace RemoteDesktopManager.Tests
             var dataSource = new XmlConnectionDataSource();
             OptionManager.Options.DataSourceList.Add(dataSource);
             ConnectionManager.DataSource = dataSource;
-            ConnectionManager.BindConnections(ConnectionManager.DataSource, new[] { admin, folder, server, own });
+            var secret = new Connection { ID = Guid.NewGuid(), Name = "wifi", ConnectionType = ConnectionType.DataEntry };
+            secret.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            secret.DataEntry.UserName = "guest";
+            secret.DataEntry.Password = "wpa";
+            ConnectionManager.BindConnections(ConnectionManager.DataSource, new[] { admin, folder, server, own, secret });
 
             CredentialInfo used = credentialTypes.GetCredentialResolved(folder, folder.CredentialConnectionID, CredentialRepositoryDestination.Host);
             Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { used.UserName, used.Domain, used.Password });
@@ -48,6 +52,14 @@ namespace RemoteDesktopManager.Tests
             CredentialInfo self = credentialTypes.GetCredentialResolved(own, own.CredentialConnectionID, CredentialRepositoryDestination.Host);
             Assert.Equal(new[] { "me", "mine" }, new[] { self.UserName, self.Password });
             Assert.Equal("me", credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host).UserName);
+
+            CredentialInfo fromDataEntry = credentialTypes.GetCredentialResolved(own, secret.ID.ToString(), CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "guest", "wpa" }, new[] { fromDataEntry.UserName, fromDataEntry.Password });
+
+            var card = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.DataEntry };
+            card.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            credentialTypes.PrepareCredentials(card, admin.ID.ToString(), CredentialRepositoryDestination.DataEntry);
+            Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { card.DataEntry.UserName, card.DataEntry.Domain, card.DataEntry.Password });
 
             Assert.Null(credentialTypes.GetCredentialResolved(own, Guid.NewGuid().ToString(), CredentialRepositoryDestination.Host));
             own.Credentials.CredentialType = CredentialResolverConnectionType.LastPassCredentialResolver;
