@@ -9,9 +9,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// Encrypts the entries of a data source; the default provider adds nothing to the data source's own encryption.
     /// </summary>
-    public class SecurityProvider
+    public class SecurityProvider : ISecurityProvider
     {
         public string Name => "Default";
+
+        public string Encrypt(BaseConnectionDataSource dataSource, Connection connection)
+        {
+            return SerializationManager.SaveObjectToString(connection);
+        }
+
+        public string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data)
+        {
+            return data;
+        }
 
         public bool Initialize(BaseConnectionDataSource dataSource, string settings)
         {

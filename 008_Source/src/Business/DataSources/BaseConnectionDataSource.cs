@@ -17,6 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private LogSubDataSource log;
         private SecuritySubDataSource security;
         private StateSubDataSource state;
+        private HandbookSubDataSource handbook;
+        private InformationSubDataSource information;
+        private TodoSubDataSource todo;
 
         protected BaseConnectionDataSource()
         {
@@ -109,16 +112,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public bool IsDefault { get; set; }
 
         [XmlIgnore]
-        public AttachmentSubDataSource Attachment => attachment ?? (attachment = CreateAttachmentSubDataSource());
+        public AttachmentSubDataSource Attachment => attachment ?? (attachment = WithParent(CreateAttachmentSubDataSource()));
 
         [XmlIgnore]
-        public LogSubDataSource Log => log ?? (log = CreateLogSubDataSource());
+        public LogSubDataSource Log => log ?? (log = WithParent(CreateLogSubDataSource()));
 
         [XmlIgnore]
-        public SecuritySubDataSource Security => security ?? (security = CreateSecuritySubDataSource());
+        public SecuritySubDataSource Security => security ?? (security = WithParent(CreateSecuritySubDataSource()));
 
         [XmlIgnore]
-        public StateSubDataSource State => state ?? (state = CreateStateSubDataSource());
+        public StateSubDataSource State => state ?? (state = WithParent(CreateStateSubDataSource()));
 
         public abstract Connection[] GetConnections();
 
@@ -215,9 +218,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return new DataSourceSettings();
         }
 
-        public virtual bool SaveDataSourceSettings(DataSourceSettings settings)
+        public virtual void SaveDataSourceSettings(DataSourceSettings settings)
         {
-            return false;
         }
 
         public virtual EditionMigrationFileInformation GetMigrationInformation()
@@ -295,6 +297,40 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual string DBID { get; set; }
+
+        [XmlIgnore]
+        public HandbookSubDataSource Handbook => handbook ?? (handbook = WithParent(CreateHandbookSubDataSource()));
+
+        [XmlIgnore]
+        public InformationSubDataSource Information => information ?? (information = WithParent(CreateInformationSubDataSource()));
+
+        [XmlIgnore]
+        public TodoSubDataSource Todo => todo ?? (todo = WithParent(CreateTodoSubDataSource()));
+
+        protected virtual HandbookSubDataSource CreateHandbookSubDataSource()
+        {
+            return new HandbookSubDataSource(this);
+        }
+
+        protected virtual InformationSubDataSource CreateInformationSubDataSource()
+        {
+            return new InformationSubDataSource(this);
+        }
+
+        protected virtual TodoSubDataSource CreateTodoSubDataSource()
+        {
+            return new TodoSubDataSource(this);
+        }
+
+        private T WithParent<T>(T subDataSource) where T : SubDataSource
+        {
+            if (subDataSource != null && subDataSource.Parent == null)
+            {
+                subDataSource.Parent = this;
+            }
+
+            return subDataSource;
+        }
 
         public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
 
@@ -402,6 +438,51 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// Whether a load error is handled here (true) or goes to the caller.
         /// </summary>
         public virtual bool HandleLoadError(Exception exception)
+        {
+            return false;
+        }
+
+        [XmlIgnore]
+        public bool IsOfflineCacheDirty { get; set; }
+
+        public virtual void OfflineCacheDirty(BaseConnectionDataSource original)
+        {
+            IsOfflineCacheDirty = false;
+        }
+
+        public virtual byte[][] GetServerVersions()
+        {
+            return new byte[0][];
+        }
+
+        public virtual string GetUserRoamingSettings(Entities.UserRoamingSettingType settingType, string cacheId)
+        {
+            return null;
+        }
+
+        public virtual void SaveUserRoamingSettings(Entities.UserRoamingSettingType settingType, string cacheId, string data)
+        {
+        }
+
+        public virtual void SaveConnectionOverrides(string content)
+        {
+        }
+
+        public virtual bool SaveConnections(Connection[] connections)
+        {
+            var result = true;
+            foreach (var connection in connections)
+            {
+                result &= SaveConnection(connection) == true;
+            }
+
+            return result;
+        }
+
+        [XmlIgnore]
+        public virtual int DatabaseVersion { get; set; }
+
+        public virtual bool ShouldSerializeTwoFactorInfo()
         {
             return false;
         }

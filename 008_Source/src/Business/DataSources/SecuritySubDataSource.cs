@@ -45,5 +45,84 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return null;
         }
+
+        public SecuritySubDataSource()
+        {
+        }
+
+        public virtual bool IsContentEncryptionSupported => false;
+
+        public virtual bool IsSecurityGroupSupported => false;
+
+        public virtual bool IsSystemAdministrator => false;
+
+        public virtual bool IsUserSupported => false;
+
+        public virtual bool IsWindowsAuthenticationSupported => false;
+
+        public virtual bool CreateInternalUserInfo()
+        {
+            return false;
+        }
+
+        public virtual System.Data.DataTable GetAllUserGroupInfos()
+        {
+            return null;
+        }
+
+        public virtual string GetConnectionOverridesHash()
+        {
+            return null;
+        }
+
+        public virtual System.Data.DataTable GetGroupInfos()
+        {
+            return null;
+        }
+
+        public virtual System.Data.DataTable GetGroupInfos(System.Guid userInfoId)
+        {
+            return null;
+        }
+
+        public virtual RepositoryEntity[] GetRepositories(bool includeDefault = false)
+        {
+            return new RepositoryEntity[0];
+        }
+
+        public virtual RoleEntity[] GetRoles()
+        {
+            return new RoleEntity[0];
+        }
+
+        public virtual TwoFactorInfo GetTwoFactorInfo(System.Guid userInfoID)
+        {
+            return null;
+        }
+
+        public virtual UserEntity GetUser(System.Guid userId)
+        {
+            return null;
+        }
+
+        public virtual System.Guid[] GetUserGroupInfos(System.Guid userInfoId)
+        {
+            return new System.Guid[0];
+        }
+
+        public virtual UserEntity[] GetUsers()
+        {
+            return new UserEntity[0];
+        }
+
+        public virtual string[] GetUsersLocked()
+        {
+            return new string[0];
+        }
+
+        public virtual ServerUserType[] SupportedServerUserTypes()
+        {
+            return new ServerUserType[0];
+        }
     }
 }

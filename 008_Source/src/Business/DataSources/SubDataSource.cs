@@ -5,12 +5,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// </summary>
     public abstract class SubDataSource
     {
+        protected SubDataSource()
+        {
+        }
+
         protected SubDataSource(BaseConnectionDataSource parent)
         {
             Parent = parent;
         }
 
-        public BaseConnectionDataSource Parent { get; }
+        public BaseConnectionDataSource Parent { get; set; }
 
         public virtual bool IsSupported => false;
     }

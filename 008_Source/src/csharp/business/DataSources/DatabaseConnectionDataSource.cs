@@ -13,15 +13,10 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Exceptions;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Service;
-using Daldevel.RemoteDesktopManager.UnmanagedWrapper;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
-using RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -2776,5 +2771,9 @@ WHERE (UserInfoID = @userInfoID AND Type = @type)";
         }
 
         #endregion Private
+
+        public const string DatabaseTag = "[[##Database##]]";
+
+        protected IEnumerable<DatabaseUpgradeAction> UpgradeActions => this._upgradeActionLst;
     }
 }

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
 using Android.Util;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

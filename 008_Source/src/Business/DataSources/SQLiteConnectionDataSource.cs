@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// A database data source kept in one SQLite file. It runs the generic database statements in SQLite's dialect
+    /// and creates its tables on a new file.
+    /// </summary>
+    [Serializable]
+    public class SQLiteConnectionDataSource : DatabaseConnectionDataSource
+    {
+        private const string NewGuidSql = "upper(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))";
+
+        private static readonly Regex TableHint = new Regex(@"\s*WITH\s*\(\s*(NOLOCK|ROWLOCK|UPDLOCK|READPAST)\s*\)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex InsertWithoutInto = new Regex(@"\bINSERT\s+(?!INTO\b)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex DeleteWithoutFrom = new Regex(@"\bDELETE\s+(?!FROM\b)(?=\[|\w)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex Top = new Regex(@"\bSELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly Dictionary<string, string> NamedQueries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "GetAttachmentItems", "SELECT [ID], [ConnectionID], [Settings] AS [Attachment], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 0" },
+            { "GetAttachmentDocument", "SELECT [Document] FROM [Attachment] WHERE [ID] = @ID" },
+            { "GetAttachementWithPrivateSubType", "SELECT [Settings] AS [Attachment] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType" },
+            { "SP_AttachmentDelete", "DELETE FROM [Attachment] WHERE [ID] = @ID" },
+            { "SP_AttachmentDeleteAll", "DELETE FROM [Attachment] WHERE [ConnectionID] = @connectionID" },
+            { "SP_AttachmentGetAll", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 0" },
+            { "SP_AttachmentGetAllPrivate", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType" },
+            { "SP_AttachmentGetLastPrivate", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType ORDER BY [LastModificationDateTime] DESC LIMIT 1" },
+            { "SP_AttachmentGetDocument", "SELECT [Document] FROM [Attachment] WHERE [ID] = @ID" },
+            { "SP_AttachmentGetEmbedded", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType" },
+            { "SP_AttachmentExists", "SELECT COUNT(*) FROM [Attachment] WHERE [ID] = @ID" },
+            { "SP_AttachmentInsert", "INSERT INTO [Attachment] ([ID], [ConnectionID], [Settings], [LastModificationDateTime], [LastModifiedBy], [Document], [Size], [Flags], [GroupName], [SecurityGroup], [IsPrivate], [HistoryID], [PrivateType]) VALUES (@ID, @connectionID, @settings, @lastModificationDateTime, @lastModifiedBy, @document, @size, @flags, @groupName, @securityGroup, @isPrivate, @historyID, @privateType)" },
+            { "SP_AttachmentModify", "UPDATE [Attachment] SET [Settings] = @settings, [LastModificationDateTime] = @lastModificationDateTime, [LastModifiedBy] = @lastModifiedBy, [GroupName] = @groupName, [SecurityGroup] = @securityGroup WHERE [ID] = @ID" },
+            { "SP_AttachmentUpdateDocument", "UPDATE [Attachment] SET [Document] = @document, [Size] = @size WHERE [ID] = @ID" },
+        };
+
+        public SQLiteConnectionDataSource()
+        {
+        }
+
+        public string DatabasePath { get; set; }
+
+        public string DatabasePathExpanded => string.IsNullOrEmpty(DatabasePath) ? DatabasePath : Environment.ExpandEnvironmentVariables(DatabasePath);
+
+        public bool RequiresPassword { get; set; }
+
+        public override string ConnectionString
+        {
+            get
+            {
+                var builder = new SqliteConnectionStringBuilder();
+                builder.DataSource = DatabasePathExpanded;
+                builder.Version = 3;
+                return builder.ToString();
+            }
+        }
+
+        public override string TypeName => "SQLite";
+
+        public override DataSourceType DataSourceType => DataSourceType.SQLite;
+
+        public override int DatabaseVersion
+        {
+            get
+            {
+                try
+                {
+                    return ExecuteScalar<int>("SELECT [Version] FROM [Common_DatabaseInformation]");
+                }
+                catch (SqliteException)
+                {
+                    return 0;
+                }
+            }
+            set
+            {
+            }
+        }
+
+        public override string GetDataSourceFileName()
+        {
+            return DatabasePathExpanded;
+        }
+
+        public override IDbConnection CreateDbConnection(string connectionString)
+        {
+            if (string.IsNullOrEmpty(connectionString))
+            {
+                return null;
+            }
+
+            return new SqliteConnection(connectionString);
+        }
+
+        public IDbDataParameter CreateParameter(string name, SqlDbType type)
+        {
+            var parameter = CreateParameter();
+            parameter.ParameterName = name;
+            parameter.DbType = new System.Data.SqlClient.SqlParameter { SqlDbType = type }.DbType;
+            return parameter;
+        }
+
+        public override void PrepareDbCommand(IDbCommand dbCommand)
+        {
+            string sql;
+            if (NamedQueries.TryGetValue(dbCommand.CommandText.Trim(), out sql))
+            {
+                dbCommand.CommandType = CommandType.Text;
+                dbCommand.CommandText = sql;
+                return;
+            }
+
+            dbCommand.CommandText = ToSQLite(dbCommand.CommandText);
+        }
+
+        /// <summary>
+        /// Creates the file and its tables where the file is missing or has none, then brings it to the last version.
+        /// </summary>
+        public override bool Upgrade(bool silent = false, Managers.LogManager.LogMessageDelegate logMessage = null)
+        {
+            var path = DatabasePathExpanded;
+            if (!File.Exists(path))
+            {
+                SqliteConnection.CreateFile(path);
+            }
+
+            foreach (var action in UpgradeActions)
+            {
+                if (action.Enabled && action.VersionNumber > DatabaseVersion)
+                {
+                    action.Execute(this);
+                }
+            }
+
+            return !IsUpgradeRequired;
+        }
+
+        internal static string ToSQLite(string sql)
+        {
+            if (string.IsNullOrEmpty(sql))
+            {
+                return sql;
+            }
+
+            sql = TableHint.Replace(sql, string.Empty);
+            sql = InsertWithoutInto.Replace(sql, "INSERT INTO ");
+            sql = DeleteWithoutFrom.Replace(sql, "DELETE FROM ");
+            sql = Regex.Replace(sql, @"\bGETUTCDATE\(\)", "strftime('%Y-%m-%d %H:%M:%f','now')", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bGETDATE\(\)", "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bNEWID\(\)", NewGuidSql, RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bISNULL\(", "IFNULL(", RegexOptions.IgnoreCase);
+            var top = Top.Match(sql);
+            if (top.Success && !sql.Contains(";"))
+            {
+                sql = sql.Substring(0, top.Index) + "SELECT " + top.Groups[2].Value.TrimEnd() + " LIMIT " + top.Groups[1].Value;
+            }
+
+            return sql;
+        }
+
+        protected override IDbDataAdapter CreateDbDataAdapter(IDbCommand dbCommand)
+        {
+            return new SqliteDataAdapter((SqliteCommand)dbCommand);
+        }
+
+        protected override IDbDataParameter CreateParameter()
+        {
+            return new SqliteParameter();
+        }
+
+        protected override void RegisterUpgradeActions()
+        {
+            RegisterUpgradeAction(Schema);
+        }
+
+        protected override SecuritySubDataSource CreateSecuritySubDataSource()
+        {
+            return new SQLiteSecuritySubDataSource();
+        }
+    }
+}

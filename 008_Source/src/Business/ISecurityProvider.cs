@@ -1,0 +1,17 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Turns an entry into the text a data source stores, and back.
+    /// </summary>
+    public interface ISecurityProvider
+    {
+        string Name { get; }
+
+        string Encrypt(BaseConnectionDataSource dataSource, Connection connection);
+
+        string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data);
+    }
+}
