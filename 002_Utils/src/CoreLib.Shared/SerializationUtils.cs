@@ -6,7 +6,7 @@ namespace Daldevel.Utils
 {
     public static class SerializationUtils
     {
-        public static bool IsXml(string content)
+        public static bool IsXml(this string content)
         {
             if (String.IsNullOrEmpty(content))
             {
@@ -109,7 +109,7 @@ namespace Daldevel.Utils
             }
         }
 
-        public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists) where T : new()
+        public static T LoadObjectFromString<T>(this string str, bool createAnInstanceIfNotExists) where T : new()
         {
             if (String.IsNullOrEmpty(str))
             {

@@ -59,6 +59,9 @@ namespace TeamServer
         /// <summary>When false, Information gives no public key and clients log in with the legacy 3DES password.</summary>
         public bool PublishPublicKey { get; set; } = true;
 
+        /// <summary>The database version the GetConfig page reports.</summary>
+        public int DatabaseVersion { get; set; } = 400;
+
         public void Start()
         {
             _listener.Start();
@@ -109,8 +112,8 @@ namespace TeamServer
                     answer = Dispatch(request.HttpMethod, path, body, request.Headers["TokenId"]);
                 }
 
-                var bytes = answer as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                response.ContentType = answer is byte[] ? "application/octet-stream" : "application/json";
+                var bytes = answer as byte[] ?? Encoding.UTF8.GetBytes(answer is XDocument xml ? xml.Declaration + xml.ToString() : JsonConvert.SerializeObject(answer));
+                response.ContentType = answer is byte[] ? "application/octet-stream" : answer is XDocument ? "text/xml" : "application/json";
                 response.OutputStream.Write(bytes, 0, bytes.Length);
             }
             catch (HttpStatusException e)
@@ -169,6 +172,8 @@ namespace TeamServer
         private void MapRoutes()
         {
             // session
+            Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
+                new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
             Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey() }), true);
             Map("POST", "authentication/login", Login, true);
             Map("POST", "authentication/login/partial", Login, true);

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public enum TwoFactorUsageType
+    {
+        NA = 0,
+        Optional = 1,
+        Required = 2
+    }
+}
