@@ -76,6 +76,18 @@ namespace Daldevel.Server.ApiWrapper
             return Send<DeleteInfoEntity>("DELETE", url, null);
         }
 
+        /// <summary>GET of a route, the answer read as <typeparamref name="T"/>.</summary>
+        public T Get<T>(string url)
+        {
+            return Send<T>("GET", url, null);
+        }
+
+        /// <summary>POST of a JSON body to a route, the answer read as <typeparamref name="T"/>.</summary>
+        public T Post<T>(string url, object body)
+        {
+            return Send<T>("POST", url, Json(body));
+        }
+
         protected InfoDataEntity<T> GetInfoDataRequest<T>(string url)
         {
             return Send<InfoDataEntity<T>>("GET", url, null);

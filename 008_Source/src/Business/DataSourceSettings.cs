@@ -66,5 +66,69 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Array.IndexOf(ExcludedTypes, typeID) >= 0;
         }
+
+        public bool AllowAttachments { get; set; }
+
+        public bool AllowClipboardPassword { get; set; }
+
+        public bool AllowConnectionLogs { get; set; }
+
+        public bool AllowConnectionStates { get; set; }
+
+        public bool AllowCredentialRepositoryInPrivateVault { get; set; }
+
+        public bool AllowLogCommentsEditing { get; set; }
+
+        public bool AllowOfflineCaching { get; set; }
+
+        public bool AllowOfflineEdit { get; set; }
+
+        public bool AllowOfflineMode { get; set; }
+
+        public bool AllowRevealPassword { get; set; }
+
+        public bool AllowSendKeyPassword { get; set; }
+
+        public bool AllowUserSpecificSettings { get; set; }
+
+        public bool AllowVirtualGroups { get; set; }
+
+        public string CheckMinimalVersion { get; set; }
+
+        public bool ConnectionUnsafePassword { get; set; }
+
+        public bool DisableDragAndDrop { get; set; }
+
+        public bool DisableLocalPassword { get; set; }
+
+        public bool DisablePasswordVariable { get; set; }
+
+        public bool DisableSharedFavorites { get; set; }
+
+        public bool DisableSharedPassword { get; set; }
+
+        public bool DisableToolPassword { get; set; }
+
+        public bool DisableUserSpecificSettingsPassword { get; set; }
+
+        public bool EnableConnectionAfterExpiration { get; set; }
+
+        public bool EnableSynchronizationByNonAdministrators { get; set; }
+
+        public int OfflineModeExpiration { get; set; }
+
+        public string PVMInstallerPath { get; set; }
+
+        public string PVMMinimalVersion { get; set; }
+
+        public bool PasswordClipboard { get; set; }
+
+        public bool PasswordHistory { get; set; }
+
+        public bool PromptForOfflinePassword { get; set; }
+
+        public string RDMInstallerPath { get; set; }
+
+        public string RDMMinimalVersion { get; set; }
     }
 }

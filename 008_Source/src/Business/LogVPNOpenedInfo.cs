@@ -2,5 +2,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class LogVPNOpenedInfo
     {
+
+        public string Comment { get; set; }
+
+        public Connection Connection { get; set; }
+
+        public string Message { get; set; }
+
+        public System.DateTime StartDateTime { get; set; }
     }
 }

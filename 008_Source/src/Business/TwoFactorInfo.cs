@@ -1,3 +1,5 @@
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
@@ -9,5 +11,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsConfigured { get; set; }
         public string AccountName { get; set; }
         public string Key { get; set; }
+
+        public DuoCapability DuoSelectedCapability { get; set; }
+
+        public string DuoSelectedDeviceID { get; set; }
+
+        public bool IsPreConfigured { get; set; }
+
+        public string ValidationCode { get; set; }
     }
 }

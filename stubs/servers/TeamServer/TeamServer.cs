@@ -26,6 +26,7 @@ namespace TeamServer
         private readonly List<(string Verb, Regex Pattern, Func<Call, object> Handler, bool Open)> _routes = new List<(string, Regex, Func<Call, object>, bool)>();
         private readonly object _lock = new object();
         private Thread _thread;
+        private long _version;
 
         private readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
         private readonly Dictionary<string, string> _passwords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -99,6 +100,11 @@ namespace TeamServer
             {
                 var request = context.Request;
                 var path = request.RawUrl.TrimStart('/');
+                if (path.StartsWith("api/", StringComparison.Ordinal))
+                {
+                    path = path.Substring(4);
+                }
+
                 byte[] body;
                 using (var memory = new MemoryStream())
                 {
@@ -174,6 +180,7 @@ namespace TeamServer
             // session
             Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
                 new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
+            Map("GET", "datasource/serverversions", c => Multi(new[] { BitConverter.GetBytes(_version) }));
             Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey() }), true);
             Map("POST", "authentication/login", Login, true);
             Map("POST", "authentication/login/partial", Login, true);
@@ -219,6 +226,7 @@ namespace TeamServer
             // logs
             Map("POST", "log", c => { c.Body["UserName"] = c.Session.UserName; _logs.Add(c.Body); return Ok(); });
             Map("PUT", "log", c => { var i = _logs.FindIndex(l => (string)l["ID"] == (string)c.Body["ID"]); if (i < 0) return Refuse(Error, "No such log entry"); c.Body["UserName"] = _logs[i]["UserName"]; _logs[i] = c.Body; return Ok(); });
+            Map("POST", "log/@end", c => { var l = _logs.FirstOrDefault(e => (string)e["ID"] == (string)c.Body["ID"]) ?? throw NotFound(); l["EndDateTime"] = c.Body["EndDateTime"]; l["EndMessage"] = c.Body["Message"]; return Ok(); });
             Map("POST", "datasource/logentries", c => Multi(_logs.Where(l => c.Body["ConnectionID"].Type == JTokenType.Null || (string)l["ConnectionID"] == (string)c.Body["ConnectionID"])));
             Map("GET", "datasource/loggedusernames", c => Multi(_logs.Select(l => (string)l["UserName"]).Distinct()));
 
@@ -422,6 +430,7 @@ namespace TeamServer
             }
 
             _entries[id] = entry;
+            _version++;
             AddHistory(entry, c.Session.UserName, false);
             return Ok();
         }
@@ -441,6 +450,7 @@ namespace TeamServer
             }
 
             _entries.Remove(id);
+            _version++;
             AddHistory(entry, c.Session.UserName, true);
             return Ok();
         }

@@ -1,3 +1,7 @@
+using Daldevel.RemoteDesktopManager.Business.Results;
+using Daldevel.RemoteDesktopManager.Business.Connections;
+using System.Collections.Generic;
+using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System.IO;
 
@@ -5,6 +9,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public class AttachmentSubDataSource : SubDataSource
     {
+        public AttachmentSubDataSource()
+        {
+        }
+
         public AttachmentSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
@@ -19,6 +27,40 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual void DeleteAttachment(AttachmentItem attachmentItem)
+        {
+        }
+
+        public virtual void UpdateAttachment(AttachmentItem attachmentItem, string attachmentPath)
+        {
+        }
+
+        public virtual bool IsPrivateAttachmentSupported => false;
+
+        public virtual void DeleteAttachments(Connection connection, object transaction)
+        {
+        }
+
+        public virtual SortableBindingList<AttachmentItem> GetPrivateAttachments(Connection connection, PrivateAttachmentType privateSubType)
+        {
+            return default(SortableBindingList<AttachmentItem>);
+        }
+
+        public virtual SortableBindingList<AttachmentItem> GetAttachments(Connection connection)
+        {
+            return default(SortableBindingList<AttachmentItem>);
+        }
+
+        public virtual byte[] GetDocument(AttachmentItem attachmentItem)
+        {
+            return default(byte[]);
+        }
+
+        public virtual AttachmentItem GetEmbeddedAttachment(string connectionID, PrivateAttachmentType privateSubType)
+        {
+            return default(AttachmentItem);
+        }
+
+        public virtual void SaveAttachment(AttachmentItem attachmentItem)
         {
         }
     }

@@ -8,5 +8,35 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     [Serializable]
     public class LogFilter
     {
+
+        public Guid? ConnectionID { get; set; }
+
+        public string ClosePrompt { get; set; }
+
+        public string Comment { get; set; }
+
+        public string ConnectionName { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public DateTime? EndDateUTC { get; set; }
+
+        public string GroupName { get; set; }
+
+        public string LoggedUserName { get; set; }
+
+        public string MachineName { get; set; }
+
+        public string Message { get; set; }
+
+        public string Prompt { get; set; }
+
+        public string RepositoryID { get; set; }
+
+        public DateTime? StartDate { get; set; }
+
+        public DateTime? StartDateUTC { get; set; }
+
+        public string UserName { get; set; }
     }
 }

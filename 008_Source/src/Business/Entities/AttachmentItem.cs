@@ -17,5 +17,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         }
 
         public string PrivateSubType { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime CreationDateTime { get; set; }
+
+        public string Description { get; set; }
+
+        public string GroupName { get; set; }
+
+        public int? HistoryID { get; set; }
+
+        public string SafePassword { get; set; }
+
+        public string SecurityGroup { get; set; }
+
+        public long Size { get; set; }
+
+        public string Title { get; set; }
     }
 }

@@ -11,5 +11,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string Name { get; set; }
         public string RepositoryID { get; set; }
         public string Data { get; set; }
+
+        public int AttachmentCount { get; set; }
+
+        public int AttachmentPrivateCount { get; set; }
+
+        public IntelligentCacheAction IntelligentCacheAction { get; set; }
+
+        public RDMOConnectionMetaData MetaData { get; set; }
+
+        public Guid? SecurityGroup { get; set; }
+
+        public int TodoOpenCount { get; set; }
     }
 }

@@ -34,5 +34,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             Data = data;
         }
+
+        public static implicit operator T(InfoDataEntity<T> entity)
+        {
+            return entity == null ? default(T) : entity.Data;
+        }
     }
 }

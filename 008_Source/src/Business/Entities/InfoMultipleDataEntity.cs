@@ -6,5 +6,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     public class InfoMultipleDataEntity<T> : BaseResultEntity
     {
         public T[] Data { get; set; }
+
+        public static implicit operator T[](InfoMultipleDataEntity<T> entity)
+        {
+            return entity == null ? null : entity.Data;
+        }
     }
 }

@@ -13,5 +13,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             return MemberwiseClone();
         }
+
+        public string Client { get; set; }
+
+        public string LocalMachineName { get; set; }
+
+        public string LocalUserName { get; set; }
+
+        public string Platform { get; set; }
+
+        public string PublicIPAddress { get; set; }
+
+        public string TwoFactorID { get; set; }
+
+        public TwoFactorInfo Twofactor { get; set; }
+
+        public bool UseWindowsAuthentication { get; set; }
+
+        public string Version { get; set; }
     }
 }

@@ -6,5 +6,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public Guid ID { get; set; }
         public string Name { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public DateTime ModifiedDate { get; set; }
+
+        public string ModifiedLoggedUserName { get; set; }
+
+        public string ModifiedUserName { get; set; }
     }
 }

@@ -7,5 +7,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public Guid ID { get; set; }
         public Guid ConnectionID { get; set; }
         public string Description { get; set; }
+
+        public Guid AssignedToUserID { get; set; }
+
+        public string Comment { get; set; }
+
+        public TodoStatus Status { get; set; }
+
+        public Guid UserInfoID { get; set; }
     }
 }

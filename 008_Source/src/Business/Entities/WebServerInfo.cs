@@ -28,5 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public TwoFactorUsageType TwoFactorUsageType { get; set; }
 
         public bool WindowsAuthenticationEnabled { get; set; }
+
+        public bool SupportsEncryptedDuoFields { get; set; }
+
+        public bool SupportsEntriesDeleteHistory { get; set; }
+
+        public bool SupportsMarkAsClosedRunnings { get; set; }
     }
 }

@@ -7,7 +7,6 @@ using System.Security.Cryptography.X509Certificates;
 using Application = Android.App.Application;
 using Debug = System.Diagnostics.Debug;
 using Path = System.IO.Path;
-using Dos = Daldevel.Sec.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,20 +1,14 @@
 using System;
 using System.Net.Http;
-using Daldevel.Cloud;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Connections;
-using Daldevel.StickyPasswordManagement;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Http.Headers;
 using Daldevel.RemoteDesktopManager.Managers;
 #if RDM_DESKTOP
 using System.Security.Principal;
 #endif
-using Daldevel.RemoteDesktopManager.Classes.Configuration;
-using Daldevel.RemoteDesktopManager.Web;
 using Daldevel.Server.ApiWrapper;
-using Daldevel.Server.ApiWrapper.Api;
-using Daldevel.Server.ApiWrapper.Models;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Business.Results;
 

@@ -1,6 +1,5 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.UtilityClasses;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

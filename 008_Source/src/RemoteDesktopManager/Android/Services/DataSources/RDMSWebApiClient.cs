@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
@@ -16,29 +16,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public sealed partial class RDMSWebApiClient : IRDMSClient
     {
-        public ConnectionHandbookPage UpdateConnectionHandbookPage(ConnectionHandbookPage connectionHandbookPage)
-        {
-            return RetrieveData(() => cf6928a59974f06f9967db300a34c2127.UpdateConnectionHandbookPage(connectionHandbookPage));
-        }
-
-        public BaseResultEntity UpdateLogEntry(LogEntryEntity logEntry)
-        {
-            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.SaveLogEntry(logEntry));
-        }
-
         public BaseResultEntity UpdateLogEntryEnd(LogConnectionClosedInfo logEntryId, DateTime endDateTime, string closePrompt)
         {
-            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.SaveLogEntryEnd(logEntryId));
-        }
-
-        public BaseResultEntity UpdateUserName(UserEntity user)
-        {
-            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UpdateUserName(user));
-        }
-
-        public BaseResultEntity UploadAttachmentDocument(Guid attachmentID, byte[] data)
-        {
-            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UploadAttachmentDocument(attachmentID, data));
+            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UpdateLogEntryEnd(logEntryId.ToEntity()));
         }
 
         static void LogServerProfiles(RDMSLoginInfo loginInfo)

@@ -4,8 +4,6 @@ using System;
 using System.Security;
 using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Exceptions;
-using Daldevel.RemoteDesktopManager.Common.Types;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 

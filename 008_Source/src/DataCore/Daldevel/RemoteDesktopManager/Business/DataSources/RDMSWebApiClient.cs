@@ -3,8 +3,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Langs;
-using Daldevel.RemoteDesktopManager.HttpClient;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.Results;
 
@@ -56,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return ExecuteWithRetry(() => Client.UpdateLogEntry(logEntryEntity));
         }
 
-        public SaveInfoEntity UpdateLogEntryEnd(Managers.LogConnectionClosedInfo logEntryInfo)
+        public SaveInfoEntity UpdateLogEntryEnd(LogConnectionClosedInfo logEntryInfo)
         {
             return ExecuteWithRetry(() => Client.UpdateLogEntryEnd(logEntryInfo.ToEntity()));
         }

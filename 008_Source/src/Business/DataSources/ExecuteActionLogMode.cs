@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>Where a failed call to the team server is logged.</summary>
+    public enum ExecuteActionLogMode
+    {
+        Default,
+        Event,
+        Profiler
+    }
+}

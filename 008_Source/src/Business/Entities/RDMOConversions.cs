@@ -1,0 +1,59 @@
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>Copies of the team server's entities as the data calls' record types (field by field, through JSON).</summary>
+    public static class RDMOConversions
+    {
+        public static RDMODataSourceSettings ToRDMO(this DataSourceSettingsEntity entity)
+        {
+            return Copy<RDMODataSourceSettings>(entity);
+        }
+
+        public static RDMODataSourceInfo ToRDMO(this DataSourceInfoEntity entity)
+        {
+            return Copy<RDMODataSourceInfo>(entity);
+        }
+
+        public static RDMOAttachmentItem[] ToRDMOs(this AttachmentItem[] items)
+        {
+            return items?.Select(Copy<RDMOAttachmentItem>).ToArray();
+        }
+
+        public static RDMOConnectionInfo[] ToRDMOs(this ConnectionInfoEntity[] items)
+        {
+            return items?.Select(Copy<RDMOConnectionInfo>).ToArray();
+        }
+
+        public static RDMOGroupInfo[] ToRDMOs(this GroupInfoEntity[] items)
+        {
+            return items?.Select(Copy<RDMOGroupInfo>).ToArray();
+        }
+
+        public static ConnectionInfoEntity ToConnectionInfoEntity(this RDMOConnectionInfo connection)
+        {
+            return connection;
+        }
+
+        public static ConnectionInfoEntity[] ToEntities(this RDMOConnectionInfo[] connections)
+        {
+            return connections;
+        }
+
+        public static DataSourceSettingsEntity ToDataSourceSettingsEntity(this RDMODataSourceSettings settings)
+        {
+            return settings;
+        }
+
+        public static TodoUsersEntity TodoUsersEntity(this RDMSTodoUsers todoUsers)
+        {
+            return todoUsers;
+        }
+
+        private static T Copy<T>(object entity) where T : class
+        {
+            return entity == null ? null : JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(entity));
+        }
+    }
+}

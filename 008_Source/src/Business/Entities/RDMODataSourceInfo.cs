@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>The team server's data-source information (licence, counts).</summary>
+    public class RDMODataSourceInfo : DataSourceInfoEntity
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    public enum TodoStatus
+    {
+        Open,
+        InProgress,
+        Completed,
+        Cancelled
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>Remote commands to run together, and their results.</summary>
+    public class RemoteCommandBatchContext
+    {
+    }
+}
