@@ -98,6 +98,7 @@ typedef struct ixz_conn
     int sock;
     LIBSSH2_SESSION *ssh;
     LIBSSH2_SFTP *sftp;
+    int options;              /* protocol options given to New (FTP: passive mode) */
 } ixz_conn;
 
 /* core.c */
@@ -125,5 +126,39 @@ const char *ixz_base(const char *path);
 
 /* ssh.c */
 void *ixz_ssh_worker(void *arg);
+
+/* ftp.c: FTP/FTPS over libcurl, and the libcurl helpers that TFTP and WebDAV share */
+#include <curl/curl.h>
+enum { S_ACCOUNT = 4, S_SSL_KNOWNHOSTS_PATH = 13, S_WEBDAV_RESOURCE_PATH = 15 };
+enum { V_USE_SSL = 5, V_FTP_SSL_IS_IMPLICIT = 6, V_FTP_SECURE_CONTROL_CHANNEL = 7, V_FTP_SECURE_DATA_CHANNEL = 8,
+       V_TFTP_TIMEOUT = 14, V_TFTP_WINDOWSIZE = 16 };
+enum { C_FTP_LOGIN_DENIED = -1001 };
+
+/* one transfer's data between libcurl and memory or a local file */
+typedef struct
+{
+    ixz_transfer *t;
+    unsigned char *mem;
+    uint32_t memSize;
+    int fd;
+    int64_t done;
+    int tooSmall;
+    uint16_t index;
+    int64_t reported;
+} ixz_io;
+
+void ixz_curl_init(void);
+void ixz_curl_io(CURL *h, ixz_io *io, int upload);
+int ixz_curl_code(CURLcode rc);
+int ixz_cert_accept(ixz_conn *c, CURL *h, const char *host, int port);
+int ixz_conflict(ixz_transfer *t, const char *path);
+char *ixz_url_path(const char *path);
+void *ixz_ftp_worker(void *arg);
+
+/* tftp.c */
+void *ixz_tftp_worker(void *arg);
+
+/* webdav.c */
+void *ixz_webdav_worker(void *arg);
 
 #endif

@@ -18,7 +18,7 @@ namespace RemoteDesktopManager.Tests
             global::IxdaZo.IxdaZo.SshKnownHostsPath = null;
         }
 
-        static SecretString Secret(string text)
+        internal static SecretString Secret(string text)
         {
             var secret = new SecretString();
             foreach (char c in text)
@@ -31,7 +31,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         /// <summary>Connects as SFTPDataSourceSession does: Connect, then wait for Connected or Disconnected.</summary>
-        static bool Connect(IIxdaZoClient client)
+        internal static bool Connect(IIxdaZoClient client)
         {
             var done = new ManualResetEventSlim();
             bool connected = false;
@@ -42,7 +42,7 @@ namespace RemoteDesktopManager.Tests
             return connected;
         }
 
-        static void Disconnect(IIxdaZoClient client)
+        internal static void Disconnect(IIxdaZoClient client)
         {
             var done = new ManualResetEventSlim();
             client.Disconnected += (s, e) => done.Set();
@@ -51,7 +51,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         /// <summary>Waits for a transfer as SFTPDataSourceSession does and checks that it succeeded.</summary>
-        static IIxdaZoResult Result(IIxdaZoClient client, IntPtr transferId, CompletionCode expected = CompletionCode.SUCCESS)
+        internal static IIxdaZoResult Result(IIxdaZoClient client, IntPtr transferId, CompletionCode expected = CompletionCode.SUCCESS)
         {
             Assert.NotEqual(IntPtr.Zero, transferId);
             IIxdaZoResult result = null;
@@ -73,7 +73,7 @@ namespace RemoteDesktopManager.Tests
             return result;
         }
 
-        static string[] Names(IIxdaZoClient client, string path)
+        internal static string[] Names(IIxdaZoClient client, string path)
         {
             return Result(client, client.List(path)).GetList().Select(i => i.Name + (i.IsDirectory ? "/" : "")).OrderBy(n => n).ToArray();
         }
