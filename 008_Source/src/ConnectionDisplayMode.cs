@@ -3,6 +3,10 @@ namespace Daldevel.RemoteDesktopManager
     public enum ConnectionDisplayMode
     {
         DEFAULT,
-        EMBEDDED
+        EMBEDDED,
+        Embedded,
+        Popup,
+        EmbeddedIntegrated,
+        None
     }
 }

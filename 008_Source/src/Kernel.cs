@@ -16,5 +16,17 @@ namespace Daldevel.RemoteDesktopManager
         public static IUIService UIService => ServiceContainer.Resolve<IUIService>();
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
+
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
+
+        public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
+
+        public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+
+        public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
     }
 }

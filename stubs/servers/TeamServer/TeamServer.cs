@@ -26,6 +26,7 @@ namespace TeamServer
         private readonly List<(string Verb, Regex Pattern, Func<Call, object> Handler, bool Open)> _routes = new List<(string, Regex, Func<Call, object>, bool)>();
         private readonly object _lock = new object();
         private Thread _thread;
+        private long _version;
 
         private readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
         private readonly Dictionary<string, string> _passwords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -58,6 +59,9 @@ namespace TeamServer
 
         /// <summary>When false, Information gives no public key and clients log in with the legacy 3DES password.</summary>
         public bool PublishPublicKey { get; set; } = true;
+
+        /// <summary>The database version the GetConfig page reports.</summary>
+        public int DatabaseVersion { get; set; } = 400;
 
         public void Start()
         {
@@ -96,6 +100,11 @@ namespace TeamServer
             {
                 var request = context.Request;
                 var path = request.RawUrl.TrimStart('/');
+                if (path.StartsWith("api/", StringComparison.Ordinal))
+                {
+                    path = path.Substring(4);
+                }
+
                 byte[] body;
                 using (var memory = new MemoryStream())
                 {
@@ -109,8 +118,8 @@ namespace TeamServer
                     answer = Dispatch(request.HttpMethod, path, body, request.Headers["TokenId"]);
                 }
 
-                var bytes = answer as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                response.ContentType = answer is byte[] ? "application/octet-stream" : "application/json";
+                var bytes = answer as byte[] ?? Encoding.UTF8.GetBytes(answer is XDocument xml ? xml.Declaration + xml.ToString() : JsonConvert.SerializeObject(answer));
+                response.ContentType = answer is byte[] ? "application/octet-stream" : answer is XDocument ? "text/xml" : "application/json";
                 response.OutputStream.Write(bytes, 0, bytes.Length);
             }
             catch (HttpStatusException e)
@@ -169,6 +178,9 @@ namespace TeamServer
         private void MapRoutes()
         {
             // session
+            Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
+                new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
+            Map("GET", "datasource/serverversions", c => Multi(new[] { BitConverter.GetBytes(_version) }));
             Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey() }), true);
             Map("POST", "authentication/login", Login, true);
             Map("POST", "authentication/login/partial", Login, true);
@@ -214,6 +226,7 @@ namespace TeamServer
             // logs
             Map("POST", "log", c => { c.Body["UserName"] = c.Session.UserName; _logs.Add(c.Body); return Ok(); });
             Map("PUT", "log", c => { var i = _logs.FindIndex(l => (string)l["ID"] == (string)c.Body["ID"]); if (i < 0) return Refuse(Error, "No such log entry"); c.Body["UserName"] = _logs[i]["UserName"]; _logs[i] = c.Body; return Ok(); });
+            Map("POST", "log/@end", c => { var l = _logs.FirstOrDefault(e => (string)e["ID"] == (string)c.Body["ID"]) ?? throw NotFound(); l["EndDateTime"] = c.Body["EndDateTime"]; l["EndMessage"] = c.Body["Message"]; return Ok(); });
             Map("POST", "datasource/logentries", c => Multi(_logs.Where(l => c.Body["ConnectionID"].Type == JTokenType.Null || (string)l["ConnectionID"] == (string)c.Body["ConnectionID"])));
             Map("GET", "datasource/loggedusernames", c => Multi(_logs.Select(l => (string)l["UserName"]).Distinct()));
 
@@ -417,6 +430,7 @@ namespace TeamServer
             }
 
             _entries[id] = entry;
+            _version++;
             AddHistory(entry, c.Session.UserName, false);
             return Ok();
         }
@@ -436,6 +450,7 @@ namespace TeamServer
             }
 
             _entries.Remove(id);
+            _version++;
             AddHistory(entry, c.Session.UserName, true);
             return Ok();
         }
