@@ -126,8 +126,12 @@ server.serve_forever()
             {
                 if (p != null && !p.HasExited)
                 {
-                    p.Kill();
-                    p.WaitForExit();
+                    // SIGTERM, so that apache2 ends its worker processes too
+                    Run("kill", "-TERM " + p.Id);
+                    if (!p.WaitForExit(10000))
+                    {
+                        p.Kill();
+                    }
                 }
             }
 

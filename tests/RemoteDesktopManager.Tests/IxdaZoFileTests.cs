@@ -31,13 +31,16 @@ namespace RemoteDesktopManager.Tests
             return new WebDavClient { Host = "127.0.0.1", Port = servers.DavPort, ResourcePath = "/dav", User = FileServers.User, Password = Secret(password) };
         }
 
-        [Fact]
-        public void Ftp_LoginAndFileOperations()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Ftp_LoginAndFileOperations(bool passive)
         {
             string local = Path.Combine(servers.Dir, "ftp-local");
             Directory.CreateDirectory(local);
             File.WriteAllText(Path.Combine(local, "a.txt"), "ftp text");
             var client = NewFtp(FileServers.Password);
+            client.IsPassive = passive;
             Assert.True(Connect(client));
             Assert.Equal("/", client.HomeDir);
 
