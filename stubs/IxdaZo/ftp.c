@@ -321,45 +321,85 @@ static int64_t mlsd_time(const char *v)
     return (int64_t)timegm(&tm);
 }
 
-/* Lists a folder with MLSD, or the file itself; fills t's list. */
-static int ftp_list(ftp *f, ixz_transfer *t, const char *path, int *isDir)
+/* Reads a folder listing (MLSD or LIST) into text. */
+static CURLcode ftp_read_list(ftp *f, const char *path, const char *verb, char **text)
 {
-    char *text = NULL;
     size_t size = 0;
-    FILE *out = open_memstream(&text, &size);
+    FILE *out = open_memstream(text, &size);
     ftp_prepare(f, path, 1);
-    curl_easy_setopt(f->h, CURLOPT_CUSTOMREQUEST, "MLSD");
+    curl_easy_setopt(f->h, CURLOPT_CUSTOMREQUEST, verb);
     curl_easy_setopt(f->h, CURLOPT_WRITEDATA, out);
     CURLcode rc = curl_easy_perform(f->h);
     fclose(out);
+    return rc;
+}
+
+static void add_mlsd_line(ixz_transfer *t, char *line)
+{
+    char *name = strstr(line, "; ");
+    int64_t size = 0, when = 0;
+    int dir = 0, skip = 0;
+    if (!name)
+        return;
+    *name = 0;
+    name += 2;
+    for (char *fs, *fact = strtok_r(line, ";", &fs); fact; fact = strtok_r(NULL, ";", &fs))
+    {
+        if (strncasecmp(fact, "type=", 5) == 0)
+        {
+            dir = strcasecmp(fact + 5, "dir") == 0;
+            skip = strcasecmp(fact + 5, "cdir") == 0 || strcasecmp(fact + 5, "pdir") == 0;
+        }
+        else if (strncasecmp(fact, "size=", 5) == 0)
+            size = strtoll(fact + 5, NULL, 10);
+        else if (strncasecmp(fact, "modify=", 7) == 0)
+            when = mlsd_time(fact + 7);
+    }
+    if (!skip && strcmp(name, ".") && strcmp(name, ".."))
+        ixz_list_add(t, name, size, dir, when);
+}
+
+/* A Unix-style LIST line: "drwxr-xr-x 2 owner group 4096 Dec 10 19:01 name" (or the year for the time). */
+static void add_list_line(ixz_transfer *t, char *line)
+{
+    static const char months[] = "JanFebMarAprMayJunJulAugSepOctNovDec";
+    char perms[16], month[4], clock[8];
+    long long size;
+    int day, used = 0;
+    if (sscanf(line, "%15s %*s %*s %*s %lld %3s %d %7s %n", perms, &size, month, &day, clock, &used) < 5 || !used)
+        return;
+    char *name = line + used, *arrow = perms[0] == 'l' ? strstr(name, " -> ") : NULL;
+    const char *m = strstr(months, month);
+    if (arrow)
+        *arrow = 0;
+    if (!*name || !strcmp(name, ".") || !strcmp(name, "..") || !m)
+        return;
+    time_t now = time(NULL);
+    struct tm tm = { 0 }, today;
+    gmtime_r(&now, &today);
+    tm.tm_mon = (int)(m - months) / 3;
+    tm.tm_mday = day;
+    if (sscanf(clock, "%d:%d", &tm.tm_hour, &tm.tm_min) == 2)
+    {
+        tm.tm_year = today.tm_year;
+        if (timegm(&tm) > now + 86400)
+            tm.tm_year--;
+    }
+    else
+        tm.tm_year = atoi(clock) - 1900;
+    ixz_list_add(t, name, size, perms[0] == 'd', (int64_t)timegm(&tm));
+}
+
+/* Lists a folder (MLSD, else LIST for servers without it), or the file itself; fills t's list. */
+static int ftp_list(ftp *f, ixz_transfer *t, const char *path, int *isDir)
+{
+    char *text = NULL, *save, *line;
+    CURLcode rc = ftp_read_list(f, path, "MLSD", &text);
     *isDir = rc == CURLE_OK;
     if (rc == CURLE_OK)
     {
-        char *save, *line;
         for (line = strtok_r(text, "\r\n", &save); line; line = strtok_r(NULL, "\r\n", &save))
-        {
-            char *name = strstr(line, "; ");
-            int64_t sz = 0, when = 0;
-            int dir = 0, skip = 0;
-            if (!name)
-                continue;
-            *name = 0;
-            name += 2;
-            for (char *fs, *fact = strtok_r(line, ";", &fs); fact; fact = strtok_r(NULL, ";", &fs))
-            {
-                if (strncasecmp(fact, "type=", 5) == 0)
-                {
-                    dir = strcasecmp(fact + 5, "dir") == 0;
-                    skip = strcasecmp(fact + 5, "cdir") == 0 || strcasecmp(fact + 5, "pdir") == 0;
-                }
-                else if (strncasecmp(fact, "size=", 5) == 0)
-                    sz = strtoll(fact + 5, NULL, 10);
-                else if (strncasecmp(fact, "modify=", 7) == 0)
-                    when = mlsd_time(fact + 7);
-            }
-            if (!skip && strcmp(name, ".") && strcmp(name, ".."))
-                ixz_list_add(t, name, sz, dir, when);
-        }
+            add_mlsd_line(t, line);
         free(text);
         return C_SUCCESS;
     }
@@ -367,12 +407,24 @@ static int ftp_list(ftp *f, ixz_transfer *t, const char *path, int *isDir)
     ftp_prepare(f, path, 0);
     curl_easy_setopt(f->h, CURLOPT_NOBODY, 1L);
     curl_easy_setopt(f->h, CURLOPT_FILETIME, 1L);
-    if (curl_easy_perform(f->h) != CURLE_OK)
+    if (curl_easy_perform(f->h) == CURLE_OK)
+    {
+        curl_off_t length = 0, when = 0;
+        curl_easy_getinfo(f->h, CURLINFO_CONTENT_LENGTH_DOWNLOAD_T, &length);
+        curl_easy_getinfo(f->h, CURLINFO_FILETIME_T, &when);
+        ixz_list_add(t, ixz_base(path), length > 0 ? length : 0, 0, when > 0 ? when : 0);
+        return C_SUCCESS;
+    }
+    text = NULL;
+    if (ftp_read_list(f, path, "LIST", &text) != CURLE_OK)
+    {
+        free(text);
         return C_PATH_DOES_NOT_EXIST;
-    curl_off_t length = 0, when = 0;
-    curl_easy_getinfo(f->h, CURLINFO_CONTENT_LENGTH_DOWNLOAD_T, &length);
-    curl_easy_getinfo(f->h, CURLINFO_FILETIME_T, &when);
-    ixz_list_add(t, ixz_base(path), length > 0 ? length : 0, 0, when > 0 ? when : 0);
+    }
+    *isDir = 1;
+    for (line = strtok_r(text, "\r\n", &save); line; line = strtok_r(NULL, "\r\n", &save))
+        add_list_line(t, line);
+    free(text);
     return C_SUCCESS;
 }
 
