@@ -126,4 +126,47 @@ const char *ixz_base(const char *path);
 /* ssh.c */
 void *ixz_ssh_worker(void *arg);
 
+/* terminal.c: the terminal of the SSH and telnet clients, over libvterm */
+#include <vterm.h>
+
+typedef struct { uint32_t ch; uint8_t fg, bg, flags; } ixz_cell;
+typedef struct { ixz_cell *cells; int count; char *text; uint8_t *attrs; int bytes; } ixz_line;
+typedef struct { uint32_t *text, *upper; int length; uint8_t isComplete, fg, bg, underline; } ixz_word;
+
+typedef struct ixz_term
+{
+    pthread_mutex_t mutex;    /* held from TerminalLockText to TerminalUnlockText */
+    VTerm *vt;
+    VTermScreen *screen;
+    int rows, cols, resized, cursorRow, cursorCol, cursorVisible;
+    ixz_line *sb;             /* scrollback, oldest first */
+    int sbCount, sbCap, sbMax;
+    long dropped;             /* scrollback lines dropped from the head so far */
+    ixz_line *snap;           /* the text as last handed out */
+    int snapCount, outPos, lockedCursorRow, lockedCursorCol;
+    long snapDropped;
+    ixz_word *words;
+    int wordCount;
+    pthread_mutex_t outMutex; /* bytes queued for the server */
+    char *outBuf;
+    size_t outLen, outCap;
+    int wake[2];
+} ixz_term;
+
+ixz_term *ixz_term_new(int sbMax);
+void ixz_term_free(ixz_term *t);
+void ixz_term_input(ixz_term *t, const char *data, size_t len);
+void ixz_term_queue(ixz_term *t, const char *data, size_t len);
+char *ixz_term_take(ixz_term *t, size_t *len, int *resized, int *rows, int *cols);
+void ixz_term_wake(ixz_term *t);
+
+/* a terminal connection (SSH shell, telnet) */
+typedef struct { ixz_conn c; ixz_term *term; } ixz_shell;
+
+/* ssh.c, for the shell and the tunnel (isScp 2: no file system) */
+int tcp_connect(const char *host, int port, int *code);
+int check_host_key(ixz_conn *c, const char *host, int port);
+int open_session(ixz_conn *c);
+void close_session(ixz_conn *c);
+
 #endif

@@ -19,7 +19,7 @@ static void init_lib(void) { libssh2_init(0); }
 
 /* ---- connection ---- */
 
-static int tcp_connect(const char *host, int port, int *code)
+int tcp_connect(const char *host, int port, int *code)
 {
     struct addrinfo hints = { 0 }, *res, *ai;
     char service[16];
@@ -62,7 +62,7 @@ static void base64(const unsigned char *in, size_t n, char *out)
 }
 
 /* Checks the server key against the known-hosts file; asks the managed side when it is unknown or changed. */
-static int check_host_key(ixz_conn *c, const char *host, int port)
+int check_host_key(ixz_conn *c, const char *host, int port)
 {
     size_t len;
     int type, code = 3, response;
@@ -157,7 +157,7 @@ static int authenticate(ixz_conn *c, const char *user)
 
 static int run_command(ixz_conn *c, const char *command, char **out);
 
-static int open_session(ixz_conn *c)
+int open_session(ixz_conn *c)
 {
     char *host = ixz_need_string(c, S_HOST), *user = ixz_need_string(c, S_USER);
     int port = (int)ixz_need_value(c, V_PORT), code = C_SUCCESS;
@@ -181,7 +181,9 @@ static int open_session(ixz_conn *c)
                  (code = authenticate(c, user ? user : "")) == C_SUCCESS)
         {
             ixz_log(c, "Authenticated as %s", user ? user : "");
-            if (c->isScp)
+            if (c->isScp > 1)
+                ; /* a shell or a tunnel */
+            else if (c->isScp)
             {
                 char *pwd = NULL;
                 if (run_command(c, "pwd", &pwd) == 0 && pwd)
@@ -206,7 +208,7 @@ static int open_session(ixz_conn *c)
     return code;
 }
 
-static void close_session(ixz_conn *c)
+void close_session(ixz_conn *c)
 {
     if (c->sftp)
         libssh2_sftp_shutdown(c->sftp);

@@ -154,8 +154,7 @@ namespace IxdaZo
 
                     case MethodId.CALLBACK_SSH_SERVER_AUTHENTICATION:
                         var sshServerAuth = (CallbackArgsSshServerAuthentication)Marshal.PtrToStructure((IntPtr)param, typeof(CallbackArgsSshServerAuthentication));
-                        tunnel.OnSshServerAuthentication(sshServerAuth.Code, sshServerAuth.FingerPrint);
-                        break;
+                        return tunnel.OnSshServerAuthentication(sshServerAuth.Code, sshServerAuth.FingerPrint);
                 }
             }
             catch (Exception ex)
