@@ -141,10 +141,8 @@ typedef struct ixz_term
     int rows, cols, resized, cursorRow, cursorCol, cursorVisible;
     ixz_line *sb;             /* scrollback, oldest first */
     int sbCount, sbCap, sbMax;
-    long dropped;             /* scrollback lines dropped from the head so far */
-    ixz_line *snap;           /* the text as last handed out */
+    ixz_line *snap;           /* the text as last locked */
     int snapCount, outPos, lockedCursorRow, lockedCursorCol;
-    long snapDropped;
     ixz_word *words;
     int wordCount;
     pthread_mutex_t outMutex; /* bytes queued for the server */

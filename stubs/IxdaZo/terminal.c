@@ -144,12 +144,6 @@ static void line_render(ixz_term *t, ixz_line *l)
     memset(l->attrs + l->count * 3, 0, 3);
 }
 
-static int line_equal(const ixz_line *a, const ixz_line *b)
-{
-    return a->count == b->count && a->bytes == b->bytes && memcmp(a->text, b->text, a->bytes) == 0 &&
-           memcmp(a->attrs, b->attrs, a->count * 3) == 0;
-}
-
 /* ---- libvterm callbacks (under the terminal mutex) ---- */
 
 static int on_pushline(int cols, const VTermScreenCell *cells, void *user)
@@ -167,7 +161,6 @@ static int on_pushline(int cols, const VTermScreenCell *cells, void *user)
         line_free(&t->sb[0]);
         memmove(t->sb, t->sb + 1, (t->sbCount - 1) * sizeof *t->sb);
         t->sbCount--;
-        t->dropped++;
     }
     return 1;
 }
@@ -341,31 +334,19 @@ EXPORT void TerminalLockText(void *p, uint8_t isAll, int32_t *headDeleteCount, i
     for (int i = 0; i < count; i++)
         line_render(t, &now[i]);
 
-    /* what the managed side holds: the last snapshot minus the lines dropped from the head since */
-    long gone = t->dropped - t->snapDropped;
-    int first = 0, head = 0, index = 0;
-    if (isAll)
-        head = 0x7fffffff;
-    else
-    {
-        for (int i = 0; i < t->snapCount && i < gone; i++)
-            head += t->snap[i].count + 1;
-        while (first < count && first + gone < t->snapCount && line_equal(&now[first], &t->snap[first + gone]))
-            index += now[first++].count + 1;
-        if (first == count && first > 0)
-            index -= now[--first].count + 1; /* always resend the last line */
-    }
+    /* the whole text is handed out each time: the reader's copy may be older than the last lock (a view
+     * restored over another one, a resize) */
+    (void)isAll;
     for (int i = 0; i < t->snapCount; i++)
         line_free(&t->snap[i]);
     free(t->snap);
     t->snap = now;
     t->snapCount = count;
-    t->snapDropped = t->dropped;
-    t->outPos = first;
+    t->outPos = 0;
     t->lockedCursorRow = t->sbCount + t->cursorRow;
     t->lockedCursorCol = t->cursorCol;
-    *headDeleteCount = head;
-    *charIndex = index;
+    *headDeleteCount = 0x7fffffff;
+    *charIndex = 0;
 }
 
 EXPORT uint8_t TerminalGetText(void *p, void **text, void **attrs, int32_t *charCount, int32_t *textSize)

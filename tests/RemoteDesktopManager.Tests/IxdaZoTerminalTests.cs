@@ -6,6 +6,9 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using Android.Content;
+using Android.OS;
+using Android.Views;
 using IxdaZo;
 using Xunit;
 
@@ -20,7 +23,6 @@ namespace RemoteDesktopManager.Tests
         {
             this.ssh = ssh;
             this.telnet = telnet;
-            global::IxdaZo.IxdaZo.SshKnownHostsPath = null;
         }
 
         static SecretString Secret(string text)
@@ -227,20 +229,90 @@ namespace RemoteDesktopManager.Tests
             }
         }
 
-        [Fact]
-        public void TelnetLogsInThroughPromptsAndRunsCommand()
+        /// <summary>Waits until the view's text has a line that <paramref name="match"/> accepts.</summary>
+        static void WaitForViewLine(VT100Terminal view, Predicate<string> match)
         {
-            using (var s = new Session(true) { Port = telnet.Port })
+            for (int i = 0; i < 300; i++)
             {
-                s.Strings[StringId.ID_STRING_HOST] = "127.0.0.1";
-                s.Strings[StringId.ID_STRING_USER] = SshServer.User;
-                s.Strings[StringId.ID_STRING_PASSWORD] = SshServer.Password;
-                Assert.Equal(0, s.Connect());
-                Assert.True(s.Connected.Wait(10000));
-                s.WaitForLine("$");
-                s.Send("echo tel-$((6*7))");
-                s.WaitForLine("tel-42");
+                if (Array.Exists(view.EditableText.ToString().Split('\n'), l => match(l.TrimEnd())))
+                {
+                    return;
+                }
+
+                Thread.Sleep(50);
             }
+
+            throw new TimeoutException("not found in the view's text:\n" + view.EditableText);
+        }
+
+        /// <summary>Types a command into a view as the keyboard does: the text, then the Enter key.</summary>
+        static void Type(VT100Terminal view, string command)
+        {
+            view.Send(command);
+            view.OnKeyDown(Keycode.Enter, new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+        }
+
+        static T Shown<T>(T view) where T : VT100Terminal
+        {
+            view.OnResume();
+            view.Layout(0, 0, 800, 480);
+            return view;
+        }
+
+        [Fact]
+        public void SshTerminalViewRunsCommandAndRestoresItsState()
+        {
+            var context = new Context();
+            var view = Shown(new SshTerminal(context) { Host = "127.0.0.1", Port = ssh.Port, User = SshServer.User, Password = Secret(SshServer.Password), BackscrollMax = 500 });
+            var connected = new ManualResetEventSlim();
+            view.Connected += (sender, e) => connected.Set();
+            view.SshServerAuthentication += (sender, code, fingerprint) => SshServerAuthenticationResponse.ACCEPTED;
+            Assert.True(view.Connect());
+            Assert.True(connected.Wait(20000));
+            Type(view, "echo hi");
+            WaitForViewLine(view, l => l == "hi");
+
+            var bundle = new Bundle();
+            view.SaveState(bundle);
+            var restored = Shown(new SshTerminal(context));
+            restored.RestoreState(bundle);
+            Assert.Equal(VT100Terminal.ConnectionState.Connected, restored.State);
+            Assert.Equal(500, restored.BackscrollMax);
+            Assert.Equal(SshServer.User, restored.User);
+            restored.OnResume();
+            WaitForViewLine(restored, l => l == "hi");
+            Type(restored, "stty size");
+            WaitForViewLine(restored, l => l == "40 115");
+
+            var disconnected = new ManualResetEventSlim();
+            restored.Disconnected += (sender, e) => disconnected.Set();
+            restored.Disconnect();
+            Assert.True(disconnected.Wait(10000));
+            Assert.Equal(VT100Terminal.ConnectionState.Disconnected, restored.State);
+        }
+
+        [Fact]
+        public void TelnetTerminalViewLogsInThroughPromptsAndRunsCommand()
+        {
+            var context = new Context();
+            var view = Shown(new TelnetTerminal(context) { Host = "127.0.0.1", Port = telnet.Port, User = SshServer.User, Password = Secret(SshServer.Password) });
+            Assert.True(view.Connect());
+            WaitForViewLine(view, l => l.EndsWith("$"));
+            Type(view, "echo tel-$((6*7))");
+            WaitForViewLine(view, l => l == "tel-42");
+
+            var bundle = new Bundle();
+            view.SaveState(bundle);
+            var restored = Shown(new TelnetTerminal(context));
+            restored.RestoreState(bundle);
+            Assert.Equal(VT100Terminal.ConnectionState.Connected, restored.State);
+            restored.OnResume();
+            WaitForViewLine(restored, l => l == "tel-42");
+
+            var disconnected = new ManualResetEventSlim();
+            restored.Disconnected += (sender, e) => disconnected.Set();
+            restored.Disconnect();
+            Assert.True(disconnected.Wait(10000));
         }
 
         [Fact]

@@ -726,7 +726,7 @@ namespace IxdaZo
 
 					lock (activeTerminals)
 					{
-						if ((savedState.InstanceHandle <= activeTerminals.Count) &&
+						if ((savedState.InstanceHandle < activeTerminals.Count) &&
 						    (activeTerminals[savedState.InstanceHandle] != null))
 						{
 							var terminal = activeTerminals[savedState.InstanceHandle];

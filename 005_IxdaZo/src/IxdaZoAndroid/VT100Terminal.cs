@@ -6,7 +6,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
-using Android.Text.Method;
 using Android.Text.Style;
 using Android.Util;
 using Android.Views;
@@ -509,6 +508,18 @@ namespace IxdaZo
             {
                 parcel.WriteString(null);
             }
+        }
+
+        protected static SecretString ReadIntoSecureString(Parcel parcel)
+        {
+            var str = parcel.ReadString();
+            if (str == null)
+                return null;
+            var s = new SecretString();
+            foreach (var c in str)
+                s.AppendChar(c);
+            s.MakeReadOnly();
+            return s;
         }
 
         protected override void OnSizeChanged(int w, int h, int oldw, int oldh)

@@ -21,6 +21,8 @@ namespace IxdaZo
 		public const string ActionStop = "com.daldevel.TelnetTerminal.STOP";
 		public const string ActionStopForeground = "com.daldevel.TelnetTerminal.STOP_FOREGROUND";
 		public const string Notification = "com.daldevel.TelnetTerminal.NOTIFICATION";
+		public const string StateParcelableKey = "Daldevel.TelnetTerminal.Instance";
+		public const string Tag = "TelnetTerminal";
 
 		[ServiceAttribute()]
 		private class Service : Android.App.Service
@@ -504,7 +506,7 @@ namespace IxdaZo
 					string text = clip.Text;
 					System.IntPtr rawText = IxdaZoHelper.NativeUtf8FromString(text);
 
-					byte result = TerminalNativeAPI.Send(parent.terminalContext, rawText, UnicodeEncoding.Utf8, 0, 0, 0);
+					byte result = TerminalNativeAPI.Send(parent.terminalContext, rawText, -1, 0, 0, 0);
 					IxdaZoHelper.FreeNativeUtf8(rawText);
 					return true;
 				}
@@ -671,7 +673,7 @@ namespace IxdaZo
 					needAllData = true;
 
 					lock (activeTerminals) {
-						if (savedState.InstanceHandle > activeTerminals.Count) {
+						if (savedState.InstanceHandle >= activeTerminals.Count) {
 							State = ConnectionState.Disconnected;
 							return;
 						}

@@ -5,6 +5,23 @@ namespace IxdaZo
 
 	internal class TerminalNativeAPI
 	{
+		/// <summary>The key codes of Send, as the enum TerminalKeys names them.</summary>
+		public static class TerminalKeyType
+		{
+			public const int None = (int)TerminalKeys.TERMINAL_KEY_NORMAL;
+			public const int KeyDelete = (int)TerminalKeys.TERMINAL_KEY_DELETE;
+			public const int KeyESC = (int)TerminalKeys.TERMINAL_KEY_ESCAPE;
+			public const int KeyReturn = (int)TerminalKeys.TERMINAL_KEY_ENTER;
+			public const int KeyUp = (int)TerminalKeys.TERMINAL_KEY_UP;
+			public const int KeyDown = (int)TerminalKeys.TERMINAL_KEY_DOWN;
+			public const int KeyRight = (int)TerminalKeys.TERMINAL_KEY_RIGHT;
+			public const int KeyLeft = (int)TerminalKeys.TERMINAL_KEY_LEFT;
+			public const int KeyBackspace = (int)TerminalKeys.TERMINAL_KEY_BACKSPACE;
+			public const int KeyTab = (int)TerminalKeys.TERMINAL_KEY_TAB;
+			public const int KeyGoHome = (int)TerminalKeys.TERMINAL_KEY_HOME;
+			public const int KeyGoEnd = (int)TerminalKeys.TERMINAL_KEY_END;
+		}
+
 		[StructLayout(LayoutKind.Sequential)]
 		public struct Attribute
 		{

@@ -18,6 +18,18 @@ namespace Android.Content
 
         public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager" };
 
+        public const string ClipboardService = "clipboard";
+
+        public virtual Java.Lang.Object GetSystemService(string name)
+        {
+            return name == ClipboardService ? ClipboardManager.Instance : null;
+        }
+
+        public virtual ComponentName StartService(Intent service)
+        {
+            return Android.App.Service.Start(service);
+        }
+
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
             return new SharedPreferencesImpl(Path.Combine(FilesDir.Path, "shared_prefs", name + ".xml"));

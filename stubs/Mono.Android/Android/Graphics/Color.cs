@@ -13,6 +13,29 @@ namespace Android.Graphics
             B = (byte)b;
         }
 
+        public Color(int argb)
+        {
+            A = (byte)(argb >> 24);
+            R = (byte)(argb >> 16);
+            G = (byte)(argb >> 8);
+            B = (byte)argb;
+        }
+
+        public static implicit operator int(Color color)
+        {
+            return color.ToArgb();
+        }
+
+        public int ToArgb()
+        {
+            return A << 24 | R << 16 | G << 8 | B;
+        }
+
+        public static Color DarkGray => new Color(0x44, 0x44, 0x44);
+        public static Color Green => new Color(0x00, 0xFF, 0x00);
+        public static Color Cyan => new Color(0x00, 0xFF, 0xFF);
+        public static Color Magenta => new Color(0xFF, 0x00, 0xFF);
+
         public byte A { get; }
 
         public byte R { get; }

@@ -38,6 +38,16 @@ namespace Android.OS
             return Get<string[]>(key);
         }
 
+        public IParcelable GetParcelable(string key)
+        {
+            return Get<IParcelable>(key);
+        }
+
+        public void PutParcelable(string key, IParcelable value)
+        {
+            values[key] = value;
+        }
+
         public void PutBoolean(string key, bool value)
         {
             values[key] = value;

@@ -4,5 +4,7 @@ namespace Android.Views
     public enum MetaKeyStates
     {
         None = 0,
+        ShiftOn = 1,
+        CtrlOn = 4096,
     }
 }

@@ -18,6 +18,16 @@ namespace Android.Views
         {
         }
 
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public View(Context context, Android.Util.IAttributeSet attrs)
+        {
+            Context = context;
+        }
+
         public int ScrollX => JNIEnv.CallIntMethod(Handle, JNIEnv.GetMethodID(class_ref, "getScrollX", "()I"));
 
         public int ScrollY => JNIEnv.CallIntMethod(Handle, JNIEnv.GetMethodID(class_ref, "getScrollY", "()I"));
@@ -35,6 +45,99 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
+        }
+
+        static readonly Android.OS.Handler uiHandler = new Android.OS.Handler();
+
+        public Context Context { get; }
+
+        public int Width { get; private set; }
+
+        public int Height { get; private set; }
+
+        public int PaddingLeft { get; private set; }
+
+        public int PaddingTop { get; private set; }
+
+        public int PaddingRight { get; private set; }
+
+        public int PaddingBottom { get; private set; }
+
+        public bool Focusable { get; set; }
+
+        public bool FocusableInTouchMode { get; set; }
+
+        public Color BackgroundColor { get; private set; }
+
+        /// <summary>Runs the action on the UI thread, after what is already queued there.</summary>
+        public bool Post(Action action)
+        {
+            return uiHandler.Post(action);
+        }
+
+        /// <summary>Places the view; a new size reaches OnSizeChanged.</summary>
+        public void Layout(int l, int t, int r, int b)
+        {
+            int oldWidth = Width, oldHeight = Height;
+            Width = r - l;
+            Height = b - t;
+            if (Width != oldWidth || Height != oldHeight)
+            {
+                OnSizeChanged(Width, Height, oldWidth, oldHeight);
+            }
+        }
+
+        public void SetPadding(int left, int top, int right, int bottom)
+        {
+            PaddingLeft = left;
+            PaddingTop = top;
+            PaddingRight = right;
+            PaddingBottom = bottom;
+        }
+
+        public virtual void SetBackgroundColor(Color color)
+        {
+            BackgroundColor = color;
+        }
+
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e)
+        {
+            return false;
+        }
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
+        {
+            return false;
+        }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+        }
+
+        public virtual Android.OS.IParcelable OnSaveInstanceState()
+        {
+            return AbsSavedState.EmptyState;
+        }
+
+        public virtual void OnRestoreInstanceState(Android.OS.IParcelable state)
+        {
+            if (state != null && !(state is AbsSavedState))
+            {
+                throw new ArgumentException("Wrong state class, expecting View State");
+            }
+        }
+
+        public class BaseSavedState : AbsSavedState
+        {
+            public BaseSavedState(Android.OS.IParcelable superState)
+                : base(superState)
+            {
+            }
+
+            public BaseSavedState(Android.OS.Parcel source)
+                : base(source)
+            {
+            }
         }
     }
 }

@@ -1,0 +1,10 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+using Android.Runtime;
+
+namespace Android.Views
+{
+    public interface IMenu : IJavaObject
+    {
+        void RemoveItem(int id);
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+namespace Android.Views.InputMethods
+{
+    public class ExtractedText : Java.Lang.Object
+    {
+    }
+}

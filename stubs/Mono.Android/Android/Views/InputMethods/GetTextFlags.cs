@@ -1,0 +1,12 @@
+// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+using System;
+
+namespace Android.Views.InputMethods
+{
+    [Flags]
+    public enum GetTextFlags
+    {
+        None = 0,
+        WithStyles = 1,
+    }
+}
