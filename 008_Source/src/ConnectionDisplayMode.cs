@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         DEFAULT,
         EMBEDDED,
+        Embedded,
+        Popup,
         EmbeddedIntegrated,
         None
     }

@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public GroupConnectionType GroupType { get; set; }
 
+        public string ConnectionSubType { get; set; }
+
         public bool IsVirtual { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using Daldevel.RemoteDesktopManager.Business.Entities;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
@@ -8,5 +10,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public TwoFactorAuthenticationType AuthenticationType { get; set; }
         public bool IsConfigured { get; set; }
         public string AccountName { get; set; }
+        public string Key { get; set; }
+
+        public DuoCapability DuoSelectedCapability { get; set; }
+
+        public string DuoSelectedDeviceID { get; set; }
+
+        public bool IsPreConfigured { get; set; }
+
+        public string ValidationCode { get; set; }
     }
 }

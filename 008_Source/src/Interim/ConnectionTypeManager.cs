@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ConnectionTypeManager
     {
-        public static ConnectionTypeDescriptor[] Descriptors { get; } = Enum.GetValues(typeof(ConnectionType)).Cast<ConnectionType>().Select(t => new ConnectionTypeDescriptor(t, t.ToString())).ToArray();
+        public static ConnectionTypeDescriptor[] Descriptors { get; } = Enum.GetValues(typeof(ConnectionType)).Cast<ConnectionType>().Select(t => (ConnectionTypeDescriptor)new EnumTypeDescriptor(t)).ToArray();
 
         public static ConnectionTypeDescriptor GetConnectionTypeDescriptor(ConnectionType connectionType, string connectionSubType)
         {
@@ -66,6 +66,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static DataPrivateKey ExtractDataPrivateKey(Connection connection, bool applyCredentials)
         {
             return new DataPrivateKey();
+        }
+
+        private sealed class EnumTypeDescriptor : ConnectionTypeDescriptor
+        {
+            private readonly ConnectionType connectionType;
+
+            public EnumTypeDescriptor(ConnectionType connectionType)
+            {
+                this.connectionType = connectionType;
+            }
+
+            public override ConnectionType ConnectionType => connectionType;
+
+            public override string Name => connectionType.ToString();
         }
     }
 }

@@ -12,6 +12,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class DataEntryConnectionTypeManager
     {
-        public static IConnectionTypeDescriptor[] Descriptors => new IConnectionTypeDescriptor[0];
+        public static DataEntryConnectionTypeDescriptor[] Descriptors => new DataEntryConnectionTypeDescriptor[0];
+
+        public static void TouchCredentialUsed(Connection credential, Connection connection, CredentialRepositoryDestination destination)
+        {
+            if (connection == null || credential.ID == connection.ID)
+            {
+                return;
+            }
+
+            LogManager.LogConnectionInformation(credential, string.Format(Properties.BusinessResources.LogMessage_UsedByConnectionXDestinationY, connection.Name, destination), true);
+        }
     }
 }

@@ -67,5 +67,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         {
             return excludedTypes.Contains(id);
         }
+
+        public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
+
+        public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
+
+        public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
     }
 }

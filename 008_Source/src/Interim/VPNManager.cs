@@ -26,5 +26,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 connection.VPN = group.VPN;
             }
         }
+
+        public static VPNTypeDescriptor Find(VPNApplication application, string subType)
+        {
+            return Descriptors.OfType<VPNTypeDescriptor>().FirstOrDefault(d => d.IsOfType(application, subType));
+        }
     }
 }

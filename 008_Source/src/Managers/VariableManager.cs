@@ -18,16 +18,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static string ReplaceVariables(string value, Connection connection)
         {
+            return ReplaceVariables(value, connection, 0, false);
+        }
+
+        /// <summary>
+        /// Replaces the entry variables as above, each value XML-escaped when the value is XML.
+        /// </summary>
+        public static string ReplaceVariables(string value, Connection connection, int depth, bool xmlEncode)
+        {
             if (string.IsNullOrEmpty(value) || connection == null)
             {
                 return ExpandEnvironmentVariables(value);
             }
 
-            value = value.Replace("$HOST$", connection.Host ?? string.Empty)
-                .Replace("$NAME$", connection.Name ?? string.Empty)
-                .Replace("$USERNAME$", connection.HostUserName ?? string.Empty)
-                .Replace("$DOMAIN$", connection.HostDomain ?? string.Empty)
-                .Replace("$GROUP$", connection.GroupMain);
+            Func<string, string> text = v => xmlEncode ? System.Security.SecurityElement.Escape(v ?? string.Empty) : v ?? string.Empty;
+            value = value.Replace("$HOST$", text(connection.Host))
+                .Replace("$NAME$", text(connection.Name))
+                .Replace("$USERNAME$", text(connection.HostUserName))
+                .Replace("$DOMAIN$", text(connection.HostDomain))
+                .Replace("$GROUP$", text(connection.GroupMain));
             return ExpandEnvironmentVariables(value);
         }
 
@@ -47,6 +56,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             copy.HostDomain = connection.HostDomain;
             copy.Host = ReplaceVariables(connection.Host, connection);
             return copy;
+        }
+
+        /// <summary>
+        /// Replaces, in the serialized credentials an entry uses, the variables of that entry (the owner).
+        /// </summary>
+        public static string ResolveLinkedOwnerVariables(string value, Business.Connection owner)
+        {
+            return owner == null ? value : ReplaceVariables(value, owner, 0, true);
         }
     }
 }

@@ -47,5 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         void LoadAllConnectionView(bool refresh);
 
         void RefreshView(bool reload);
+
+        Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
     }
 }

@@ -3,15 +3,15 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
-namespace Daldevel.RemoteDesktopManager
+namespace Daldevel.RemoteDesktopManager.Managers
 {
-    internal static class TwoFactor
+    internal static partial class TwoFactorManager
     {
         #region static Properties
 
         static readonly List<BaseTwoFactorDescriptor> _descriptors = new List<BaseTwoFactorDescriptor>();
 
-        static TwoFactor()
+        static TwoFactorManager()
         {
             _descriptors.Add(new NoTwoFactorDescriptor());
             _descriptors.Add(GoogleAuthenticatorDescriptor = new GoogleAuthenticatorTwoFactorDescriptor());

@@ -1,0 +1,11 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The VPN application catalogue.
+    /// </summary>
+    public interface IVPNService : IBaseConnectionTypeService<VPNApplication, VPNTypeDescriptor>
+    {
+    }
+}
