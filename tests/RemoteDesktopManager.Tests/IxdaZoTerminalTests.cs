@@ -194,6 +194,14 @@ namespace RemoteDesktopManager.Tests
                 s.Send("echo hi");
                 s.WaitForLine("hi");
 
+                IntPtr typed = IxdaZoHelper.NativeUtf8FromString("echo abXc");
+                TerminalNativeAPI.Send(s.Terminal, typed, -1, 0, 0, 0);
+                IxdaZoHelper.FreeNativeUtf8(typed);
+                TerminalNativeAPI.Send(s.Terminal, IntPtr.Zero, 0, 0, 0, (int)TerminalKeys.TERMINAL_KEY_LEFT);
+                TerminalNativeAPI.Send(s.Terminal, IntPtr.Zero, 0, 0, 0, (int)TerminalKeys.TERMINAL_KEY_BACKSPACE);
+                TerminalNativeAPI.Send(s.Terminal, IntPtr.Zero, 0, 0, 0, (int)TerminalKeys.TERMINAL_KEY_ENTER);
+                s.WaitForLine("abc");
+
                 Assert.Equal(1, TerminalNativeAPI.SetSize(s.Terminal, 100, 30));
                 s.Send("stty size");
                 s.WaitForLine("30 100");
@@ -313,6 +321,39 @@ namespace RemoteDesktopManager.Tests
             restored.Disconnected += (sender, e) => disconnected.Set();
             restored.Disconnect();
             Assert.True(disconnected.Wait(10000));
+        }
+
+        [Fact]
+        public void RefusedTerminalConnectionsEndDisconnectedWithTheReason()
+        {
+            var context = new Context();
+            var ssh = Shown(new SshTerminal(context) { Host = "127.0.0.1", Port = this.ssh.Port, User = SshServer.User, Password = Secret("wrong password") });
+            ssh.SshServerAuthentication += (sender, code, fingerprint) => SshServerAuthenticationResponse.ACCEPTED;
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            var telnet = Shown(new TelnetTerminal(context) { Host = "127.0.0.1", Port = closedPort });
+            foreach (VT100Terminal view in new VT100Terminal[] { ssh, telnet })
+            {
+                var disconnected = new ManualResetEventSlim();
+                if (view is SshTerminal s)
+                {
+                    s.Disconnected += (sender, e) => disconnected.Set();
+                    Assert.True(s.Connect());
+                }
+                else
+                {
+                    ((TelnetTerminal)view).Disconnected += (sender, e) => disconnected.Set();
+                    Assert.True(((TelnetTerminal)view).Connect());
+                }
+
+                Assert.True(disconnected.Wait(20000));
+                Assert.Equal(VT100Terminal.ConnectionState.Disconnected, view.State);
+            }
+
+            Assert.Equal(CompletionCode.FAIL_PERMISSION_DENIED, ssh.DisconnectionReason);
+            Assert.Equal(CompletionCode.FAIL_CONNECTION_REFUSED, telnet.DisconnectionReason);
         }
 
         [Fact]
