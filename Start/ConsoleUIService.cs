@@ -3,7 +3,9 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Start
@@ -176,6 +178,48 @@ namespace Daldevel.RemoteDesktopManager.Start
             string answer = Ask(string.Format("Credential entry ID{0}:", string.IsNullOrEmpty(group) ? string.Empty : " (folder " + group + ")"));
             Guid id;
             return Guid.TryParse(answer?.Trim(), out id) ? new Business.Connection { ID = id } : null;
+        }
+
+        public SystemMessageResult ShowSystemMessage(string message)
+        {
+            return new SystemMessageResult { DontShowMessageAgain = ShowYesNoQuestionMessage(message + Environment.NewLine + "Don't show this message again?") == DialogResult.Yes };
+        }
+
+        public DialogResult ShowQuestionMessage(string message, string okText, string cancelText)
+        {
+            string answer = Ask(string.Format("{0} [y: {1} / other: {2}]", message, okText, cancelText))?.Trim();
+            return answer != null && answer.StartsWith("y", StringComparison.OrdinalIgnoreCase) ? DialogResult.OK : DialogResult.Cancel;
+        }
+
+        /// <summary>
+        /// The data source whose number (from 1) is the answer; none for any other answer.
+        /// </summary>
+        public BaseConnectionDataSource SelectDataSource()
+        {
+            var dataSources = OptionManager.Options.DataSources;
+            for (int i = 0; i < dataSources.Length; i++)
+            {
+                output.WriteLine("{0}. {1}", i + 1, dataSources[i].Name);
+            }
+
+            int choice;
+            return int.TryParse(Ask("Data source:"), out choice) && choice >= 1 && choice <= dataSources.Length ? dataSources[choice - 1] : null;
+        }
+
+        /// <summary>
+        /// The authenticator key is the answer; none at an empty answer.
+        /// </summary>
+        public bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo)
+        {
+            string key = Ask("Authenticator key:")?.Trim();
+            if (string.IsNullOrEmpty(key))
+            {
+                return false;
+            }
+
+            twoFactorInfo.Key = key;
+            twoFactorInfo.IsConfigured = true;
+            return true;
         }
     }
 }

@@ -26,5 +26,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
 
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+
+        public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
     }
 }

@@ -376,5 +376,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
             }
         }
+
+        public RootConnection Root { get; set; } = new RootConnection();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Android.App;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -22,6 +23,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return Path.GetFileName(path.Trim('"'));
+        }
+
+        public static string GetOfflineFileName(BaseConnectionDataSource connectionDataSource, string @extension = null)
+        {
+            var dataSource = connectionDataSource ?? ConnectionManager.DataSource;
+            var directory = Path.Combine(LocalApplicationDirectory, dataSource.ID.ToString().ToUpper());
+            Directory.CreateDirectory(directory);
+            var fileName = Path.Combine(directory, "Offline.db");
+            return String.IsNullOrEmpty(extension) ? fileName : Path.ChangeExtension(fileName, extension);
         }
     }
 }

@@ -67,5 +67,34 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         {
             return excludedTypes.Contains(id);
         }
+
+        public Guid LastDataSourceGuid { get; set; }
+
+        public bool UseDefaultRegistration { get; set; }
+
+        public bool AutoLockOnIdle { get; set; }
+
+        public bool AutoLockOnMinimize { get; set; }
+
+        public bool AutoLockOnStandby { get; set; }
+
+        public bool AutoLockOnWindowsLock { get; set; }
+
+        public int AutoLockTimeOut { get; set; }
+
+        public bool CheckForUpdateAtStartup { get; set; }
+
+        public bool DisableAutoUpdate { get; set; }
+
+        public bool DisableStackTrace { get; set; }
+
+        public bool LoadCredentialsInSessions { get; set; }
+
+        public int ProfilerLevel { get; set; }
+
+        public bool IsProfilerLevel(ProfilerLevel level)
+        {
+            return ProfilerLevel != (int)RemoteDesktopManager.ProfilerLevel.NONE && (ProfilerLevel & (int)level) == (int)level;
+        }
     }
 }

@@ -22,5 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             SaveStatesEnabled = true;
         }
+
+        public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
     }
 }

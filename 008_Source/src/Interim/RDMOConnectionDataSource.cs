@@ -8,5 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public abstract class RDMOConnectionDataSource : BaseConnectionDataSource
     {
         public RDMOSubscriptionType SubscriptionType { get; set; }
+
+        public string Server { get; set; }
+
+        public string FileName { get; set; }
     }
 }

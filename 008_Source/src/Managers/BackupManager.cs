@@ -24,5 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var file = Path.Combine(BackupDirectory, dataSource.ID + ".xml");
             File.WriteAllText(file, SerializationManager.SaveObjectToString(connections.Where(c => c != null).ToArray()));
         }
+
+        public static BackupDescriptor OnlineBackupDescriptor { get; } = new BackupDescriptor(BackupConnectionType.Online);
     }
 }

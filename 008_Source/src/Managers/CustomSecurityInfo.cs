@@ -10,5 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public bool Invalidated { get; set; }
 
         public OfflineMode OfflineMode { get; set; }
+
+        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+
+        public string UserSettingsValue { get; set; }
     }
 }

@@ -23,5 +23,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var groups = SecurityManager.GetUserGroupInfos(SecurityManager.UserInfoID.Value, true);
             return connections.Where(c => SecurityManager.HasAccess(c.SecurityGroup, groups)).ToArray();
         }
+
+        public static bool HasAccess(SecurityRoleDataSourceRight right)
+        {
+            return SecurityManager.IsAdministrator;
+        }
     }
 }

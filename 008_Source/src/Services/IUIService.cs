@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
 
 namespace Daldevel.RemoteDesktopManager.Services
@@ -49,5 +50,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         void RefreshView(bool reload);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
+
+        SystemMessageResult ShowSystemMessage(string message);
+
+        DialogResult ShowQuestionMessage(string message, string okText, string cancelText);
+
+        BaseConnectionDataSource SelectDataSource();
+
+        bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
     }
 }

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface ILockService : IService
+    {
+        string GoogleAuthenticatorKey { get; set; }
+    }
+}
