@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class Connection
     {
-        public Guid ID { get; set; }
+        public Guid ID { get; set; } = Guid.NewGuid();
 
         public string Name { get; set; }
 
@@ -163,13 +163,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string ClearTextPassword { get; set; }
 
-        [XmlIgnore]
         public string HostUserName { get; set; }
 
-        [XmlIgnore]
         public string HostPassword { get; set; }
 
-        [XmlIgnore]
         public string HostDomain { get; set; }
 
         [XmlIgnore]
