@@ -221,5 +221,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             twoFactorInfo.IsConfigured = true;
             return true;
         }
+
+        public ViewMode ViewMode { get; set; }
     }
 }

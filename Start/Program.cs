@@ -48,6 +48,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
+            ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
+            ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());

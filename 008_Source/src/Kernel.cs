@@ -28,5 +28,7 @@ namespace Daldevel.RemoteDesktopManager
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
+
+        public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
     }
 }

@@ -28,6 +28,8 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
                 ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
                 ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
+                ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
+                ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
                 initialized = true;
             }
         }

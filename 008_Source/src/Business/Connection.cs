@@ -375,5 +375,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public RootConnection Root { get; set; } = new RootConnection();
+
+        public bool IsMultiGroup => Groups.Length > 1;
+
+        public bool IsAvailableInPasswordVault { get; set; }
+
+        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
     }
 }

@@ -13,5 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class ApplicationManager
     {
         public static bool IsRemoteDesktopManager => true;
+
+        public static bool IsVault => false;
     }
 }

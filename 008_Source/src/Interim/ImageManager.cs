@@ -15,5 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void LoadConnectionImages(Connection[] connections)
         {
         }
+
+        public static void LoadConnectionImagesAddHoc(Connection[] connections)
+        {
+        }
     }
 }

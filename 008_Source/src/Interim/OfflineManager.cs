@@ -11,6 +11,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static partial class OfflineManager
     {
+        public delegate void OfflineSaveEventHandler(BaseConnectionDataSource dataSource);
+
+        public static event OfflineSaveEventHandler Saving;
+
+        public static bool IsOnlineOrWritableOffline => !IsOffline || AllowOffline(OfflineMode.AllowAll);
+
+        public static string PrivateConnectionCacheID => null;
+
+        public static string PrivateConnections => null;
+
+        public static bool CompareCacheID(string originalId, string currentId)
+        {
+            return String.Equals(originalId, currentId, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static void SetPrivateConnections(string content, string cacheId)
+        {
+        }
 
         public static bool IsOffline => false;
 

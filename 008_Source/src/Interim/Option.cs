@@ -96,5 +96,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         {
             return ProfilerLevel != (int)RemoteDesktopManager.ProfilerLevel.NONE && (ProfilerLevel & (int)level) == (int)level;
         }
+
+        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.ALLOW_ALL;
+
+        public string RDMOUserName { get; set; } = string.Empty;
+
+        public string RDMOPassword { get; set; }
     }
 }

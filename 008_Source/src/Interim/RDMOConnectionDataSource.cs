@@ -12,5 +12,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public string Server { get; set; }
 
         public string FileName { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
     }
 }

@@ -58,5 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         BaseConnectionDataSource SelectDataSource();
 
         bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
+
+        ViewMode ViewMode { get; }
     }
 }

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void Refresh()
         {
-            if (!PrivateConnectionManager.IsSupported || (!ConnectionManager.IsReady && !OfflineService.IsOffline))
+            if (!PrivateConnectionManager.IsSupported || (!ConnectionManager.IsReady && !Kernel.OfflineService.IsOffline))
             {
                 deserializer.ClearConnections();
                 UpdateCounting();
@@ -365,7 +365,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (!privateKeyDataSources.Contains(DataSourceManager.DataSourceID))
                 {
                     privateKeyDataSources[DataSourceManager.DataSourceID] =
-                        DataSourceService.CreatePrivateVaultXmlDataSource();
+                        Kernel.DataSourceService.CreatePrivateVaultXmlDataSource();
                 }
 
                 return privateKeyDataSources[DataSourceManager.DataSourceID] as Business.DataSources.BaseConnectionDataSource;

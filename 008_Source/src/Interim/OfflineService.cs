@@ -1,0 +1,14 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The members of OfflineService (Services.Android/OfflineService.cs) that the built files call.
+    /// </summary>
+    public class OfflineService : IOfflineService
+    {
+        public bool IsOffline => OfflineManager.IsOffline;
+
+        public string ServiceName => nameof(OfflineService);
+    }
+}
