@@ -6,16 +6,30 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
+    [Collection("ConnectionManager")]
     public class DataSourceTests
     {
         public DataSourceTests()
         {
             CoreServices.Initialize();
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
             OptionManager.Options = new Option();
+        }
+
+        private sealed class ApplicationKind : IApplicationService
+        {
+            public string ServiceName => "Application";
+
+            public bool IsRemoteDesktopManager => true;
+
+            public bool IsVault => false;
         }
 
         private static XmlConnectionDataSource AddXmlDataSource(string name)
@@ -90,6 +104,85 @@ namespace RemoteDesktopManager.Tests
 
             Assert.NotEqual(list[0].ID, list[1].ID);
             Assert.DoesNotContain(list, d => d.ID == id);
+        }
+
+        // A team data source: its entries in an XML file, each user's private vault kept by its security part as a server keeps it.
+        private class TeamXmlDataSource : XmlConnectionDataSource
+        {
+            public TeamXmlDataSource()
+            {
+                PrivateVaultConnectionType = PrivateVaultConnectionType.SharedOnServer;
+            }
+
+            public string VaultContent => ((VaultSecurity)Security).Content;
+
+            protected override SecuritySubDataSource CreateSecuritySubDataSource()
+            {
+                return new VaultSecurity(this);
+            }
+
+            private class VaultSecurity : SecuritySubDataSource
+            {
+                private int version;
+
+                public VaultSecurity(BaseConnectionDataSource parent) : base(parent)
+                {
+                }
+
+                public string Content { get; private set; }
+
+                public override bool IsPrivateVaultSupported => true;
+
+                public override string GetPrivateConnectionCacheID() => version.ToString();
+
+                public override string GetPrivateConnections() => Content;
+
+                public override bool SavePersonalConnections(string content)
+                {
+                    Content = content;
+                    version++;
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public void PrivateVaultEntriesStayApartAndResolveAsCredentials()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "rdm-ds-" + Guid.NewGuid().ToString("N"), "team.xml");
+            var team = new TeamXmlDataSource { ID = Guid.NewGuid(), Name = "Team", FileName = file };
+            Assert.True(team.Initialize());
+            OptionManager.Options.DataSourceList.Add(team);
+            Assert.True(DataSourceManager.SelectDataSource(team.ID));
+            Assert.True(ConnectionManager.RefreshConnections());
+            SecurityManager.UserInfoID = Guid.NewGuid();
+            try
+            {
+                var vault = PrivateConnectionManager.PrivateDataSource;
+                Assert.IsType<PrivateVaultXmlConnectionDataSource>(vault);
+                var mine = new Connection { ID = Guid.NewGuid(), Name = "My admin", ConnectionType = ConnectionType.Credential };
+                vault.SaveConnection(mine);
+                var shared = new Connection { ID = Guid.NewGuid(), Name = "Server", ConnectionType = ConnectionType.RDPConfigured, CredentialConnectionID = mine.ID.ToString() };
+                ConnectionManager.SaveConnection(team, shared);
+
+                // the shared file holds only the shared entry; the vault is stored encrypted with the user's id
+                Assert.Equal(new[] { "Server" }, new XmlConnectionDataSource { FileName = file }.GetConnections().Select(c => c.Name));
+                Assert.DoesNotContain("My admin", team.VaultContent);
+                var entry = PrivateConnectionManager.Connections.Single();
+                Assert.Equal("My admin", entry.Name);
+                Assert.True(entry.IsPrivate);
+
+                // the shared entry's credential id is found in the private vault
+                Assert.Same(entry, ConnectionManager.FindConnection(new Guid(shared.CredentialConnectionID)));
+
+                // another user opens the same vault content as nothing
+                SecurityManager.UserInfoID = Guid.NewGuid();
+                Assert.Empty(new PrivateVaultXmlConnectionDataSource().GetConnections());
+            }
+            finally
+            {
+                SecurityManager.UserInfoID = null;
+            }
         }
     }
 }

@@ -43,6 +43,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string DecryptWithSalt(string cipherText, string passPhrase, string saltValue)
         {
+            if (string.IsNullOrEmpty(cipherText))
+            {
+                return cipherText;
+            }
+
             return Encoding.UTF8.GetString(DecryptWithSalt(Convert.FromBase64String(cipherText), passPhrase, saltValue));
         }
 
