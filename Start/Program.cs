@@ -50,6 +50,11 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
             ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
             ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
+            ServiceContainer.Register(typeof(IPrivateConnectionService), new PrivateConnectionService());
+            ServiceContainer.Register(typeof(IRootConnectionService), new RootConnectionService());
+            ServiceContainer.Register(typeof(IProfileService), new ProfileService());
+            ServiceContainer.Register(typeof(INameIDService), new NameIDService());
+            ServiceContainer.Register(typeof(IManifestService), new ManifestService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());

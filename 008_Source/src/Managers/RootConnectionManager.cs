@@ -24,5 +24,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 RootConnection = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.RootConnection, Name = "Root" };
             }
         }
+
+        public static bool CanEditRoot => HasRootConnection && SecurityManager.EnableEdit(RootConnection);
+
+        public static bool CanAddInRoot => SecurityManager.IsAdministrator || CanEditRoot;
+
+        public static bool HasCredentialRoot => HasRootConnection && (!string.IsNullOrEmpty(RootConnection.Credentials.CredentialConnectionID) || !string.IsNullOrEmpty(RootConnection.Credentials.UserName));
+
+        public static void Save(Connection connection)
+        {
+            DataSourceManager.DataSource.SaveConnection(connection);
+            RootConnection = connection;
+        }
     }
 }

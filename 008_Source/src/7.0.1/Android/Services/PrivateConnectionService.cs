@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string GetPrivateConnectionCacheID()
         {
-            return PrivateConnectionManager.GetPrivateConnectionCacheID();
+            return RemoteDesktopManager.Managers.PrivateConnectionManager.GetPrivateConnectionCacheID();
         }
 
         public bool IsPrivateConnection(Business.Connection connection)
