@@ -52,6 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());
             ServiceContainer.Register(typeof(IContactTypeService), new ContactTypeService());
+            ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
         }
     }

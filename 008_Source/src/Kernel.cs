@@ -17,14 +17,16 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
-        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
 
-        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+        public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
 
-        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
     }
 }

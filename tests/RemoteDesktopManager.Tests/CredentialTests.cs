@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Start;
 using Xunit;
@@ -15,6 +17,40 @@ namespace RemoteDesktopManager.Tests
         private static void Start()
         {
             Assert.Equal(0, Program.Run(new StringReader(string.Empty), new StringWriter()));
+        }
+
+        [Fact]
+        public void CredentialsComeFromACredentialEntryTheFolderAboveOrTheEntryItself()
+        {
+            Start();
+            var credentialTypes = ServiceContainer.Resolve<ICredentialTypeService>();
+            var admin = new Connection { ID = Guid.NewGuid(), Name = "admin", ConnectionType = ConnectionType.Credential };
+            admin.Credentials.UserName = "admin";
+            admin.Credentials.Domain = "LAB";
+            admin.Credentials.Password = "s3cret";
+            var folder = new Connection { ID = Guid.NewGuid(), Name = "Servers", Group = "Servers", ConnectionType = ConnectionType.Group, CredentialConnectionID = admin.ID.ToString() };
+            var server = new Connection { ID = Guid.NewGuid(), Name = "srv1", Group = "Servers", ConnectionType = ConnectionType.RDPConfigured, CredentialConnectionID = Connection.CREDENTIAL_ID_INHERITED };
+            var own = new Connection { ID = Guid.NewGuid(), Name = "srv2", ConnectionType = ConnectionType.RDPConfigured, CredentialConnectionID = Connection.CREDENTIAL_ID_ATTACHED };
+            own.Credentials.UserName = "me";
+            own.Credentials.Password = "mine";
+            var dataSource = new XmlConnectionDataSource();
+            OptionManager.Options.DataSourceList.Add(dataSource);
+            ConnectionManager.DataSource = dataSource;
+            ConnectionManager.BindConnections(ConnectionManager.DataSource, new[] { admin, folder, server, own });
+
+            CredentialInfo used = credentialTypes.GetCredentialResolved(folder, folder.CredentialConnectionID, CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { used.UserName, used.Domain, used.Password });
+
+            CredentialInfo inherited = credentialTypes.GetCredentialResolved(server, server.CredentialConnectionID, CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { inherited.UserName, inherited.Domain, inherited.Password });
+
+            CredentialInfo self = credentialTypes.GetCredentialResolved(own, own.CredentialConnectionID, CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "me", "mine" }, new[] { self.UserName, self.Password });
+            Assert.Equal("me", credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host).UserName);
+
+            Assert.Null(credentialTypes.GetCredentialResolved(own, Guid.NewGuid().ToString(), CredentialRepositoryDestination.Host));
+            own.Credentials.CredentialType = CredentialResolverConnectionType.LastPassCredentialResolver;
+            Assert.Null(credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host));
         }
 
         [Fact]
@@ -53,6 +89,22 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(supported, Kernel.SupportService.IsSupported(descriptor));
             Assert.Equal(supported, Kernel.SupportService.IsAddSupport(descriptor));
             Assert.False(Kernel.SupportService.IsSubTypeSupported("any"));
+        }
+
+        [Theory]
+        [InlineData(typeof(CitrixConnectionTypeDescriptor), true, true, true)]
+        [InlineData(typeof(RDPConnectionTypeDescriptor), false, false, false)]
+        [InlineData(typeof(DataEntryCreditCardConnectionTypeDescriptor), true, true, false)]
+        [InlineData(typeof(DataEntryWifiConnectionTypeDescriptor), false, false, false)]
+        [InlineData(typeof(ContactTypeFamillyDescriptor), true, true, false)]
+        [InlineData(typeof(PasswordListResolverConnectionTypeDescriptor), false, false, false)]
+        public void SupportHelperTellsWhichTypesAreSupportedEditableAndOpenableHere(Type descriptorType, bool supported, bool editable, bool openable)
+        {
+            var descriptor = (IConnectionTypeDescriptor)Activator.CreateInstance(descriptorType);
+
+            Assert.Equal(supported, global::RemoteDesktopManager.SupportHelper.IsSupported(descriptor));
+            Assert.Equal(editable, global::RemoteDesktopManager.SupportHelper.SupportEdit(descriptor));
+            Assert.Equal(openable, global::RemoteDesktopManager.SupportHelper.SupportOpen(descriptor));
         }
 
         [Theory]

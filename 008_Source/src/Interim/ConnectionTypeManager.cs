@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ConnectionTypeManager
     {
-        public static ConnectionTypeDescriptor[] Descriptors { get; } = Enum.GetValues(typeof(ConnectionType)).Cast<ConnectionType>().Select(t => (ConnectionTypeDescriptor)new EnumTypeDescriptor(t)).ToArray();
+        public static ConnectionTypeDescriptor[] Descriptors { get; } = typeof(ConnectionTypeDescriptor).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(ConnectionTypeDescriptor).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null).Select(t => (ConnectionTypeDescriptor)Activator.CreateInstance(t)).ToArray();
 
         public static ConnectionTypeDescriptor GetConnectionTypeDescriptor(ConnectionType connectionType, string connectionSubType)
         {

@@ -3,9 +3,9 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
-namespace Daldevel.RemoteDesktopManager
+namespace Daldevel.RemoteDesktopManager.Managers
 {
-    internal static class TwoFactorManager
+    internal static partial class TwoFactorManager
     {
         #region static Properties
 
