@@ -48,6 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
+            ServiceContainer.Register(typeof(IConnectionTypeService), new ConnectionTypeService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());

@@ -8,12 +8,23 @@ using Daldevel.RemoteDesktopManager;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The members of the add-on registry (C_/Managers/AddOnManager.cs) that the entry manager calls.
+    /// The members of the add-on registry (C_/Managers/AddOnManager.cs) that the entry manager and the entry-type catalogue call: Load registers the add-ons built into the application.
     /// </summary>
     public static class AddOnManager
     {
         public static void VerifyMissingAddons(IEnumerable<Connection> connectionList, bool forceShow = false)
         {
+        }
+
+        public static void Load()
+        {
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.AzureStorageExplorerAddOn.AzureStorageExplorerAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.AmmyyAdminAddOn.AmmyyAdminAddOn());
+        }
+
+        public static void RegisterIntegrated(global::RemoteDesktopManager.AddOn.ISessionAddOn sessionAddOn)
+        {
+            ConnectionTypeManager.RegisterConnectionType(sessionAddOn, false);
         }
     }
 }
