@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
@@ -39,6 +40,64 @@ namespace RemoteDesktopManager.Tests
             entry.Document.Filename = path;
             Assert.Equal(path, documents.PrepareDocument(entry));
             Assert.Equal("changed", documents.ExportDocumentToString(entry));
+        }
+
+        [Theory]
+        [InlineData(ConnectionType.RDPConfigured, null, "Microsoft Remote Desktop (RDP)")]
+        [InlineData(ConnectionType.SSHShell, "", "SSH Shell")]
+        [InlineData(ConnectionType.RDPConfigured, "other", null)]
+        public void EntryTypeIsFoundByTypeAndSubType(ConnectionType type, string subType, string name)
+        {
+            Start();
+            Assert.Equal(name, Kernel.ConnectionTypeService.Find(type, subType)?.Name);
+        }
+
+        [Fact]
+        public void BuiltInAddOnsAddTheirEntryTypesFoundByAddOnID()
+        {
+            Start();
+            var addOns = Kernel.ConnectionTypeService.Descriptors.OfType<AddOnConnectionTypeDescriptor>().ToArray();
+            Assert.Equal(2, addOns.Length);
+            foreach (var addOn in addOns)
+            {
+                Assert.Same(addOn, Kernel.ConnectionTypeService.Find(ConnectionType.AddOn, addOn.SessionAddOn.AddOnID.ToString().ToUpperInvariant()));
+            }
+        }
+
+        [Theory]
+        [InlineData(ConnectionType.RDPConfigured, "srv01:3390", "srv01", 3390, "srv01:3390")]
+        [InlineData(ConnectionType.RDPConfigured, "srv01:3389", "srv01", 3389, "srv01")]
+        [InlineData(ConnectionType.SSHShell, "10.0.0.5", "10.0.0.5", 22, "10.0.0.5")]
+        [InlineData(ConnectionType.Telnet, "router:2323", "router", 2323, "router:2323")]
+        [InlineData(ConnectionType.WebBrowser, "https://intranet.example:8443/app", "intranet.example", 8443, "intranet.example:8443")]
+        public void HostAndPortAreReadAndWrittenThroughTheEntryType(ConnectionType type, string hostWithPort, string host, int port, string readBack)
+        {
+            Start();
+            var service = Kernel.ConnectionTypeService;
+            var entry = new Connection { ConnectionType = type };
+            service.SetHostWithPort(entry, hostWithPort);
+            Assert.Equal(host, service.GetHost(entry));
+            Assert.Equal(port, service.GetHostPort(entry));
+            Assert.Equal(readBack, service.GetHostWithPort(entry));
+        }
+
+        [Theory]
+        [InlineData(ConnectionType.RDPConfigured, GroupConnectionType.StandardFolder, true)]
+        [InlineData(ConnectionType.SSHShell, GroupConnectionType.StandardFolder, true)]
+        [InlineData(ConnectionType.Group, GroupConnectionType.Server, true)]
+        [InlineData(ConnectionType.Contact, GroupConnectionType.StandardFolder, false)]
+        public void CredentialsAreReadAndWrittenThroughTheEntryType(ConnectionType type, GroupConnectionType groupType, bool holdsCredentials)
+        {
+            Start();
+            var service = Kernel.ConnectionTypeService;
+            var entry = new Connection { ConnectionType = type };
+            entry.GroupDetails.GroupType = groupType;
+            service.SetHostUserName(entry, "admin");
+            service.SetHostDomain(entry, "CORP");
+            Assert.Equal(holdsCredentials, service.SetHostPassword(entry, "s3cret"));
+            Assert.Equal(holdsCredentials ? "admin" : string.Empty, service.GetHostUserName(entry, false));
+            Assert.Equal(holdsCredentials ? "CORP" : string.Empty, service.GetHostDomain(entry, false));
+            Assert.Equal(holdsCredentials ? "s3cret" : string.Empty, service.GetHostPassword(entry, false));
         }
     }
 }

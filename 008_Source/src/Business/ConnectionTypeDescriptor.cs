@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             string host = GetHost(connection);
             int port = GetHostPort(connection);
-            if (string.IsNullOrEmpty(host) || port <= 0 || port == GetDefaultPort(connection) || HostIsUrl)
+            if (string.IsNullOrEmpty(host) || port <= 0 || port == GetDefaultPort(connection))
                 return host;
 
             return host + ":" + port;
