@@ -26,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             output.WriteLine("{0} {1} started", descriptor.ApplicationName, descriptor.LicenseProductVersion);
             output.WriteLine("Edition: {0}", registration.CurrentEditionLabel);
             output.WriteLine("{0} (started {1:yyyy-MM-dd HH:mm:ss})", registration.GetTrialRemainingDaysLabel(), Managers.RegistrationManager.TrialStartDate);
+            output.WriteLine("Entry types: {0}", Kernel.ConnectionTypeService.Descriptors.Length);
             output.WriteLine("Options file: {0}", Path.Combine(descriptor.LocalApplicationSubDirectory, descriptor.OptionFileName));
 
             var ui = (ConsoleUIService)Kernel.UIService;
