@@ -26,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             output.WriteLine("{0} {1} started", descriptor.ApplicationName, descriptor.LicenseProductVersion);
             output.WriteLine("Edition: {0}", registration.CurrentEditionLabel);
             output.WriteLine("{0} (started {1:yyyy-MM-dd HH:mm:ss})", registration.GetTrialRemainingDaysLabel(), Managers.RegistrationManager.TrialStartDate);
+            output.WriteLine("Entry types: {0}", Kernel.ConnectionTypeService.Descriptors.Length);
             output.WriteLine("Options file: {0}", Path.Combine(descriptor.LocalApplicationSubDirectory, descriptor.OptionFileName));
 
             var ui = (ConsoleUIService)Kernel.UIService;
@@ -55,10 +56,12 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IProfileService), new ProfileService());
             ServiceContainer.Register(typeof(INameIDService), new NameIDService());
             ServiceContainer.Register(typeof(IManifestService), new ManifestService());
+            ServiceContainer.Register(typeof(IConnectionTypeService), new ConnectionTypeService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());
             ServiceContainer.Register(typeof(IContactTypeService), new ContactTypeService());
+            ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
         }
     }

@@ -15,10 +15,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public abstract string Name { get; }
 
-        public virtual string TypeID => string.IsNullOrEmpty(SubType) ? TypeValue.ToString() : TypeValue.ToString() + SubType;
-
-        public virtual bool IsSupported => Kernel.SupportService == null || Kernel.SupportService.IsSupported(this);
-
         public virtual bool IsOfType(object type, string subType)
         {
             return Equals(TypeValue, type) && string.Equals(SubType ?? string.Empty, subType ?? string.Empty, StringComparison.OrdinalIgnoreCase);
@@ -30,5 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public bool IsAddOn { get; set; }
+
+        public virtual string TypeID => TypeValue + (SubType ?? string.Empty);
+
+        public virtual bool IsSupported => Kernel.SupportService == null || Kernel.SupportService.IsSupported(this);
     }
 }

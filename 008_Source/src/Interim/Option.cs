@@ -102,5 +102,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RDMOUserName { get; set; } = string.Empty;
 
         public string RDMOPassword { get; set; }
+        public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
+
+        public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
+
+        public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void ApplyConnectionOverride(Connection connection, OverrideMode overrideMode, bool defaultValue)
         {
         }
+
+        public static BaseConnectionOverride FindByTarget(Connection connection, OverrideMode overrideMode)
+        {
+            return null;
+        }
     }
 }

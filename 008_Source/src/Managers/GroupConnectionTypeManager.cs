@@ -173,37 +173,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return index < 0 ? string.Empty : group.Substring(0, index);
         }
 
-        public static void NormalizeGroup(Connection connection)
-        {
-            if (connection.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(connection.Group))
-                connection.Group = connection.Group.Trim(PathSeparator);
-        }
-
-        public static void DeleteMultiGroups(Connection connection, string groupMain)
-        {
-            connection.Groups = new[] { groupMain };
-        }
-
-        /// <summary>
-        /// The folders above an entry, nearest first (the entry itself too when it is a folder and
-        /// <paramref name="includeSelf"/> is set).
-        /// </summary>
-        public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
-        {
-            var groups = new List<Connection>();
-            string path = connection.GroupMain;
-            while (!string.IsNullOrEmpty(path))
-            {
-                Connection group = ConnectionManager.FindConnectionGroup(path);
-                if (group != null && (includeSelf || group != connection))
-                    groups.Add(group);
-
-                path = GetParentGroup(path);
-            }
-
-            return groups.ToArray();
-        }
-
         /// <summary>
         /// The folder entries along a folder path, from the top; a folder without an entry of its own is a null
         /// (with <paramref name="allowNull"/>) or a virtual folder.
@@ -229,6 +198,41 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
             return desc != null && desc.SupportHost;
+        }
+
+        public static void NormalizeGroup(Connection connection)
+        {
+            if (connection.ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(connection.Group))
+            {
+                connection.Group = connection.Group.Trim('\\');
+            }
+        }
+
+        public static void DeleteMultiGroups(Connection connection, string groupMain)
+        {
+            connection.Groups = new[] { groupMain };
+        }
+
+        /// <summary>
+        /// The folders above the entry, from the top one down to the nearest.
+        /// </summary>
+        public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
+        {
+            var groups = new List<Connection>();
+            string path = connection.GroupMain;
+            while (!string.IsNullOrEmpty(path))
+            {
+                Connection group = ConnectionManager.FindConnectionGroup(path);
+                if (group != null && (includeSelf || group != connection))
+                {
+                    groups.Insert(0, group);
+                }
+
+                int index = path.LastIndexOf('\\');
+                path = index > 0 ? path.Substring(0, index) : null;
+            }
+
+            return groups.ToArray();
         }
     }
 }

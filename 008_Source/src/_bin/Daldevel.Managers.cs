@@ -510,7 +510,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return list.ToArray();
         }
 
-        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability)
+        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability = false)
         {
             if (!IsSupported)
                 return null;

@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            foreach (var conn in CredentialResolverConnectionTypeManager.Descriptors)
+            foreach (var conn in CredentialTypeManager.Descriptors)
             {
                 if (string.Equals(conn.Name, connectionTypeName, StringComparison.CurrentCultureIgnoreCase))
                 {
