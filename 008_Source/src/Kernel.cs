@@ -17,20 +17,20 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IRegistrationService RegistrationService => ServiceContainer.Resolve<IRegistrationService>();
 
-        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
-
-        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
 
         public static IApplicationService ApplicationService => ServiceContainer.Resolve<IApplicationService>();
 
         public static IMRUService MRUService => ServiceContainer.Resolve<IMRUService>();
+
+        public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
+
+        public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
 
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
-
-        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
     }
 }

@@ -27,10 +27,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public int HostPort { get; set; }
 
-        public string UserName { get; set; }
-
-        public string Password { get; set; }
-
         public static ConnectionConstructorType ConnectionConstructorType { get; set; }
 
         [XmlIgnore]

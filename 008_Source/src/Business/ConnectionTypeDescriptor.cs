@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             string host = GetHost(connection);
             int port = GetHostPort(connection);
-            if (string.IsNullOrEmpty(host) || port <= 0 || port == GetDefaultPort(connection))
+            if (string.IsNullOrEmpty(host) || port <= 0 || port == GetDefaultPort(connection) || HostIsUrl)
                 return host;
 
             return host + ":" + port;

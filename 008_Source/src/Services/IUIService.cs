@@ -25,8 +25,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText);
 
-        Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
-
         IMainForm FrmMain { get; }
 
         void ShowMessage(string message);
@@ -50,6 +48,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         void LoadAllConnectionView(bool refresh);
 
         void RefreshView(bool reload);
+
+        Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
 
         SystemMessageResult ShowSystemMessage(string message);
 

@@ -1,3 +1,6 @@
+using Daldevel.RemoteDesktopManager.Business.Results;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +20,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private LogSubDataSource log;
         private SecuritySubDataSource security;
         private StateSubDataSource state;
+        private HandbookSubDataSource handbook;
+        private InformationSubDataSource information;
+        private TodoSubDataSource todo;
 
         protected BaseConnectionDataSource()
         {
@@ -109,16 +115,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public bool IsDefault { get; set; }
 
         [XmlIgnore]
-        public AttachmentSubDataSource Attachment => attachment ?? (attachment = CreateAttachmentSubDataSource());
+        public AttachmentSubDataSource Attachment => attachment ?? (attachment = WithParent(CreateAttachmentSubDataSource()));
 
         [XmlIgnore]
-        public LogSubDataSource Log => log ?? (log = CreateLogSubDataSource());
+        public LogSubDataSource Log => log ?? (log = WithParent(CreateLogSubDataSource()));
 
         [XmlIgnore]
-        public SecuritySubDataSource Security => security ?? (security = CreateSecuritySubDataSource());
+        public SecuritySubDataSource Security => security ?? (security = WithParent(CreateSecuritySubDataSource()));
 
         [XmlIgnore]
-        public StateSubDataSource State => state ?? (state = CreateStateSubDataSource());
+        public StateSubDataSource State => state ?? (state = WithParent(CreateStateSubDataSource()));
 
         public abstract Connection[] GetConnections();
 
@@ -215,9 +221,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return new DataSourceSettings();
         }
 
-        public virtual bool SaveDataSourceSettings(DataSourceSettings settings)
+        public virtual void SaveDataSourceSettings(DataSourceSettings settings)
         {
-            return false;
         }
 
         public virtual EditionMigrationFileInformation GetMigrationInformation()
@@ -295,6 +300,40 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual string DBID { get; set; }
+
+        [XmlIgnore]
+        public HandbookSubDataSource Handbook => handbook ?? (handbook = WithParent(CreateHandbookSubDataSource()));
+
+        [XmlIgnore]
+        public InformationSubDataSource Information => information ?? (information = WithParent(CreateInformationSubDataSource()));
+
+        [XmlIgnore]
+        public TodoSubDataSource Todo => todo ?? (todo = WithParent(CreateTodoSubDataSource()));
+
+        protected virtual HandbookSubDataSource CreateHandbookSubDataSource()
+        {
+            return new HandbookSubDataSource(this);
+        }
+
+        protected virtual InformationSubDataSource CreateInformationSubDataSource()
+        {
+            return new InformationSubDataSource(this);
+        }
+
+        protected virtual TodoSubDataSource CreateTodoSubDataSource()
+        {
+            return new TodoSubDataSource(this);
+        }
+
+        private T WithParent<T>(T subDataSource) where T : SubDataSource
+        {
+            if (subDataSource != null && subDataSource.Parent == null)
+            {
+                subDataSource.Parent = this;
+            }
+
+            return subDataSource;
+        }
 
         public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
 
@@ -406,6 +445,51 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return false;
         }
 
+        [XmlIgnore]
+        public bool IsOfflineCacheDirty { get; set; }
+
+        public virtual void OfflineCacheDirty(BaseConnectionDataSource original)
+        {
+            IsOfflineCacheDirty = false;
+        }
+
+        public virtual byte[][] GetServerVersions()
+        {
+            return new byte[0][];
+        }
+
+        public virtual string GetUserRoamingSettings(Entities.UserRoamingSettingType settingType, string cacheId)
+        {
+            return null;
+        }
+
+        public virtual void SaveUserRoamingSettings(Entities.UserRoamingSettingType settingType, string cacheId, string data)
+        {
+        }
+
+        public virtual void SaveConnectionOverrides(string content)
+        {
+        }
+
+        public virtual bool SaveConnections(Connection[] connections)
+        {
+            var result = true;
+            foreach (var connection in connections)
+            {
+                result &= SaveConnection(connection) == true;
+            }
+
+            return result;
+        }
+
+        [XmlIgnore]
+        public virtual int DatabaseVersion { get; set; }
+
+        public virtual bool ShouldSerializeTwoFactorInfo()
+        {
+            return false;
+        }
+
         /// <summary>
         /// Where a data source's file goes when the edition changes, and the copy itself.
         /// </summary>
@@ -428,5 +512,89 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
             }
         }
+
+        public virtual DataSourceSettingHistoryEntity[] GetDataSourceSettingHistories()
+        {
+            return default(DataSourceSettingHistoryEntity[]);
+        }
+
+        public virtual string GetDataSourceSettingHistoryData(int historyID)
+        {
+            return default(string);
+        }
+
+        public virtual bool DeleteDataSourceSettingHistory(int historyId)
+        {
+            return default(bool);
+        }
+
+        public virtual string GetErrorMessageInformation()
+        {
+            return default(string);
+        }
+
+        public virtual bool CanMigrateDataSource()
+        {
+            return default(bool);
+        }
+
+        public virtual void ClearCredentials()
+        {
+        }
+
+        public virtual void Dispose()
+        {
+        }
+
+        public virtual void ExecuteBatchRemoteCommands(RemoteCommandBatchContext batch)
+        {
+        }
+
+        public virtual T ExecuteRemoteCommand<T, U>(string commandName, ConnectionContext context, U parameter)
+        {
+            return default(T);
+        }
+
+        public virtual void Lock()
+        {
+        }
+
+        public virtual void ResetCredentialCache()
+        {
+        }
+
+        public virtual bool Unlock()
+        {
+            return default(bool);
+        }
+
+        public virtual bool IsServerBackupSupported => false;
+
+        public virtual bool SupportTimeBasedAccess => false;
+
+        public virtual bool SupportRoamingSettings => false;
+
+        public virtual bool SupportDataSourceInfoHtml => false;
+
+        public virtual bool SupportDynamicRootCreation => false;
+
+        public virtual bool SupportLogOff => false;
+
+        public virtual bool SupportRemoteCommandsThroughDataSource => false;
+
+        public virtual bool SupportServerCacheReset => false;
+
+        public virtual bool SupportVirtualFolders => false;
+
+        public virtual bool UnlockTwoFactor()
+        {
+            return default(bool);
+        }
+
+        public virtual bool AllowDataSourceSettingsHistory => false;
+
+        public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
+
+        public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
     }
 }
