@@ -184,5 +184,24 @@ namespace RemoteDesktopManager.Tests
                 SecurityManager.UserInfoID = null;
             }
         }
+
+        [Fact]
+        public void ProfilesAreTimedAndListedOnlyAtTheProfilingLevel()
+        {
+            var output = new StringWriter();
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), output));
+            var profiles = new ProfileService();
+
+            profiles.StartProfile("off");
+            profiles.ShowProfiles();
+            Assert.Equal(string.Empty, output.ToString());
+
+            OptionManager.Options.DebugLevel = DebugLevel.Profiling;
+            profiles.StartProfile("load");
+            profiles.StopProfile("load", false);
+            profiles.ShowProfiles();
+            Assert.Matches(@"load : \d+ ms", output.ToString());
+            Assert.DoesNotContain("off", output.ToString());
+        }
     }
 }
