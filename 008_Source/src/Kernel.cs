@@ -28,5 +28,9 @@ namespace Daldevel.RemoteDesktopManager
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
+
+        public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
+
+        public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
     }
 }

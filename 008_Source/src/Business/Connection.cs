@@ -373,5 +373,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
             }
         }
+
+        public RootConnection Root { get; set; } = new RootConnection();
+
+        public bool IsMultiGroup => Groups.Length > 1;
+
+        public bool IsAvailableInPasswordVault { get; set; }
+
+        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
     }
 }
