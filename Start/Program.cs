@@ -53,6 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());
             ServiceContainer.Register(typeof(IContactTypeService), new ContactTypeService());
             ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
+            ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -64,6 +65,28 @@ namespace RemoteDesktopManager.Tests
             Assert.Null(credentialTypes.GetCredentialResolved(own, Guid.NewGuid().ToString(), CredentialRepositoryDestination.Host));
             own.Credentials.CredentialType = CredentialResolverConnectionType.LastPassCredentialResolver;
             Assert.Null(credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host));
+        }
+
+        [Fact]
+        public void DataEntryCatalogueReadsAnEntrysHostAndCredentialsAndMakesEntriesFromTemplates()
+        {
+            Start();
+            var dataEntries = ServiceContainer.Resolve<IDataEntryConnectionTypeService>();
+            var login = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.DataEntry };
+            login.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            login.DataEntry.UserName = "guest";
+            login.DataEntry.Password = "wpa";
+
+            Assert.IsType<DataEntryCredentialConnectionTypeDescriptor>(dataEntries.Find(DataEntryConnectionType.Credential, null));
+            Assert.Equal("XTCredential", dataEntries.GetTypeID(DataEntryConnectionType.Credential, null));
+            Assert.Equal(new[] { "guest", "wpa", string.Empty }, new[] { dataEntries.GetHostUserName(login), dataEntries.GetHostPassword(login), dataEntries.GetHost(login) });
+            Assert.Equal(new[] { "User name", "Password" }, dataEntries.GetEnabledClipboardCustomAction(login).Select(a => a.Name));
+
+            DataEntryTemplate template = dataEntries.Templates.First(t => t.Name == "Salesforce");
+            Connection web = dataEntries.CreateConnection(template);
+            web.DataEntry.WebUserName = "sales";
+            Assert.Equal(new[] { "Salesforce", "https://login.salesforce.com/", "sales" }, new[] { web.Name, dataEntries.GetHost(web), dataEntries.GetHostUserName(web) });
+            Assert.Equal(new[] { "User name" }, dataEntries.GetEnabledClipboardCustomAction(web).Select(a => a.Name));
         }
 
         [Fact]

@@ -12,6 +12,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             get { return ConnectionType; }
         }
 
+        public override string SubType
+        {
+            get { return string.Empty; }
+        }
+
         public virtual ConnectionCustomAction[] ClipboardCustomActions
         {
             get { return new ConnectionCustomAction[0]; }
