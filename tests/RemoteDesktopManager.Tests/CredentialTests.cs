@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -12,6 +13,7 @@ namespace RemoteDesktopManager.Tests
 {
     // The contact, data-entry, credential and second-factor catalogues and the support flags, through the services
     // the start registers.
+    [Collection("ConnectionManager")]
     public class CredentialTests
     {
         private static void Start()
@@ -36,7 +38,11 @@ namespace RemoteDesktopManager.Tests
             var dataSource = new XmlConnectionDataSource();
             OptionManager.Options.DataSourceList.Add(dataSource);
             ConnectionManager.DataSource = dataSource;
-            ConnectionManager.BindConnections(ConnectionManager.DataSource, new[] { admin, folder, server, own });
+            var secret = new Connection { ID = Guid.NewGuid(), Name = "wifi", ConnectionType = ConnectionType.DataEntry };
+            secret.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            secret.DataEntry.UserName = "guest";
+            secret.DataEntry.Password = "wpa";
+            ConnectionManager.BindConnections(ConnectionManager.DataSource, new[] { admin, folder, server, own, secret });
 
             CredentialInfo used = credentialTypes.GetCredentialResolved(folder, folder.CredentialConnectionID, CredentialRepositoryDestination.Host);
             Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { used.UserName, used.Domain, used.Password });
@@ -48,9 +54,39 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(new[] { "me", "mine" }, new[] { self.UserName, self.Password });
             Assert.Equal("me", credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host).UserName);
 
+            CredentialInfo fromDataEntry = credentialTypes.GetCredentialResolved(own, secret.ID.ToString(), CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "guest", "wpa" }, new[] { fromDataEntry.UserName, fromDataEntry.Password });
+
+            var card = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.DataEntry };
+            card.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            credentialTypes.PrepareCredentials(card, admin.ID.ToString(), CredentialRepositoryDestination.DataEntry);
+            Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { card.DataEntry.UserName, card.DataEntry.Domain, card.DataEntry.Password });
+
             Assert.Null(credentialTypes.GetCredentialResolved(own, Guid.NewGuid().ToString(), CredentialRepositoryDestination.Host));
             own.Credentials.CredentialType = CredentialResolverConnectionType.LastPassCredentialResolver;
             Assert.Null(credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host));
+        }
+
+        [Fact]
+        public void DataEntryCatalogueReadsAnEntrysHostAndCredentialsAndMakesEntriesFromTemplates()
+        {
+            Start();
+            var dataEntries = ServiceContainer.Resolve<IDataEntryConnectionTypeService>();
+            var login = new Connection { ID = Guid.NewGuid(), ConnectionType = ConnectionType.DataEntry };
+            login.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Credential, null));
+            login.DataEntry.UserName = "guest";
+            login.DataEntry.Password = "wpa";
+
+            Assert.IsType<DataEntryCredentialConnectionTypeDescriptor>(dataEntries.Find(DataEntryConnectionType.Credential, null));
+            Assert.Equal("XTCredential", dataEntries.GetTypeID(DataEntryConnectionType.Credential, null));
+            Assert.Equal(new[] { "guest", "wpa", string.Empty }, new[] { dataEntries.GetHostUserName(login), dataEntries.GetHostPassword(login), dataEntries.GetHost(login) });
+            Assert.Equal(new[] { "User name", "Password" }, dataEntries.GetEnabledClipboardCustomAction(login).Select(a => a.Name));
+
+            DataEntryTemplate template = dataEntries.Templates.First(t => t.Name == "Salesforce");
+            Connection web = dataEntries.CreateConnection(template);
+            web.DataEntry.WebUserName = "sales";
+            Assert.Equal(new[] { "Salesforce", "https://login.salesforce.com/", "sales" }, new[] { web.Name, dataEntries.GetHost(web), dataEntries.GetHostUserName(web) });
+            Assert.Equal(new[] { "User name" }, dataEntries.GetEnabledClipboardCustomAction(web).Select(a => a.Name));
         }
 
         [Fact]
