@@ -18,8 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             var client = new ConsoleClient();
             RegisterServices(input, output);
+            ServiceMediator.DefaultInitialise();
 
             Kernel.RegistrationService.CheckTrial();
+            ServiceMediator.Run();
 
             ApplicationDescriptor descriptor = client.ApplicationDescriptor;
             IRegistrationService registration = Kernel.RegistrationService;
@@ -34,6 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             {
             }
 
+            ServiceMediator.Shutdown();
             client.Shutdown();
             output.WriteLine("{0} shut down", descriptor.ApplicationName);
             return 0;

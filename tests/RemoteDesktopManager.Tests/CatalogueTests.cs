@@ -99,5 +99,19 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(holdsCredentials ? "CORP" : string.Empty, service.GetHostDomain(entry, false));
             Assert.Equal(holdsCredentials ? "s3cret" : string.Empty, service.GetHostPassword(entry, false));
         }
+
+        [Theory]
+        [InlineData(ConnectionType.RDPConfigured, typeof(ConnectionTypeDescriptor))]
+        [InlineData(ConnectionType.Group, typeof(GroupConnectionTypeDescriptor))]
+        [InlineData(ConnectionType.DataEntry, typeof(DataEntryConnectionTypeDescriptor))]
+        [InlineData(ConnectionType.Document, typeof(DocumentTypeDescriptor))]
+        [InlineData(ConnectionType.Contact, typeof(ContactTypeDescriptor))]
+        public void EachEntryKindListsTheDescriptorsOfItsOwnCatalogue(ConnectionType type, Type descriptorType)
+        {
+            Start();
+            var descriptors = ((ConnectionTypeService)Kernel.ConnectionTypeService).GetDescriptors(type);
+            Assert.NotEmpty(descriptors);
+            Assert.All(descriptors, d => Assert.IsAssignableFrom(descriptorType, d));
+        }
     }
 }

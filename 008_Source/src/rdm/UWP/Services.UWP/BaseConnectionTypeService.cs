@@ -198,6 +198,12 @@ namespace Daldevel.RemoteDesktopManager.Services
                     case Daldevel.RemoteDesktopManager.ConnectionType.DataEntry:
                         this.information = new DescriptorInformationDataEntry();
                         break;
+                    case Daldevel.RemoteDesktopManager.ConnectionType.Document:
+                        this.information = new DescriptorInformationDocument();
+                        break;
+                    case Daldevel.RemoteDesktopManager.ConnectionType.Contact:
+                        this.information = new DescriptorInformationContact();
+                        break;
                     default:
                         this.information = new DescriptorInformationSession();
                         break;
@@ -345,6 +351,52 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
 
             #endregion
+        }
+
+        private class DescriptorInformationDocument : DescriptorInformation
+        {
+            public override string ConnectionSubType
+            {
+                get { return Connection.Document.ConnectionSubType; }
+            }
+
+            public override Type ConnectionConcreteTypeType
+            {
+                get { return typeof(DocumentTypeDescriptor); }
+            }
+
+            public override object ConnectionType
+            {
+                get { return Connection.Document.DocumentType; }
+            }
+
+            public override Type ConnectionTypeType
+            {
+                get { return typeof(DocumentConnectionType); }
+            }
+        }
+
+        private class DescriptorInformationContact : DescriptorInformation
+        {
+            public override string ConnectionSubType
+            {
+                get { return Connection.MetaInformation.ConnectionSubType; }
+            }
+
+            public override Type ConnectionConcreteTypeType
+            {
+                get { return typeof(ContactTypeDescriptor); }
+            }
+
+            public override object ConnectionType
+            {
+                get { return Connection.MetaInformation.ContactType; }
+            }
+
+            public override Type ConnectionTypeType
+            {
+                get { return typeof(ContactConnectionType); }
+            }
         }
 
         private class DescriptorInformationDataEntry : DescriptorInformation
