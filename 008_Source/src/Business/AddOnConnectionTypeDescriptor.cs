@@ -14,8 +14,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public ISessionAddOn SessionAddOn { get; }
 
-        public bool IsAddOn { get; set; }
-
         public override ConnectionType ConnectionType => ConnectionType.AddOn;
 
         public override string SubType => SessionAddOn.AddOnID.ToString();

@@ -185,8 +185,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// The folders above an entry, nearest first (the entry itself too when it is a folder and
-        /// <paramref name="includeSelf"/> is set).
+        /// The folders above the entry, from the top one down to the nearest (the entry itself too when it is a
+        /// folder and <paramref name="includeSelf"/> is set).
         /// </summary>
         public static Connection[] GetInheritedGroups(Connection connection, bool includeSelf, bool includeRoot)
         {
@@ -196,7 +196,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 Connection group = ConnectionManager.FindConnectionGroup(path);
                 if (group != null && (includeSelf || group != connection))
-                    groups.Add(group);
+                    groups.Insert(0, group);
 
                 path = GetParentGroup(path);
             }
