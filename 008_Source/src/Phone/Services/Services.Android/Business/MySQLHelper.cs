@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using IxdaZo.Shared;
 using MySql.Data;
 using MySql.Data.MySqlClient;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using System.Xml.Linq;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -238,7 +237,7 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
                 {
                     MySqlCommand command = connection.CreateCommand();
                     command.CommandType = CommandType.Text;
-                    command.CommandText = "select schema_name from schemata where schema_name = ?schemaName";
+                    command.CommandText = "select schema_name from information_schema.schemata where schema_name = ?schemaName";
                     var tmp = command.Parameters.Add(new MySqlParameter("?schemaName", schemaName));
 
                     object result = command.ExecuteScalar();
