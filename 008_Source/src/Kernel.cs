@@ -26,5 +26,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IConnectionTypeService ConnectionTypeService => ServiceContainer.Resolve<IConnectionTypeService>();
 
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
+
+        public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
+
+        public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
     }
 }

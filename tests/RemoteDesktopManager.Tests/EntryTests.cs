@@ -67,6 +67,8 @@ namespace RemoteDesktopManager.Tests
             public bool IsRemoteDesktopManager => true;
 
             public bool IsVault => false;
+
+            public string ApplicationName => "Remote Desktop Manager";
         }
 
         private static XmlConnectionDataSource SelectXmlDataSource(string file)

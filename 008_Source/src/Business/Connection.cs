@@ -373,5 +373,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
             }
         }
+
+        public bool IsTemplate { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public SerializationMode SerializationMode { get; set; }
+
+        public string GetPasswordConnectionField(bool decrypt)
+        {
+            return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
+        }
     }
 }

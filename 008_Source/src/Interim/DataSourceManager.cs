@@ -49,12 +49,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool UpgradeDatabase()
         {
-            return true;
+            if (DataSource == null || !DataSource.IsUpgradeRequired)
+                return true;
+
+            return DataSource.Upgrade();
         }
 
         internal static void OnDataSourceChanged(BaseConnectionDataSource sender, EventArgs e)
         {
             DataSourceChanged?.Invoke(sender, e);
+        }
+
+        public static DataSourceSettings CreateNewDataSourceSettings()
+        {
+            return new DataSourceSettings { SecurityProviderName = DefaultSecurityProvider.ProviderName, DBID = Guid.NewGuid().ToString().ToUpperInvariant() };
         }
     }
 }

@@ -74,5 +74,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource.GetConnections();
         }
+
+        public static bool SupportOfflineMode(BaseConnectionDataSource dataSource, OfflineMode mode)
+        {
+            return false;
+        }
     }
 }

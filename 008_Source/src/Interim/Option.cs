@@ -67,5 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         {
             return excludedTypes.Contains(id);
         }
+
+        public bool DisableMultiThreadLoading { get; set; }
     }
 }

@@ -16,5 +16,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static OptionExtension OptionExtension { get; } = new OptionExtension();
+
+        public static void SaveOptions(bool forceSave = false)
+        {
+        }
+
+        public static void SaveOptionExtension()
+        {
+        }
     }
 }

@@ -46,5 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return connection != null && connection.IsSession;
         }
+
+        public static System.Guid DefaultRepositoryID { get; } = new System.Guid("00000000-0000-0000-0000-000000000001");
     }
 }

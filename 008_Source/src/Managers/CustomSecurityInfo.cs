@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public bool Invalidated { get; set; }
 
         public OfflineMode OfflineMode { get; set; }
+
+        public string ToXml()
+        {
+            return SerializationManager.SaveObjectToString(this);
+        }
     }
 }

@@ -30,5 +30,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             repositories = null;
         }
+
+        public static string RepositoryID { get; set; }
+
+        public static Guid GlobalRepositoryID { get; } = Guid.Empty;
+
+        public static void Refresh(bool force)
+        {
+            repositories = ConnectionManager.DataSource?.Security.GetRepositories() ?? new RepositoryEntity[0];
+        }
     }
 }

@@ -76,5 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return connection.ClearTextPassword ?? string.Empty;
         }
+
+        public static string ConnectionUnsafePassword { get; set; }
     }
 }

@@ -75,5 +75,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SerializationUtils.SaveObjectToString(value);
         }
+
+        public static string RemoveBOM(string value)
+        {
+            return string.IsNullOrEmpty(value) ? value : value.TrimStart('\uFEFF');
+        }
     }
 }

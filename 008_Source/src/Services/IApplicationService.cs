@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsRemoteDesktopManager { get; }
 
         bool IsVault { get; }
+
+        string ApplicationName { get; }
     }
 }

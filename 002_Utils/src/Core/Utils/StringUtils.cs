@@ -692,6 +692,11 @@ namespace Daldevel.Utils
             }
         }
 
+        public static string FormatInvariant(this string format, params object[] args)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args);
+        }
+
         public static bool IsGuid(this string value)
         {
             try

@@ -21,5 +21,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void DeleteAttachment(AttachmentItem attachmentItem)
         {
         }
+
+        public AttachmentSubDataSource()
+        {
+        }
+
+        public virtual void DeleteAttachments(Connection connection, object transaction)
+        {
+        }
     }
 }

@@ -509,5 +509,38 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
             }
         }
+
+        [XmlIgnore]
+        public Managers.BaseOfflineEngine OfflineEngine { get; set; }
+
+        public static byte[] MaxVersion => BitConverter.GetBytes(long.MaxValue);
+
+        /// <summary>
+        /// True when the two values differ.
+        /// </summary>
+        public static bool OriginalCompare(string original, string current)
+        {
+            return !string.Equals(original ?? string.Empty, current ?? string.Empty, StringComparison.Ordinal);
+        }
+
+        public static byte[] ConvertVersionToBytes(object value)
+        {
+            if (value == null || value == DBNull.Value)
+            {
+                return MinVersion;
+            }
+
+            return value as byte[] ?? BitConverter.GetBytes(Convert.ToInt64(value));
+        }
+
+        public static object ConvertVersionFromBytes(byte[] version)
+        {
+            if (version == null || version.Length == 0)
+            {
+                return 0L;
+            }
+
+            return version.Length == 8 ? BitConverter.ToInt64(version, 0) : (object)version;
+        }
     }
 }

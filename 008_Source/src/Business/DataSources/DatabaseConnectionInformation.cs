@@ -79,5 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             return list.Where(i => i.Connection != null).Select(i => i.Connection).ToArray();
         }
+
+        public void Dispose()
+        {
+            Value = null;
+            Data = null;
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public HandbookSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+
+        public HandbookSubDataSource()
+        {
+        }
     }
 }

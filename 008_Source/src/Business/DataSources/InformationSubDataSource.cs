@@ -5,5 +5,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public InformationSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+
+        public InformationSubDataSource()
+        {
+        }
     }
 }

@@ -13,5 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return new ConnectionLogEntity[0];
         }
+
+        public virtual bool IsVersionHistorySupported => false;
+
+        public LogSubDataSource()
+        {
+        }
     }
 }

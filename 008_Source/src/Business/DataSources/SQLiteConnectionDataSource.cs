@@ -42,6 +42,40 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             { "SP_AttachmentUpdateDocument", "UPDATE [Attachment] SET [Document] = @document, [Size] = @size WHERE [ID] = @ID" },
         };
 
+        /// <summary>
+        /// The tables and columns the data source and its sub data sources read and write. Ids are text compared without case.
+        /// </summary>
+        private const string Schema = @"
+CREATE TABLE [Common_DatabaseInformation] ([Version] INTEGER NOT NULL);
+INSERT INTO [Common_DatabaseInformation] ([Version]) VALUES (0);
+CREATE TABLE [Connection] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [Data] TEXT, [SecurityGroup] GUID COLLATE NOCASE, [Name] TEXT, [ConnectionType] INTEGER, [ConnectionSubType] TEXT, [Group] TEXT,
+    [MetaInformation] TEXT, [LastModified] DATETIME, [CreationDate] DATETIME, [LastModifiedWindowsUser] TEXT, [LastModifiedRDMUser] TEXT, [RepositoryID] GUID COLLATE NOCASE,
+    [OriginalRepositoryID] GUID COLLATE NOCASE, [ParentConnectionId] GUID COLLATE NOCASE, [ConnectionCacheID] INTEGER, [IntelligentCacheID] INTEGER);
+CREATE TABLE [RecordLog] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [Version] INTEGER, [ActionID] INTEGER, [Timestamp] DATETIME, [WindowsUsername] TEXT, [RDMUsername] TEXT, [DataSnapshot] TEXT);
+CREATE TABLE [MSP_UserRoamingSettings] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [UserInfoID] GUID COLLATE NOCASE, [Type] INTEGER, [Checksum] TEXT, [Data] TEXT, [LastModified] DATETIME, [LastModifiedWindowsUser] TEXT, [LastModifiedRDMUser] TEXT);
+CREATE TABLE [MSP_UserInfo] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [UserSettings] TEXT, [AuthenticationToken] TEXT);
+CREATE TABLE [Attachment] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [Settings] TEXT, [LastModificationDateTime] DATETIME, [LastModifiedBy] TEXT, [Document] BLOB, [Size] INTEGER,
+    [Flags] INTEGER, [GroupName] TEXT, [SecurityGroup] GUID COLLATE NOCASE, [IsPrivate] BOOLEAN NOT NULL DEFAULT 0, [HistoryID] INTEGER, [PrivateType] TEXT);
+CREATE TABLE [ConnectionLog] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [Username] TEXT, [MachineName] TEXT, [Message] TEXT, [MessageType] INTEGER, [ConnectionName] TEXT, [ConnectionTypeName] TEXT,
+    [ConnectionID] GUID COLLATE NOCASE, [ConnectionUserName] TEXT, [StartDateTime] DATETIME, [EndDateTime] DATETIME, [StartDateTimeUTC] DATETIME, [EndDateTimeUTC] DATETIME, [GroupName] TEXT,
+    [CustomerID] TEXT, [Comment] TEXT, [LoggedUserName] TEXT, [Prompt] TEXT, [SecurityGroup] GUID COLLATE NOCASE, [Cost] NUMERIC, [Data] TEXT, [UserInfoID] GUID COLLATE NOCASE,
+    [SupportClose] BOOLEAN, [CloseMode] INTEGER, [OpenMode] INTEGER, [HostName] TEXT, [Application] TEXT, [Version] TEXT, [IsEmbedded] BOOLEAN, [Status] INTEGER, [ClosePrompt] TEXT,
+    [CloseDateTimeReal] DATETIME, [CloseUserNameReal] TEXT);
+CREATE TABLE [History] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [ConnectionID] GUID COLLATE NOCASE, [DateCopy] DATETIME, [Data] TEXT, [Deleted] BOOLEAN NOT NULL DEFAULT 0, [DateDeleted] DATETIME);
+CREATE TABLE [Deleted_History] ([ID] INTEGER PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [DateCopy] DATETIME, [Data] TEXT, [Deleted] BOOLEAN NOT NULL DEFAULT 0, [DateDeleted] DATETIME);
+CREATE TABLE [ConnectionSyncLog] ([Category] TEXT, [MessageType] INTEGER, [UserName] TEXT, [Text] TEXT, [Log_DateTime] DATETIME);
+CREATE TABLE [ConnectionState] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [RepositoryID] GUID COLLATE NOCASE, [UserID] GUID COLLATE NOCASE, [State] INTEGER, [Comment] TEXT,
+    [ExpirationDate] DATETIME, [MachineName] TEXT, [CreationDate] DATETIME, [CreationUsername] TEXT, [CreationLoggedUserName] TEXT, [IsRemoteConnection] BOOLEAN);
+CREATE TABLE [Todo] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [CreationDate] DATETIME, [DueDate] DATETIME, [Name] TEXT, [Priority] INTEGER, [Data] TEXT,
+    [UserInfoID] GUID COLLATE NOCASE, [ModifiedDate] DATETIME, [PrimaryTodoUsersID] GUID COLLATE NOCASE);
+CREATE TABLE [TodoUsers] ([TodoUsersID] GUID COLLATE NOCASE PRIMARY KEY, [TodoUsersTodoID] GUID COLLATE NOCASE, [TodoUsersConnectionID] GUID COLLATE NOCASE, [TodoUsersUserInfoId] GUID COLLATE NOCASE,
+    [TodoUsersComment] TEXT, [TodoUsersStatus] INTEGER, [TodoUsersCreationDate] DATETIME, [TodoUsersModifiedDate] DATETIME, [TodoUsersActive] BOOLEAN);
+CREATE TABLE [vwConnectionsHandbook] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [Name] TEXT, [Data] TEXT, [SortPriority] INTEGER, [Default] BOOLEAN,
+    [CreationDate] DATETIME, [CreationUsername] TEXT, [CreationLoggedUsername] TEXT, [ModifiedDate] DATETIME, [ModifiedUsername] TEXT, [ModifiedLoggedUsername] TEXT);
+CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [HistoryType] INTEGER, [ConnectionHandbookPageID] GUID COLLATE NOCASE, [ConnectionID] GUID COLLATE NOCASE, [Name] TEXT, [Data] TEXT,
+    [ModifiedDate] DATETIME, [ModifiedUsername] TEXT, [ModifiedLoggedUsername] TEXT);
+";
+
         public SQLiteConnectionDataSource()
         {
         }
@@ -59,6 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 var builder = new SqliteConnectionStringBuilder();
                 builder.DataSource = DatabasePathExpanded;
                 builder.Version = 3;
+                builder.BinaryGUID = false;
                 return builder.ToString();
             }
         }
@@ -73,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 try
                 {
-                    return ExecuteScalar<int>("SELECT [Version] FROM [Common_DatabaseInformation]");
+                    return Convert.ToInt32(ExecuteScalar<object>("SELECT [Version] FROM [Common_DatabaseInformation]"));
                 }
                 catch (SqliteException)
                 {

@@ -124,5 +124,38 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return new ServerUserType[0];
         }
+
+        public virtual bool IsUserAccountSupported => false;
+
+        public virtual bool IsRepositorySupported => false;
+
+        public virtual bool IsDatabaseAdministrator => false;
+
+        public virtual bool IsUserProfileSupported => false;
+
+        public virtual bool IsUserMustChangePasswordAtNextLogonSupported => false;
+
+        public virtual bool IsUserProfilePhoneNumbersSupported => false;
+
+        public virtual bool IsUserProfileJobTitleSupported => false;
+
+        public virtual bool IsLoginEmailSupported => false;
+
+        public virtual bool IsUserLicenceTypeModeSupported => false;
+
+        public virtual bool IsAuthenticationTypeSupported => false;
+
+        public virtual bool IsPermissionChangedSupported => false;
+
+        public const string DataSourceColumnNameOverride = "EffectiveDate";
+
+        public virtual UserEntity GetUser()
+        {
+            return null;
+        }
+
+        public virtual void ResetUserCache()
+        {
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public StateSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+
+        public StateSubDataSource()
+        {
+        }
     }
 }

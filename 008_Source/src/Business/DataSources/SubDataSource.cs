@@ -17,5 +17,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public BaseConnectionDataSource Parent { get; set; }
 
         public virtual bool IsSupported => false;
+
+        public static object ToDBString(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : value;
+        }
+
+        public static object ToDBString(string value, int maxLength)
+        {
+            return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : value.Length > maxLength ? value.Substring(0, maxLength) : value;
+        }
     }
 }

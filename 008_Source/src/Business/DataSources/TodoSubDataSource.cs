@@ -5,5 +5,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public TodoSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+
+        public TodoSubDataSource()
+        {
+        }
+
+        public virtual void DeleteTodos(Connection connection, System.Data.IDbTransaction transaction)
+        {
+        }
     }
 }

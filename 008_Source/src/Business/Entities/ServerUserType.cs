@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         Database,
         Windows,
         SqlServer,
+        ActiveDirectory,
+        AD = ActiveDirectory,
     }
 }

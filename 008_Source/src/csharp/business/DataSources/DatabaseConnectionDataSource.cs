@@ -867,7 +867,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public virtual T ExecuteScalar<T>(String sql, IDbDataParameter[] parameters)
+        public virtual T ExecuteScalar<T>(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -1107,7 +1107,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
             }
         }
 
-        public DataTable GetData(String sql, IDbDataParameter[] parameters = null)
+        public DataTable GetData(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -1855,7 +1855,7 @@ AND (@cacheId IS NULL OR Checksum = @cacheId)
                 CreateParameter("@id", GetGuidValue(connectionID))
             };
 
-            return this.ExecuteScalar(String.Format("SELECT [ID] FROM [{0}Connection] WITH(NOLOCK) WHERE ID = @id", this.SQLTablePrefix), transaction, parameters) > 0;
+            return this.ExecuteScalar(String.Format("SELECT COUNT(*) FROM [{0}Connection] WITH(NOLOCK) WHERE ID = @id", this.SQLTablePrefix), transaction, parameters) > 0;
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
@@ -2261,7 +2261,7 @@ AND ([RepositoryID] = @repositoryId OR ([RepositoryID] IS NULL[[##OriginalReposi
                     connection.Group = ReadNullString(dataReader, connectionGroupOrdinal);
                     if (securityGroupId != null)
                     {
-                        connection.SecurityGroup = securityGroupId.Value;
+                        connection.SecurityGroup = securityGroupId.Value.ToString();
                     }
                     intelligentCacheKeys.Add(connection);
                 }

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business.Info
+{
+    /// <summary>
+    /// A user's security keys as stored with the user (SecurityKeyXml): the two-factor settings.
+    /// </summary>
+    public class SecurityKeyInfo
+    {
+        public TwoFactorInfo TwoFactorInfo { get; set; }
+    }
+}

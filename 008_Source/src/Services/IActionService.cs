@@ -1,0 +1,12 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The user-interface actions on entries that business code asks for.
+    /// </summary>
+    public interface IActionService : IService
+    {
+        void RefreshConnections(bool reload, bool keepSelection, bool forceRefresh = false, Connection selectedConnection = null);
+    }
+}
