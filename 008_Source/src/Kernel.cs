@@ -30,5 +30,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
 
         public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
+
+        public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
     }
 }

@@ -69,5 +69,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         public bool DisableMultiThreadLoading { get; set; }
+
+        public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
+
+        public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
+
+        public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
     }
 }

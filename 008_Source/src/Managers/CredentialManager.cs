@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class CredentialManager
     {
-        public static IConnectionTypeDescriptor[] Descriptors => CredentialResolverConnectionTypeManager.Descriptors;
+        public static IConnectionTypeDescriptor[] Descriptors => CredentialTypeManager.Descriptors;
 
         public static void ApplyCredential(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination, string privateVaultSearchString, CredentialResolveMode resolveMode)
         {

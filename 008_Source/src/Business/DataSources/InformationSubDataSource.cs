@@ -2,11 +2,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public class InformationSubDataSource : SubDataSource
     {
-        public InformationSubDataSource(BaseConnectionDataSource parent) : base(parent)
+        public InformationSubDataSource()
         {
         }
 
-        public InformationSubDataSource()
+        public InformationSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
     }
