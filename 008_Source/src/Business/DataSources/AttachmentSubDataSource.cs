@@ -63,5 +63,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void SaveAttachment(AttachmentItem attachmentItem)
         {
         }
+
+        public virtual AttachmentItem GetLastPrivateAttachment(Connection connection, string privateSubType)
+        {
+            return null;
+        }
     }
 }

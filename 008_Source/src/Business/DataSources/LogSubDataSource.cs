@@ -143,5 +143,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return default(ConnectionLogEntity[]);
         }
+
+        public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
+        {
+            return false;
+        }
     }
 }

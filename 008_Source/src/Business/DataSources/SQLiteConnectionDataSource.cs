@@ -216,6 +216,11 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
             RegisterUpgradeAction(Schema);
         }
 
+        protected override LogSubDataSource CreateLogSubDataSource()
+        {
+            return new DatabaseLogSubDataSource();
+        }
+
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
         {
             return new SQLiteSecuritySubDataSource();

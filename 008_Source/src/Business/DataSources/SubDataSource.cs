@@ -27,5 +27,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : value.Length > maxLength ? value.Substring(0, maxLength) : value;
         }
+
+        public static object ToDBGuid(string value)
+        {
+            return DatabaseConnectionDataSource.ToDBGuid(value);
+        }
     }
 }

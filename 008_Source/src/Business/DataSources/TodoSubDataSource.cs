@@ -32,5 +32,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return default(List<TodoAdapter>);
         }
+
+        public virtual bool TodoExists(Guid todoID)
+        {
+            return false;
+        }
+
+        public virtual bool TodoUsersExists(Guid todoUsersID)
+        {
+            return false;
+        }
     }
 }

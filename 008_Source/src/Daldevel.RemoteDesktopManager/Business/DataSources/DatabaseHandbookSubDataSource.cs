@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business.Connections;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;
 using System;
 using System.Collections.Generic;

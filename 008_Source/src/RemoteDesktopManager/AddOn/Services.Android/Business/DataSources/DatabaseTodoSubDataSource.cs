@@ -1,4 +1,3 @@
-using IxdaZo.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
@@ -9,7 +8,6 @@ using System.Globalization;
 using System.Data;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.Utils;
-using Res = Daldevel.RemoteDesktopManager.Resources;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
