@@ -4,6 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Start;
@@ -80,6 +81,34 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(new[] { "10.0.0.3", "Office" }, new[] { server.Host, server.Group });
             Assert.Equal(ConnectionType.RDPConfigured, server.ConnectionType);
             Assert.Null(ConnectionManager.FindConnection(ssh.ID));
+        }
+
+        [Fact]
+        public void AttachmentsAreKeptWithTheirEntry()
+        {
+            var file = TempDatabase();
+            var ds = Select(file);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            var source = Path.Combine(Path.GetDirectoryName(file), "notes.txt");
+            File.WriteAllText(source, "rack 4, slot 2");
+
+            var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Title = "Notes" };
+            ds.Attachment.SaveAttachment(item, source);
+            Assert.NotEqual(File.ReadAllBytes(source), ReadStoredDocument(ds, item.ID));
+
+            var listed = Select(file).Attachment.GetAttachments(rdp);
+            Assert.Equal(new[] { "notes.txt" }, listed.Select(a => a.FileName));
+            Assert.Equal("rack 4, slot 2", System.Text.Encoding.UTF8.GetString(ds.Attachment.GetDocument(listed[0])));
+
+            ds.Attachment.DeleteAttachment(listed[0]);
+            Assert.Empty(ds.Attachment.GetAttachments(rdp));
+        }
+
+        private static byte[] ReadStoredDocument(SQLiteConnectionDataSource ds, Guid id)
+        {
+            return ds.ExecuteScalar<byte[]>("SELECT [Document] FROM [Attachment] WHERE [ID] = @id", ds.CreateParameter("@id", ds.GetGuidValue(id)));
         }
     }
 }

@@ -16,5 +16,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return null;
         }
+
+        public static string ToPrivateAttachmentTypeString(Daldevel.RemoteDesktopManager.Business.Entities.PrivateAttachmentType privateSubType)
+        {
+            return privateSubType.ToString();
+        }
     }
 }

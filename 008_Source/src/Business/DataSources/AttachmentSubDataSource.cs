@@ -68,5 +68,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return null;
         }
+
+        /// <summary>
+        /// An attachment's bytes as stored: encrypted with the attachment's id.
+        /// </summary>
+        public byte[] EncryptAttachment(AttachmentItem attachmentItem, byte[] data)
+        {
+            return Daldevel.Utils.EncryptionUtils.EncryptInternal(data, attachmentItem.ID.ToString());
+        }
+
+        public byte[] DecryptAttachment(AttachmentItem attachmentItem, byte[] data)
+        {
+            return Daldevel.Utils.EncryptionUtils.Decrypt(data, attachmentItem.ID.ToString());
+        }
     }
 }

@@ -26,9 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private static readonly Dictionary<string, string> NamedQueries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "GetAttachmentItems", "SELECT [ID], [ConnectionID], [Settings] AS [Attachment], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 0" },
-            { "GetAttachmentDocument", "SELECT [Document] FROM [Attachment] WHERE [ID] = @ID" },
-            { "GetAttachementWithPrivateSubType", "SELECT [Settings] AS [Attachment] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType" },
+            { "GetAttachmentItems", "SELECT [Settings] AS [Attachment] FROM [Attachment] WHERE [ConnectionID] = ? AND [IsPrivate] = 0" },
+            { "GetAttachmentDocument", "SELECT [Document] FROM [Attachment] WHERE [ID] = ?" },
+            { "GetAttachementWithPrivateSubType", "SELECT [Settings] AS [Attachment] FROM [Attachment] WHERE [ConnectionID] = ? AND [IsPrivate] = 1 AND [PrivateType] = ?" },
             { "SP_AttachmentDelete", "DELETE FROM [Attachment] WHERE [ID] = @ID" },
             { "SP_AttachmentDeleteAll", "DELETE FROM [Attachment] WHERE [ConnectionID] = @connectionID" },
             { "SP_AttachmentGetAll", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 0" },
@@ -38,8 +38,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             { "SP_AttachmentGetEmbedded", "SELECT [Settings], [SecurityGroup] FROM [Attachment] WHERE [ConnectionID] = @connectionID AND [IsPrivate] = 1 AND [PrivateType] = @privateType" },
             { "SP_AttachmentExists", "SELECT COUNT(*) FROM [Attachment] WHERE [ID] = @ID" },
             { "SP_AttachmentInsert", "INSERT INTO [Attachment] ([ID], [ConnectionID], [Settings], [LastModificationDateTime], [LastModifiedBy], [Document], [Size], [Flags], [GroupName], [SecurityGroup], [IsPrivate], [HistoryID], [PrivateType]) VALUES (@ID, @connectionID, @settings, @lastModificationDateTime, @lastModifiedBy, @document, @size, @flags, @groupName, @securityGroup, @isPrivate, @historyID, @privateType)" },
-            { "SP_AttachmentModify", "UPDATE [Attachment] SET [Settings] = @settings, [LastModificationDateTime] = @lastModificationDateTime, [LastModifiedBy] = @lastModifiedBy, [GroupName] = @groupName, [SecurityGroup] = @securityGroup WHERE [ID] = @ID" },
-            { "SP_AttachmentUpdateDocument", "UPDATE [Attachment] SET [Document] = @document, [Size] = @size WHERE [ID] = @ID" },
+            { "SP_AttachmentModify", "UPDATE [Attachment] SET [ConnectionID] = @connectionID, [Settings] = @settings, [LastModificationDateTime] = @lastModificationDateTime, [LastModifiedBy] = @lastModifiedBy, [GroupName] = @groupName, [SecurityGroup] = @securityGroup, [IsPrivate] = @isPrivate, [HistoryID] = @historyID, [PrivateType] = @privateType WHERE [ID] = @ID" },
+            { "SP_AttachmentUpdateDocument", "UPDATE [Attachment] SET [ConnectionID] = @connectionID, [Settings] = @settings, [LastModificationDateTime] = @lastModificationDateTime, [Size] = @size, [Flags] = @flags, [LastModifiedBy] = @lastModifiedBy, [Document] = @document, [GroupName] = @groupName, [SecurityGroup] = @securityGroup, [IsPrivate] = @isPrivate, [HistoryID] = @historyID, [PrivateType] = @privateType WHERE [ID] = @ID" },
         };
 
         /// <summary>
@@ -219,6 +219,11 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
         protected override LogSubDataSource CreateLogSubDataSource()
         {
             return new DatabaseLogSubDataSource();
+        }
+
+        protected override AttachmentSubDataSource CreateAttachmentSubDataSource()
+        {
+            return new SQLiteAttachmentSubDataSource();
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()

@@ -429,6 +429,11 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
             return this._ip;
         }
 
+        public static Object ToDBGuid(int? value)
+        {
+            return value.HasValue ? (object)value.Value : DBNull.Value;
+        }
+
         public static Object ToDBGuid(string value)
         {
             if (String.IsNullOrEmpty(value) || value.ToGuid() == Guid.Empty)

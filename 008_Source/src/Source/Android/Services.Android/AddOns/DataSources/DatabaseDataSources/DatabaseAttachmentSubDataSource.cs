@@ -215,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["SecurityGroup"]))
 				securityGroup = row["SecurityGroup"].ToString().ToGuid();
 
-			attachmentItem.SecurityGroup = securityGroup;
+			attachmentItem.SecurityGroup = securityGroup.ToString();
 
 			return attachmentItem;
 		}
