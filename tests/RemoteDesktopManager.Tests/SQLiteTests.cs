@@ -12,6 +12,7 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
+    [Collection("ConnectionManager")]
     public class SQLiteTests
     {
         public SQLiteTests()
