@@ -107,6 +107,27 @@ namespace RemoteDesktopManager.Tests
             Assert.Empty(ds.Attachment.GetAttachments(rdp));
         }
 
+        [Fact]
+        public void HandbookPagesAreReadBackUpdatedAndDeleted()
+        {
+            var file = TempDatabase();
+            var ds = Select(file);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+
+            var page = new Daldevel.RemoteDesktopManager.Business.Connections.ConnectionHandbookPage { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Name = "Setup", Data = "Install the agent", SortPriority = 2, Default = true, CreationDate = DateTime.Now, ModifiedDate = DateTime.Now };
+            ds.Handbook.CreateHandbookPage(page);
+            page.Data = "Install the agent, then reboot";
+            ds.Handbook.UpdateHandbookPage(page);
+
+            var read = Select(file).Handbook.GetHandbookPages(rdp).Single();
+            Assert.Equal(new object[] { page.ID, rdp.ID, "Setup", "Install the agent, then reboot", 2, true }, new object[] { read.ID, read.ConnectionID, read.Name, read.Data, read.SortPriority, read.Default });
+
+            ds.Handbook.DeleteHandbookPage(read);
+            Assert.Empty(ds.Handbook.GetHandbookPages(rdp));
+        }
+
         private static byte[] ReadStoredDocument(SQLiteConnectionDataSource ds, Guid id)
         {
             return ds.ExecuteScalar<byte[]>("SELECT [Document] FROM [Attachment] WHERE [ID] = @id", ds.CreateParameter("@id", ds.GetGuidValue(id)));

@@ -70,7 +70,7 @@ CREATE TABLE [Todo] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID C
     [UserInfoID] GUID COLLATE NOCASE, [ModifiedDate] DATETIME, [PrimaryTodoUsersID] GUID COLLATE NOCASE);
 CREATE TABLE [TodoUsers] ([TodoUsersID] GUID COLLATE NOCASE PRIMARY KEY, [TodoUsersTodoID] GUID COLLATE NOCASE, [TodoUsersConnectionID] GUID COLLATE NOCASE, [TodoUsersUserInfoId] GUID COLLATE NOCASE,
     [TodoUsersComment] TEXT, [TodoUsersStatus] INTEGER, [TodoUsersCreationDate] DATETIME, [TodoUsersModifiedDate] DATETIME, [TodoUsersActive] BOOLEAN);
-CREATE TABLE [vwConnectionsHandbook] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [Name] TEXT, [Data] TEXT, [SortPriority] INTEGER, [Default] BOOLEAN,
+CREATE TABLE [vwConnectionsHandbook] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [Name] TEXT, [Data] TEXT, [SortPriority] INT, [Default] BOOLEAN,
     [CreationDate] DATETIME, [CreationUsername] TEXT, [CreationLoggedUsername] TEXT, [ModifiedDate] DATETIME, [ModifiedUsername] TEXT, [ModifiedLoggedUsername] TEXT);
 CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [HistoryType] INTEGER, [ConnectionHandbookPageID] GUID COLLATE NOCASE, [ConnectionID] GUID COLLATE NOCASE, [Name] TEXT, [Data] TEXT,
     [ModifiedDate] DATETIME, [ModifiedUsername] TEXT, [ModifiedLoggedUsername] TEXT);
@@ -224,6 +224,11 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
         protected override AttachmentSubDataSource CreateAttachmentSubDataSource()
         {
             return new SQLiteAttachmentSubDataSource();
+        }
+
+        protected override HandbookSubDataSource CreateHandbookSubDataSource()
+        {
+            return new DatabaseHandbookSubDataSource();
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()

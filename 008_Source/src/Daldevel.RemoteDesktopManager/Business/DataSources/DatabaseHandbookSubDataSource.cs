@@ -175,12 +175,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["ID"]))
             {
-                result.ID = row["ID"].ToString();
+                result.ID = row["ID"].ToString().ToGuid();
             }
 
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["ConnectionID"]))
             {
-                result.ConnectionID = row["ConnectionID"].ToString();
+                result.ConnectionID = row["ConnectionID"].ToString().ToGuid();
             }
 
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["Name"]))
@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["ID"]))
             {
-                result.ID = row["ID"].ToString();
+                result.ID = Convert.ToInt32(row["ID"]);
             }
             
             if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["HistoryType"]))
