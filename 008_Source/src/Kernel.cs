@@ -32,5 +32,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
 
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
+
+        public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
+
+        public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
     }
 }

@@ -383,5 +383,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
         }
+
+        public RootConnection Root { get; set; } = new RootConnection();
+
+        public bool IsMultiGroup => Groups.Length > 1;
+
+        public bool IsAvailableInPasswordVault { get; set; }
+
+        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
     }
 }

@@ -8,5 +8,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public abstract class RDMOConnectionDataSource : BaseConnectionDataSource
     {
         public RDMOSubscriptionType SubscriptionType { get; set; }
+
+        public string Server { get; set; }
+
+        public string FileName { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
     }
 }

@@ -15,5 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SerializationManager.SaveObjectToString(this);
         }
+
+        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+
+        public string UserSettingsValue { get; set; }
     }
 }

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void Refresh()
         {
-            if (!PrivateConnectionManager.IsSupported || (!ConnectionManager.IsReady && !OfflineService.IsOffline))
+            if (!PrivateConnectionManager.IsSupported || (!ConnectionManager.IsReady && !Kernel.OfflineService.IsOffline))
             {
                 deserializer.ClearConnections();
                 UpdateCounting();
@@ -365,7 +365,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (!privateKeyDataSources.Contains(DataSourceManager.DataSourceID))
                 {
                     privateKeyDataSources[DataSourceManager.DataSourceID] =
-                        DataSourceService.CreatePrivateVaultXmlDataSource();
+                        Kernel.DataSourceService.CreatePrivateVaultXmlDataSource();
                 }
 
                 return privateKeyDataSources[DataSourceManager.DataSourceID] as Business.DataSources.BaseConnectionDataSource;
@@ -510,7 +510,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return list.ToArray();
         }
 
-        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability)
+        public static string FindConnectionIDByName(string name, bool checkGlobalAvailability = false)
         {
             if (!IsSupported)
                 return null;
