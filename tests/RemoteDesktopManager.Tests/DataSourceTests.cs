@@ -32,6 +32,8 @@ namespace RemoteDesktopManager.Tests
             public bool IsVault => false;
 
             public string ApplicationName => "Remote Desktop Manager";
+
+            public string Version => "1.0";
         }
 
         private static XmlConnectionDataSource AddXmlDataSource(string name)

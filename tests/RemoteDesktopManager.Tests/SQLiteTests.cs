@@ -31,6 +31,8 @@ namespace RemoteDesktopManager.Tests
             public bool IsVault => false;
 
             public string ApplicationName => "Remote Desktop Manager";
+
+            public string Version => "1.0";
         }
 
         private static string TempDatabase()
@@ -126,6 +128,29 @@ namespace RemoteDesktopManager.Tests
 
             ds.Handbook.DeleteHandbookPage(read);
             Assert.Empty(ds.Handbook.GetHandbookPages(rdp));
+        }
+
+        [Fact]
+        public void OpeningAndClosingAnEntryIsLoggedAndReadBackFiltered()
+        {
+            var ds = Select(TempDatabase());
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Group = "Office";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+
+            var opened = new LogConnectionOpenedInfo(rdp, ds.ID.ToString(), null, "Opened", "admin", Guid.NewGuid()) { SupportClose = true };
+            LogManager.LogConnectionOpened(opened, false);
+            LogManager.LogConnectionOpened(new LogConnectionOpenedInfo(ssh, ds.ID.ToString(), null, "Opened", "root", Guid.NewGuid()), false);
+            LogManager.LogConnectionClosed(new LogConnectionClosedInfo { ResultID = opened.ResultID.ToString(), EndDateTime = DateTime.Now, ClosePrompt = "done" }, false);
+
+            var log = ds.Log.GetLog(new LogFilter { ConnectionID = rdp.ID }).Single();
+            Assert.Equal(new object[] { "Server", "Office", "admin", "done" }, new object[] { log.ConnectionName, log.GroupName, log.ConnectionUsername, log.ClosePrompt });
+            Assert.NotNull(log.EndDateTime);
+            Assert.Equal(new[] { "Router" }, ds.Log.GetLog(new LogFilter { ConnectionName = "Router" }).Select(l => l.ConnectionName));
         }
 
         private static byte[] ReadStoredDocument(SQLiteConnectionDataSource ds, Guid id)

@@ -391,5 +391,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsAvailableInPasswordVault { get; set; }
 
         public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+
+        /// <summary>
+        /// The settings of the entry's type; an entry holds them itself.
+        /// </summary>
+        public Connection this[ConnectionType connectionType] => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public Connection CredentialConnection => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string GenericUserName => HostUserName;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string ConnectionTypeName => ConnectionType.ToString();
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string HostExpanded => Host;
     }
 }

@@ -12,5 +12,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return new Entities.UpdateLogEntryEntity { ID = ResultID, EndDateTime = EndDateTime ?? System.DateTime.Now, Message = ClosePrompt };
         }
+
+        public LogConnectionClosedMode CloseMode { get; set; }
+
+        public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime? EndDateTimeUtc { get; set; }
+
+        public double ActiveTime { get; set; }
     }
 }

@@ -18,5 +18,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Prompt { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
+
+        public System.DateTime? EndDateTimeUtc { get; set; }
     }
 }

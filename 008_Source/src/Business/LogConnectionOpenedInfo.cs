@@ -37,5 +37,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool SupportClose { get; set; }
 
         public bool IsEmbedded { get; set; }
+
+        public string ConnectionUserName => UserName;
+
+        public DateTime StartDateTime { get; set; } = DateTime.Now;
+
+        public DateTime StartDateTimeUtc { get; set; } = DateTime.UtcNow;
+
+        public string Comment { get; set; }
     }
 }

@@ -10,5 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Message { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime? EndDateTime { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
+
+        public System.DateTime? EndDateTimeUtc { get; set; }
     }
 }

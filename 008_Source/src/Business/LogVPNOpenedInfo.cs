@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Message { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
     }
 }

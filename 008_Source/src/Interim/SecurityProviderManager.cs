@@ -19,5 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             provider = null;
         }
+
+        public static bool IsUsingOfflineCache => false;
     }
 }

@@ -30,6 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo, bool viaAgent)
         {
             LocalLogManager.InsertLog(LocalLogType.Information, "Connection closed");
+            ConnectionManager.DataSource?.Log.LogConnectionClosed(logConnectionClosedInfo);
         }
 
         public static void LogConnectionInformation(Connection connection, string message, bool viaAgent)
@@ -40,6 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void LogConnectionOpened(LogConnectionOpenedInfo logConnectionOpenedInfo, bool viaAgent)
         {
             LocalLogManager.InsertLog(LocalLogType.Information, "Connection opened");
+            ConnectionManager.DataSource?.Log.LogConnectionOpened(logConnectionOpenedInfo);
         }
 
         public static void LogConnectionShortcutAdded(Connection connection)

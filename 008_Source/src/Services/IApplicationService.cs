@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsVault { get; }
 
         string ApplicationName { get; }
+
+        string Version { get; }
     }
 }

@@ -148,5 +148,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return false;
         }
+
+        public void LogConnectionOpened(LogConnectionOpenedInfo info)
+        {
+            InsertLog(info);
+        }
+
+        public static object GetSecurityGoup(Connection connection)
+        {
+            return DatabaseConnectionDataSource.ToDBGuid(connection?.SecurityGroup);
+        }
+
+        public static string GetConnectionName(Connection connection)
+        {
+            return connection?.Name;
+        }
+
+        public static string GetConnectionGroup(Connection connection)
+        {
+            return connection?.Group;
+        }
     }
 }

@@ -218,7 +218,7 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
 
         protected override LogSubDataSource CreateLogSubDataSource()
         {
-            return new DatabaseLogSubDataSource();
+            return new SQLiteLogSubDataSource();
         }
 
         protected override AttachmentSubDataSource CreateAttachmentSubDataSource()

@@ -32,5 +32,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return DatabaseConnectionDataSource.ToDBGuid(value);
         }
+
+        public static object ToDBString(System.Guid? value)
+        {
+            return value.HasValue ? (object)value.Value.ToString() : System.DBNull.Value;
+        }
     }
 }

@@ -17,5 +17,21 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public DateTime? StartDateTime { get; set; }
 
         public string Prompt { get; set; }
+
+        public Guid ID { get; set; }
+
+        public int? Status { get; set; }
+
+        public string Comment { get; set; }
+
+        public string ClosePrompt { get; set; }
+
+        public string Message { get; set; }
+
+        public string ConnectionName { get; set; }
+
+        public string GroupName { get; set; }
+
+        public DateTime? EndDateTime { get; set; }
     }
 }

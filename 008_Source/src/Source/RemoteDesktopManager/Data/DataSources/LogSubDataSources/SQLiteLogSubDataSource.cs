@@ -214,7 +214,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (predicates.Count == 0)
                     return new ConnectionLogEntity[0];
 
-                return LogConverterHelper.ToConnectionLogEntities(this.DataSource.GetData(String.Format("SELECT * FROM ConnectionLog {0} ORDER BY StartDateTime DESC",
+                return LogConverterHelper.ToConnectionLogEntities(this.DataSource.GetData(String.Format("SELECT * FROM ConnectionLog WHERE {0} ORDER BY StartDateTime DESC",
                     DatabaseConnectionDataSource.BuildPredicates(predicates)),
                     args.ToArray()));
             }
