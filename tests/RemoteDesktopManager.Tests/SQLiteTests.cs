@@ -153,6 +153,39 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(new[] { "Router" }, ds.Log.GetLog(new LogFilter { ConnectionName = "Router" }).Select(l => l.ConnectionName));
         }
 
+        [Fact]
+        public void SavingOverAnEntryKeepsItsPreviousVersion()
+        {
+            var ds = Select(TempDatabase());
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Host = "10.0.0.1";
+            ConnectionManager.AddConnection(ds, rdp);
+            rdp.Host = "10.0.0.2";
+            ConnectionManager.SaveConnection(ds, rdp);
+
+            var version = ds.Log.GetHistory(rdp.ID).Single();
+            Assert.Contains("10.0.0.1", ds.Log.GetHistoryData(rdp.ID, version.ID));
+
+            Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
+            Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
+        }
+
+        [Fact]
+        public void AFileThatIsNotADatabaseIsRefusedAndLeftAlone()
+        {
+            var file = TempDatabase();
+            const string text = "these are not the tables you are looking for, not at all";
+            File.WriteAllText(file, text);
+            var ds = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = file };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => ConnectionManager.RefreshConnections());
+            Assert.Equal(text, File.ReadAllText(file));
+        }
+
         private static byte[] ReadStoredDocument(SQLiteConnectionDataSource ds, Guid id)
         {
             return ds.ExecuteScalar<byte[]>("SELECT [Document] FROM [Attachment] WHERE [ID] = @id", ds.CreateParameter("@id", ds.GetGuidValue(id)));

@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private static readonly Regex InsertWithoutInto = new Regex(@"\bINSERT\s+(?!INTO\b)", RegexOptions.IgnoreCase);
 
-        private static readonly Regex DeleteWithoutFrom = new Regex(@"\bDELETE\s+(?!FROM\b)(?=\[|\w)", RegexOptions.IgnoreCase);
+        private static readonly Regex DeleteWithoutFrom = new Regex(@"\bDELETE\s+(?!FROM\b|ON\b)(?=\[|\w)", RegexOptions.IgnoreCase);
 
         private static readonly Regex Top = new Regex(@"\bSELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
@@ -62,6 +62,12 @@ CREATE TABLE [ConnectionLog] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [Username] T
     [SupportClose] BOOLEAN, [CloseMode] INTEGER, [OpenMode] INTEGER, [HostName] TEXT, [Application] TEXT, [Version] TEXT, [IsEmbedded] BOOLEAN, [Status] INTEGER, [ClosePrompt] TEXT,
     [CloseDateTimeReal] DATETIME, [CloseUserNameReal] TEXT);
 CREATE TABLE [History] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [ConnectionID] GUID COLLATE NOCASE, [DateCopy] DATETIME, [Data] TEXT, [Deleted] BOOLEAN NOT NULL DEFAULT 0, [DateDeleted] DATETIME);
+CREATE TRIGGER [Connection_History_Update] AFTER UPDATE OF [Data] ON [Connection] BEGIN
+    INSERT INTO [History] ([ConnectionID], [DateCopy], [Data]) VALUES (old.[ID], strftime('%Y-%m-%d %H:%M:%f','now'), old.[Data]);
+END;
+CREATE TRIGGER [Connection_History_Delete] AFTER DELETE ON [Connection] BEGIN
+    UPDATE [History] SET [Deleted] = 1, [DateDeleted] = strftime('%Y-%m-%d %H:%M:%f','now') WHERE [ConnectionID] = old.[ID];
+END;
 CREATE TABLE [Deleted_History] ([ID] INTEGER PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [DateCopy] DATETIME, [Data] TEXT, [Deleted] BOOLEAN NOT NULL DEFAULT 0, [DateDeleted] DATETIME);
 CREATE TABLE [ConnectionSyncLog] ([Category] TEXT, [MessageType] INTEGER, [UserName] TEXT, [Text] TEXT, [Log_DateTime] DATETIME);
 CREATE TABLE [ConnectionState] ([ID] GUID COLLATE NOCASE PRIMARY KEY, [ConnectionID] GUID COLLATE NOCASE, [RepositoryID] GUID COLLATE NOCASE, [UserID] GUID COLLATE NOCASE, [State] INTEGER, [Comment] TEXT,
