@@ -18,14 +18,17 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             var client = new ConsoleClient();
             RegisterServices(input, output);
+            ServiceMediator.DefaultInitialise();
 
             Kernel.RegistrationService.CheckTrial();
+            ServiceMediator.Run();
 
             ApplicationDescriptor descriptor = client.ApplicationDescriptor;
             IRegistrationService registration = Kernel.RegistrationService;
             output.WriteLine("{0} {1} started", descriptor.ApplicationName, descriptor.LicenseProductVersion);
             output.WriteLine("Edition: {0}", registration.CurrentEditionLabel);
             output.WriteLine("{0} (started {1:yyyy-MM-dd HH:mm:ss})", registration.GetTrialRemainingDaysLabel(), Managers.RegistrationManager.TrialStartDate);
+            output.WriteLine("Entry types: {0}", Kernel.ConnectionTypeService.Descriptors.Length);
             output.WriteLine("Options file: {0}", Path.Combine(descriptor.LocalApplicationSubDirectory, descriptor.OptionFileName));
 
             var ui = (ConsoleUIService)Kernel.UIService;
@@ -33,6 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             {
             }
 
+            ServiceMediator.Shutdown();
             client.Shutdown();
             output.WriteLine("{0} shut down", descriptor.ApplicationName);
             return 0;
@@ -55,11 +59,13 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IProfileService), new ProfileService());
             ServiceContainer.Register(typeof(INameIDService), new NameIDService());
             ServiceContainer.Register(typeof(IManifestService), new ManifestService());
+            ServiceContainer.Register(typeof(IConnectionTypeService), new ConnectionTypeService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Services.ServiceStack.DocumentTypeService());
             ServiceContainer.Register(typeof(ISessionToolTypeService), new SessionToolConnectionTypeService());
             ServiceContainer.Register(typeof(IGroupConnectionTypeService), new GroupConnectionTypeService());
             ServiceContainer.Register(typeof(IContactTypeService), new ContactTypeService());
             ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
+            ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
         }
     }
