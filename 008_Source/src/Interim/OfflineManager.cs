@@ -92,5 +92,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource.GetConnections();
         }
+
+        public static bool SupportOfflineMode(BaseConnectionDataSource dataSource, OfflineMode mode)
+        {
+            return false;
+        }
     }
 }
