@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Start;
@@ -19,10 +22,45 @@ namespace RemoteDesktopManager.Tests
             this.server = server;
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
+            ServiceContainer.Register(typeof(IApplicationService), new Application());
+        }
+
+        private sealed class Application : IApplicationService
+        {
+            public string ServiceName => "Application";
+
+            public bool IsRemoteDesktopManager => true;
+
+            public bool IsVault => false;
+
+            public string ApplicationName => "Remote Desktop Manager";
+
+            public string Version => "1.0";
+        }
+
+        private string NewSchema()
+        {
+            var schema = "rdm_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            MySQLHelper.CreateSchema(schema, server.ConnectionString(null));
+            return schema;
+        }
+
+        private MariaDBConnectionDataSource Select(string schema)
+        {
+            var ds = new MariaDBConnectionDataSource
+            {
+                ID = Guid.NewGuid(), Name = "Team", Host = "127.0.0.1:" + server.Port, Database = schema, User = MariaDbServer.User, Password = MariaDbServer.Password,
+            };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(DataSourceManager.UpgradeDatabase());
+            Assert.True(ConnectionManager.RefreshConnections());
+            return ds;
         }
 
         [Fact]
-        public void SchemaIsCreatedOnceAndAWrongPasswordIsRefused()
+        public void SchemaIsCreatedOnce()
         {
             var schema = "rdm_" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Assert.False(MySQLHelper.SchemaExists(schema, server.ConnectionString(null)));
@@ -30,8 +68,79 @@ namespace RemoteDesktopManager.Tests
             MySQLHelper.CreateSchema(schema, server.ConnectionString(null));
             Assert.True(MySQLHelper.SchemaExists(schema, server.ConnectionString(null)));
             Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema)));
+        }
 
-            Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, MariaDbServer.User, "wrong")));
+        [Theory]
+        [InlineData("wrong", 0, "Access denied")]
+        [InlineData(MariaDbServer.Password, 1, "Unable to connect")]
+        public void AWrongPasswordOrAClosedPortIsRefused(string password, int portOffset, string message)
+        {
+            var connectionString = server.ConnectionString(null, MariaDbServer.User, password).Replace("Port=" + server.Port, "Port=" + (server.Port + portOffset));
+            Assert.Contains(message, MySQLHelper.TestSchemaConnection(connectionString));
+        }
+
+        [Fact]
+        public void NewSchemaGetsItsTablesAndKeepsEntries()
+        {
+            var schema = NewSchema();
+            var ds = Select(schema);
+            Assert.False(ds.IsUpgradeRequired);
+            Assert.Equal(1, ds.DatabaseVersion);
+
+            var office = ConnectionManager.CreateGroupConnection("Office");
+            office.Name = "Office";
+            ConnectionManager.AddConnection(ds, office);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Host = "10.0.0.1";
+            rdp.Group = "Office";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+
+            rdp.Host = "10.0.0.3";
+            ConnectionManager.SaveConnection(ds, rdp);
+            Assert.True(ConnectionManager.DeleteConnection(ds, ssh));
+
+            Select(schema);
+            Assert.Equal(new[] { "Office", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+            var server2 = ConnectionManager.FindConnection(rdp.ID);
+            Assert.Equal(new[] { "10.0.0.3", "Office" }, new[] { server2.Host, server2.Group });
+            Assert.Null(ConnectionManager.FindConnection(ssh.ID));
+        }
+
+        [Fact]
+        public void OpeningAndClosingAnEntryIsLoggedAndEarlierVersionsKept()
+        {
+            var ds = Select(NewSchema());
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Group = "Office";
+            rdp.Host = "10.0.0.1";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+
+            var opened = new LogConnectionOpenedInfo(rdp, ds.ID.ToString(), null, "Opened", "admin", Guid.NewGuid()) { SupportClose = true };
+            LogManager.LogConnectionOpened(opened, false);
+            LogManager.LogConnectionOpened(new LogConnectionOpenedInfo(ssh, ds.ID.ToString(), null, "Opened", "root", Guid.NewGuid()), false);
+            Assert.Equal(2, ds.Log.GetOpenedConnections().Length);
+            LogManager.LogConnectionClosed(new LogConnectionClosedInfo { ResultID = opened.ResultID.ToString(), EndDateTime = DateTime.Now, ClosePrompt = "done" }, false);
+
+            var log = ds.Log.GetLog(new LogFilter { ConnectionID = rdp.ID }).Single();
+            Assert.Equal(new object[] { "Server", "Office", "done" }, new object[] { log.ConnectionName, log.GroupName, log.ClosePrompt });
+            Assert.NotNull(log.EndDateTime);
+            Assert.Equal(new[] { "Router" }, ds.Log.GetLog(new LogFilter { ConnectionName = "Router" }).Select(l => l.ConnectionName));
+            Assert.Equal(ssh.ID, ds.Log.GetOpenedConnections().Single().ConnectionID);
+
+            rdp.Host = "10.0.0.2";
+            ConnectionManager.SaveConnection(ds, rdp);
+            var version = ds.Log.GetHistory(rdp.ID).Single();
+            Assert.Contains("10.0.0.1", ds.Log.GetHistoryData(rdp.ID, version.ID));
+            Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
+            Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
         }
     }
 }

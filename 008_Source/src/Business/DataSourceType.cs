@@ -18,5 +18,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         AddOn,
         Demo,
         Off,
+        MySQL,
     }
 }

@@ -151,5 +151,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         {
             public static string CurrentApplication_Application => "Application";
         }
+
+        public static string DashboardMariaDBLarge => "DashboardMariaDBLarge";
+
+        public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";
+
+        public static string DataSourceMariaDBSmall => "DataSourceMariaDBSmall";
     }
 }

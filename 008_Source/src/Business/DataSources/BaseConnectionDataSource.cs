@@ -629,5 +629,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
 
         public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
+
+        public virtual bool AlwaysAskForPassword { get; set; }
     }
 }

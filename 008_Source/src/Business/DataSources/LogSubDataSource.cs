@@ -168,5 +168,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return connection?.Group;
         }
+
+        public static string GetConnectionUserName(Connection connection)
+        {
+            return connection?.GenericUserName;
+        }
     }
 }

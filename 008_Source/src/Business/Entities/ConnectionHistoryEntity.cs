@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public Guid ConnectionID { get; set; }
         public string ModifiedUsername { get; set; }
         public DateTime ModifiedDate { get; set; }
+
+        public const string DELETEDDATE_FIELD = "DateDeleted";
     }
 }

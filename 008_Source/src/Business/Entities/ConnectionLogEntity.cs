@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public Guid ID { get; set; }
 
-        public int? Status { get; set; }
+        public string Status { get; set; }
 
         public string Comment { get; set; }
 

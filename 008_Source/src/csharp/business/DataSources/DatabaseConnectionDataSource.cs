@@ -1227,7 +1227,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public string[] GetDataStrings(String sql, IDbDataParameter[] parameters)
+        public string[] GetDataStrings(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -2778,6 +2778,8 @@ WHERE (UserInfoID = @userInfoID AND Type = @type)";
         #endregion Private
 
         public const string DatabaseTag = "[[##Database##]]";
+
+        public const string PredicatePlaceholder = "[[##Predicate##]]";
 
         protected IEnumerable<DatabaseUpgradeAction> UpgradeActions => this._upgradeActionLst;
     }

@@ -1,10 +1,7 @@
 using System;
 using System.Data.Common;
-using Core.Data;             
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.Business.DataTypes;
 using Daldevel.RemoteDesktopManager.Managers;
-using Core.Collections;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,7 +1,6 @@
-using Daldevel.RemoteDesktopManager.Business.DataTypes;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using System;
 using System.Data;
-using Core.Collections;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Data.Common;
 
