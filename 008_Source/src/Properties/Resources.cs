@@ -3,7 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
     /// <summary>
     /// The names of the application's images.
     /// </summary>
-    public static class Resources
+    public static partial class Resources
     {
         public static string DashboardXmlLarge => "DashboardXmlLarge";
 
@@ -147,9 +147,19 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string YahooLarge => "YahooLarge";
 
+        public static string DashboardAzureLarge => "DashboardAzureLarge";
+
+        public static string DashboardSQLServerLarge => "DashboardSQLServerLarge";
+
+        public static string DataSourceSQLServerLarge => "DataSourceSQLServerLarge";
+
+        public static string DataSourceSQLServerSmall => "DataSourceSQLServerSmall";
+
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";
+
+            public static string DefaultRepositoryID => "00000000-0000-0000-0000-000000000000";
         }
     }
 }
