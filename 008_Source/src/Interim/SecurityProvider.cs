@@ -27,5 +27,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return true;
         }
+
+        public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
+        {
+            return true;
+        }
     }
 }

@@ -78,5 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static string ConnectionUnsafePassword { get; set; }
+
+        public static bool IsChangePasswordAllowed { get; set; } = true;
     }
 }

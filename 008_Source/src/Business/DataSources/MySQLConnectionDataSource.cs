@@ -66,6 +66,26 @@ CREATE TRIGGER `Connection_History_Update` AFTER UPDATE ON `Connection` FOR EACH
 CREATE TRIGGER `Connection_History_Delete` AFTER DELETE ON `Connection` FOR EACH ROW
     UPDATE `History` SET `Deleted` = 1, `DateDeleted` = UTC_TIMESTAMP(3) WHERE `ConnectionID` = OLD.`ID`;
 CREATE TABLE `ConnectionSyncLog` (`Category` INT, `MessageType` INT, `UserName` VARCHAR(256), `Text` TEXT, `Log_DateTime` DATETIME(3));
+CREATE TABLE `UserInfo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Name` VARCHAR(255) NOT NULL, `Type` INT NOT NULL DEFAULT 0, `FullName` VARCHAR(512), `IsAdministrator` TINYINT(1) NOT NULL DEFAULT 0,
+    `CanAdd` TINYINT(1) NOT NULL DEFAULT 0, `CanDelete` TINYINT(1) NOT NULL DEFAULT 0, `CanEdit` TINYINT(1) NOT NULL DEFAULT 0, `CustomSecurity` LONGTEXT, `IsEnabled` TINYINT(1) NOT NULL DEFAULT 1,
+    `IntegratedAuthentication` TINYINT(1) NOT NULL DEFAULT 0, `Email` VARCHAR(512), `UpdatedDateTime` DATETIME(3), `UpdatedByWindowsUserName` VARCHAR(256), `UpdatedByLoggedUserName` VARCHAR(256),
+    `CreatedDateTime` DATETIME(3), `CreatedByWindowsUserName` VARCHAR(256), `CreatedByLoggedUserName` VARCHAR(256), `TopParentID` CHAR(36), `ConnectionOverridesXml` LONGTEXT);
+CREATE TABLE `UserInfoProperties` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `TopParentID` CHAR(36), `GroupID` CHAR(36), `PropName` VARCHAR(255), `PropValue` LONGTEXT);
+CREATE TABLE `UserInfoGroups` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `TopParentID` CHAR(36), `Name` VARCHAR(255));
+CREATE TABLE `UserInfo_UserGroups` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `UserInfoID` CHAR(36), `UserGroupID` CHAR(36));
+CREATE TABLE `GlobalPreferences` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `UserAccountUserId` CHAR(36), `GroupID` CHAR(36), `Data` LONGTEXT);
+CREATE TABLE `UserProfile` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `UserID` CHAR(36), `Name` VARCHAR(255), `Email` VARCHAR(512), `FirstName` VARCHAR(255), `LastName` VARCHAR(255), `CompanyName` VARCHAR(255),
+    `Telephone` VARCHAR(64), `Fax` VARCHAR(64), `RegionOrState` VARCHAR(255), `Address` TEXT, `Country` VARCHAR(16), `CountryName` VARCHAR(255), `GravatarEmail` VARCHAR(512), `UpdatedDateTime` DATETIME(3),
+    `WorkPhone` VARCHAR(64), `MobilePhone` VARCHAR(64));
+CREATE TABLE `GroupInfo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Name` VARCHAR(255), `Description` TEXT, `ModifiedDate` DATETIME(3), `ModifiedWindowsUsername` VARCHAR(256), `ModifiedLoggedUserName` VARCHAR(256), `MetaData` LONGTEXT);
+CREATE TABLE `User_GroupInfo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `UserIDInfoID` CHAR(36), `GroupInfoID` CHAR(36));
+CREATE VIEW `03_User_V` AS SELECT u.`ID`, u.`Name`, u.`FullName`, u.`Email`, 0 AS `IsTemplate`, 0 AS `UserMustChangePasswordAtNextLogon`, u.`Type`, u.`Type` AS `UserType`, u.`IsAdministrator`,
+    u.`IsEnabled`, u.`CanAdd`, u.`CanDelete`, u.`CanEdit`, 1 AS `HasAccessRDM`, 1 AS `HasAccessPVM`, 1 AS `HasAccessWeb`, 1 AS `HasAccessWebLogin`, 0 AS `ServerUserType`, NULL AS `UserPrincipalName`,
+    u.`Email` AS `UserLoginEmail`, u.`Email` AS `LoginEmail`, NULL AS `Repositories`, 0 AS `UserLicenceType`, u.`CustomSecurity` AS `ProtectedCustomSecurityXml`, u.`IntegratedAuthentication`,
+    p.`UserID`, p.`FirstName` AS `UserFirstName`, p.`LastName` AS `UserLastName`, p.`CompanyName` AS `UserCompanyName`, p.`Telephone` AS `UserPhone`, p.`Fax` AS `UserFax`,
+    p.`RegionOrState` AS `UserState`, p.`Address` AS `UserAddress`, p.`Country` AS `UserCountryCode`, p.`CountryName` AS `UserCountryName`, p.`GravatarEmail`, NULL AS `Culture`,
+    p.`WorkPhone` AS `UserWorkPhone`, p.`MobilePhone` AS `UserCellPhone`, NULL AS `UserJobTitle`, NULL AS `UserDepartment`
+    FROM `UserInfo` u LEFT JOIN `UserProfile` p ON p.`UserID` = u.`ID` WHERE u.`Type` = 0;
 CREATE TABLE `ConnectionState` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `RepositoryID` CHAR(36), `UserID` CHAR(36), `State` INT, `Comment` TEXT,
     `ExpirationDate` DATETIME(3), `MachineName` VARCHAR(256), `CreationDate` DATETIME(3), `CreationUsername` VARCHAR(256), `CreationLoggedUserName` VARCHAR(256), `IsRemoteConnection` TINYINT(1));
 CREATE TABLE `Todo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `CreationDate` DATETIME(3), `DueDate` DATETIME(3), `Name` VARCHAR(512), `Priority` INT, `Data` LONGTEXT,
@@ -282,6 +302,11 @@ CREATE TABLE `vwConnectionsHandbookHistory` (`ID` INT NOT NULL AUTO_INCREMENT PR
         protected override HandbookSubDataSource CreateHandbookSubDataSource()
         {
             return new DatabaseHandbookSubDataSource();
+        }
+
+        protected override SecuritySubDataSource CreateSecuritySubDataSource()
+        {
+            return new MySQLSecuritySubDataSource();
         }
 
         protected override InformationSubDataSource CreateInformationSubDataSource()

@@ -356,5 +356,29 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void ResetUserCache()
         {
         }
+
+        public virtual bool IsSQLWindowsAuthenticationSupported => false;
+
+        public virtual bool IsConnectionSecured => false;
+
+        public virtual int GetUserCount()
+        {
+            return default(int);
+        }
+
+        public virtual UserInfoRow CreateUserInfo(string userName, bool isSysAdmin)
+        {
+            return null;
+        }
+
+        public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, Guid[] userGroupInfos)
+        {
+            return SaveUser(user, editMode, password, customData, userGroupInfos, default(SaveUserElement));
+        }
+
+        public virtual bool ChangeSecurityProvider(ISecurityProvider securityProvider, SecurityProviderConfigurationResult configurationResult)
+        {
+            return false;
+        }
     }
 }

@@ -77,5 +77,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             entity.CustomSecurity = string.IsNullOrEmpty(protectedXml) ? protectedXml : Daldevel.Utils.EncryptionUtils.Decrypt(protectedXml, entity.ID.ToString());
             return entity;
         }
+
+        public bool IsServerUserTypeAssumed { get; set; }
+
+        public CustomSecurity GetCustomSecurityObject()
+        {
+            return string.IsNullOrEmpty(CustomSecurity) ? new CustomSecurity() : Managers.SerializationManager.LoadObjectFromString<CustomSecurity>(CustomSecurity);
+        }
     }
 }

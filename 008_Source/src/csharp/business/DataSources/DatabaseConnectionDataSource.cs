@@ -2781,6 +2781,16 @@ WHERE (UserInfoID = @userInfoID AND Type = @type)";
 
         public const string PredicatePlaceholder = "[[##Predicate##]]";
 
+        public DataSourceSettings GetDataSourceSettings(IDbTransaction dbTransaction)
+        {
+            return this.GetDataSourceSettings();
+        }
+
+        public int ExecuteNonQuery(String sql, IDbTransaction dbTransaction, params IDbDataParameter[] parameters)
+        {
+            return this.ExecuteNonQuery(sql, dbTransaction, parameters, -1);
+        }
+
         protected IEnumerable<DatabaseUpgradeAction> UpgradeActions => this._upgradeActionLst;
     }
 }

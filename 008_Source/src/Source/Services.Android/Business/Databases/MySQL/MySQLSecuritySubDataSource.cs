@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     using System.Data;
     using System.Data.SqlClient;
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.Utils;
     using Daldevel.Utils.Android;
