@@ -142,5 +142,33 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
             Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
         }
+
+        [Fact]
+        public void AUserIsCreatedAsAnAccountGrantedOnTheSchemaAndChangesItsPassword()
+        {
+            var schema = NewSchema();
+            var ds = Select(schema);
+            var name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var user = UserEntity.Create();
+            user.UserSecurity.Name = name;
+            user.UserProfile.FirstName = "Jo";
+            user.UserProfile.LastName = "Smith";
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveUser(user, false, "Pw-1", new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+            Assert.Equal(SaveDataRowResult.Updated, ds.Security.SaveUser(user, true, null, new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+            Assert.Equal(new[] { "Jo Smith" }, ds.Security.GetUsers().Where(u => u.UserSecurity.Name == name).Select(u => u.UserAccount.FullName));
+
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-1")));
+            Assert.Contains("denied", MySQLHelper.TestSchemaConnection(server.ConnectionString("mysql", name, "Pw-1")));
+
+            var own = Select(schema);
+            own.User = name;
+            own.Password = "Pw-1";
+            Assert.True(own.Security.ChangePassword("Pw-1", "Pw-2"));
+            Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-1")));
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-2")));
+
+            Assert.True(ds.Security.ResetPassword(user, "Pw-3"));
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+        }
     }
 }

@@ -66,7 +66,7 @@ namespace RemoteDesktopManager.Tests
 
         public string ConnectionString(string database, string user = User, string password = Password)
         {
-            return "Server=127.0.0.1;Port=" + Port + ";User Id=" + user + ";Password=" + password + ";SslMode=None" +
+            return "Server=127.0.0.1;Port=" + Port + ";User Id=" + user + ";Password=" + password + ";SslMode=None;Pooling=false" +
                 (database == null ? string.Empty : ";Database=" + database);
         }
 

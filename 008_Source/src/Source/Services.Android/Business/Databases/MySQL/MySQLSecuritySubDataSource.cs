@@ -259,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     IDbTransaction transaction = conn.BeginTransaction();
                     try
                     {
-                        dataSource.ExecuteNonQuery(string.Format("ALTER USER USER() IDENTIFIED BY '{0}'", newPassword.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement)), transaction, null);
+                        dataSource.ExecuteNonQuery(string.Format("SET PASSWORD = PASSWORD('{0}')", newPassword.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement)), transaction, null);
                         
                         this.SafeExecuteNonQuery("FLUSH PRIVILEGES", transaction);                       
                         transaction.Commit();
@@ -574,7 +574,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 try
                 {
-
+                    dataSource.ExecuteNonQuery(string.Format("ALTER USER '{0}' IDENTIFIED BY '{1}'", user.UserSecurity.Name.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement), newPassword.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement)), dbTransaction);
                     dbTransaction.Commit();
                     return true;
                 }
@@ -836,7 +836,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         protected override bool GroupInfoExists(String groupName, IDbTransaction dbTransaction)
         {
             IDbDataParameter[] param = new IDbDataParameter[1] { DataSource.CreateParameter(Fields.UserInfo.Name, groupName) };
-            return Convert.ToBoolean(DataSource.ExecuteScalar("SELECT ID FROM UserInfo WHERE Name = ?Name AND Type = 1 LIMIT 1", dbTransaction, param));
+            return Convert.ToBoolean(DataSource.ExecuteScalar("SELECT 1 FROM UserInfo WHERE Name = ?Name AND Type = 1 LIMIT 1", dbTransaction, param));
         }
 
         protected override void InsertUserAccount(UserEntity user, IDbTransaction dbTransaction)
@@ -936,13 +936,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         protected override bool UserProfileExists(UserEntity user, IDbTransaction dbTransaction)
         {
             IDbDataParameter[] param = new IDbDataParameter[1] { DataSource.CreateParameter(Fields.UserProfile.ID, user.UserProfile.ID) };
-            return (DataSource.ExecuteScalar("SELECT ID FROM UserProfile WHERE ID = ?ID LIMIT 1", dbTransaction, param)) > 0;
+            return (DataSource.ExecuteScalar("SELECT 1 FROM UserProfile WHERE ID = ?ID LIMIT 1", dbTransaction, param)) > 0;
         }
 
         protected override bool UserSecurityExists(UserEntity user, IDbTransaction dbTransaction)
         {
             IDbDataParameter[] param = new IDbDataParameter[1] { DataSource.CreateParameter(Fields.UserInfo.Name, user.UserSecurity.Name) };
-            return (int)(DataSource.ExecuteScalar("SELECT ID FROM UserInfo WHERE Name = ?Name LIMIT 1", dbTransaction, param)) > 0;
+            return (int)(DataSource.ExecuteScalar("SELECT 1 FROM UserInfo WHERE Name = ?Name LIMIT 1", dbTransaction, param)) > 0;
         }
         #endregion
         private static void ApplyRightSecurity(UserEntity cacheUser)
@@ -959,7 +959,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (integratedSecurity)
             {
                 String mySqlUserName = MySQLConnectionDataSource.GetMySqlUserNameFromDomainName(userName);
-                query = String.Format("CREATE USER '{0}' IDENTIFIED WITH auth_socket AS '{1}'", mySqlUserName.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement), userName.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement));
+                query = String.Format("CREATE USER '{0}' IDENTIFIED WITH unix_socket AS '{1}'", mySqlUserName.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement), userName.Replace(Constants.BackSlashCharacter, @"\\").Replace(Constants.SingleQuote, Constants.SingleQuoteReplacement));
             }
             else
             {
@@ -1118,7 +1118,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             IDbDataParameter[] param = new IDbDataParameter[1] { this.DataSource.CreateParameter("UserName", userName) };
 
-            return SafeExecuteYesNoQuery(dbTransaction, param, "SELECT User FROM mysql.user WHERE User = ?UserName LIMIT 1");
+            return SafeExecuteYesNoQuery(dbTransaction, param, "SELECT 1 FROM mysql.user WHERE User = ?UserName LIMIT 1");
         }
     }
 }
