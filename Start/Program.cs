@@ -17,11 +17,10 @@ namespace Daldevel.RemoteDesktopManager.Start
         public static int Run(TextReader input, TextWriter output)
         {
             var client = new ConsoleClient();
+            Application.PushClient(client);
             RegisterServices(input, output);
-            ServiceMediator.DefaultInitialise();
-
-            Kernel.RegistrationService.CheckTrial();
-            ServiceMediator.Run();
+            Application.Initialise();
+            Application.Run();
 
             ApplicationDescriptor descriptor = client.ApplicationDescriptor;
             IRegistrationService registration = Kernel.RegistrationService;
@@ -36,8 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             {
             }
 
-            ServiceMediator.Shutdown();
-            client.Shutdown();
+            Application.Shutdown();
             output.WriteLine("{0} shut down", descriptor.ApplicationName);
             return 0;
         }
@@ -46,6 +44,9 @@ namespace Daldevel.RemoteDesktopManager.Start
         private static void RegisterServices(TextReader input, TextWriter output)
         {
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(input, output));
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationService());
+            ServiceContainer.Register(typeof(IFormatService), new FormatService());
+            ServiceContainer.Register(typeof(ILocalizationService), new LocalizationService());
             ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
             ServiceContainer.Register(typeof(ICountryService), new CountryService());
             ServiceContainer.Register(typeof(ILogService), new LogService());

@@ -32,5 +32,9 @@ namespace Daldevel.RemoteDesktopManager
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
+
+        public static IProfileService ProfileService => ServiceContainer.Resolve<IProfileService>();
+
+        public static IFormatService FormatService => ServiceContainer.Resolve<IFormatService>();
     }
 }

@@ -15,6 +15,7 @@ namespace RemoteDesktopManager.Tests
         private static void Start()
         {
             Assert.Equal(0, Program.Run(new StringReader(string.Empty), new StringWriter()));
+            CoreServices.Initialize();
         }
 
         [Fact]

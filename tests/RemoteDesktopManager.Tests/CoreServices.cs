@@ -5,7 +5,8 @@ using Daldevel.RemoteDesktopManager.Services;
 
 namespace RemoteDesktopManager.Tests
 {
-    // Registers the services of the core as ServiceInitializer does, with the app's folders under a temporary home.
+    // Registers the services of the core as ServiceInitializer does, with the app's folders under a temporary home,
+    // and keeps a client pushed (as the phone does while its app runs) for the tests that go on after Start shut down.
     public static class CoreServices
     {
         private static readonly object locker = new object();
@@ -15,6 +16,11 @@ namespace RemoteDesktopManager.Tests
         {
             lock (locker)
             {
+                if (!Application.HasClient)
+                {
+                    Application.PushClient(new Daldevel.RemoteDesktopManager.Start.ConsoleClient());
+                }
+
                 if (initialized)
                 {
                     return;
@@ -32,6 +38,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
                 initialized = true;
             }
+
         }
     }
 }

@@ -38,6 +38,7 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("30 day(s) left", first);
             Assert.Contains("Entry types: 80", first);
             Assert.Contains("Remote Desktop Manager shut down", first);
+            Assert.False(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
             Assert.True(File.Exists(RegistrationManager.StateFile));
 
             DateTime began = RegistrationManager.TrialStartDate;

@@ -28,6 +28,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual bool SupportCredentials => true;
 
+        /// <summary>
+        /// Called when the application's language changes, for the type to translate its own texts again.
+        /// </summary>
+        public virtual void CultureChanged()
+        {
+        }
+
         public virtual bool SupportOpen => true;
 
         public virtual bool SupportPing => DefaultPort > 0;

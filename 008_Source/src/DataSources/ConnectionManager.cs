@@ -663,7 +663,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return true;
             }
 
-            if (ApplicationService.IsRemoteDesktopManager)
+            if (Kernel.ApplicationService.IsRemoteDesktopManager)
             {
                 if (DataSourceSettings.AllowAccessAndroidRDM == false)
                 {
@@ -672,7 +672,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            if (ApplicationService.IsVault)
+            if (Kernel.ApplicationService.IsVault)
             {
                 if (DataSourceSettings.AllowAccessAndroidPVM == false)
                 {

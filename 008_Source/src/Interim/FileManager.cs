@@ -10,6 +10,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static partial class FileManager
     {
+        public static string ApplicationDirectory
+        {
+            get { return Application.Context.ApplicationInfo.DataDir; }
+        }
+
+        public static string ExecutablePath
+        {
+            get
+            {
+                return Path.Combine(Application.Context.FilesDir.AbsolutePath, Services.ApplicationManager.Descriptor.ExecutableName);
+            }
+        }
+
         public static string TempDirectory
         {
             get { return Application.Context.CacheDir.AbsolutePath; }

@@ -107,5 +107,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
+
+        public string CurrentLanguage { get; set; } = "en-US";
     }
 }

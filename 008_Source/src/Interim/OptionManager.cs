@@ -7,6 +7,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class OptionManager
     {
+        public enum IsDevelopmentComputerOverrideValue
+        {
+            None,
+            True,
+            False
+        }
+
         private static Option options;
 
         public static Option Options
@@ -23,6 +30,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void SaveOptionExtension()
         {
+        }
+
+        public static IsDevelopmentComputerOverrideValue IsDevelopmentComputerOverride
+        {
+            get { return IsDevelopmentComputerOverrideValue.None; }
+        }
+
+        /// <summary>
+        /// The options are kept in memory here; loading them applies their language.
+        /// </summary>
+        public static void LoadOptions()
+        {
+            LocalizationManager.CurrentLanguage = Options.CurrentLanguage;
         }
     }
 }

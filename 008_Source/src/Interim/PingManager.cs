@@ -42,6 +42,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return alternateHostList.FirstOrDefault(IsLocal);
         }
 
+        /// <summary>
+        /// Whether the address that answers the internet check (HTTP 204) is reached. The full manager asks a fixed
+        /// outside address; here the environment variable RDM_INTERNET_CHECK_URL names it, by default this machine.
+        /// </summary>
+        public static bool HasActiveInternetConnection
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("RDM_INTERNET_CHECK_URL");
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(string.IsNullOrEmpty(url) ? "http://127.0.0.1/generate_204" : url);
+                request.Timeout = 3000;
+                request.Proxy = null;
+
+                try
+                {
+                    using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+                    {
+                        return response.StatusCode == System.Net.HttpStatusCode.NoContent;
+                    }
+                }
+                catch (System.Net.WebException)
+                {
+                    return false;
+                }
+            }
+        }
+
         private static bool IsLocal(string host)
         {
             return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase);

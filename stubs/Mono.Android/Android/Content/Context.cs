@@ -16,7 +16,9 @@ namespace Android.Content
 
         public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));
 
-        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager" };
+        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager", DataDir = Folder(".") };
+
+        public virtual PM.PackageManager PackageManager => new PM.PackageManager(ApplicationInfo.PackageName);
 
         public const string ClipboardService = "clipboard";
 

@@ -115,5 +115,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get { return Services.Managers.SystemManager.SystemManager.AssemblyVersion; }
         }
+
+        public static ApplicationAgent Agent { get; } = new ApplicationAgent();
     }
 }

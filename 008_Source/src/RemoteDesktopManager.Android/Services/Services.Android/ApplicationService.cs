@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ServiceName
         {
-            get { return Resources.Strings.CurrentApplication_Application; }
+            get { return Properties.Resources.Strings.CurrentApplication_Application; }
         }
 
         public bool SupportAppleScript

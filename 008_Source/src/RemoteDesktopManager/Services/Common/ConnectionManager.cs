@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 
     public static partial class ConnectionManager
     {

@@ -716,7 +716,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 							}
 						}
 
-						LogService.LogSilentError(builder.ToString());
+						Kernel.LogService.LogSilentError(builder.ToString());
 					}
 				}
 			}
@@ -999,7 +999,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 						case "VI":
 							{
-								info = new CultureInfo("vi-VI", true);
+								info = new CultureInfo("vi-VN", true);
 								break;
 							}
 
