@@ -27,6 +27,10 @@ namespace Daldevel.RemoteDesktopManager
 
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
+        public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
+
+        public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
+
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
 
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();

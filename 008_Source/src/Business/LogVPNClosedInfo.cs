@@ -10,5 +10,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Message { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime? EndDateTime { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
+
+        public System.DateTime? EndDateTimeUtc { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

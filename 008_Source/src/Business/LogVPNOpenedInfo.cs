@@ -10,5 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Message { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

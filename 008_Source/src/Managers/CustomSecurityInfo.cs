@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public OfflineMode OfflineMode { get; set; }
 
+        public string ToXml()
+        {
+            return SerializationManager.SaveObjectToString(this);
+        }
+
         public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
 
         public string UserSettingsValue { get; set; }

@@ -344,5 +344,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsCustomRoleSupported => false;
 
         public virtual bool IsDatabaseAdministrator => false;
+
+        public virtual bool IsUserProfilePhoneNumbersSupported => false;
+
+        public virtual bool IsAuthenticationTypeSupported => false;
+
+        public virtual bool IsPermissionChangedSupported => false;
+
+        public const string DataSourceColumnNameOverride = "EffectiveDate";
+
+        public virtual void ResetUserCache()
+        {
+        }
     }
 }

@@ -429,6 +429,11 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
             return this._ip;
         }
 
+        public static Object ToDBGuid(int? value)
+        {
+            return value.HasValue ? (object)value.Value : DBNull.Value;
+        }
+
         public static Object ToDBGuid(string value)
         {
             if (String.IsNullOrEmpty(value) || value.ToGuid() == Guid.Empty)
@@ -867,7 +872,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public virtual T ExecuteScalar<T>(String sql, IDbDataParameter[] parameters)
+        public virtual T ExecuteScalar<T>(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -1107,7 +1112,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
             }
         }
 
-        public DataTable GetData(String sql, IDbDataParameter[] parameters = null)
+        public DataTable GetData(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -1222,7 +1227,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public string[] GetDataStrings(String sql, IDbDataParameter[] parameters)
+        public string[] GetDataStrings(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -1855,7 +1860,7 @@ AND (@cacheId IS NULL OR Checksum = @cacheId)
                 CreateParameter("@id", GetGuidValue(connectionID))
             };
 
-            return this.ExecuteScalar(String.Format("SELECT [ID] FROM [{0}Connection] WITH(NOLOCK) WHERE ID = @id", this.SQLTablePrefix), transaction, parameters) > 0;
+            return this.ExecuteScalar(String.Format("SELECT COUNT(*) FROM [{0}Connection] WITH(NOLOCK) WHERE ID = @id", this.SQLTablePrefix), transaction, parameters) > 0;
         }
 
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
@@ -2261,7 +2266,7 @@ AND ([RepositoryID] = @repositoryId OR ([RepositoryID] IS NULL[[##OriginalReposi
                     connection.Group = ReadNullString(dataReader, connectionGroupOrdinal);
                     if (securityGroupId != null)
                     {
-                        connection.SecurityGroup = securityGroupId.Value;
+                        connection.SecurityGroup = securityGroupId.Value.ToString();
                     }
                     intelligentCacheKeys.Add(connection);
                 }
@@ -2773,6 +2778,8 @@ WHERE (UserInfoID = @userInfoID AND Type = @type)";
         #endregion Private
 
         public const string DatabaseTag = "[[##Database##]]";
+
+        public const string PredicatePlaceholder = "[[##Predicate##]]";
 
         protected IEnumerable<DatabaseUpgradeAction> UpgradeActions => this._upgradeActionLst;
     }
