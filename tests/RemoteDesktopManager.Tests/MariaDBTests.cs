@@ -170,5 +170,26 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ds.Security.ResetPassword(user, "Pw-3"));
             Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
         }
+
+        [Fact]
+        public void AttachmentsAreKeptWithTheirEntry()
+        {
+            var schema = NewSchema();
+            var ds = Select(schema);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            var source = Path.Combine(server.Dir, schema + ".txt");
+            File.WriteAllText(source, "rack 4, slot 2");
+
+            ds.Attachment.SaveAttachment(new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Title = "Notes" }, source);
+
+            ds = Select(schema);
+            var listed = ds.Attachment.GetAttachments(rdp);
+            Assert.Equal(new[] { schema + ".txt" }, listed.Select(a => a.FileName));
+            Assert.Equal("rack 4, slot 2", System.Text.Encoding.UTF8.GetString(ds.Attachment.GetDocument(listed[0])));
+            ds.Attachment.DeleteAttachment(listed[0]);
+            Assert.Empty(ds.Attachment.GetAttachments(rdp));
+        }
     }
 }
