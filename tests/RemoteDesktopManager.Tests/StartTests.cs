@@ -48,6 +48,27 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains(began.ToString("yyyy-MM-dd HH:mm:ss"), second);
         }
 
+        [Fact]
+        public void AShutdownHandlerThatRefusesKeepsTheClientRunning()
+        {
+            StoreTrialStart(null);
+            Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequestHandler refuse = () => false;
+            Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequested += refuse;
+            try
+            {
+                Start();
+                Assert.True(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
+                Assert.Equal("Remote Desktop Manager", Kernel.ApplicationService.ApplicationName);
+            }
+            finally
+            {
+                Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequested -= refuse;
+            }
+
+            Daldevel.RemoteDesktopManager.Services.Application.Shutdown();
+            Assert.False(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
+        }
+
         [Theory]
         [InlineData(0, 30, false)]
         [InlineData(-12, 18, false)]
