@@ -23,7 +23,7 @@ namespace RemoteDesktopManager.Tests
             Dir = Path.Combine(Path.GetTempPath(), "rdm-mariadb-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             var asUser = Environment.UserName == "root" ? " --user=root" : string.Empty;
-            Run("mariadb-install-db", "--no-defaults --auth-root-authentication-method=socket --skip-test-db --datadir=" + Dir + "/data" + asUser);
+            Run("/usr/bin/mariadb-install-db", "--no-defaults --auth-root-authentication-method=socket --skip-test-db --datadir=" + Dir + "/data" + asUser);
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -33,7 +33,7 @@ namespace RemoteDesktopManager.Tests
             File.WriteAllText(Dir + "/init.sql", string.Format(
                 "CREATE USER IF NOT EXISTS '{0}'@'%' IDENTIFIED BY '{1}';\nGRANT ALL PRIVILEGES ON *.* TO '{0}'@'%' WITH GRANT OPTION;\n",
                 User, Password));
-            server = Process.Start(new ProcessStartInfo("mariadbd",
+            server = Process.Start(new ProcessStartInfo("/usr/sbin/mariadbd",
                 "--no-defaults --datadir=" + Dir + "/data --socket=" + Dir + "/mysqld.sock --pid-file=" + Dir + "/mysqld.pid" +
                 " --port=" + Port + " --bind-address=127.0.0.1 --skip-name-resolve --init-file=" + Dir + "/init.sql" + asUser)
             {
