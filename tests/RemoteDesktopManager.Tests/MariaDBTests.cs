@@ -86,6 +86,9 @@ namespace RemoteDesktopManager.Tests
             var ds = Select(schema);
             Assert.False(ds.IsUpgradeRequired);
             Assert.Equal(1, ds.DatabaseVersion);
+            var schemaXml = System.Xml.Linq.XElement.Parse(ds.GetSchemaXml());
+            Assert.Equal("1", schemaXml.Element("version").Value);
+            Assert.Contains("Connection", schemaXml.Element("tables").Elements("table").Select(t => t.Element("name").Value));
 
             var office = ConnectionManager.CreateGroupConnection("Office");
             office.Name = "Office";

@@ -45,8 +45,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// The tables and columns the data source and its sub data sources read and write.
         /// </summary>
         private const string Schema = @"
-CREATE TABLE `Common_DatabaseInformation` (`Version` INT NOT NULL);
-INSERT INTO `Common_DatabaseInformation` (`Version`) VALUES (0);
+CREATE TABLE `DatabaseInfo` (`DatabaseVersion` INT NOT NULL);
+INSERT INTO `DatabaseInfo` (`DatabaseVersion`) VALUES (0);
 CREATE TABLE `Connection` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Data` LONGTEXT, `SecurityGroup` CHAR(36), `Name` VARCHAR(512), `ConnectionType` INT, `ConnectionSubType` VARCHAR(256), `Group` TEXT,
     `MetaInformation` LONGTEXT, `LastModified` DATETIME(3), `CreationDate` DATETIME(3), `LastModifiedWindowsUser` VARCHAR(256), `LastModifiedRDMUser` VARCHAR(256), `RepositoryID` CHAR(36),
     `OriginalRepositoryID` CHAR(36), `ParentConnectionId` CHAR(36), `ConnectionCacheID` BIGINT, `IntelligentCacheID` BIGINT);
@@ -161,7 +161,7 @@ CREATE TABLE `vwConnectionsHandbookHistory` (`ID` INT NOT NULL AUTO_INCREMENT PR
             {
                 try
                 {
-                    return Convert.ToInt32(ExecuteScalar<object>("SELECT `Version` FROM `Common_DatabaseInformation`"));
+                    return Convert.ToInt32(ExecuteScalar<object>("SELECT `DatabaseVersion` FROM `DatabaseInfo`"));
                 }
                 catch (MySqlException)
                 {
@@ -171,6 +171,13 @@ CREATE TABLE `vwConnectionsHandbookHistory` (`ID` INT NOT NULL AUTO_INCREMENT PR
             set
             {
             }
+        }
+
+        public override string UpgradeDatabaseVersionScript => "UPDATE `DatabaseInfo` SET `DatabaseVersion` = @versionNumber";
+
+        public override string GetSchemaXml()
+        {
+            return MySQLHelper.GetDatabaseSchema(ConnectionString);
         }
 
         /// <summary>
