@@ -3,6 +3,8 @@ namespace Daldevel.RemoteDesktopManager
     public enum DefaultBoolean
     {
         DEFAULT,
-        True
+        True,
+        False,
+        Inherited = DEFAULT
     }
 }

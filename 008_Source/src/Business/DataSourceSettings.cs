@@ -130,5 +130,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string RDMInstallerPath { get; set; }
 
         public string RDMMinimalVersion { get; set; }
+
+        public DefaultBoolean AllowSubConnection { get; set; }
     }
 }

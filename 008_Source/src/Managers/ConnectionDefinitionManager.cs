@@ -1,3 +1,4 @@
+using System;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -45,6 +46,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool IsSessionType(Connection connection, bool strict = false)
         {
             return connection != null && connection.IsSession;
+        }
+
+        public static Guid DefaultRepositoryID
+        {
+            get { return Guid.Empty; }
+        }
+
+        public static BrowserExtensionMetaData GetBrowserExtensionMetaData(Connection connection)
+        {
+            return connection == null ? null : new BrowserExtensionMetaData { Url = GetUrl(connection) };
+        }
+
+        public static string GetHost(Connection connection)
+        {
+            return connection == null ? null : ConnectionManager.ExtractHostName(connection, false);
+        }
+
+        public static string GetUrl(Connection connection)
+        {
+            return connection == null ? null : ConnectionManager.ExtractUrl(connection, false);
         }
     }
 }

@@ -246,5 +246,10 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
             return false;
         }
+
+        public static bool IsFreeEdition
+        {
+            get { return Managers.RegistrationManager.IsFreeEdition; }
+        }
     }
 }

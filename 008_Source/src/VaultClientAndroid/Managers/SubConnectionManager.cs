@@ -1,9 +1,7 @@
-using Daldevel.RemoteDesktopManager.Server; 
 using Daldevel.Utils; 
 using Android.Content; 
 using Android.Runtime; 
 using Android.Views.InputMethods; 
-using Android.Support.V4.Content; 
 using Daldevel.RemoteDesktopManager; 
 using Daldevel.RemoteDesktopManager.Services;
 
@@ -24,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     case DefaultBoolean.Inherited:
 
-                        if (ApplicationService.IsVault)
+                        if (Kernel.ApplicationService.IsVault)
                         {
                             return false;
                         }
