@@ -381,5 +381,32 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsAvailableInPasswordVault { get; set; }
 
         public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+
+        public string HostWithPort
+        {
+            get
+            {
+                var descriptor = Managers.ConnectionTypeManager.Find(this);
+                return descriptor != null ? descriptor.GetHostWithPort(this) : Host;
+            }
+            set
+            {
+                var descriptor = Managers.ConnectionTypeManager.Find(this);
+                if (descriptor != null)
+                {
+                    descriptor.SetHostWithPort(this, value);
+                }
+                else
+                {
+                    Host = value;
+                }
+            }
+        }
+
+        public string QuickConnectValue { get; set; }
+
+        public string TabTitle { get; set; }
+
+        public string WebBrowserUrl { get; set; }
     }
 }

@@ -33,5 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string GatewayDomain { get; set; }
 
         public string GatewayPassword { get; set; }
+
+        public string GatewayHostname { get; set; }
     }
 }

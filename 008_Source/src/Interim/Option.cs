@@ -107,5 +107,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
+
+        public SortableBindingList<string> QuickConnect { get; set; } = new SortableBindingList<string>();
+
+        public int QuickConnectMaxItem { get; set; } = 10;
+
+        public string QuickConnectPrefix { get; set; } = "Quick connect - ";
     }
 }

@@ -249,7 +249,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public static bool IsFreeEdition
         {
-            get { return Managers.RegistrationManager.IsFreeEdition; }
+            get { return RemoteDesktopManager.Managers.RegistrationManager.IsFreeEdition; }
         }
     }
 }

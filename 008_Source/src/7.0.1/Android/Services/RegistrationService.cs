@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.CurrentEditionLabel;
+                return RemoteDesktopManager.Managers.RegistrationManager.CurrentEditionLabel;
             }
         }
 
@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.EnterpriseLabel;
+                return RemoteDesktopManager.Managers.RegistrationManager.EnterpriseLabel;
             }
         }
 
@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.FreeRegistrationDaysLeft;
+                return RemoteDesktopManager.Managers.RegistrationManager.FreeRegistrationDaysLeft;
             }
         }
 
@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsBeta;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsBeta;
             }
         }
 
@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsEnterpriseEdition;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsEnterpriseEdition;
             }
         }
 
@@ -48,12 +48,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsFreeEdition;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsFreeEdition;
             }
 
             set
             {
-                Managers.RegistrationManager.IsFreeEdition = value;
+                RemoteDesktopManager.Managers.RegistrationManager.IsFreeEdition = value;
             }
         }
 
@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsReady;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsReady;
             }
         }
 
@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsRegisteredFree;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsRegisteredFree;
             }
         }
 
@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsStandardEdition;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsStandardEdition;
             }
         }
 
@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsTrial;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsTrial;
             }
         }
 
@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.IsTrialExpired;
+                return RemoteDesktopManager.Managers.RegistrationManager.IsTrialExpired;
             }
         }
 
@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.RegisteredStandardEmail;
+                return RemoteDesktopManager.Managers.RegistrationManager.RegisteredStandardEmail;
             }
         }
 
@@ -117,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.TrialRemainingDays;
+                return RemoteDesktopManager.Managers.RegistrationManager.TrialRemainingDays;
             }
         }
 
@@ -125,83 +125,83 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return Managers.RegistrationManager.UpgradeExpiration;
+                return RemoteDesktopManager.Managers.RegistrationManager.UpgradeExpiration;
             }
         }
 
         public void Buy()
         {
-            Managers.RegistrationManager.Buy();
+            RemoteDesktopManager.Managers.RegistrationManager.Buy();
         }
 
         public bool CanUpdate()
         {
-            return Managers.RegistrationManager.CanUpdate();
+            return RemoteDesktopManager.Managers.RegistrationManager.CanUpdate();
         }
 
         public RegistrationError CheckRegistration()
         {
-            return Managers.RegistrationManager.CheckRegistration(true);
+            return RemoteDesktopManager.Managers.RegistrationManager.CheckRegistration(true);
         }
 
         public void CheckTrial()
         {
-            Managers.RegistrationManager.CheckTrial();
+            RemoteDesktopManager.Managers.RegistrationManager.CheckTrial();
         }
 
         public string GetEditionLabel(ApplicationEdition edition)
         {
-            return Managers.RegistrationManager.GetEditionLabel(edition);
+            return RemoteDesktopManager.Managers.RegistrationManager.GetEditionLabel(edition);
         }
 
         public DateTime? GetExpirationDateFromSerial(string registrationSerial)
         {
-            return Managers.RegistrationManager.GetExpirationDateFromSerial(registrationSerial, true);
+            return RemoteDesktopManager.Managers.RegistrationManager.GetExpirationDateFromSerial(registrationSerial, true);
         }
 
         public string GetExpirationLabel()
         {
-            return Managers.RegistrationManager.GetExpirationLabel();
+            return RemoteDesktopManager.Managers.RegistrationManager.GetExpirationLabel();
         }
 
         public string GetTrialRemainingDaysLabel()
         {
-            return Managers.RegistrationManager.GetTrialRemainingDaysLabel();
+            return RemoteDesktopManager.Managers.RegistrationManager.GetTrialRemainingDaysLabel();
         }
 
         public bool IsValidLicense(string serial)
         {
-            return Managers.RegistrationManager.IsValidLicense(serial);
+            return RemoteDesktopManager.Managers.RegistrationManager.IsValidLicense(serial);
         }
 
         public void RequestTrial()
         {
-            Managers.RegistrationManager.RequestTrial();
+            RemoteDesktopManager.Managers.RegistrationManager.RequestTrial();
         }
 
         public void SaveStandardRegistration(string email, string registrationTag)
         {
-            Managers.RegistrationManager.SaveStandardRegistration(email, registrationTag);
+            RemoteDesktopManager.Managers.RegistrationManager.SaveStandardRegistration(email, registrationTag);
         }
 
         public void ShowFreeUpgradePeriodOver()
         {
-            Managers.RegistrationManager.ShowFreeUpgradePeriodOver();
+            RemoteDesktopManager.Managers.RegistrationManager.ShowFreeUpgradePeriodOver();
         }
 
         public bool ShowRegisterEnterprise(bool closeOnCancel, bool focusJump = false)
         {
-            return Managers.RegistrationManager.ShowRegisterEnterprise(closeOnCancel);
+            return RemoteDesktopManager.Managers.RegistrationManager.ShowRegisterEnterprise(closeOnCancel);
         }
 
         public bool ShowRegisterFree()
         {
-            return Managers.RegistrationManager.ShowRegisterFree();
+            return RemoteDesktopManager.Managers.RegistrationManager.ShowRegisterFree();
         }
 
         public bool ValidateEnterprise()
         {
-            return Managers.RegistrationManager.ValidateEnterprise();
+            return RemoteDesktopManager.Managers.RegistrationManager.ValidateEnterprise();
         }
     }
 }

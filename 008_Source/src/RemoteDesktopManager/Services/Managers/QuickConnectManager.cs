@@ -2,11 +2,12 @@ using System;
 
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 
 namespace Daldevel.RemoteDesktopManager.Services.Managers
