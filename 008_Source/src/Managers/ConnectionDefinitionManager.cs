@@ -48,11 +48,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection != null && connection.IsSession;
         }
 
-        public static Guid DefaultRepositoryID
-        {
-            get { return Guid.Empty; }
-        }
-
         public static BrowserExtensionMetaData GetBrowserExtensionMetaData(Connection connection)
         {
             return connection == null ? null : new BrowserExtensionMetaData { Url = GetUrl(connection) };
@@ -67,5 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return connection == null ? null : ConnectionManager.ExtractUrl(connection, false);
         }
+
+        public static System.Guid DefaultRepositoryID { get; } = new System.Guid("00000000-0000-0000-0000-000000000001");
     }
 }

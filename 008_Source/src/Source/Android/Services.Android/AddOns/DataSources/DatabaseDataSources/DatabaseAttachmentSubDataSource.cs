@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -214,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			if (!DataSetUtils.IsNullOrDBNullOrEmpty(row["SecurityGroup"]))
 				securityGroup = row["SecurityGroup"].ToString().ToGuid();
 
-			attachmentItem.SecurityGroup = securityGroup;
+			attachmentItem.SecurityGroup = securityGroup.ToString();
 
 			return attachmentItem;
 		}
