@@ -67,6 +67,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
             ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
+            ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
+            ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
         }
     }
 }

@@ -60,12 +60,12 @@ namespace Daldevel.RemoteDesktopManager.Services.Managers
                 case "Telnet":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.Telnet);
                     break;
-                case "SSHShell":
+                case "WebBrowser":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.WebBrowser);
                     if (!parameter.HostName.ToUpper().StartsWith(@"HTTP"))
                         parameter.HostName = @"http://" + parameter.HostName;
                     break;
-                case "WebBrowser":
+                case "SSHShell":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.SSHShell);
                     break;
                 default:
