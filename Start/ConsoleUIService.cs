@@ -223,5 +223,18 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         public ViewMode ViewMode { get; set; }
+
+        /// <summary>
+        /// Lists the entries opened last time and asks whether to open them again.
+        /// </summary>
+        public ConnectionPlayList ShowLastOpenPlayList(Connection[] connections)
+        {
+            foreach (var connection in connections)
+            {
+                output.WriteLine("  {0}", connection.Name);
+            }
+
+            return ShowConfirmationMessage("Open the entries of last time again?", false) ? new ConnectionPlayList(string.Empty, connections) : null;
+        }
     }
 }

@@ -36,5 +36,7 @@ namespace Daldevel.RemoteDesktopManager
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
+
+        public static IEmbeddedViewService EmbeddedViewService => ServiceContainer.Resolve<IEmbeddedViewService>();
     }
 }

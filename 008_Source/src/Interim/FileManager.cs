@@ -33,5 +33,64 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var fileName = Path.Combine(directory, "Offline.db");
             return String.IsNullOrEmpty(extension) ? fileName : Path.ChangeExtension(fileName, extension);
         }
+
+        public static string CurrentDataSourceDirectory
+        {
+            get
+            {
+                return GetDataSourceDirectory(ConnectionManager.DataSource);
+            }
+        }
+
+        public static string GetDataSourceDirectory(BaseConnectionDataSource dataSource)
+        {
+            if (dataSource == null)
+                return null;
+
+            string directory = Path.Combine(Application.Context.FilesDir.AbsolutePath, dataSource.ID.ToString().ToUpper());
+
+            if (!Directory.Exists(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
+
+            return directory;
+        }
+
+        public static string CurrentPlayListDirectory
+        {
+            get
+            {
+                var path = CurrentDataSourceDirectory;
+                if (String.IsNullOrEmpty(path))
+                {
+                    return null;
+                }
+
+                var playListDir = Path.Combine(path, "PlayLists") + Path.DirectorySeparatorChar;
+
+                if (!Directory.Exists(playListDir))
+                {
+                    Directory.CreateDirectory(playListDir);
+                }
+
+                return playListDir;
+            }
+        }
+
+        public static string CurrentFavoriteFolderListFileName
+        {
+            get
+            {
+                var path = CurrentDataSourceDirectory;
+
+                if (String.IsNullOrEmpty(path))
+                {
+                    return String.Empty;
+                }
+
+                return Path.Combine(path, "Favorite.xml");
+            }
+        }
     }
 }

@@ -116,5 +116,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int QuickConnectMaxItem { get; set; } = 10;
 
         public string QuickConnectPrefix { get; set; } = "Quick connect - ";
+
+        public string DefaultPlayList { get; set; } = string.Empty;
+
+        public bool PlayListConfirmationAtStartup { get; set; }
     }
 }

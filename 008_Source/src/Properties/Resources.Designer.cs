@@ -455,5 +455,6 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string TokenInfoParameterFormat => ResourceManager.GetString("TokenInfoParameterFormat", Culture);
         public static string TokenKeyColumn => ResourceManager.GetString("TokenKeyColumn", Culture);
         public static string TokenKeyParameterFormat => ResourceManager.GetString("TokenKeyParameterFormat", Culture);
+        public static string MruSessionName => ResourceManager.GetString("MruSessionName", Culture);
     }
 }

@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ShowWarningMessage(string message, bool showDetails = false);
 
-        bool ShowConfirmationMessage(string message, bool defaultYes);
+        bool ShowConfirmationMessage(string message, bool defaultYes = false);
 
         bool ShowFeatureNotSupported(string message = null);
 
@@ -60,5 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
 
         ViewMode ViewMode { get; }
+
+        ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }
 }
