@@ -120,5 +120,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string DefaultPlayList { get; set; } = string.Empty;
 
         public bool PlayListConfirmationAtStartup { get; set; }
+
+        public string CurrentLanguage { get; set; } = "en-US";
     }
 }

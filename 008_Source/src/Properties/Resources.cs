@@ -161,5 +161,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
             public static string DefaultRepositoryID => "00000000-0000-0000-0000-000000000000";
         }
+
+        public static string DashboardMariaDBLarge => "DashboardMariaDBLarge";
+
+        public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";
+
+        public static string DataSourceMariaDBSmall => "DataSourceMariaDBSmall";
     }
 }
