@@ -12,8 +12,8 @@ namespace RemoteDesktopManager.Tests
 {
     public class OnePasswordTests : IDisposable
     {
-        private const string Password = "master pw";
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "keychain-" + Guid.NewGuid().ToString("N"));
+        internal const string Password = "master pw";
+        internal readonly string _folder = Path.Combine(Path.GetTempPath(), "keychain-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>Writes a keychain: one SL5 key under the master password, two folders, four items (one deleted).</summary>
         public OnePasswordTests()
@@ -55,7 +55,7 @@ namespace RemoteDesktopManager.Tests
                 var stored = new JObject
                 {
                     ["uuid"] = id, ["typeName"] = type, ["title"] = name, ["securityLevel"] = "SL5",
-                    ["encrypted"] = Salted(Encoding.UTF8.GetBytes(new JObject { ["password"] = "pw-" + id }.ToString()), Md5Derive(key, itemSalt), itemSalt)
+                    ["encrypted"] = Salted(Encoding.UTF8.GetBytes(new JObject { ["username"] = "user-" + id, ["password"] = "pw-" + id }.ToString()), Md5Derive(key, itemSalt), itemSalt)
                 };
                 if (id == "A")
                 {

@@ -54,5 +54,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return (CredentialsConnection)MemberwiseClone();
         }
+
+        public string OnePasswordDatabase { get; set; }
+
+        public string OnePasswordMasterPassword { get; set; }
+
+        public string OnePasswordEntry { get; set; }
     }
 }
