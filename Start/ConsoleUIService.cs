@@ -223,5 +223,67 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         public ViewMode ViewMode { get; set; }
+
+        /// <summary>
+        /// The current password, then the new one twice; the change is made only when both new answers match.
+        /// </summary>
+        public bool ShowChangePassword(bool canCancel)
+        {
+            string oldPassword = Ask("Current password:");
+            string password = Ask("New password:");
+            if (string.IsNullOrEmpty(password) || password != Ask("Confirm the new password:"))
+            {
+                return false;
+            }
+
+            return SecurityManager.SecurityDataSource != null && SecurityManager.SecurityDataSource.ChangePassword(oldPassword, password);
+        }
+
+        public SelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories)
+        {
+            for (int i = 0; i < repositories.Length; i++)
+            {
+                output.WriteLine("{0}. {1}", i + 1, repositories[i].Name);
+            }
+
+            int choice;
+            bool chosen = int.TryParse(Ask("Repository:"), out choice) && choice >= 1 && choice <= repositories.Length;
+            return new SelectRepositoryResult { Canceled = !chosen, Repository = chosen ? repositories[choice - 1] : null };
+        }
+
+        /// <summary>
+        /// The user name (when editable), domain and password are asked in turn; an empty password cancels.
+        /// </summary>
+        public ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity)
+        {
+            output.WriteLine("SQL Server sign-in to {0}", database);
+            if (userNameEditable || string.IsNullOrEmpty(userName))
+            {
+                userName = Ask("User name:");
+            }
+
+            if (integratedSecurity)
+            {
+                domain = Ask("Domain:");
+            }
+
+            string password = Ask("Password:");
+            return new ConsoleSQLServerLoginResult(string.IsNullOrEmpty(password), userName, password, domain);
+        }
+
+        /// <summary>
+        /// Retry at "r", work offline at "o" when allowed, otherwise cancel.
+        /// </summary>
+        public DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline)
+        {
+            output.WriteLine("Unable to connect to {0}: {1}", dataSource?.Name, error);
+            string answer = Ask(allowOffline ? "Retry (r), offline (o) or cancel:" : "Retry (r) or cancel:");
+            if (answer == "r")
+            {
+                return DialogResult.Retry;
+            }
+
+            return allowOffline && answer == "o" ? DialogResult.Ignore : DialogResult.Cancel;
+        }
     }
 }

@@ -3,6 +3,10 @@ namespace Daldevel.RemoteDesktopManager
     public enum DefaultBoolean
     {
         DEFAULT,
-        True
+        True,
+        False,
+        Default = DEFAULT,
+        Yes = True,
+        No = False
     }
 }

@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         ARP,
         Ping,
-        Tcp
+        Tcp,
+        TCP = Tcp
     }
 }

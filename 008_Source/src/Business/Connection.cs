@@ -408,5 +408,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [System.Xml.Serialization.XmlIgnore]
         public string HostExpanded => Host;
+
+        public static Connection CreateRoot()
+        {
+            return new Connection { ConnectionType = ConnectionType.RootConnection };
+        }
     }
 }

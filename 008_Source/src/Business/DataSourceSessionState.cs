@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             Password = password;
         }
 
+        public DataSourceSessionState(string dataSourceId, string userName, string domain, System.Security.SecureString password)
+            : this(dataSourceId, userName, domain, Daldevel.Utils.StringUtils.FromSecureString(password))
+        {
+        }
+
         public string DataSourceId { get; set; }
 
         public string UserName { get; set; }

@@ -130,5 +130,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string RDMInstallerPath { get; set; }
 
         public string RDMMinimalVersion { get; set; }
+
+        public DefaultBoolean AllowSubConnection { get; set; }
+
+        public bool AllowLocalPasswordTemplates { get; set; }
+
+        public bool AllowLocalTemplates { get; set; }
+
+        public bool IsLockedDownByDefault { get; set; }
     }
 }

@@ -9,5 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Description { get; set; }
 
         public string OriginalName { get; set; }
+
+        public System.Data.DataRow DataRow { get; set; }
+
+        public bool HasVersion(System.Data.DataRowVersion version)
+        {
+            return DataRow != null && DataRow.HasVersion(version);
+        }
     }
 }

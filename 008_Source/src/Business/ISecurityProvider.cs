@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         string Encrypt(BaseConnectionDataSource dataSource, Connection connection);
 
-        string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data);
+        string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data);
+
+        bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult);
     }
 }

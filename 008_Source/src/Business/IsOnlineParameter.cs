@@ -8,5 +8,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Host { get; set; }
 
         public int Port { get; set; }
+
+        public IsOnlineParameter()
+        {
+        }
+
+        public IsOnlineParameter(string host)
+        {
+            Host = host;
+        }
+
+        public PingConnectionMethod Method { get; set; }
+
+        public int PacketCount { get; set; }
     }
 }

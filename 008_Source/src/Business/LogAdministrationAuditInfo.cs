@@ -10,5 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Comment { get; set; }
 
         public System.DateTime StartDateTime { get; set; }
+
+        public bool HandleException { get; set; } = true;
+
+        public string Name { get; set; }
+
+        public System.DateTime StartDateTimeUtc { get; set; }
     }
 }

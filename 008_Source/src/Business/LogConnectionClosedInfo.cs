@@ -20,5 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public System.DateTime? EndDateTimeUtc { get; set; }
 
         public double ActiveTime { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

@@ -45,5 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DateTime StartDateTimeUtc { get; set; } = DateTime.UtcNow;
 
         public string Comment { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

@@ -12,5 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public System.DateTime StartDateTime { get; set; }
 
         public System.DateTime StartDateTimeUtc { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

@@ -16,5 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public System.DateTime StartDateTimeUtc { get; set; }
 
         public System.DateTime? EndDateTimeUtc { get; set; }
+
+        public bool HandleException { get; set; } = true;
     }
 }

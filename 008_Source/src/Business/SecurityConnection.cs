@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return AllowOffline + "|" + CheckOutCommentMode;
         }
+
+        public SecurityRoleOverride RoleOverride { get; set; }
     }
 }

@@ -18,12 +18,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SerializationManager.SaveObjectToString(connection);
         }
 
-        public string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data)
+        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
         {
             return data;
         }
 
         public bool Initialize(BaseConnectionDataSource dataSource, string settings)
+        {
+            return true;
+        }
+
+        public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
         {
             return true;
         }

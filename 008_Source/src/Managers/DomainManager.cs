@@ -45,5 +45,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return domain + "\\" + userName;
         }
+
+        public static bool ContainsDomain(string userName)
+        {
+            return !string.IsNullOrEmpty(GetDomain(userName));
+        }
+
+        public static string TrimDomain(string userName)
+        {
+            if (string.IsNullOrEmpty(userName))
+            {
+                return userName;
+            }
+
+            var slash = userName.IndexOf('\\');
+            if (slash > 0)
+            {
+                return userName.Substring(slash + 1);
+            }
+
+            var at = userName.IndexOf('@');
+            return at > 0 ? userName.Substring(0, at) : userName;
+        }
+
+        public static string GetUserFullName(string domain, string userName)
+        {
+            if (string.IsNullOrEmpty(domain) || ContainsDomain(userName))
+            {
+                return userName;
+            }
+
+            return domain + "\\" + userName;
+        }
     }
 }

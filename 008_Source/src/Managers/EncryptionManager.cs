@@ -126,5 +126,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 File.Encrypt(fileName);
             }
         }
+
+        public static string HashPassword(string password, string salt, string algorithmType)
+        {
+            return Daldevel.Utils.EncryptionUtils.HashPassword(password, salt, algorithmType);
+        }
     }
 }

@@ -229,5 +229,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             LocalLogManager.InsertLog(LocalLogType.Information, string.Format("Connection {0} closed by the user", connectionID));
         }
+
+        public static void LogInfo(params string[] messages)
+        {
+            LogInfo(string.Concat(messages));
+        }
     }
 }

@@ -78,5 +78,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static string ConnectionUnsafePassword { get; set; }
+
+        public static string OfflineHash { get; set; }
+
+        public static string OfflineUserName { get; set; }
+
+        public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
     }
 }

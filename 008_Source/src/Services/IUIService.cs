@@ -60,5 +60,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
 
         ViewMode ViewMode { get; }
+
+        bool ShowChangePassword(bool canCancel);
+
+        SelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories);
+
+        ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity);
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
     }
 }

@@ -629,5 +629,52 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
 
         public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
+
+        public virtual bool SupportPackDataSource => false;
+
+        public virtual bool SupportDatabaseDiagnostic => false;
+
+        public virtual bool ReSaveConnections(Connection[] connections, DataSourceSettings dataSourceSettings)
+        {
+            return default(bool);
+        }
+
+        public virtual bool IsIndexRebuildSupported => false;
+
+        public virtual string[] PrepareIndexRebuild()
+        {
+            return new string[0];
+        }
+
+        public virtual bool IndexRebuild(int index)
+        {
+            return default(bool);
+        }
+
+        public virtual System.Data.DataTable GetDiagnosticDataRAW()
+        {
+            return null;
+        }
+
+        public virtual string GetConnectionErrorMessage(Exception exception, bool includeGenericMessage = true)
+        {
+            return exception?.Message;
+        }
+
+        public virtual DateTime CurrentUtcTime => DateTime.UtcNow;
+
+        public virtual bool Authenticate()
+        {
+            return true;
+        }
+
+        public bool AlwaysAskForPassword { get; set; }
+
+        public PingOnlineMethod PingOnlineMethod { get; set; }
+
+        public static bool OriginalCompare(System.Security.SecureString original, System.Security.SecureString current)
+        {
+            return OriginalCompare(Daldevel.Utils.StringUtils.FromSecureString(original), Daldevel.Utils.StringUtils.FromSecureString(current));
+        }
     }
 }

@@ -9,5 +9,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public InformationSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+
+        protected virtual string Database => string.Empty;
+
+        protected virtual string Server => string.Empty;
     }
 }

@@ -168,5 +168,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return connection?.Group;
         }
+
+        /// <summary>
+        /// The user name an entry signs in with, as the log keeps it; with the variables in it expanded when asked.
+        /// </summary>
+        protected static string ConnectionLogString(Connection connection, bool expandVariables)
+        {
+            if (connection == null)
+            {
+                return null;
+            }
+
+            var userName = connection[connection.ConnectionType].CredentialConnection.GenericUserName;
+            return expandVariables ? Managers.VariableManager.ExpandVariables(userName) : userName;
+        }
     }
 }

@@ -356,5 +356,45 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void ResetUserCache()
         {
         }
+
+        public class SaveUserInfoAdvancedCustomData : SaveUserInfoCustomData
+        {
+            public bool CreateLogin { get; set; }
+
+            public bool IntegratedSecurity { get; set; }
+        }
+
+        public virtual bool IsConnectionSecured => false;
+
+        public virtual bool IsFixSqlLoginSupported => false;
+
+        public virtual bool IsSQLWindowsAuthenticationSupported => false;
+
+        public virtual UserLoginData GetUserLoginData(string userName)
+        {
+            return null;
+        }
+
+        public virtual int GetUserCount()
+        {
+            return 0;
+        }
+
+        public virtual UserInfoRow CreateUserInfo(string userName, bool isSysAdmin)
+        {
+            return null;
+        }
+
+        public virtual bool ChangeSecurityProvider(ISecurityProvider securityProvider, SecurityProviderConfigurationResult configurationResult)
+        {
+            return false;
+        }
+
+        public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, Guid[] userGroupInfos)
+        {
+            return SaveUser(user, editMode, password, customData, userGroupInfos, default(SaveUserElement));
+        }
+
+        protected Guid? UserID => Managers.SecurityManager.UserInfoID;
     }
 }

@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public static object ToDBString(string value, int maxLength)
         {
-            return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : value.Length > maxLength ? value.Substring(0, maxLength) : value;
+            return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : maxLength > 0 && value.Length > maxLength ? value.Substring(0, maxLength) : value;
         }
 
         public static object ToDBGuid(string value)
@@ -36,6 +36,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public static object ToDBString(System.Guid? value)
         {
             return value.HasValue ? (object)value.Value.ToString() : System.DBNull.Value;
+        }
+
+        public static object ToDBString(int? value, int maxLength)
+        {
+            return value.HasValue ? ToDBString(value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture), maxLength) : System.DBNull.Value;
         }
     }
 }

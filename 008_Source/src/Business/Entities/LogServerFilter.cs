@@ -14,5 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public System.DateTime? FromDate { get; set; }
 
         public System.DateTime? ToDate { get; set; }
+
+        public string RepositoryID { get; set; }
     }
 }

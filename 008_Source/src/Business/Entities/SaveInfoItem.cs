@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public Guid ID { get; set; }
         public SaveResult Result { get; set; }
+
+        public SaveMode SaveMode { get; set; }
     }
 }

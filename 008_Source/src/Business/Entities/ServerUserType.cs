@@ -8,5 +8,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         SqlServer,
         ActiveDirectory,
         AD = ActiveDirectory,
+        WindowsLogin = Windows,
+        SQLLogin = SqlServer,
+        IdentityManagement,
     }
 }

@@ -15,5 +15,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public TodoStatus Status { get; set; }
 
         public Guid UserInfoID { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public DateTime? DueDate { get; set; }
+
+        public string Name { get; set; }
+
+        public int Priority { get; set; }
+
+        public string Data { get; set; }
+
+        public DateTime ModifiedDate { get; set; }
+
+        public Guid? PrimaryTodoUsersID { get; set; }
     }
 }

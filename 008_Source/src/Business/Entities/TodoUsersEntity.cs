@@ -15,5 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public Guid TodoID { get; set; }
 
         public Guid UserInfoID { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public DateTime ModifiedDate { get; set; }
     }
 }

@@ -28,5 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 UserMustChangePasswordAtNextLogon = DataSources.DataRowHelper.GetBoolField(row, "UserMustChangePasswordAtNextLogon", false)
             };
         }
+
+        public bool IsChangePasswordAllowed { get; set; } = true;
+
+        public UserEntityPasswordFormat PasswordFormat { get; set; }
     }
 }

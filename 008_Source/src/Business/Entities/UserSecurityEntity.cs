@@ -77,5 +77,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             entity.CustomSecurity = string.IsNullOrEmpty(protectedXml) ? protectedXml : Daldevel.Utils.EncryptionUtils.Decrypt(protectedXml, entity.ID.ToString());
             return entity;
         }
+
+        public bool IsServerUserTypeAssumed { get; set; }
+
+        public DefaultBoolean DeleteSQLLogin { get; set; }
+
+        public UserCustomSecurity GetCustomSecurityObject()
+        {
+            return Managers.SerializationManager.LoadObjectFromString<UserCustomSecurity>(CustomSecurity, true);
+        }
     }
 }

@@ -6,5 +6,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Info
     public class SecurityKeyInfo
     {
         public TwoFactorInfo TwoFactorInfo { get; set; }
+
+        public string UserInfoID { get; set; }
+
+        public string ToXml()
+        {
+            return Managers.SerializationManager.SaveObjectToString(this);
+        }
     }
 }

@@ -8,5 +8,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Results
         public string UserName { get; set; }
         public string Comment { get; set; }
         public DateTime? ExpirationDate { get; set; }
+
+        public Guid RepositoryID { get; set; }
+
+        public Guid UserID { get; set; }
+
+        public ConnectionStateType State { get; set; }
+
+        public string MachineName { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public string CreationUsername { get; set; }
+
+        public string CreationLoggedUserName { get; set; }
     }
 }

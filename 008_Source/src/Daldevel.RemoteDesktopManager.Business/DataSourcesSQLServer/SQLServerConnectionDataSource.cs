@@ -5,18 +5,18 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Security;
+using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Managers;
 using Daldevel.Utils;
 
 
@@ -561,7 +561,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         userName = trimmedUserName;
                 }
 
-                var integratedConnectionString = string.Format(Resources.SQLServerIntegratedConnectionStringFormat, GetServerName(), Database, Timeout, DomainService.GetUserFullName(domain, userName));
+                var integratedConnectionString = string.Format(Resources.SQLServerIntegratedConnectionStringFormat, GetServerName(), Database, Timeout, DomainManager.GetUserFullName(domain, userName));
                 integratedConnectionString = InjectAdvancedSettings(integratedConnectionString);
                 return new SqlConnectionStringBuilder(integratedConnectionString) { Password = password }.ToString();
             }
@@ -856,7 +856,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 builder.DataSource = Server.NullToEmpty();
                 builder.InitialCatalog = Database.NullToEmpty();
                 builder.ConnectTimeout = Timeout;
-                var domainName = DomainService.GetUserFullName(VariableManager.ExpandVariables(Domain).NullToEmpty(), VariableManager.ExpandVariables(User).NullToEmpty());
+                var domainName = DomainManager.GetUserFullName(VariableManager.ExpandVariables(Domain).NullToEmpty(), VariableManager.ExpandVariables(User).NullToEmpty());
 
                 switch (LoginMode)
                 {
@@ -1320,7 +1320,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override string GetSchemaXml()
         {
             string objectConditions = SqlClientUtils.GetDataSet(SQLReadSchema, ConnectionString).Tables[0].AsEnumerable().Select(x => x[0].ToString()).Aggregate((a, b) => a + " UNION ALL " + b);
-            var p = new System.Data.SqlClient.SqlParameter { ParameterName = "RDMVersion", Value = Services.Managers.SystemManager.SystemManager.AssemblyVersion };
+            var p = new System.Data.SqlClient.SqlParameter { ParameterName = "RDMVersion", Value = SystemManager.AssemblyVersion };
             var xml = SqlClientUtils.ExecuteScalar<string>(string.Format(SQLGetSchemaXml, objectConditions), ConnectionString, new[] { p });
 
             if (!string.IsNullOrEmpty(SchemaInfo) && xml != null)

@@ -653,10 +653,10 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
             return command;
         }
 
-        public IDbConnection CreateDbConnection(int connectTimeout = -1, bool master = false)
+        public IDbConnection CreateDbConnection(int connectTimeout = -1, bool isAzure = false)
         {
             string connectionString = connectTimeout == -1 ? this.ConnectionString : this.GetConectionStringWithTimeout(connectTimeout);
-            if (master)
+            if (isAzure)
             {
                 connectionString = this.GetMasterConnectionString(connectionString);
             }
@@ -726,7 +726,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns>The number of rows affected</returns>
-        public int ExecuteNonQuery(String sql, IDbDataParameter[] parameters)
+        public int ExecuteNonQuery(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -771,6 +771,11 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="parameters"></param>
         /// <param name="commandTimeout">Command timeout</param>
         /// <returns>The number of rows affected</returns>
+        public int ExecuteNonQuery(String sql, IDbTransaction dbTransaction, params IDbDataParameter[] parameters)
+        {
+            return this.ExecuteNonQuery(sql, dbTransaction, parameters, -1);
+        }
+
         public int ExecuteNonQuery(String sql, IDbTransaction dbTransaction, IDbDataParameter[] parameters, int commandTimeout = -1)
         {
             IDbConnection dbConnection = dbTransaction.Connection;
@@ -950,7 +955,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="sql"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public int ExecuteScalar(String sql, IDbDataParameter[] parameters)
+        public int ExecuteScalar(String sql, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {
@@ -979,7 +984,7 @@ SELECT MAX(m.[ConnectionCacheID]) FROM [{0}Connection] m WITH(NOLOCK){1}";
         /// <param name="dbConnection"></param>
         /// <param name="parameters"></param>
         /// <returns></returns>
-        public int ExecuteScalar(String sql, IDbConnection dbConnection, IDbDataParameter[] parameters)
+        public int ExecuteScalar(String sql, IDbConnection dbConnection, params IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(CombineSql(sql), true, ProfilerLevel.Detail))
             {

@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.Utils;
@@ -12,6 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     using System.Data.SqlClient;
     using System.Linq;
     using System.Security;
+    using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 	using System.Text;
 	using System.ComponentModel;
 
