@@ -46,6 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Start
         private static void RegisterServices(TextReader input, TextWriter output)
         {
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(input, output));
+            ServiceContainer.Register(typeof(IPingService), new PingService());
             ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
             ServiceContainer.Register(typeof(ICountryService), new CountryService());
             ServiceContainer.Register(typeof(ILogService), new LogService());

@@ -413,5 +413,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return new Connection { ConnectionType = ConnectionType.RootConnection };
         }
+
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        public int WakeOnLANPort { get; set; }
     }
 }

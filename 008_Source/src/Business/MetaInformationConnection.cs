@@ -41,5 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool JumpForceNewSession { get; set; }
 
         public DefaultBoolean AllowMultipleConnections { get; set; }
+
+        public string MAC { get; set; }
     }
 }

@@ -110,5 +110,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
+
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        public int WakeOnLanPort { get; set; } = 9;
     }
 }

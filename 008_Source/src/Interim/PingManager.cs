@@ -46,5 +46,80 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase);
         }
+
+        public static string LocalIP
+        {
+            get
+            {
+                try
+                {
+                    foreach (System.Net.IPAddress address in System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).AddressList)
+                    {
+                        if (address.AddressFamily.ToString() == "InterNetwork")
+                        {
+                            // return first InterNetwork IP
+                            return address.ToString();
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogDebug(ex);
+                }
+                return string.Empty;
+            }
+        }
+
+        public static bool WakeUp(Business.Connection connection)
+        {
+            string mac = connection.MetaInformation.MAC;
+
+            if (string.IsNullOrEmpty(mac))
+            {
+                return false;
+            }
+
+            byte[] macBytesArray;
+            if (!Daldevel.Utils.MACAddressUtils.TryConvertToByteArray(mac, out macBytesArray))
+            {
+                var errorMessageFail = Kernel.UIService.ShowErrorMessage(
+                    string.Format(Properties.MsgResources.MACAddressMustContain6BytesSeparatedByColonX, mac),
+                    false);
+                return false;
+            }
+
+            bool success = System.Net.IPAddress.TryParse(connection.WakeOnLANBroadcastIPAddress, out var broadcastIPAddress);
+            if (!success)
+            {
+                success = System.Net.IPAddress.TryParse(OptionManager.Options.WakeOnLANBroadcastIPAddress, out broadcastIPAddress);
+            }
+
+            if (!success)
+            {
+                broadcastIPAddress = System.Net.IPAddress.Broadcast;
+            }
+
+            var port = connection.WakeOnLANPort > 0
+                ? connection.WakeOnLANPort
+                : OptionManager.Options.WakeOnLanPort;
+
+            try
+            {
+                WakeOnLANManager.SendMagicPacket(new SendMagicPacketParameters
+                {
+                    MacAddress = macBytesArray,
+                    BroadcastIPAddress = broadcastIPAddress,
+                    Port = port
+                });
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                LogManager.LogSilentError(e);
+                LogManager.LogDebug("Unable to wake up : " + mac + " ", DebugLevel.Error, false);
+                return false;
+            }
+        }
     }
 }

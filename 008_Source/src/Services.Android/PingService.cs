@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using ARSoft.Tools.Net.Dns;
 using Android.Util;
 using Android.Content;
-using Android.Net.Wifi;
 using Android.Runtime;
-using Android.Provider;
 using Daldevel.RemoteDesktopManager.Managers;
 
 using System.Runtime.CompilerServices;

@@ -1488,7 +1488,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             foreach (IDbDataParameter param in dbCommand.Parameters)
             {
-                sql = sql.ReplaceFirst(Resources.SQLParameterPlaceholder, param.ParameterName);
+                sql = sql.ReplaceFirst(Resources.SQLParameterPlaceholder, "@" + param.ParameterName.TrimStart('@'));
             }
 
             dbCommand.CommandText = sql;
