@@ -36,5 +36,9 @@ namespace Daldevel.RemoteDesktopManager
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
+
+        public static IProfileService ProfileService => ServiceContainer.Resolve<IProfileService>();
+
+        public static IFormatService FormatService => ServiceContainer.Resolve<IFormatService>();
     }
 }

@@ -38,6 +38,7 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("30 day(s) left", first);
             Assert.Contains("Entry types: 80", first);
             Assert.Contains("Remote Desktop Manager shut down", first);
+            Assert.False(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
             Assert.True(File.Exists(RegistrationManager.StateFile));
 
             DateTime began = RegistrationManager.TrialStartDate;
@@ -45,6 +46,27 @@ namespace RemoteDesktopManager.Tests
             string second = Start();
             Assert.Equal(began, RegistrationManager.TrialStartDate);
             Assert.Contains(began.ToString("yyyy-MM-dd HH:mm:ss"), second);
+        }
+
+        [Fact]
+        public void AShutdownHandlerThatRefusesKeepsTheClientRunning()
+        {
+            StoreTrialStart(null);
+            Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequestHandler refuse = () => false;
+            Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequested += refuse;
+            try
+            {
+                Start();
+                Assert.True(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
+                Assert.Equal("Remote Desktop Manager", Kernel.ApplicationService.ApplicationName);
+            }
+            finally
+            {
+                Daldevel.RemoteDesktopManager.Services.Application.ShutdownRequested -= refuse;
+            }
+
+            Daldevel.RemoteDesktopManager.Services.Application.Shutdown();
+            Assert.False(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
         }
 
         [Theory]

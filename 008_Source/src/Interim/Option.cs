@@ -114,5 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string WakeOnLANBroadcastIPAddress { get; set; }
 
         public int WakeOnLanPort { get; set; } = 9;
+
+        public string CurrentLanguage { get; set; } = "en-US";
     }
 }

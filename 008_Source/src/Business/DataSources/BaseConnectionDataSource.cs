@@ -668,13 +668,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return true;
         }
 
-        public bool AlwaysAskForPassword { get; set; }
-
         public PingOnlineMethod PingOnlineMethod { get; set; }
 
         public static bool OriginalCompare(System.Security.SecureString original, System.Security.SecureString current)
         {
             return OriginalCompare(Daldevel.Utils.StringUtils.FromSecureString(original), Daldevel.Utils.StringUtils.FromSecureString(current));
         }
+
+        public virtual bool AlwaysAskForPassword { get; set; }
     }
 }

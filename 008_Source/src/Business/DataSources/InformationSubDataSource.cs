@@ -12,6 +12,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         protected virtual string Database => string.Empty;
 
+        protected virtual string DatabaseLabel => string.Empty;
+
         protected virtual string Server => string.Empty;
+
+        protected virtual string ServerLabel => string.Empty;
     }
 }

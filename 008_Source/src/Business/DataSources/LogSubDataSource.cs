@@ -182,5 +182,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var userName = connection[connection.ConnectionType].CredentialConnection.GenericUserName;
             return expandVariables ? Managers.VariableManager.ExpandVariables(userName) : userName;
         }
+
+        public static string GetConnectionUserName(Connection connection)
+        {
+            return connection?.GenericUserName;
+        }
     }
 }

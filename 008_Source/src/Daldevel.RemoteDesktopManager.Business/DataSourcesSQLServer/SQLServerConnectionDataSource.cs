@@ -17,6 +17,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Services.Managers;
 using Daldevel.Utils;
 
 
@@ -1320,7 +1321,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override string GetSchemaXml()
         {
             string objectConditions = SqlClientUtils.GetDataSet(SQLReadSchema, ConnectionString).Tables[0].AsEnumerable().Select(x => x[0].ToString()).Aggregate((a, b) => a + " UNION ALL " + b);
-            var p = new System.Data.SqlClient.SqlParameter { ParameterName = "RDMVersion", Value = SystemManager.AssemblyVersion };
+            var p = new System.Data.SqlClient.SqlParameter { ParameterName = "RDMVersion", Value = Services.Managers.SystemManager.SystemManager.AssemblyVersion };
             var xml = SqlClientUtils.ExecuteScalar<string>(string.Format(SQLGetSchemaXml, objectConditions), ConnectionString, new[] { p });
 
             if (!string.IsNullOrEmpty(SchemaInfo) && xml != null)
