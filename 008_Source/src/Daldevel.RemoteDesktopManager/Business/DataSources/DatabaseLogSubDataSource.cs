@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private string GetDeleteCommandSQL(DeleteConnectionLogFilter filter, DatabaseConnectionDataSource ds, bool getAllLogs, out List<IDbDataParameter> parameters)
         {
-            string cmd = @"DELETE FROM [{1}ConnectionLog] WHERE_CONST1 ([Date] <= @Date)";
+            string cmd = @"{0} [{1}ConnectionLog] WHERE ([Date] <= @Date)";
 
             string cmdWhere;
             if (getAllLogs)
@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         @" AND 
                         ([CreationRepositoryID] != @DefaultRepositoryID OR [{1}UserInfo].[IsAdministrator] != 1)";
 
-                sql = string.Format(sql, filter.IncludeAdministrationLogs ? "--" : String.Empty);
+                sql = string.Format(sql, filter.IncludeAdministrationLogs ? "--" : String.Empty, ds.SQLTablePrefix);
                 parameters.Add(ds.CreateParameter("@DefaultRepositoryID", ConnectionDefinitionManager.DefaultRepositoryID.ToString()));
                 parameters.Add(ds.CreateParameter("@RepositoryID", SubDataSource.ToDBGuid(String.IsNullOrWhiteSpace(Parent.RepositoryID) ? ConnectionDefinitionManager.DefaultRepositoryID.ToString() : Parent.RepositoryID)));
                 return sql;
