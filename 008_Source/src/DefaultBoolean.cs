@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager
         False,
         Default = DEFAULT,
         Yes = True,
-        No = False
+        No = False,
+        Inherited = DEFAULT
     }
 }

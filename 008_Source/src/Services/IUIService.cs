@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ShowWarningMessage(string message, bool showDetails = false);
 
-        bool ShowConfirmationMessage(string message, bool defaultYes);
+        bool ShowConfirmationMessage(string message, bool defaultYes = false);
 
         bool ShowFeatureNotSupported(string message = null);
 
@@ -68,5 +68,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity);
 
         DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
+
+        ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }
 }

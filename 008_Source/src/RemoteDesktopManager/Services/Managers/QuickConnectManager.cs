@@ -2,11 +2,12 @@ using System;
 
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 
 namespace Daldevel.RemoteDesktopManager.Services.Managers
@@ -59,12 +60,12 @@ namespace Daldevel.RemoteDesktopManager.Services.Managers
                 case "Telnet":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.Telnet);
                     break;
-                case "SSHShell":
+                case "WebBrowser":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.WebBrowser);
                     if (!parameter.HostName.ToUpper().StartsWith(@"HTTP"))
                         parameter.HostName = @"http://" + parameter.HostName;
                     break;
-                case "WebBrowser":
+                case "SSHShell":
                     connection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.SSHShell);
                     break;
                 default:
