@@ -79,6 +79,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string ConnectionUnsafePassword { get; set; }
 
-        public static bool IsChangePasswordAllowed { get; set; } = true;
+        public static string OfflineHash { get; set; }
+
+        public static string OfflineUserName { get; set; }
+
+        public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
     }
 }

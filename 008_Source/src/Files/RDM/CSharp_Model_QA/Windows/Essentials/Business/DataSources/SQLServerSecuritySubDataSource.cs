@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.Utils;
@@ -12,6 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     using System.Data.SqlClient;
     using System.Linq;
     using System.Security;
+    using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 	using System.Text;
 	using System.ComponentModel;
 
@@ -211,7 +212,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         {                            
                             connection.Open();
 
-                            var retValue = this.DataSource.ExecuteScalar("SELECT COUNT(*) FROM master..sysobjects WHERE NAME = 'PR_DB_ADMIN'", connection);
+                            var retValue = this.DataSource.ExecuteScalar("SELECT COUNT(*) FROM master..sysobjects WHERE NAME = 'PR_DB_ADMIN'", connection, null);
                             this._isDatabaseAdministrator = retValue > 0;
                         }
                     }
@@ -307,7 +308,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         {                            
                             connection.Open();
 
-                            var retValue = this.DataSource.ExecuteScalar("SELECT COUNT(*) FROM master..sysobjects WHERE NAME = 'PR_SYS_ADMIN'", connection);
+                            var retValue = this.DataSource.ExecuteScalar("SELECT COUNT(*) FROM master..sysobjects WHERE NAME = 'PR_SYS_ADMIN'", connection, null);
                             this._isSystemAdministrator = retValue > 0;
                         }
                     }
