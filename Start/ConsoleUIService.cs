@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
@@ -235,6 +236,48 @@ namespace Daldevel.RemoteDesktopManager.Start
             }
 
             return ShowConfirmationMessage("Open the entries of last time again?", false) ? new ConnectionPlayList(string.Empty, connections) : null;
+        }
+
+        /// <summary>
+        /// Shows the entry and asks whether it is saved as it stands.
+        /// </summary>
+        public IConnectionEditorResult ShowConnectionEditor(IConnectionEditorParameters parameters)
+        {
+            output.WriteLine("Edit {0} ({1})", parameters.Connection.Name, parameters.Connection.ConnectionType);
+            return new ConnectionEditorResult { Edited = ShowConfirmationMessage("Save?", true) };
+        }
+
+        /// <summary>
+        /// The credential type by its name; canceled on an empty or unknown answer.
+        /// </summary>
+        public SelectCredentialTypeResult SelectCredentialType()
+        {
+            string answer = Ask("Credential type:")?.Trim();
+            CredentialResolverConnectionType type;
+            bool known = Enum.TryParse(answer, true, out type);
+            return new SelectCredentialTypeResult { Canceled = !known, CredentialType = type };
+        }
+
+        /// <summary>
+        /// Lists the templates by number and reads the chosen numbers, separated by commas.
+        /// </summary>
+        public SelectTemplateResult ShowSelectTemplate(Connection[] templates, bool includeDefault = false, bool multiSelect = false)
+        {
+            templates = templates ?? TemplateManager.LocalTemplates.Concat(TemplateManager.SharedTemplates).ToArray();
+            for (int i = 0; i < templates.Length; i++)
+            {
+                output.WriteLine("{0}. {1}", i + 1, templates[i].Name);
+            }
+
+            var chosen = (Ask(multiSelect ? "Templates:" : "Template:") ?? string.Empty).Split(',')
+                .Select(a => int.TryParse(a.Trim(), out int n) && n >= 1 && n <= templates.Length ? templates[n - 1] : null)
+                .Where(c => c != null).Take(multiSelect ? templates.Length : 1).ToArray();
+            if (chosen.Length == 0)
+            {
+                return new SelectTemplateResult { Result = DialogResult.Cancel };
+            }
+
+            return new SelectTemplateResult { Result = DialogResult.OK, TemplateId = chosen[0].ID.ToString(), TemplateIds = chosen.Select(c => c.ID).ToArray() };
         }
     }
 }

@@ -435,5 +435,36 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [System.Xml.Serialization.XmlIgnore]
         public string HostExpanded => Host;
+
+        public string TemplateName { get; set; }
+
+        public bool LocalTemplate { get; set; }
+
+        public string TemplateSecurityGroup { get; set; }
+
+        public string TemplateSourceID { get; set; }
+
+        public string Description { get; set; }
+
+        public string DescriptionRtf { get; set; }
+
+        public string DescriptionUrl { get; set; }
+
+        public string Image { get; set; }
+
+        public Connection Clone()
+        {
+            return Clone(true);
+        }
+
+        public Connection Copy()
+        {
+            return Copy(null);
+        }
+
+        public static void ResetID(Connection connection)
+        {
+            connection.ID = Guid.NewGuid();
+        }
     }
 }

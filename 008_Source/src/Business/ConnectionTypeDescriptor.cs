@@ -266,5 +266,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual void PreparePrivateKey(Connection connection)
         {
         }
+
+        public virtual void ApplySubTemplate(Connection connection, string templateSubModeID)
+        {
+        }
     }
 }

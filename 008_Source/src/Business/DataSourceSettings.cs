@@ -132,5 +132,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string RDMMinimalVersion { get; set; }
 
         public DefaultBoolean AllowSubConnection { get; set; }
+
+        public bool AllowSharedTemplates { get; set; } = true;
+
+        public bool AllowLocalTemplates { get; set; } = true;
+
+        public bool AllowLocalPasswordTemplates { get; set; } = true;
     }
 }

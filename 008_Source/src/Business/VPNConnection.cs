@@ -31,5 +31,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CredentialDynamicValue { get; set; }
 
         public string CredentialConnectionGroup { get; set; }
+
+        public VPNConnection Clone()
+        {
+            return (VPNConnection)MemberwiseClone();
+        }
     }
 }

@@ -105,5 +105,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return Path.Combine(path, "Favorite.xml");
             }
         }
+
+        public static string DefaultTypeTemplateDirectory
+        {
+            get
+            {
+                var path = Path.Combine(Application.Context.FilesDir.AbsolutePath, "images", "types") + Path.DirectorySeparatorChar;
+
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
+                return path;
+            }
+        }
     }
 }

@@ -97,5 +97,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return false;
         }
+
+        public static void RemoveConnection(BaseConnectionDataSource dataSource, Connection connection)
+        {
+        }
     }
 }

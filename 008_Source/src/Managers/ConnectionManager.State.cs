@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void AddConnection(BaseConnectionDataSource connectionDataSource, Connection connection)
         {
-            AddConnection(connectionDataSource, connection, false);
+            AddConnection(connectionDataSource, connection, connection.SharedTemplate);
         }
 
         public static void DeleteConnections(BaseConnectionDataSource dataSource, Connection[] connections, bool confirm)

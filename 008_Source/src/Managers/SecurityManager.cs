@@ -78,5 +78,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static string ConnectionUnsafePassword { get; set; }
+
+        public static string GetSecurityGroupIDByName(string name)
+        {
+            // The data sources in the build keep no security groups: no name is found.
+            return string.Empty;
+        }
     }
 }

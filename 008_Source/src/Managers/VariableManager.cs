@@ -65,5 +65,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return owner == null ? value : ReplaceVariables(value, owner, 0, true);
         }
+
+        public const string HostVariable = "$HOST$";
+
+        public const string HostWithoutDomainVariable = "$HOST_WITHOUT_DOMAIN$";
+
+        public const string RemoteManagementServerHostVariable = "$REMOTE_MANAGEMENT_SERVER_HOST$";
+
+        public static string GetHostWithoutDomain(string host)
+        {
+            if (string.IsNullOrEmpty(host))
+            {
+                return host;
+            }
+
+            int index = host.IndexOf('.');
+            return index > 0 ? host.Substring(0, index) : host;
+        }
     }
 }

@@ -62,5 +62,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         ViewMode ViewMode { get; }
 
         ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
+
+        IConnectionEditorResult ShowConnectionEditor(IConnectionEditorParameters parameters);
+
+        SelectCredentialTypeResult SelectCredentialType();
+
+        SelectTemplateResult ShowSelectTemplate(Connection[] templates, bool includeDefault = false, bool multiSelect = false);
     }
 }

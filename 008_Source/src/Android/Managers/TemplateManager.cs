@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Core;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         
         public static Connection CreateDefaultTypeTemplate(CredentialResolverConnectionType connectionType, string connectionSubType, bool allowNull, string currentGroup)
         {
-            return CreateDefaultTypeTemplate(CredentialConnectionTypeManager.GetTypeID(connectionType, connectionSubType), allowNull, currentGroup, true);
+            return CreateDefaultTypeTemplate(CredentialTypeManager.GetTypeID(connectionType, connectionSubType), allowNull, currentGroup, true);
         }
         
         public static Connection CreateDefaultTypeTemplate(DocumentConnectionType connectionType, string connectionSubType, bool allowNull, string currentGroup)
@@ -823,7 +823,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static CredentialResolverConnectionTypeDescriptor GetCredentialConnectionTypeDescriptor(string typeId)
         {
-            foreach (var connection in CredentialConnectionTypeManager.Descriptors)
+            foreach (var connection in CredentialTypeManager.Descriptors)
             {
                 if (connection.TypeID == typeId)
                 {

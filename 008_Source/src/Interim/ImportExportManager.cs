@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The members of ImportExportManager (rdm/rdm/Managers/ImportExportManager.cs) that the template manager calls.
+    /// </summary>
+    public static class ImportExportManager
+    {
+        public static void ExportToRDMFile(string fileName, Connection[] connections)
+        {
+            if (connections == null || connections.Length == 0 || string.IsNullOrEmpty(fileName))
+                return;
+
+            SerializationManager.SaveObjectToFile(fileName, connections);
+        }
+    }
+}
