@@ -62,5 +62,26 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(new[] { "intranet.corp", "jane", "from the template" }, new[] { template.Host, template.HostUserName, template.Description });
             Assert.Equal(source.ID, template.ID);
         }
+
+        [Fact]
+        public void FavoritesAreMarkedListedAndUnmarked()
+        {
+            var entry = Template("Server", ConnectionType.RDPConfigured, "srv.lan");
+            var other = Template("Router", ConnectionType.SSHShell, "gw.lan");
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, entry);
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, other);
+            var favorites = new Daldevel.RemoteDesktopManager.Services.FavoriteService();
+
+            favorites.AddToFavorite(entry, "Servers");
+
+            Assert.Equal(new[] { entry.ID }, favorites.GetFavorites(FavoriteView.Local).Select(c => c.ID));
+            Assert.True(favorites.IsFavorite(entry, FavoriteView.Both));
+            Assert.False(favorites.IsFavorite(other, FavoriteView.Both));
+            Assert.Contains(entry.ID.ToString(), File.ReadAllText(FileManager.CurrentFavoriteFolderListFileName), System.StringComparison.OrdinalIgnoreCase);
+
+            favorites.RemoveFromFavorite(entry);
+
+            Assert.Empty(favorites.GetFavorites(FavoriteView.Local));
+        }
     }
 }

@@ -466,5 +466,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             connection.ID = Guid.NewGuid();
         }
+
+        public bool IncludeInFavorite { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsShortcut { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsShortcutRoot { get; set; }
+
+        public void ClearFavoriteStatus()
+        {
+            Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
+        }
     }
 }

@@ -24,5 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
+
+        public List<Guid> UserFavorites { get; set; } = new List<Guid>();
     }
 }

@@ -11,36 +11,36 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ServiceName { get { return "FavoriteService"; } }
 
-        public bool IsCurrent { get { return Managers.FavoriteManager.IsCurrent; } }
+        public bool IsCurrent { get { return RemoteDesktopManager.Managers.FavoriteManager.IsCurrent; } }
 
         public void AddToFavorite(Connection connection, string folderName)
         {
-            Managers.FavoriteManager.AddToFavorite(connection, folderName);
+            RemoteDesktopManager.Managers.FavoriteManager.AddToFavorite(connection, folderName);
         }
 
         public Connection[] GetFavorites(FavoriteView favoriteUI)
         {
-            return Managers.FavoriteManager.GetFavorites(favoriteUI);
+            return RemoteDesktopManager.Managers.FavoriteManager.GetFavorites(favoriteUI);
         }
 
         public bool IsFavorite(Connection connection, FavoriteView favoriteUI)
         {
-            return Managers.FavoriteManager.IsFavorite(connection, favoriteUI);
+            return RemoteDesktopManager.Managers.FavoriteManager.IsFavorite(connection, favoriteUI);
         }
 
         public bool IsLocalFavorite(Connection connection)
         {
-            return Managers.FavoriteManager.IsLocalFavorite(connection);
+            return RemoteDesktopManager.Managers.FavoriteManager.IsLocalFavorite(connection);
         }
 
         public bool IsSharedFavorite(Connection connection)
         {
-            return Managers.FavoriteManager.IsSharedFavorite(connection);
+            return RemoteDesktopManager.Managers.FavoriteManager.IsSharedFavorite(connection);
         }
 
         public void RemoveFromFavorite(Connection connection)
         {
-            Managers.FavoriteManager.RemoveFromFavorite(connection);
+            RemoteDesktopManager.Managers.FavoriteManager.RemoveFromFavorite(connection);
         }
     }
 }
