@@ -84,5 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The data sources in the build keep no security groups: no name is found.
             return string.Empty;
         }
+
+        public static bool IsChangePasswordAllowed { get; set; } = true;
     }
 }
