@@ -84,5 +84,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string OfflineUserName { get; set; }
 
         public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
+
+        public static string GetSecurityGroupIDByName(string name)
+        {
+            // The data sources in the build keep no security groups: no name is found.
+            return string.Empty;
+        }
     }
 }
