@@ -36,6 +36,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
                 ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
                 ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
+                ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
                 initialized = true;
             }
 

@@ -1,4 +1,7 @@
+using System.IO;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Xunit;
 
@@ -18,6 +21,28 @@ namespace RemoteDesktopManager.Tests
                 Assert.Equal("user-B:pw-B", credentials.UserName + ":" + credentials.Password);
                 Assert.Equal(keychain._folder, service.GetKeyChain(keychain._folder).Folder);
             }
+        }
+
+        [Fact]
+        public void SharedPassword_ProtectsDataSource()
+        {
+            CoreServices.Initialize();
+            var ds = new XmlConnectionDataSource { Name = "Shared" };
+            var configuration = SerializationManager.SaveObjectToString(new SharedPasswordSecurityProviderConfiguration("s3cret"));
+            var entry = new Connection { Name = "Server" };
+
+            var provider = new SharedPasswordSecurityProvider();
+            Assert.False(provider.Initialize(ds, new SharedPasswordSecurityProviderConfigurationResult(ds, "wrong", configuration)));
+            var right = new SharedPasswordSecurityProviderConfigurationResult(ds, "s3cret", configuration);
+            Assert.True(provider.Initialize(ds, right));
+            var stored = provider.Encrypt(ds, entry);
+            Assert.DoesNotContain("Server", stored);
+
+            right.Persist();
+            var reopened = new SharedPasswordSecurityProvider();
+            Assert.True(reopened.Initialize(ds, configuration));
+            Assert.Contains("<Name>Server</Name>", reopened.Decrypt(ds, entry.ID, stored));
+            File.Delete(Path.Combine(FileManager.GetDataSourcesDirectory(), ds.ID + ".sharedKey"));
         }
     }
 }

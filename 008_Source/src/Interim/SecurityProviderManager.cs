@@ -21,5 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static bool IsUsingOfflineCache => false;
+
+        public static ISecurityProvider[] Providers => new ISecurityProvider[] { Provider };
     }
 }

@@ -12,5 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static ILogService LogService => ServiceContainer.Resolve<ILogService>();
 
         public static IOptionService OptionService => ServiceContainer.Resolve<IOptionService>();
+
+        public static ISecurityProviderService SecurityProviderService => ServiceContainer.Resolve<ISecurityProviderService>();
     }
 }

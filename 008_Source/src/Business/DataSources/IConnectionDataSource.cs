@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     {
         string Name { get; }
 
+        System.Guid ID { get; }
+
         Connection[] GetConnections();
 
         bool? SaveConnection(Connection connection);

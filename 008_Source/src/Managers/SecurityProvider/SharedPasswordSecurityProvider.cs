@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -9,7 +9,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
     // **WARNING** Do not name your namespace differently than 'Business'
     [Serializable]
-    [XmlSerializerAssembly("RemoteDesktopManager.Business.XmlSerializers")]
     public class KeyData
     {
         public KeyData() { }

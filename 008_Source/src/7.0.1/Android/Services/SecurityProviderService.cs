@@ -25,5 +25,50 @@ namespace Daldevel.RemoteDesktopManager.Services
                 return "SecurityProviderService";
             }
         }
+
+        /// <summary>
+        /// Asks for a new shared passphrase and makes the configuration that protects the data source with it.
+        /// </summary>
+        public Business.SecurityProviderConfigurationResult ConfigureSharedPasswordProvider(Business.SharedPasswordSecurityProvider provider, Business.DataSources.IConnectionDataSource dataSource)
+        {
+            var login = Kernel.UIService.ShowUserLogin(null, null, null);
+            if (login == null || login.Cancel || string.IsNullOrEmpty(login.Password))
+            {
+                return null;
+            }
+
+            var configuration = new Business.SharedPasswordSecurityProviderConfiguration(login.Password);
+            return new Business.SharedPasswordSecurityProviderConfigurationResult(dataSource, login.Password, RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(configuration));
+        }
+
+        /// <summary>
+        /// Asks for the shared passphrase of a protected data source; a right one opens the provider and, if asked, is kept for next time.
+        /// </summary>
+        public bool ConfigureClientSharedPasswordProvider(Business.SharedPasswordSecurityProvider provider, Business.DataSources.IConnectionDataSource dataSource, Business.SharedPasswordSecurityProviderConfiguration configuration, bool persist)
+        {
+            var login = Kernel.UIService.ShowUserLogin(null, null, null);
+            if (login == null || login.Cancel || string.IsNullOrEmpty(login.Password))
+            {
+                return false;
+            }
+
+            var result = new Business.SharedPasswordSecurityProviderConfigurationResult(dataSource, login.Password, RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(configuration), configuration.IsRegistry);
+            if (!provider.Validate(configuration, Utils.StringUtils.ToSecureString(result.Passphrase), true))
+            {
+                return false;
+            }
+
+            if (persist)
+            {
+                result.Persist();
+            }
+
+            return true;
+        }
+
+        public string GetConfigurationPath(Business.DataSources.IConnectionDataSource dataSource)
+        {
+            return RemoteDesktopManager.Managers.FileManager.GetDataSourcesDirectory();
+        }
     }
 }

@@ -1,7 +1,7 @@
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System;
 using System.Text;
 using System.Timers;
@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                pass = EncryptionService.DecryptBasic(data.EncryptedKey, BasicKey());
+                pass = Kernel.EncryptionService.DecryptBasic(data.EncryptedKey, BasicKey());
             }
             catch
             {

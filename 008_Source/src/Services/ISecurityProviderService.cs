@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface ISecurityProviderService : IService
+    {
+        ISecurityProvider Provider { get; }
+
+        ISecurityProvider[] Providers { get; }
+
+        SecurityProviderConfigurationResult ConfigureSharedPasswordProvider(SharedPasswordSecurityProvider provider, IConnectionDataSource dataSource);
+
+        bool ConfigureClientSharedPasswordProvider(SharedPasswordSecurityProvider provider, IConnectionDataSource dataSource, SharedPasswordSecurityProviderConfiguration configuration, bool persist);
+
+        string GetConfigurationPath(IConnectionDataSource dataSource);
+    }
+}
