@@ -3,7 +3,8 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// The outcome of configuring a security provider for a data source: the configuration text the data source keeps.
+    /// The outcome of configuring a security provider for a data source: the provider settings to keep with the
+    /// data source's settings.
     /// </summary>
     public class SecurityProviderConfigurationResult
     {
@@ -14,11 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             Configuration = configuration;
         }
 
-        public string Configuration { get; }
+        public IConnectionDataSource DataSource { get; private set; }
 
-        public IConnectionDataSource DataSource { get; }
+        public bool Success { get; private set; }
 
-        public bool Success { get; }
+        public string Configuration { get; private set; }
 
         public virtual void Persist()
         {
