@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.Utils;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
@@ -42,6 +43,22 @@ namespace RemoteDesktopManager.Tests
             var reopened = new SharedPasswordSecurityProvider();
             Assert.True(reopened.Initialize(ds, configuration));
             Assert.Contains("<Name>Server</Name>", reopened.Decrypt(ds, entry.ID, stored));
+            File.Delete(Path.Combine(FileManager.GetDataSourcesDirectory(), ds.ID + ".sharedKey"));
+        }
+
+        [Fact]
+        public void SharedPasswordLegacy_ChecksStamp()
+        {
+            CoreServices.Initialize();
+            var ds = new XmlConnectionDataSource { Name = "Legacy" };
+            var stamp = BusinessManager.EncryptionService.EncryptWithSalt("STAMP_PLACEHOLDER", SharedPasswordSecurityProviderLegacy.PreparePassphrase("s3cret").FromSecureString(), System.Guid.Empty.ToString());
+            var entry = new Connection { Name = "Server" };
+
+            Assert.False(SharedPasswordSecurityProviderLegacy.Validate(stamp, SharedPasswordSecurityProviderLegacy.PreparePassphrase("wrong")));
+            Assert.True(SharedPasswordSecurityProviderLegacy.SaveKeyData(ds, "s3cret"));
+            var provider = new SharedPasswordSecurityProviderLegacy();
+            Assert.True(provider.Initialize(ds, SerializationManager.SaveObjectToString(new SharedPasswordSecurityProviderConfigurationLegacy(stamp))));
+            Assert.Contains("<Name>Server</Name>", provider.Decrypt(ds, entry.ID, provider.Encrypt(ds, entry)));
             File.Delete(Path.Combine(FileManager.GetDataSourcesDirectory(), ds.ID + ".sharedKey"));
         }
     }

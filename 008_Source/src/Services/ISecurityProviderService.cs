@@ -14,5 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureClientSharedPasswordProvider(SharedPasswordSecurityProvider provider, IConnectionDataSource dataSource, SharedPasswordSecurityProviderConfiguration configuration, bool persist);
 
         string GetConfigurationPath(IConnectionDataSource dataSource);
+
+        SecurityProviderConfigurationResult ConfigureSharedPasswordProviderLegacy(SharedPasswordSecurityProviderLegacy provider, IConnectionDataSource dataSource);
+
+        bool ConfigureClientSharedPasswordProviderLegacy(SharedPasswordSecurityProviderLegacy provider, IConnectionDataSource dataSource, SharedPasswordSecurityProviderConfigurationLegacy configuration, bool persist);
     }
 }
