@@ -44,6 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Start
         private static void RegisterServices(TextReader input, TextWriter output)
         {
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(input, output));
+            ServiceContainer.Register(typeof(IPingService), new PingService());
             ServiceContainer.Register(typeof(IApplicationService), new ApplicationService());
             ServiceContainer.Register(typeof(IFormatService), new FormatService());
             ServiceContainer.Register(typeof(ILocalizationService), new LocalizationService());

@@ -5,6 +5,9 @@ namespace Daldevel.RemoteDesktopManager
         DEFAULT,
         True,
         False,
+        Default = DEFAULT,
+        Yes = True,
+        No = False,
         Inherited = DEFAULT
     }
 }

@@ -32,11 +32,6 @@ namespace Daldevel.RemoteDesktopManager.Business
             return value.TrimStart().StartsWith("<", StringComparison.Ordinal);
         }
 
-        string ISecurityProvider.Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data)
-        {
-            return Decrypt(dataSource, connectionID, data);
-        }
-
         string ISecurityProvider.Encrypt(BaseConnectionDataSource dataSource, Connection connection)
         {
             return Encrypt(dataSource, connection);

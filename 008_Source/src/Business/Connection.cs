@@ -435,5 +435,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [System.Xml.Serialization.XmlIgnore]
         public string HostExpanded => Host;
+
+        public static Connection CreateRoot()
+        {
+            return new Connection { ConnectionType = ConnectionType.RootConnection };
+        }
+
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        public int WakeOnLANPort { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SerializationManager.SaveObjectToString(connection);
         }
 
-        public string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data)
+        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
         {
             return data;
         }

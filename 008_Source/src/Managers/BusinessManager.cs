@@ -14,5 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static IOptionService OptionService => ServiceContainer.Resolve<IOptionService>();
 
         public static ISecurityProviderService SecurityProviderService => ServiceContainer.Resolve<ISecurityProviderService>();
+
+        public static IRepositoryService RepositoryService => ServiceContainer.Resolve<IRepositoryService>();
     }
 }

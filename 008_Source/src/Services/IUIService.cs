@@ -61,6 +61,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         ViewMode ViewMode { get; }
 
+        bool ShowChangePassword(bool canCancel);
+
+        SelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories);
+
+        ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity);
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
+
         ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }
 }

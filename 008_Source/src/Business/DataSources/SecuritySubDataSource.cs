@@ -361,9 +361,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsConnectionSecured => false;
 
+        public class SaveUserInfoAdvancedCustomData : SaveUserInfoCustomData
+        {
+            public bool CreateLogin { get; set; }
+
+            public bool IntegratedSecurity { get; set; }
+        }
+
+        public virtual bool IsFixSqlLoginSupported => false;
+
+        public virtual UserLoginData GetUserLoginData(string userName)
+        {
+            return null;
+        }
+
         public virtual int GetUserCount()
         {
-            return default(int);
+            return 0;
         }
 
         public virtual UserInfoRow CreateUserInfo(string userName, bool isSysAdmin)
@@ -371,14 +385,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return null;
         }
 
+        public virtual bool ChangeSecurityProvider(ISecurityProvider securityProvider, SecurityProviderConfigurationResult configurationResult)
+        {
+            return false;
+        }
+
         public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, Guid[] userGroupInfos)
         {
             return SaveUser(user, editMode, password, customData, userGroupInfos, default(SaveUserElement));
         }
 
-        public virtual bool ChangeSecurityProvider(ISecurityProvider securityProvider, SecurityProviderConfigurationResult configurationResult)
-        {
-            return false;
-        }
+        protected Guid? UserID => Managers.SecurityManager.UserInfoID;
     }
 }

@@ -80,9 +80,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool IsServerUserTypeAssumed { get; set; }
 
-        public CustomSecurity GetCustomSecurityObject()
+        public DefaultBoolean DeleteSQLLogin { get; set; }
+
+        public UserCustomSecurity GetCustomSecurityObject()
         {
-            return string.IsNullOrEmpty(CustomSecurity) ? new CustomSecurity() : Managers.SerializationManager.LoadObjectFromString<CustomSecurity>(CustomSecurity);
+            return Managers.SerializationManager.LoadObjectFromString<UserCustomSecurity>(CustomSecurity, true);
         }
     }
 }

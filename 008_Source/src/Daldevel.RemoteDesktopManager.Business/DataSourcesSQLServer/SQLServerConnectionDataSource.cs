@@ -5,13 +5,14 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Security;
+using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -561,7 +562,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         userName = trimmedUserName;
                 }
 
-                var integratedConnectionString = string.Format(Resources.SQLServerIntegratedConnectionStringFormat, GetServerName(), Database, Timeout, DomainService.GetUserFullName(domain, userName));
+                var integratedConnectionString = string.Format(Resources.SQLServerIntegratedConnectionStringFormat, GetServerName(), Database, Timeout, DomainManager.GetUserFullName(domain, userName));
                 integratedConnectionString = InjectAdvancedSettings(integratedConnectionString);
                 return new SqlConnectionStringBuilder(integratedConnectionString) { Password = password }.ToString();
             }
@@ -856,7 +857,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 builder.DataSource = Server.NullToEmpty();
                 builder.InitialCatalog = Database.NullToEmpty();
                 builder.ConnectTimeout = Timeout;
-                var domainName = DomainService.GetUserFullName(VariableManager.ExpandVariables(Domain).NullToEmpty(), VariableManager.ExpandVariables(User).NullToEmpty());
+                var domainName = DomainManager.GetUserFullName(VariableManager.ExpandVariables(Domain).NullToEmpty(), VariableManager.ExpandVariables(User).NullToEmpty());
 
                 switch (LoginMode)
                 {
@@ -1488,7 +1489,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             foreach (IDbDataParameter param in dbCommand.Parameters)
             {
-                sql = sql.ReplaceFirst(Resources.SQLParameterPlaceholder, param.ParameterName);
+                sql = sql.ReplaceFirst(Resources.SQLParameterPlaceholder, "@" + param.ParameterName.TrimStart('@'));
             }
 
             dbCommand.CommandText = sql;
