@@ -223,5 +223,37 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         public ViewMode ViewMode { get; set; }
+
+        public bool MainFormCreated => false;
+
+        public void RefreshNavigationToolbar()
+        {
+        }
+
+        public void ShowRDMOExpiredSubscriptionMessage(string message)
+        {
+            output.WriteLine(message);
+        }
+
+        /// <summary>
+        /// Asks for the online account's e-mail and password; the end of the input cancels.
+        /// </summary>
+        public IRDMOLoginResult ShowRDMOLogin(string email, string password, bool showAutomaticSignIn = false)
+        {
+            string mail = Ask(string.Format("E-mail [{0}]:", email));
+            string pwd = mail == null ? null : Ask("Password:");
+            return new RDMOLoginResultInfo
+            {
+                Email = string.IsNullOrEmpty(mail) ? email : mail,
+                Password = pwd ?? password,
+                Canceled = pwd == null
+            };
+        }
+
+        public Business.Entities.EmailInfo ShowRDMOSendDBSchemaMessageView(Business.Entities.EmailInfo emailInfo, string body, IWindow window)
+        {
+            output.WriteLine(body);
+            return emailInfo;
+        }
     }
 }

@@ -32,5 +32,13 @@ namespace Daldevel.RemoteDesktopManager
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
+
+        public static IFormatService FormatService => ServiceContainer.Resolve<IFormatService>();
+
+        public static ISecurityService SecurityService => ServiceContainer.Resolve<ISecurityService>();
+
+        public static IConnectionService ConnectionService => ServiceContainer.Resolve<IConnectionService>();
+
+        public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
     }
 }

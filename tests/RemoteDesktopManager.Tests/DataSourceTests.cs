@@ -30,6 +30,10 @@ namespace RemoteDesktopManager.Tests
             public bool IsRemoteDesktopManager => true;
 
             public bool IsVault => false;
+
+            public string ApplicationName => "Remote Desktop Manager";
+
+            public bool IsInternetConnected => true;
         }
 
         private static XmlConnectionDataSource AddXmlDataSource(string name)

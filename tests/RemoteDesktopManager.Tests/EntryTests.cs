@@ -68,6 +68,10 @@ namespace RemoteDesktopManager.Tests
             public bool IsRemoteDesktopManager => true;
 
             public bool IsVault => false;
+
+            public string ApplicationName => "Remote Desktop Manager";
+
+            public bool IsInternetConnected => true;
         }
 
         private static XmlConnectionDataSource SelectXmlDataSource(string file)

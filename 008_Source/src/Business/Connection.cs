@@ -381,5 +381,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsAvailableInPasswordVault { get; set; }
 
         public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+
+        public string ConnectionTypeName => ConnectionType.ToString();
     }
 }

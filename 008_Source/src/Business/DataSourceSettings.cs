@@ -125,10 +125,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool PasswordHistory { get; set; }
 
-        public bool PromptForOfflinePassword { get; set; }
+        public PromptForOfflinePassword PromptForOfflinePassword { get; set; }
 
         public string RDMInstallerPath { get; set; }
 
         public string RDMMinimalVersion { get; set; }
+
+        public string JumpSerial { get; set; }
     }
 }

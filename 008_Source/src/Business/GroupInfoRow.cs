@@ -2,5 +2,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class GroupInfoRow
     {
+        public System.Guid ID { get; set; }
+
+        public string Name { get; set; }
+
+        public string OriginalName { get; set; }
+
+        public string Description { get; set; }
     }
 }

@@ -13,5 +13,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         string Encrypt(BaseConnectionDataSource dataSource, Connection connection);
 
         string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data);
+
+        bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult);
+
+        string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data);
     }
 }

@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string UserName { get; set; }
 
-        public Guid ResultID { get; set; }
+        public Guid? ResultID { get; set; }
 
         public string Prompt { get; set; }
 
@@ -37,5 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool SupportClose { get; set; }
 
         public bool IsEmbedded { get; set; }
+
+        public DateTime StartDateTime { get; set; } = DateTime.Now;
     }
 }

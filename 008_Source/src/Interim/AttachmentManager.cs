@@ -16,5 +16,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return null;
         }
+
+        public static string ToPrivateAttachmentTypeString(Business.Entities.PrivateAttachmentType privateAttachmentType)
+        {
+            if (privateAttachmentType == Business.Entities.PrivateAttachmentType.None)
+            {
+                return string.Empty;
+            }
+        
+            return privateAttachmentType.ToString();
+        }
     }
 }

@@ -16,5 +16,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return "g";
         }
+
+        public static string FormatFileSize(long bytes)
+        {
+            if (bytes == 0)
+            {
+                return "0" + " " + Properties.UIResources.lblByte;
+            }
+        
+            if (bytes > 1024 * 1024 * 1024)
+            {
+                return (bytes / (1024f * 1024 * 1024)).ToString("0.00") + " " + Properties.UIResources.lblGB;
+            }
+            else if (bytes > 1024 * 1024)
+            {
+                return (bytes / (1024f * 1024)).ToString("0.00") + " " + Properties.UIResources.lblMB;
+            }
+            else if (bytes > 1024)
+            {
+                return (bytes / 1024f).ToString("0.00") + " " + Properties.UIResources.lblKB;
+            }
+        
+            return bytes + " " + Properties.UIResources.lblBytes;
+        }
     }
 }

@@ -92,5 +92,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource.GetConnections();
         }
+
+        public static void GoOnline()
+        {
+            var ds = ConnectionManager.DataSource;
+            if (ds != null)
+            {
+                ds.IsOffline = false;
+            }
+        }
+
+        public static long OfflineFileSize(BaseConnectionDataSource dataSource)
+        {
+            return 0;
+        }
     }
 }

@@ -107,5 +107,31 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
+
+        public bool DisableInternetCheck { get; set; }
+
+        public bool DisableMultiThreadLoading { get; set; }
+
+        public string ErrorCompany { get; set; } = string.Empty;
+
+        public string ErrorEmail { get; set; } = string.Empty;
+
+        public string ErrorName { get; set; } = string.Empty;
+
+        public bool RDMOAutomaticSignIn { get; set; }
+
+        private string rdmoUrl;
+
+        public string RDMOUrl
+        {
+            get => string.IsNullOrEmpty(rdmoUrl) ? "https://cloud.vendor.example" : rdmoUrl;
+            set => rdmoUrl = value;
+        }
+
+        public string RegistrationEmail { get; set; } = string.Empty;
+
+        public string RegistrationName { get; set; } = string.Empty;
+
+        public string StandardRegistrationEmail { get; set; } = string.Empty;
     }
 }

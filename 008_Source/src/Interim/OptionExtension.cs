@@ -24,5 +24,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
+
+        public string UUID { get; set; } = Guid.NewGuid().ToString();
+
+        public bool UUIDRegistered { get; set; }
     }
 }

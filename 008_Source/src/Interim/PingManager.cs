@@ -46,5 +46,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// The address whose answer tells that the internet can be reached (the code names a public address; this setting points it at this machine).
+        /// </summary>
+        public static string InternetCheckUrl { get; set; } = "http://127.0.0.1/generate_204";
+
+        public static bool HasActiveInternetConnection => IsUrlOnlineAndroid(InternetCheckUrl);
+
+        public static bool IsUrlOnlineAndroid(string url)
+        {
+            try
+            {
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                request.UserAgent = "Test";
+                request.KeepAlive = false;
+                request.Timeout = 2000;
+                using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+                {
+                    return response.StatusCode == System.Net.HttpStatusCode.OK;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+                return false;
+            }
+        }
     }
 }

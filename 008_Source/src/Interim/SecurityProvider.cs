@@ -27,5 +27,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return true;
         }
+
+        public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
+        {
+            return Initialize(dataSource as BaseConnectionDataSource, configurationResult?.Configuration);
+        }
+
+        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
+        {
+            return Decrypt(dataSource as BaseConnectionDataSource, connectionID, data);
+        }
     }
 }

@@ -13,5 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class SystemManager
     {
         public static string RunningArchitectureBit => Environment.Is64BitProcess ? "64" : "32";
+
+        public static string AssemblyVersion => typeof(SystemManager).Assembly.GetName().Version.ToString();
     }
 }

@@ -26,5 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static BackupDescriptor OnlineBackupDescriptor { get; } = new BackupDescriptor(BackupConnectionType.Online);
+
+        public static bool IsSupported => true;
+
+        public static bool IsExpired => !RDMOManager.OnlineBackupSubscriptionExpiration.HasValue || RDMOManager.OnlineBackupSubscriptionExpiration.Value < DateTime.Now;
     }
 }

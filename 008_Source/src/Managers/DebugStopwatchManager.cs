@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return new DebugStopwatch(name, !logOnlyWhenProfiling || IsProfilingEnabled);
         }
 
-        public static DebugStopwatch Create(string name, DebugStopwatch parent, bool logOnlyWhenProfiling, bool running, ProfilerLevel priority)
+        public static DebugStopwatch Create(string name, DebugStopwatch parent, bool logOnlyWhenProfiling, bool running, ProfilerLevel priority = ProfilerLevel.Normal)
         {
             var stopwatch = Create(name, logOnlyWhenProfiling, priority);
             if (!running)

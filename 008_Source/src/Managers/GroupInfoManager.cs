@@ -23,5 +23,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             offlineUserGroupInfos = null;
         }
+
+        public static bool GroupInfoExists(Business.GroupInfoRow groupInfo)
+        {
+            return groupInfo != null && !string.IsNullOrEmpty(groupInfo.OriginalName);
+        }
     }
 }

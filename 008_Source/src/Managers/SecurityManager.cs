@@ -76,5 +76,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return connection.ClearTextPassword ?? string.Empty;
         }
+
+        public static string OfflineHash { get; set; }
+
+        public static string OfflineUserName { get; set; }
     }
 }

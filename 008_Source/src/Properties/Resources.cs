@@ -147,9 +147,25 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string YahooLarge => "YahooLarge";
 
+        public static string DashboardRDMOLarge => "DashboardRDMOLarge";
+
+        public static string DataSourceRDMOLarge => "DataSourceRDMOLarge";
+
+        public static string DataSourceRDMOSmall => "DataSourceRDMOSmall";
+
+        public static string DashboardDODLarge => "DashboardDODLarge";
+
+        public static string DataSourceDODLarge => "DataSourceDODLarge";
+
+        public static string DataSourceDODSmall => "DataSourceDODSmall";
+
+        public static string sql_type_RDMOnline => "Remote Desktop Manager Online";
+
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";
+
+            public static string CurrentApplication_Backup => "Backup";
         }
     }
 }

@@ -8,5 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsRemoteDesktopManager { get; }
 
         bool IsVault { get; }
+
+        string ApplicationName { get; }
+
+        bool IsInternetConnected { get; }
     }
 }

@@ -61,5 +61,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ShowRegisterFree();
 
         bool ValidateEnterprise();
+
+        string Serial { get; }
+
+        bool ValidateSerial(string serial);
     }
 }

@@ -60,5 +60,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
 
         ViewMode ViewMode { get; }
+
+        bool MainFormCreated { get; }
+
+        void RefreshNavigationToolbar();
+
+        void ShowRDMOExpiredSubscriptionMessage(string message);
+
+        IRDMOLoginResult ShowRDMOLogin(string email, string password, bool showAutomaticSignIn = false);
+
+        Business.Entities.EmailInfo ShowRDMOSendDBSchemaMessageView(Business.Entities.EmailInfo emailInfo, string body, IWindow window);
     }
 }

@@ -171,8 +171,8 @@ if (elems) {{
             if (urlEncode || !String.IsNullOrEmpty(domain))
             {
                 if (!string.IsNullOrEmpty(domain)) { userName = domain + "\\" + userName; }
-                newUrl = string.Format(@"{0}://{1}:{2}@{3}", uriBuilder.Scheme, HttpUtility.UrlEncode(userName),
-                    HttpUtility.UrlEncode(password),
+                newUrl = string.Format(@"{0}://{1}:{2}@{3}", uriBuilder.Scheme, System.Web.HttpUtility.UrlEncode(userName),
+                    System.Web.HttpUtility.UrlEncode(password),
                     uriBuilder.Host);
             }
             else

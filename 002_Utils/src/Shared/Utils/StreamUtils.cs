@@ -12,7 +12,7 @@ namespace Daldevel.Utils
     /// </summary>
     /// <param name="from"></param>
     /// <param name="to"></param>
-    public static void Copy(System.IO.Stream from, System.IO.Stream to)
+    public static void Copy(this System.IO.Stream from, System.IO.Stream to)
     {
       byte[] b = new byte[8 * 1024];
       while (true)

@@ -596,5 +596,62 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
 
         public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
+    
+
+        public virtual Connection[] BeforeImportFromFile(Connection[] connections)
+        {
+            return connections;
+        }
+
+        public virtual List<string> GetOfflineValues()
+        {
+            return new List<string>();
+        }
+
+        public virtual void SetOfflineValues(List<string> values)
+        {
+        }
+
+        public virtual bool IsCustomOfflineModeAvailable => false;
+
+        protected virtual void OfflineChanged()
+        {
+        }
+
+        public bool AlwaysAskForPassword { get; set; }
+
+        [XmlIgnore]
+        public Managers.BaseOfflineEngine OfflineEngine { get; set; }
+
+        public PingOnlineMethod PingOnlineMethod { get; set; }
+
+        protected static bool OriginalCompare(string original, string current)
+        {
+            return !string.Equals(original ?? string.Empty, current ?? string.Empty, StringComparison.Ordinal);
+        }
+
+        private bool isOffline;
+
+        [XmlIgnore]
+        public bool IsOffline
+        {
+            get => isOffline;
+            set
+            {
+                if (isOffline != value)
+                {
+                    isOffline = value;
+                    OfflineChanged();
+                }
+            }
+        }
+
+        public void DoAdd(List<Connection> list, Connection connection)
+        {
+            if (connection != null)
+            {
+                list.Add(connection);
+            }
+        }
     }
 }

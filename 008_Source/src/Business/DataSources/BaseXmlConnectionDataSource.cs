@@ -51,5 +51,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             return EncryptedPrefix + EncryptionManager.EncryptWithSalt(xml, StringUtils.SecureStringToString(MasterKey), ID.ToString());
         }
+    
+
+        protected virtual string SecondPassEncrypt(string value)
+        {
+            return value;
+        }
+
+        protected virtual string SecondPassDecrypt(string value)
+        {
+            return value;
+        }
+
+        [XmlIgnore]
+        public string MasterKeyPassword
+        {
+            get => MasterKey.IsNullOrEmpty() ? null : StringUtils.SecureStringToString(MasterKey);
+            set => MasterKey = string.IsNullOrEmpty(value) ? null : StringUtils.ToSecureString(value);
+        }
+
+        public bool CompressContent { get; set; }
     }
 }

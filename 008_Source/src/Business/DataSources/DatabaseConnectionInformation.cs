@@ -79,5 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             return list.Where(i => i.Connection != null).Select(i => i.Connection).ToArray();
         }
+
+        public object Object { get; set; }
     }
 }

@@ -9,5 +9,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public InformationSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
+    
+
+        protected virtual void AddDetails(System.Text.StringBuilder sb, OfflineMode offlineMode, string offlineFilePath, string department)
+        {
+        }
     }
 }

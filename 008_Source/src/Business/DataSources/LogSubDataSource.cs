@@ -143,5 +143,20 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return default(ConnectionLogEntity[]);
         }
+
+        public static object GetSecurityGoup(Connection connection)
+        {
+            return connection?.SecurityGroup;
+        }
+
+        public static string GetConnectionName(Connection connection)
+        {
+            return connection?.Name;
+        }
+
+        public static string GetConnectionGroup(Connection connection)
+        {
+            return connection?.Group;
+        }
     }
 }

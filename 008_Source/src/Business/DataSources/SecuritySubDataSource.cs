@@ -344,5 +344,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsCustomRoleSupported => false;
 
         public virtual bool IsDatabaseAdministrator => false;
+    
+
+        public virtual bool IsMaximumUserReached => false;
+
+        public virtual bool ChangeSecurityProvider(ISecurityProvider securityProvider, SecurityProviderConfigurationResult configurationResult)
+        {
+            return false;
+        }
+
+        public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, System.Guid[] userGroupInfos)
+        {
+            return SaveDataRowResult.Error;
+        }
     }
 }

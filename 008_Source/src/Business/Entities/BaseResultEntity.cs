@@ -9,5 +9,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string ErrorMessage { get; set; }
         public string DetailedErrorID { get; set; }
         public string DetailedErrorMessage { get; set; }
+
+        public static explicit operator string(BaseResultEntity result)
+        {
+            return result?.ErrorMessage;
+        }
     }
 }

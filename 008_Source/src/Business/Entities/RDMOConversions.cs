@@ -51,6 +51,47 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             return todoUsers;
         }
 
+        public static RDMOConnectionInfo ToRDMO(this ConnectionInfoEntity entity)
+        {
+            return Copy<RDMOConnectionInfo>(entity);
+        }
+
+        public static RDMOConnectionMetaData ToMetaData(this Connection connection)
+        {
+            return new RDMOConnectionMetaData { ConnectionType = connection.ConnectionType, Group = connection.Group, Name = connection.Name };
+        }
+
+        public static RDMOSaveResult ToRDMO(this SaveResult result)
+        {
+            switch (result)
+            {
+                case SaveResult.OK:
+                    return RDMOSaveResult.Success;
+                case SaveResult.AccessDenied:
+                    return RDMOSaveResult.AccessDenied;
+                default:
+                    return RDMOSaveResult.Error;
+            }
+        }
+
+        public static RDMODeleteResult ToRDMODeleteResult(this SaveResult result)
+        {
+            switch (result)
+            {
+                case SaveResult.OK:
+                    return RDMODeleteResult.Success;
+                case SaveResult.AccessDenied:
+                    return RDMODeleteResult.AccessDenied;
+                default:
+                    return RDMODeleteResult.Error;
+            }
+        }
+
+        public static RDMOAccountInfo ToEntities(this RDMOAccountInfo accountInfo)
+        {
+            return accountInfo;
+        }
+
         private static T Copy<T>(object entity) where T : class
         {
             return entity == null ? null : JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(entity));

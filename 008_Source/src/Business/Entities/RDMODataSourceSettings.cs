@@ -102,5 +102,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string SystemMessage { get; set; }
 
+        public bool DisableRdmAgentAndJump { get; set; }
+
+        public string JumpSerial { get; set; }
     }
 }

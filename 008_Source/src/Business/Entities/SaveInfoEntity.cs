@@ -10,5 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             Result = result;
         }
+
+        public bool Exists { get; set; }
     }
 }

@@ -6,5 +6,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         Database,
         Windows,
         SqlServer,
+        ActiveDirectory,
     }
 }

@@ -4,5 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public UserSecurityEntity UserSecurity { get; set; }
         public UserAccountEntity UserAccount { get; set; }
+
+        public string[] Groups { get; set; }
     }
 }

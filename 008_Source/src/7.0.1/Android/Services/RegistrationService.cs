@@ -203,5 +203,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             return Managers.RegistrationManager.ValidateEnterprise();
         }
+
+        public string Serial => Managers.OptionManager.Options.RegistrationSerial;
+
+        public bool ValidateSerial(string serial)
+        {
+            return Managers.RegistrationManager.IsValidLicense(serial);
+        }
     }
 }

@@ -1,6 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Services
 {
     using Daldevel.RemoteDesktopManager.Managers;
+    using Daldevel.RemoteDesktopManager.Properties;
 
     public class BackupService : IBackupService
     {

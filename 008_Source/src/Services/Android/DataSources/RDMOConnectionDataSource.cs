@@ -8,14 +8,13 @@ using System.Threading;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Core.Graphics;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable]
-    [XmlSerializerAssembly("Services.XmlSerializers")]
     public class RDMOConnectionDataSource : BaseConnectionDataSource, ICloudDataSource
     {
         private static bool RunMultiThreaded => !OptionManager.Options.DisableMultiThreadLoading;
@@ -180,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool SupportLogOff => true;
         public override bool SupportOfflineMode => true;
         public override bool SupportPingOnline => true;
-        public override string TypeName => Business.Properties.Resources.sql_type_RDMOnline;
+        public override string TypeName => Properties.Resources.sql_type_RDMOnline;
 
         [System.ComponentModel.DefaultValue(false)]
         public bool UseDefaultDaldevelOnlineCredentials { get; set; }
@@ -210,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             dsConnection.MetaData = connection.ToMetaData();
 
-            dsConnection.SecurityGroup = connection.SecurityGroup;
+            dsConnection.SecurityGroup = string.IsNullOrEmpty(connection.SecurityGroup) ? (Guid?)null : new Guid(connection.SecurityGroup);
             return dsConnection;
         }
 
@@ -586,7 +585,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             var shareConnection = new Connection
                             {
                                 ID = connectionInfo.ID,
-                                SecurityGroup = connectionInfo.SecurityGroup,
+                                SecurityGroup = connectionInfo.SecurityGroup?.ToString(),
                                 Name = connectionInfo.MetaData.Name,
                                 Group = connectionInfo.MetaData.Group,
                                 ConnectionType = connectionInfo.MetaData.ConnectionType,
@@ -603,7 +602,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         var connection = cachedConnection.Connection;
                         {
                             connection.ID = connectionInfo.ID;
-                            connection.SecurityGroup = connectionInfo.SecurityGroup;
+                            connection.SecurityGroup = connectionInfo.SecurityGroup?.ToString();
                             connection.Group = connectionInfo.MetaData.Group;
                             connection.IntelligentCacheAction = connectionInfo.IntelligentCacheAction;
                             if (!connection.SharedTemplate)
@@ -717,7 +716,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (settings.IncludeConnections)
             {
                 LogManager.LogDebug(string.Format("Connections received with the data source settings: {0}", settings.Connections.Length), DebugLevel.Connection);
-                this.dataSourceSettingsConnectionData = settings.Connections;
+                this.dataSourceSettingsConnectionData = settings.Connections.ToRDMOs();
                 this.ConnectionCacheID = this.SessionCachingType == SessionCachingType.IntelligentCaching ? settings.IntelligentCacheID : settings.ConnectionCacheID;
                 this.ConnectionCacheVersion = settings.Version;
             }
@@ -807,7 +806,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override void SaveConnectionOverrides(string content)
         {
-            var info = new RDMOConnectionOverrideInfo { Data = content, ID = SecurityManager.UserInfoID ?? Guid.Empty };
+            var info = new RDMOConnectionOverrideInfo { Data = content, ID = Managers.SecurityManager.UserInfoID ?? Guid.Empty };
             this.Client.SaveConnectionOverride(info);
         }
 

@@ -4,10 +4,9 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using Daldevel.Utils;
 using Daldevel.Utils.Android;
 using System;
@@ -118,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             errorInfo.CompanyName = OptionManager.Options.ErrorCompany;
             errorInfo.Email = OptionManager.Options.ErrorEmail;
 
-            string details = ApplicationService.ApplicationName + " " + RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
+            string details = ApplicationService.ApplicationName + " " + Kernel.RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
             WebProxy.SendErrorMessage(errorInfo.CompanyName, errorInfo.Email, errorInfo.Details, message, details);
 
             return true;
@@ -247,8 +246,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string editionKeyValues = String.Empty;
 
-                if (!RegistrationService.IsFreeEdition)
-                    editionKeyValues = RegistrationService.Serial + " ";
+                if (!Kernel.RegistrationService.IsFreeEdition)
+                    editionKeyValues = Kernel.RegistrationService.Serial + " ";
 
                 return editionKeyValues;
             }
@@ -275,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <returns>true if succeeded.</returns>
         public static bool ApplyUserLicense()
         {
-            if (RegistrationService.IsFreeEdition)
+            if (Kernel.RegistrationService.IsFreeEdition)
                 return ApplyUserLicenseForFreePlan();
 
             try
@@ -311,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 //Assign the License to the RDM User
                 if (validUserLicense != null)
                 {
-                    if (RegistrationService.ValidateSerial(validUserLicense.LicenseSerial))
+                    if (Kernel.RegistrationService.ValidateSerial(validUserLicense.LicenseSerial))
                     {
                         OptionManager.Options.RegistrationName = validUserLicense.LicenseName;
                         OptionManager.Options.RegistrationSerial = validUserLicense.LicenseSerial;
@@ -581,7 +580,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static bool Login(bool force, bool silent, RDMOLoginDialogSource dialogSource)
+        public static bool Login(bool force, bool silent = false, RDMOLoginDialogSource dialogSource = RDMOLoginDialogSource.UserLicense)
         {
             if (IsLogged == true)
             {
@@ -1313,7 +1312,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Check if a cloud data source for the current user and this data source id already exists
                 if (!ExistsInDataSourceList(cloudDataSource) && cloudDataSource.IsEnabled)
                 {
-                    if (RegistrationService.IsFreeEdition)
+                    if (Kernel.RegistrationService.IsFreeEdition)
                     {
                         if (!Array.Exists(databaseSubscriptions, subscription => subscription == cloudDataSource.SubscriptionType))
                             continue;

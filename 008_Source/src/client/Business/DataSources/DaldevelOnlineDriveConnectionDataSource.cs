@@ -8,9 +8,7 @@ using System.Threading.Tasks;
 using System.Web.Services.Protocols;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Daldevel.Core;
-using Daldevel.Core.Graphics;
-using Daldevel.RemoteDesktopManager.AppConfig;
+using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -24,7 +22,6 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
 	[Serializable]
-	[XmlSerializerAssembly("Services.XmlSerializers")]
 	public class DaldevelOnlineDriveConnectionDataSource : BaseXmlConnectionDataSource, ICloudDataSource, IAutoRefreshDataSource
 	{
 		public const string DefaultServer = "https://portal.example";
@@ -188,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				}
 				else
 				{
-					return EncryptionService.DecryptBasic(SafePassword, EncryptionPassword);
+					return Kernel.EncryptionService.DecryptBasic(SafePassword, EncryptionPassword);
 				}
 			}
 			set
@@ -199,7 +196,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 					SafePassword = string.Empty;
 					return;
 				}
-				SafePassword = EncryptionService.EncryptBasic(value, EncryptionPassword);
+				SafePassword = Kernel.EncryptionService.EncryptBasic(value, EncryptionPassword);
 			}
 		}
 
@@ -784,7 +781,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				return value;
 			}
 
-			return EncryptionService.DecryptWithSalt(value, SecondPassSalt, Guid.Empty.ToString());
+			return Kernel.EncryptionService.DecryptWithSalt(value, SecondPassSalt, Guid.Empty.ToString());
 		}
 
 		protected override string SecondPassEncrypt(string value)
@@ -794,7 +791,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				return value;
 			}
 
-			return EncryptionService.EncryptWithSalt(value, SecondPassSalt, Guid.Empty.ToString());
+			return Kernel.EncryptionService.EncryptWithSalt(value, SecondPassSalt, Guid.Empty.ToString());
 		}
 
 		private bool? SaveConnectionPirvate(Connection connection)
@@ -918,7 +915,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 					
 					if (i == 0)
 					{
-						LogService.LogSilentError(ex);
+						Kernel.LogService.LogSilentError(ex);
 						throw;
 					}
 					continue;

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Import;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using IxdaZo;
-using IxdaZo.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -2,12 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Utils;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Configuration.Providers;
-using Daldevel.RemoteDesktopManager.Resources.Controls;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The current data source.
+    /// </summary>
+    public interface IConnectionService : IService
+    {
+        Business.DataSources.BaseConnectionDataSource DataSource { get; }
+    }
+}
