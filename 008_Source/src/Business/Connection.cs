@@ -374,6 +374,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        public bool IsTemplate { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public SerializationMode SerializationMode { get; set; }
+
+        public string GetPasswordConnectionField(bool decrypt)
+        {
+            return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
+        }
+
         public RootConnection Root { get; set; } = new RootConnection();
 
         public bool IsMultiGroup => Groups.Length > 1;
@@ -382,6 +392,21 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
 
+        /// <summary>
+        /// The settings of the entry's type; an entry holds them itself.
+        /// </summary>
+        public Connection this[ConnectionType connectionType] => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public Connection CredentialConnection => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string GenericUserName => HostUserName;
+
+        [System.Xml.Serialization.XmlIgnore]
         public string ConnectionTypeName => ConnectionType.ToString();
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string HostExpanded => Host;
     }
 }

@@ -6,8 +6,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Name { get; set; }
 
-        public string OriginalName { get; set; }
-
         public string Description { get; set; }
+
+        public string OriginalName { get; set; }
     }
 }

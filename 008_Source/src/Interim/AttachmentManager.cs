@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 return string.Empty;
             }
-        
+
             return privateAttachmentType.ToString();
         }
     }

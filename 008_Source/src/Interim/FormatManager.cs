@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 return "0" + " " + Properties.UIResources.lblByte;
             }
-        
+
             if (bytes > 1024 * 1024 * 1024)
             {
                 return (bytes / (1024f * 1024 * 1024)).ToString("0.00") + " " + Properties.UIResources.lblGB;
@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 return (bytes / 1024f).ToString("0.00") + " " + Properties.UIResources.lblKB;
             }
-        
+
             return bytes + " " + Properties.UIResources.lblBytes;
         }
     }

@@ -106,5 +106,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return 0;
         }
+
+        public static bool SupportOfflineMode(BaseConnectionDataSource dataSource, OfflineMode mode)
+        {
+            return false;
+        }
     }
 }

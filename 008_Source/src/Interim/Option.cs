@@ -68,6 +68,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
             return excludedTypes.Contains(id);
         }
 
+        public bool DisableMultiThreadLoading { get; set; }
+
         public Guid LastDataSourceGuid { get; set; }
 
         public bool UseDefaultRegistration { get; set; }
@@ -102,6 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RDMOUserName { get; set; } = string.Empty;
 
         public string RDMOPassword { get; set; }
+
         public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
 
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
@@ -110,7 +113,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool DisableInternetCheck { get; set; }
 
-        public bool DisableMultiThreadLoading { get; set; }
 
         public string ErrorCompany { get; set; } = string.Empty;
 

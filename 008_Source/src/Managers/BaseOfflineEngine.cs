@@ -4,16 +4,21 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The local copy of a data source kept for offline use: its cache id and version.
+    /// The local copy of a data source's entries, kept while the data source can't be reached: its cache id, version and expiry.
     /// </summary>
     public abstract class BaseOfflineEngine
     {
+        protected BaseOfflineEngine(BaseConnectionDataSource dataSource)
+        {
+            DataSource = dataSource;
+        }
+
         public BaseConnectionDataSource DataSource { get; set; }
 
         public Guid CacheID { get; set; }
 
         public byte[] Version { get; set; }
 
-        public bool IsExpired { get; set; }
+        public virtual bool IsExpired => false;
     }
 }

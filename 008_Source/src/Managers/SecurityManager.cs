@@ -80,5 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string OfflineHash { get; set; }
 
         public static string OfflineUserName { get; set; }
+
+        public static string ConnectionUnsafePassword { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
     /// <summary>
     /// The names of the application's images.
     /// </summary>
-    public static class Resources
+    public static partial class Resources
     {
         public static string DashboardXmlLarge => "DashboardXmlLarge";
 
@@ -161,11 +161,21 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string sql_type_RDMOnline => "Remote Desktop Manager Online";
 
+        public static string DashboardAzureLarge => "DashboardAzureLarge";
+
+        public static string DashboardSQLServerLarge => "DashboardSQLServerLarge";
+
+        public static string DataSourceSQLServerLarge => "DataSourceSQLServerLarge";
+
+        public static string DataSourceSQLServerSmall => "DataSourceSQLServerSmall";
+
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";
 
             public static string CurrentApplication_Backup => "Backup";
+
+            public static string DefaultRepositoryID => "00000000-0000-0000-0000-000000000000";
         }
     }
 }

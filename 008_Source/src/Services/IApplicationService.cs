@@ -12,5 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         string ApplicationName { get; }
 
         bool IsInternetConnected { get; }
+
+        string Version { get; }
     }
 }

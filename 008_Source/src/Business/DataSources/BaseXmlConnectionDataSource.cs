@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             return EncryptedPrefix + EncryptionManager.EncryptWithSalt(xml, StringUtils.SecureStringToString(MasterKey), ID.ToString());
         }
-    
+
 
         protected virtual string SecondPassEncrypt(string value)
         {

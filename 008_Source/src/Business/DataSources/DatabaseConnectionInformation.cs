@@ -81,5 +81,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public object Object { get; set; }
+
+        public void Dispose()
+        {
+            Value = null;
+            Data = null;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
@@ -6,26 +5,38 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
-    /// Turns the activity logs a data source answers (a data table or log records) into log entities.
+    /// Turns the rows of a data source's log tables, or the log records it answers, into log entities.
     /// </summary>
     public static class LogConverterHelper
     {
+        public static ConnectionHistoryEntity[] ToConnectionHistoryEntities(DataTable table)
+        {
+            return table.Rows.Cast<DataRow>().Select(row => new ConnectionHistoryEntity
+            {
+                ID = DataRowHelper.GetIntField(row, "ID"),
+                ConnectionID = DataRowHelper.GetGuidField(row, "ConnectionID"),
+                ModifiedDate = DataRowHelper.GetDateTimeField(row, "DateCopy")
+            }).ToArray();
+        }
+
         public static ConnectionLogEntity[] ToConnectionLogEntities(DataTable table)
         {
-            if (table == null)
-            {
-                return new ConnectionLogEntity[0];
-            }
-
             return table.Rows.Cast<DataRow>().Select(row => new ConnectionLogEntity
             {
-                ConnectionID = Guid.TryParse(Read(row, "ConnectionID"), out var id) ? id : (Guid?)null,
-                Username = Read(row, "UserName"),
-                LoggedUserName = Read(row, "LoggedUserName"),
-                ConnectionUsername = Read(row, "ConnectionUserName"),
-                MachineName = Read(row, "MachineName"),
-                StartDateTime = DateTime.TryParse(Read(row, "StartDateTime"), out var start) ? start : (DateTime?)null,
-                Prompt = Read(row, "Prompt")
+                ID = DataRowHelper.GetGuidField(row, "ID"),
+                ConnectionID = DataRowHelper.GetNullableGuidField(row, "ConnectionID"),
+                ConnectionName = DataRowHelper.GetStringField(row, "ConnectionName"),
+                GroupName = DataRowHelper.GetStringField(row, "GroupName"),
+                Message = DataRowHelper.GetStringField(row, "Message"),
+                Username = DataRowHelper.GetStringField(row, "Username"),
+                LoggedUserName = DataRowHelper.GetStringField(row, "LoggedUserName"),
+                ConnectionUsername = DataRowHelper.GetStringField(row, "ConnectionUserName"),
+                MachineName = DataRowHelper.GetStringField(row, "MachineName"),
+                StartDateTime = row.Table.Columns.Contains("StartDateTime") && !row.IsNull("StartDateTime") ? DataRowHelper.GetDateTimeField(row, "StartDateTime") : (System.DateTime?)null,
+                EndDateTime = row.Table.Columns.Contains("EndDateTime") && !row.IsNull("EndDateTime") ? DataRowHelper.GetDateTimeField(row, "EndDateTime") : (System.DateTime?)null,
+                Comment = DataRowHelper.GetStringField(row, "Comment"),
+                Prompt = DataRowHelper.GetStringField(row, "Prompt"),
+                ClosePrompt = DataRowHelper.GetStringField(row, "ClosePrompt")
             }).ToArray();
         }
 
@@ -33,19 +44,32 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return (entries ?? new LogEntryEntity[0]).Select(entry => new ConnectionLogEntity
             {
+                ID = entry.ID,
                 ConnectionID = entry.ConnectionID,
+                ConnectionName = entry.ConnectionName,
+                GroupName = entry.GroupName,
+                Message = entry.Message,
                 Username = entry.UserName,
                 LoggedUserName = entry.UserName,
                 ConnectionUsername = entry.ConnectionUserName,
                 MachineName = entry.MachineName,
                 StartDateTime = entry.StartDateTime,
+                EndDateTime = entry.EndDateTime,
+                Comment = entry.Comment,
                 Prompt = entry.Prompt
             }).ToArray();
         }
 
-        private static string Read(DataRow row, string column)
+        public static LogMessageEntity[] ToLogMessageEntities(DataTable table)
         {
-            return row.Table.Columns.Contains(column) && row[column] != DBNull.Value ? Convert.ToString(row[column]) : null;
+            return table.Rows.Cast<DataRow>().Select(row => new LogMessageEntity
+            {
+                Category = DataRowHelper.GetIntField(row, "Category"),
+                MessageType = DataRowHelper.GetIntField(row, "MessageType"),
+                UserName = DataRowHelper.GetStringField(row, "UserName"),
+                Text = DataRowHelper.GetStringField(row, "Text"),
+                DateTime = DataRowHelper.GetDateTimeField(row, "Log_DateTime")
+            }).ToArray();
         }
     }
 }

@@ -144,9 +144,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return default(ConnectionLogEntity[]);
         }
 
+        public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
+        {
+            return false;
+        }
+
+        public void LogConnectionOpened(LogConnectionOpenedInfo info)
+        {
+            InsertLog(info);
+        }
+
         public static object GetSecurityGoup(Connection connection)
         {
-            return connection?.SecurityGroup;
+            return DatabaseConnectionDataSource.ToDBGuid(connection?.SecurityGroup);
         }
 
         public static string GetConnectionName(Connection connection)

@@ -344,7 +344,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsCustomRoleSupported => false;
 
         public virtual bool IsDatabaseAdministrator => false;
-    
 
         public virtual bool IsMaximumUserReached => false;
 
@@ -356,6 +355,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SaveUserInfoCustomData customData, System.Guid[] userGroupInfos)
         {
             return SaveDataRowResult.Error;
+        }
+
+        public virtual bool IsUserProfilePhoneNumbersSupported => false;
+
+        public virtual bool IsAuthenticationTypeSupported => false;
+
+        public virtual bool IsPermissionChangedSupported => false;
+
+        public const string DataSourceColumnNameOverride = "EffectiveDate";
+
+        public virtual void ResetUserCache()
+        {
         }
     }
 }

@@ -7,5 +7,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         Windows,
         SqlServer,
         ActiveDirectory,
+        AD = ActiveDirectory,
     }
 }

@@ -1,19 +1,24 @@
-using System;
-using System.Data;
-using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 
-namespace Daldevel.RemoteDesktopManager.Business.DataSources
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// Conversions between the online service's records and the application's security and log objects.
+    /// Entry data kept beside an entry in a data source's table, and conversions between the online service's records and the security and log objects.
     /// </summary>
     public static class RDMOBusinessHelper
     {
-        public static DataTable ToDataTable(RDMOGroupInfo[] groupInfos)
+        /// <summary>
+        /// The entry's searchable details (host and user name) as one line.
+        /// </summary>
+        public static string GetMetaDataString(Connection connection)
         {
-            var table = new DataTable("GroupInfo");
-            table.Columns.Add("ID", typeof(Guid));
+            return connection == null ? null : string.Join("|", connection.Host, connection.HostUserName);
+        }
+
+        public static System.Data.DataTable ToDataTable(RDMOGroupInfo[] groupInfos)
+        {
+            var table = new System.Data.DataTable("GroupInfo");
+            table.Columns.Add("ID", typeof(System.Guid));
             table.Columns.Add("Name", typeof(string));
             foreach (var groupInfo in groupInfos ?? new RDMOGroupInfo[0])
             {
@@ -46,11 +51,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return new RDMOLogEntry
             {
-                ConnectionID = connectionLog.ConnectionID ?? Guid.Empty,
+                ID = connectionLog.ID,
+                ConnectionID = connectionLog.ConnectionID ?? System.Guid.Empty,
+                ConnectionName = connectionLog.ConnectionName,
+                GroupName = connectionLog.GroupName,
+                Message = connectionLog.Message,
+                Comment = connectionLog.Comment,
+                EndDateTime = connectionLog.EndDateTime,
                 UserName = connectionLog.Username,
                 ConnectionUserName = connectionLog.ConnectionUsername,
                 MachineName = connectionLog.MachineName,
-                StartDateTime = connectionLog.StartDateTime ?? DateTime.Now,
+                StartDateTime = connectionLog.StartDateTime ?? System.DateTime.Now,
                 Prompt = connectionLog.Prompt
             };
         }
