@@ -113,7 +113,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool DisableInternetCheck { get; set; }
 
-
         public string ErrorCompany { get; set; } = string.Empty;
 
         public string ErrorEmail { get; set; } = string.Empty;
@@ -135,5 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RegistrationName { get; set; } = string.Empty;
 
         public string StandardRegistrationEmail { get; set; } = string.Empty;
+
+        public string CurrentLanguage { get; set; } = "en-US";
     }
 }

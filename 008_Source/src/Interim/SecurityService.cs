@@ -9,14 +9,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string OfflineHash
         {
-            get { return Managers.SecurityManager.OfflineHash; }
-            set { Managers.SecurityManager.OfflineHash = value; }
+            get { return RemoteDesktopManager.Managers.SecurityManager.OfflineHash; }
+            set { RemoteDesktopManager.Managers.SecurityManager.OfflineHash = value; }
         }
 
         public string OfflineUserName
         {
-            get { return Managers.SecurityManager.OfflineUserName; }
-            set { Managers.SecurityManager.OfflineUserName = value; }
+            get { return RemoteDesktopManager.Managers.SecurityManager.OfflineUserName; }
+            set { RemoteDesktopManager.Managers.SecurityManager.OfflineUserName = value; }
         }
     }
 }

@@ -1,10 +1,20 @@
+using System;
+
 namespace Daldevel.Utils
 {
     /// <summary>
-    /// Facts about the system the application runs on.
+    /// Facts about the running process.
     /// </summary>
     public static class SystemUtils
     {
-        public static string OSInfo => System.Environment.OSVersion.VersionString;
+        /// <summary>
+        /// Whether the process runs as a 32-bit process.
+        /// </summary>
+        public static bool RunningInX86
+        {
+            get { return !Environment.Is64BitProcess; }
+        }
+
+        public static string OSInfo => Environment.OSVersion.VersionString;
     }
 }

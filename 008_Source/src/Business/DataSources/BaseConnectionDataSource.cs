@@ -651,8 +651,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
-        public bool AlwaysAskForPassword { get; set; }
-
         public PingOnlineMethod PingOnlineMethod { get; set; }
 
         private bool isOffline;
@@ -678,5 +676,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 list.Add(connection);
             }
         }
+
+        public virtual bool AlwaysAskForPassword { get; set; }
     }
 }

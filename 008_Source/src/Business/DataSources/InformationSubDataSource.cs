@@ -14,5 +14,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         protected virtual void AddDetails(System.Text.StringBuilder sb, OfflineMode offlineMode, string offlineFilePath, string department)
         {
         }
+
+        protected virtual string Database => string.Empty;
+
+        protected virtual string DatabaseLabel => string.Empty;
+
+        protected virtual string Server => string.Empty;
+
+        protected virtual string ServerLabel => string.Empty;
     }
 }

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using Daldevel.Utils;
 using Daldevel.Utils.Android;
 using System;
@@ -117,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             errorInfo.CompanyName = OptionManager.Options.ErrorCompany;
             errorInfo.Email = OptionManager.Options.ErrorEmail;
 
-            string details = ApplicationService.ApplicationName + " " + Kernel.RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
+            string details = Kernel.ApplicationService.ApplicationName + " " + Kernel.RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
             WebProxy.SendErrorMessage(errorInfo.CompanyName, errorInfo.Email, errorInfo.Details, message, details);
 
             return true;
@@ -315,7 +316,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         OptionManager.Options.RegistrationName = validUserLicense.LicenseName;
                         OptionManager.Options.RegistrationSerial = validUserLicense.LicenseSerial;
 
-                        UIService.ShowMessage($"{string.Format(Properties.MsgResources.YourXSerialNumberIsNowApplied, ApplicationService.ApplicationName)}");
+                        UIService.ShowMessage($"{string.Format(Properties.MsgResources.YourXSerialNumberIsNowApplied, Kernel.ApplicationService.ApplicationName)}");
                         return true;
                     }
                 }
@@ -777,12 +778,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"false";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     trial = "false";
                 }
                 string demo = @"0";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     demo = "0";
                 }
@@ -861,7 +862,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"false";
 
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                     trial = "true";
 
                 string allowHighEnddProductNotificatiosn = null;
@@ -913,7 +914,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"MU_EVALUATION";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     trial = "MU_EVALUATION_VAULT";
                 }
@@ -989,7 +990,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             schema = string.Format("{0}{1}", Environment.NewLine, StringUtils.StringToHtml(schema));
             string version = GetVersionInfo();
             string details = GetSupportDetails(schema);
-            string subject = ApplicationService.ApplicationName + " - Database schema";
+            string subject = Kernel.ApplicationService.ApplicationName + " - Database schema";
 
             WebProxy.SendSupportMessage(emailInfo.CompanyName, emailInfo.Email, subject, emailInfo.Message, details, version, null);
             return true;
@@ -1019,7 +1020,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 subject = "Support request";
             }
-            subject = ApplicationService.ApplicationName + " - " + subject;
+            subject = Kernel.ApplicationService.ApplicationName + " - " + subject;
 
             WebProxy.SendSupportMessage(emailInfo.CompanyName, emailInfo.Email, subject, emailInfo.Message, details, version, attachments);
             return true;
@@ -1271,7 +1272,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 architecture = " " + architecture;
             }
 
-            return ApplicationService.ApplicationName + " " + EditionKeyValues.Trim() + Environment.NewLine + "Version: " + SystemManager.AssemblyVersion + architecture;
+            return Kernel.ApplicationService.ApplicationName + " " + EditionKeyValues.Trim() + Environment.NewLine + "Version: " + SystemManager.AssemblyVersion + architecture;
         }
 
         private static string GetSupportDetails(string message)
