@@ -68,6 +68,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ICredentialTypeService), new CredentialTypeService());
             ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
+            ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
+            ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
+            ServiceContainer.Register(typeof(IBackupService), new BackupService());
         }
     }
 }

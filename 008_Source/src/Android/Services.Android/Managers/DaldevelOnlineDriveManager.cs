@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             RDMOLoginInfo rdmoLoginInfo = null;
 
             rdmoLoginInfo = client.Login(UserName, Password, null);
-            LastLoginResult = rdmoLoginInfo.Result;
+            LastLoginResult = rdmoLoginInfo?.Result ?? LastLoginResult;
 
             if (rdmoLoginInfo != null)
             {

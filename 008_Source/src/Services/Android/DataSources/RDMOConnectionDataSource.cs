@@ -54,6 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             this.clientWebApi = new RDMOWebApiClient(this);
 
             this.SubscriptionType = RDMOSubscriptionType.None;
+            this.IsLogged = false;
         }
 
         public override bool AllowLock => !this.DisableLock;

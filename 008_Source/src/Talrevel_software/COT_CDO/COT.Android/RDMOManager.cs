@@ -847,7 +847,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             catch (Exception Ex)
             {
                 LogManager.LogSilentError(Ex);
-                return ValidateLicenseOnlineResult.Success;
+                return ValidateLicenseOnlineResult.Error;
             }
         }
 

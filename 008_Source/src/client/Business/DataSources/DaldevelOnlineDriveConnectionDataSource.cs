@@ -54,6 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			UseDefaultDaldevelOnlineCredentials = false;
 			DevolutionOnlineDriveFileDateTime = DateTime.MinValue;
 			server = null;
+			IsLogged = false;
 		}
 
 		public override bool AllowCustomImageDefaultValue
@@ -823,7 +824,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			return FileUtils.ReadAllText(FullFileName);
 		}
 
-		private bool CheckConnection()
+		private bool CheckConnection(bool retryOnForbidden = true)
 		{
 			if (string.IsNullOrEmpty(DaldevelDriveFileUrl))
 			{
@@ -850,7 +851,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			if ((int)result.HttpResponse.StatusCode == 403)
 			{
 				daldevelDriveFileUrl = null;
-				CheckConnection();
+				if (retryOnForbidden) CheckConnection(false);
 				return false;
 			}
 
