@@ -71,6 +71,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
             ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
             ServiceContainer.Register(typeof(IBackupService), new BackupService());
+
+            ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
+            ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
         }
     }
 }

@@ -88,6 +88,9 @@ namespace RemoteDesktopManager.Tests
             var ds = Select(schema);
             Assert.False(ds.IsUpgradeRequired);
             Assert.Equal(1, ds.DatabaseVersion);
+            var schemaXml = System.Xml.Linq.XElement.Parse(ds.GetSchemaXml());
+            Assert.Equal("1", schemaXml.Element("version").Value);
+            Assert.Contains("Connection", schemaXml.Element("tables").Elements("table").Select(t => t.Element("name").Value));
 
             var office = ConnectionManager.CreateGroupConnection("Office");
             office.Name = "Office";
@@ -143,6 +146,55 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("10.0.0.1", ds.Log.GetHistoryData(rdp.ID, version.ID));
             Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
             Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
+        }
+
+        [Fact]
+        public void AUserIsCreatedAsAnAccountGrantedOnTheSchemaAndChangesItsPassword()
+        {
+            var schema = NewSchema();
+            var ds = Select(schema);
+            var name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var user = UserEntity.Create();
+            user.UserSecurity.Name = name;
+            user.UserProfile.FirstName = "Jo";
+            user.UserProfile.LastName = "Smith";
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveUser(user, false, "Pw-1", new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+            Assert.Equal(SaveDataRowResult.Updated, ds.Security.SaveUser(user, true, null, new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+            Assert.Equal(new[] { "Jo Smith" }, ds.Security.GetUsers().Where(u => u.UserSecurity.Name == name).Select(u => u.UserAccount.FullName));
+
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-1")));
+            Assert.Contains("denied", MySQLHelper.TestSchemaConnection(server.ConnectionString("mysql", name, "Pw-1")));
+
+            var own = Select(schema);
+            own.User = name;
+            own.Password = "Pw-1";
+            Assert.True(own.Security.ChangePassword("Pw-1", "Pw-2"));
+            Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-1")));
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-2")));
+
+            Assert.True(ds.Security.ResetPassword(user, "Pw-3"));
+            Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+        }
+
+        [Fact]
+        public void AttachmentsAreKeptWithTheirEntry()
+        {
+            var schema = NewSchema();
+            var ds = Select(schema);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            var source = Path.Combine(server.Dir, schema + ".txt");
+            File.WriteAllText(source, "rack 4, slot 2");
+
+            ds.Attachment.SaveAttachment(new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Title = "Notes" }, source);
+
+            ds = Select(schema);
+            var listed = ds.Attachment.GetAttachments(rdp);
+            Assert.Equal(new[] { schema + ".txt" }, listed.Select(a => a.FileName));
+            Assert.Equal("rack 4, slot 2", System.Text.Encoding.UTF8.GetString(ds.Attachment.GetDocument(listed[0])));
+            ds.Attachment.DeleteAttachment(listed[0]);
+            Assert.Empty(ds.Attachment.GetAttachments(rdp));
         }
     }
 }

@@ -132,5 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string RDMMinimalVersion { get; set; }
 
         public string JumpSerial { get; set; }
+
+        public DefaultBoolean AllowSubConnection { get; set; }
     }
 }

@@ -3,7 +3,8 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// The outcome of configuring a security provider for a data source: its configuration text, to be kept by the data source.
+    /// The outcome of configuring a security provider for a data source: the provider settings to keep with the
+    /// data source's settings.
     /// </summary>
     public class SecurityProviderConfigurationResult
     {

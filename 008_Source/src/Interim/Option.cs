@@ -135,6 +135,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string StandardRegistrationEmail { get; set; } = string.Empty;
 
+        public SortableBindingList<string> QuickConnect { get; set; } = new SortableBindingList<string>();
+
+        public int QuickConnectMaxItem { get; set; } = 10;
+
+        public string QuickConnectPrefix { get; set; } = "Quick connect - ";
+
+        public string DefaultPlayList { get; set; } = string.Empty;
+
+        public bool PlayListConfirmationAtStartup { get; set; }
+
         public string CurrentLanguage { get; set; } = "en-US";
     }
 }

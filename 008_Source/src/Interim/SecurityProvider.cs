@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
         {
-            return Initialize(dataSource as BaseConnectionDataSource, configurationResult?.Configuration);
+            return true;
         }
 
         public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)

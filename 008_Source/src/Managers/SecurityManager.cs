@@ -82,5 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string OfflineUserName { get; set; }
 
         public static string ConnectionUnsafePassword { get; set; }
+
+        public static bool IsChangePasswordAllowed { get; set; } = true;
     }
 }

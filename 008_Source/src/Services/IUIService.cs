@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ShowWarningMessage(string message, bool showDetails = false);
 
-        bool ShowConfirmationMessage(string message, bool defaultYes);
+        bool ShowConfirmationMessage(string message, bool defaultYes = false);
 
         bool ShowFeatureNotSupported(string message = null);
 
@@ -70,5 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         IRDMOLoginResult ShowRDMOLogin(string email, string password, bool showAutomaticSignIn = false);
 
         Business.Entities.EmailInfo ShowRDMOSendDBSchemaMessageView(Business.Entities.EmailInfo emailInfo, string body, IWindow window);
+
+        ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }
 }
