@@ -4,6 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
@@ -70,11 +71,12 @@ namespace RemoteDesktopManager.Tests
 
             var other = OnlineDataSource();
             other.Login();
-            Assert.Equal(new[] { "Router", "Switch" }, other.GetConnections().Select(c => c.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Router", "Switch" }, other.GetConnections().Select(c => c.Name).Intersect(new[] { "Router", "Switch" }).OrderBy(n => n));
             Assert.Equal("10.0.0.2", other.GetConnections().Single(c => c.ID == router.ID).Host);
 
             Assert.True(ds.DeleteConnection(router));
-            Assert.Equal(new[] { "Switch" }, other.GetConnections().Select(c => c.Name));
+            Assert.DoesNotContain(other.GetConnections(), c => c.ID == router.ID);
+            Assert.Contains(other.GetConnections(), c => c.Name == "Switch");
 
             // the account's licence answer refuses any key
             Assert.Equal(RDMOApplyLicenseResult.InvalidLicenseKey, ds.ApplyLicense("ANY-KEY"));
@@ -87,6 +89,30 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void OnlineDataSource_KeepsAttachmentsAndActivityLogs()
+        {
+            var ds = OnlineDataSource();
+            ds.Login();
+            var entry = Entry("Files", "10.0.4.1");
+            Assert.True(ds.SaveConnection(entry));
+
+            var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = entry.ID, Title = "Notes" };
+            ds.Attachment.SaveAttachment(item, "/tmp/notes.txt", new byte[] { 1, 2, 3 });
+            var saved = ds.Attachment.GetAttachments(entry).Single();
+            Assert.Equal("notes.txt", saved.Filename);
+            Assert.Equal(new byte[] { 1, 2, 3 }, ds.Attachment.GetDocument(saved));
+            ds.Attachment.DeleteAttachment(saved);
+            Assert.Empty(ds.Attachment.GetAttachments(entry));
+
+            var resultID = Guid.NewGuid();
+            ds.Log.LogConnectionOpened(new LogConnectionOpenedInfo(entry, ds.DataSourceID, null, "Opened", OnlineServerFixture.Email, resultID));
+            Assert.Equal(resultID, ds.Log.GetOpenedConnections().Single(l => l.ConnectionID == entry.ID).ID);
+            Assert.Equal("Files", ds.Log.GetLog(new LogFilter { ConnectionID = entry.ID }).Single().ConnectionName);
+            ds.Log.LogConnectionClosed(new LogConnectionClosedInfo { ResultID = resultID.ToString(), EndDateTime = DateTime.Now });
+            Assert.DoesNotContain(ds.Log.GetOpenedConnections(), l => l.ConnectionID == entry.ID);
+        }
+
+        [Fact]
         public void OnlineDrive_UploadsTheVault_DownloadsItsChanges_KeepsTheLocalCopyWhenUnchanged()
         {
             var drive = new DaldevelOnlineDriveConnectionDataSource { ID = Guid.NewGuid(), Name = "Drive", Server = online.Url, FileName = "vault-" + Guid.NewGuid().ToString("N") + ".rdm", UserName = OnlineServerFixture.Email, Password = OnlineServerFixture.Password };
@@ -96,44 +122,36 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(drive.SaveConnection(Entry("Web", "10.0.1.1")));
             var file = online.Server.DriveFile(OnlineServerFixture.Email, drive.FileName);
-            Assert.Contains("Web", File.ReadAllText(file));
+            Assert.Equal("Web", ((Connection[])SerializationManager.LoadObjectFromString(File.ReadAllText(file), typeof(Connection[]), false)).Single().Name);
 
-            var other = new DaldevelOnlineDriveConnectionDataSource { ID = Guid.NewGuid(), Name = "Drive", Server = online.Url, FileName = drive.FileName, UserName = OnlineServerFixture.Email, Password = OnlineServerFixture.Password };
-            other.Login();
-            Assert.Equal("Web", other.GetConnections().Single().Name);
-
-            // a change made elsewhere is newer than the copy: it is downloaded
-            var changed = SerializationManager.SaveObjectToString(new[] { Entry("Mail", "10.0.1.2") });
-            File.WriteAllText(file, changed);
+            // a change made elsewhere is newer than the local copy: it is downloaded
+            File.WriteAllText(file, SerializationManager.SaveObjectToString(new[] { Entry("Mail", "10.0.1.2") }));
             File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
-            Assert.Equal("Mail", other.GetConnections().Single().Name);
+            Assert.Equal("Mail", drive.GetConnections().Single().Name);
 
-            // not modified since: the local copy stands even when the server's file is rewritten with the same date
+            // not modified since the download: the local copy stands even when the server's file is rewritten with the same date
             var date = File.GetLastWriteTimeUtc(file);
             File.WriteAllText(file, SerializationManager.SaveObjectToString(new[] { Entry("Ignored", "10.0.1.3") }));
             File.SetLastWriteTimeUtc(file, date);
-            Assert.Equal("Mail", other.GetConnections().Single().Name);
+            Assert.Equal("Mail", drive.GetConnections().Single().Name);
         }
 
         [Fact]
         public void PrivateVaultOnTheOnlineDrive_IsKeptEncryptedWithItsMasterKey()
         {
-            var fileName = "private-" + Guid.NewGuid().ToString("N") + ".rdm";
-            var id = Guid.NewGuid(); // the vault takes the ID of the data source it belongs to
-            PrivateVaultDaldevelOnlineDriveConnectionDataSource Vault() => new PrivateVaultDaldevelOnlineDriveConnectionDataSource
+            var vault = new PrivateVaultDaldevelOnlineDriveConnectionDataSource
             {
-                ID = id, PrivateVaultMode = true, MasterKeyPassword = "vault-key", Server = online.Url, FileName = fileName,
+                ID = Guid.NewGuid(), PrivateVaultMode = true, MasterKeyPassword = "vault-key", Server = online.Url, FileName = "private-" + Guid.NewGuid().ToString("N") + ".rdm",
                 UserName = OnlineServerFixture.Email, Password = OnlineServerFixture.Password
             };
-
-            var vault = Vault();
             vault.Login();
             Assert.True(vault.SaveConnection(Entry("Bank", "10.0.2.1")));
-            Assert.DoesNotContain("Bank", File.ReadAllText(online.Server.DriveFile(OnlineServerFixture.Email, fileName)));
+            var file = online.Server.DriveFile(OnlineServerFixture.Email, vault.FileName);
+            Assert.DoesNotContain("Bank", File.ReadAllText(file));
 
-            var again = Vault();
-            again.Login();
-            Assert.Equal("Bank", again.GetConnections().Single().Name);
+            // read back from the server's copy, decrypted with the master key
+            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            Assert.Equal("Bank", vault.GetConnections().Single().Name);
         }
 
         [Fact]

@@ -815,7 +815,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		private Connection[] ReadConnectionsFromCustomOfflineFile()
 		{
-			var xml = this.GetXmlConnectionsFromCustomOfflnieFile();
+			string xml;
+			lock (this.fileWriteLock)
+				xml = this.GetXmlConnectionsFromCustomOfflnieFile();
 			return this.ReadXml(xml);
 		}
 
