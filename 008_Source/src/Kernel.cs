@@ -42,5 +42,11 @@ namespace Daldevel.RemoteDesktopManager
         public static IProfileService ProfileService => ServiceContainer.Resolve<IProfileService>();
 
         public static IFormatService FormatService => ServiceContainer.Resolve<IFormatService>();
+
+        public static ISecurityService SecurityService => ServiceContainer.Resolve<ISecurityService>();
+
+        public static IConnectionService ConnectionService => ServiceContainer.Resolve<IConnectionService>();
+
+        public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
     }
 }

@@ -7,6 +7,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Ping,
+        None,
+        Disabled = None,
         AlwaysOnline
     }
 }

@@ -33,6 +33,8 @@ namespace RemoteDesktopManager.Tests
 
             public string ApplicationName => "Remote Desktop Manager";
 
+            public bool IsInternetConnected => true;
+
             public string Version => "1.0";
         }
 

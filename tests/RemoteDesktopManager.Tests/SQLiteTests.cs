@@ -33,6 +33,8 @@ namespace RemoteDesktopManager.Tests
             public string ApplicationName => "Remote Desktop Manager";
 
             public string Version => "1.0";
+
+            public bool IsInternetConnected => true;
         }
 
         private static string TempDatabase()

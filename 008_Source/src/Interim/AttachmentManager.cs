@@ -17,9 +17,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return null;
         }
 
-        public static string ToPrivateAttachmentTypeString(Daldevel.RemoteDesktopManager.Business.Entities.PrivateAttachmentType privateSubType)
+        public static string ToPrivateAttachmentTypeString(Business.Entities.PrivateAttachmentType privateAttachmentType)
         {
-            return privateSubType.ToString();
+            if (privateAttachmentType == Business.Entities.PrivateAttachmentType.None)
+            {
+                return string.Empty;
+            }
+
+            return privateAttachmentType.ToString();
         }
     }
 }

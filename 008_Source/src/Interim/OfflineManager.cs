@@ -93,6 +93,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return dataSource.GetConnections();
         }
 
+        public static void GoOnline()
+        {
+            var ds = ConnectionManager.DataSource;
+            if (ds != null)
+            {
+                ds.IsOffline = false;
+            }
+        }
+
+        public static long OfflineFileSize(BaseConnectionDataSource dataSource)
+        {
+            return 0;
+        }
+
         public static bool SupportOfflineMode(BaseConnectionDataSource dataSource, OfflineMode mode)
         {
             return false;

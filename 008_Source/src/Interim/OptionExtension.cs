@@ -26,5 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
 
         public List<Guid> UserFavorites { get; set; } = new List<Guid>();
+
+        public string UUID { get; set; } = Guid.NewGuid().ToString();
+
+        public bool UUIDRegistered { get; set; }
     }
 }

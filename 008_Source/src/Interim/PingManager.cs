@@ -148,5 +148,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
         }
+
+        public static bool IsUrlOnlineAndroid(string url)
+        {
+            try
+            {
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                request.UserAgent = "Test";
+                request.KeepAlive = false;
+                request.Timeout = 2000;
+                using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+                {
+                    return response.StatusCode == System.Net.HttpStatusCode.OK;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+                return false;
+            }
+        }
     }
 }

@@ -77,11 +77,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ClearTextPassword ?? string.Empty;
         }
 
-        public static string ConnectionUnsafePassword { get; set; }
-
         public static string OfflineHash { get; set; }
 
         public static string OfflineUserName { get; set; }
+
+        public static string ConnectionUnsafePassword { get; set; }
 
         public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
 

@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string ApplicationName { get; }
 
+        bool IsInternetConnected { get; }
+
         string Version { get; }
     }
 }

@@ -80,6 +80,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return list.Where(i => i.Connection != null).Select(i => i.Connection).ToArray();
         }
 
+        public object Object { get; set; }
+
         public void Dispose()
         {
             Value = null;

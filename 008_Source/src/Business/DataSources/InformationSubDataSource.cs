@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
+
+        protected virtual void AddDetails(System.Text.StringBuilder sb, OfflineMode offlineMode, string offlineFilePath, string department)
+        {
+        }
+
         protected virtual string Database => string.Empty;
 
         protected virtual string DatabaseLabel => string.Empty;

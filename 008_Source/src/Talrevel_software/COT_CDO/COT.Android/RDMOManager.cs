@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             errorInfo.CompanyName = OptionManager.Options.ErrorCompany;
             errorInfo.Email = OptionManager.Options.ErrorEmail;
 
-            string details = ApplicationService.ApplicationName + " " + RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
+            string details = Kernel.ApplicationService.ApplicationName + " " + Kernel.RegistrationService.CurrentEditionLabel + " " + $"{SystemManager.AssemblyVersion}";
             WebProxy.SendErrorMessage(errorInfo.CompanyName, errorInfo.Email, errorInfo.Details, message, details);
 
             return true;
@@ -247,8 +247,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string editionKeyValues = String.Empty;
 
-                if (!RegistrationService.IsFreeEdition)
-                    editionKeyValues = RegistrationService.Serial + " ";
+                if (!Kernel.RegistrationService.IsFreeEdition)
+                    editionKeyValues = Kernel.RegistrationService.Serial + " ";
 
                 return editionKeyValues;
             }
@@ -275,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <returns>true if succeeded.</returns>
         public static bool ApplyUserLicense()
         {
-            if (RegistrationService.IsFreeEdition)
+            if (Kernel.RegistrationService.IsFreeEdition)
                 return ApplyUserLicenseForFreePlan();
 
             try
@@ -311,12 +311,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 //Assign the License to the RDM User
                 if (validUserLicense != null)
                 {
-                    if (RegistrationService.ValidateSerial(validUserLicense.LicenseSerial))
+                    if (Kernel.RegistrationService.ValidateSerial(validUserLicense.LicenseSerial))
                     {
                         OptionManager.Options.RegistrationName = validUserLicense.LicenseName;
                         OptionManager.Options.RegistrationSerial = validUserLicense.LicenseSerial;
 
-                        UIService.ShowMessage($"{string.Format(Properties.MsgResources.YourXSerialNumberIsNowApplied, ApplicationService.ApplicationName)}");
+                        UIService.ShowMessage($"{string.Format(Properties.MsgResources.YourXSerialNumberIsNowApplied, Kernel.ApplicationService.ApplicationName)}");
                         return true;
                     }
                 }
@@ -581,7 +581,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static bool Login(bool force, bool silent, RDMOLoginDialogSource dialogSource)
+        public static bool Login(bool force, bool silent = false, RDMOLoginDialogSource dialogSource = RDMOLoginDialogSource.UserLicense)
         {
             if (IsLogged == true)
             {
@@ -778,12 +778,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"false";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     trial = "false";
                 }
                 string demo = @"0";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     demo = "0";
                 }
@@ -847,7 +847,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             catch (Exception Ex)
             {
                 LogManager.LogSilentError(Ex);
-                return ValidateLicenseOnlineResult.Success;
+                return ValidateLicenseOnlineResult.Error;
             }
         }
 
@@ -862,7 +862,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"false";
 
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                     trial = "true";
 
                 string allowHighEnddProductNotificatiosn = null;
@@ -914,7 +914,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 string dateTimeString = DateTime.Now.ToString(@"yyyy-MM-dd_hh\_mm\_ss\_fffffzzz");
                 string trial = @"MU_EVALUATION";
-                if (ApplicationService.IsVault)
+                if (Kernel.ApplicationService.IsVault)
                 {
                     trial = "MU_EVALUATION_VAULT";
                 }
@@ -990,7 +990,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             schema = string.Format("{0}{1}", Environment.NewLine, StringUtils.StringToHtml(schema));
             string version = GetVersionInfo();
             string details = GetSupportDetails(schema);
-            string subject = ApplicationService.ApplicationName + " - Database schema";
+            string subject = Kernel.ApplicationService.ApplicationName + " - Database schema";
 
             WebProxy.SendSupportMessage(emailInfo.CompanyName, emailInfo.Email, subject, emailInfo.Message, details, version, null);
             return true;
@@ -1020,7 +1020,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 subject = "Support request";
             }
-            subject = ApplicationService.ApplicationName + " - " + subject;
+            subject = Kernel.ApplicationService.ApplicationName + " - " + subject;
 
             WebProxy.SendSupportMessage(emailInfo.CompanyName, emailInfo.Email, subject, emailInfo.Message, details, version, attachments);
             return true;
@@ -1272,7 +1272,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 architecture = " " + architecture;
             }
 
-            return ApplicationService.ApplicationName + " " + EditionKeyValues.Trim() + Environment.NewLine + "Version: " + SystemManager.AssemblyVersion + architecture;
+            return Kernel.ApplicationService.ApplicationName + " " + EditionKeyValues.Trim() + Environment.NewLine + "Version: " + SystemManager.AssemblyVersion + architecture;
         }
 
         private static string GetSupportDetails(string message)
@@ -1313,7 +1313,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Check if a cloud data source for the current user and this data source id already exists
                 if (!ExistsInDataSourceList(cloudDataSource) && cloudDataSource.IsEnabled)
                 {
-                    if (RegistrationService.IsFreeEdition)
+                    if (Kernel.RegistrationService.IsFreeEdition)
                     {
                         if (!Array.Exists(databaseSubscriptions, subscription => subscription == cloudDataSource.SubscriptionType))
                             continue;
