@@ -115,6 +115,30 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int WakeOnLanPort { get; set; } = 9;
 
+        public bool DisableInternetCheck { get; set; }
+
+        public string ErrorCompany { get; set; } = string.Empty;
+
+        public string ErrorEmail { get; set; } = string.Empty;
+
+        public string ErrorName { get; set; } = string.Empty;
+
+        public bool RDMOAutomaticSignIn { get; set; }
+
+        private string rdmoUrl;
+
+        public string RDMOUrl
+        {
+            get => string.IsNullOrEmpty(rdmoUrl) ? "https://cloud.vendor.example" : rdmoUrl;
+            set => rdmoUrl = value;
+        }
+
+        public string RegistrationEmail { get; set; } = string.Empty;
+
+        public string RegistrationName { get; set; } = string.Empty;
+
+        public string StandardRegistrationEmail { get; set; } = string.Empty;
+
         public SortableBindingList<string> QuickConnect { get; set; } = new SortableBindingList<string>();
 
         public int QuickConnectMaxItem { get; set; } = 10;

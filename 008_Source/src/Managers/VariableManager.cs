@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return owner == null ? value : ReplaceVariables(value, owner, 0, true);
         }
 
-        public static string ExpandVariables(string value)
+        public static string ExpandVariables(this string value)
         {
             return ExpandEnvironmentVariables(value);
         }

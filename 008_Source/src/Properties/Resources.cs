@@ -147,6 +147,20 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string YahooLarge => "YahooLarge";
 
+        public static string DashboardRDMOLarge => "DashboardRDMOLarge";
+
+        public static string DataSourceRDMOLarge => "DataSourceRDMOLarge";
+
+        public static string DataSourceRDMOSmall => "DataSourceRDMOSmall";
+
+        public static string DashboardDODLarge => "DashboardDODLarge";
+
+        public static string DataSourceDODLarge => "DataSourceDODLarge";
+
+        public static string DataSourceDODSmall => "DataSourceDODSmall";
+
+        public static string sql_type_RDMOnline => "Remote Desktop Manager Online";
+
         public static string DashboardAzureLarge => "DashboardAzureLarge";
 
         public static string DashboardSQLServerLarge => "DashboardSQLServerLarge";
@@ -158,6 +172,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static class Strings
         {
             public static string CurrentApplication_Application => "Application";
+
+            public static string CurrentApplication_Backup => "Backup";
 
             public static string DefaultRepositoryID => "00000000-0000-0000-0000-000000000000";
         }

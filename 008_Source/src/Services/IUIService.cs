@@ -69,6 +69,16 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
 
+        bool MainFormCreated { get; }
+
+        void RefreshNavigationToolbar();
+
+        void ShowRDMOExpiredSubscriptionMessage(string message);
+
+        IRDMOLoginResult ShowRDMOLogin(string email, string password, bool showAutomaticSignIn = false);
+
+        Business.Entities.EmailInfo ShowRDMOSendDBSchemaMessageView(Business.Entities.EmailInfo emailInfo, string body, IWindow window);
+
         ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
 
         IConnectionEditorResult ShowConnectionEditor(IConnectionEditorParameters parameters);

@@ -14,5 +14,7 @@ namespace Daldevel.Utils
         {
             get { return !Environment.Is64BitProcess; }
         }
+
+        public static string OSInfo => Environment.OSVersion.VersionString;
     }
 }

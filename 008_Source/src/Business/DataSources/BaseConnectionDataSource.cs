@@ -668,11 +668,55 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return true;
         }
 
+        public virtual Connection[] BeforeImportFromFile(Connection[] connections)
+        {
+            return connections;
+        }
+
+        public virtual List<string> GetOfflineValues()
+        {
+            return new List<string>();
+        }
+
+        public virtual void SetOfflineValues(List<string> values)
+        {
+        }
+
+        public virtual bool IsCustomOfflineModeAvailable => false;
+
+        protected virtual void OfflineChanged()
+        {
+        }
+
         public PingOnlineMethod PingOnlineMethod { get; set; }
 
         public static bool OriginalCompare(System.Security.SecureString original, System.Security.SecureString current)
         {
             return OriginalCompare(Daldevel.Utils.StringUtils.FromSecureString(original), Daldevel.Utils.StringUtils.FromSecureString(current));
+        }
+
+        private bool isOffline;
+
+        [XmlIgnore]
+        public bool IsOffline
+        {
+            get => isOffline;
+            set
+            {
+                if (isOffline != value)
+                {
+                    isOffline = value;
+                    OfflineChanged();
+                }
+            }
+        }
+
+        public void DoAdd(List<Connection> list, Connection connection)
+        {
+            if (connection != null)
+            {
+                list.Add(connection);
+            }
         }
 
         public virtual bool AlwaysAskForPassword { get; set; }

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
-    /// Turns the rows of a data source's log tables into log entities.
+    /// Turns the rows of a data source's log tables, or the log records it answers, into log entities.
     /// </summary>
     public static class LogConverterHelper
     {
@@ -37,6 +37,26 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 Comment = DataRowHelper.GetStringField(row, "Comment"),
                 Prompt = DataRowHelper.GetStringField(row, "Prompt"),
                 ClosePrompt = DataRowHelper.GetStringField(row, "ClosePrompt")
+            }).ToArray();
+        }
+
+        public static ConnectionLogEntity[] ToConnectionLogEntities(LogEntryEntity[] entries)
+        {
+            return (entries ?? new LogEntryEntity[0]).Select(entry => new ConnectionLogEntity
+            {
+                ID = entry.ID,
+                ConnectionID = entry.ConnectionID,
+                ConnectionName = entry.ConnectionName,
+                GroupName = entry.GroupName,
+                Message = entry.Message,
+                Username = entry.UserName,
+                LoggedUserName = entry.UserName,
+                ConnectionUsername = entry.ConnectionUserName,
+                MachineName = entry.MachineName,
+                StartDateTime = entry.StartDateTime,
+                EndDateTime = entry.EndDateTime,
+                Comment = entry.Comment,
+                Prompt = entry.Prompt
             }).ToArray();
         }
 

@@ -345,6 +345,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsDatabaseAdministrator => false;
 
+        public virtual bool IsMaximumUserReached => false;
+
         public virtual bool IsUserProfilePhoneNumbersSupported => false;
 
         public virtual bool IsAuthenticationTypeSupported => false;

@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public UserSecurityEntity UserSecurity { get; set; }
         public UserAccountEntity UserAccount { get; set; }
 
+        public string[] Groups { get; set; }
+
         public UserEntity()
         {
         }

@@ -203,5 +203,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             return RemoteDesktopManager.Managers.RegistrationManager.ValidateEnterprise();
         }
+
+        public string Serial => RemoteDesktopManager.Managers.OptionManager.Options.RegistrationSerial;
+
+        public bool ValidateSerial(string serial)
+        {
+            return RemoteDesktopManager.Managers.RegistrationManager.IsValidLicense(serial);
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Security;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.RemoteDesktopManager.Services;
@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             RDMOLoginInfo rdmoLoginInfo = null;
 
             rdmoLoginInfo = client.Login(UserName, Password, null);
-            LastLoginResult = rdmoLoginInfo.Result;
+            LastLoginResult = rdmoLoginInfo?.Result ?? LastLoginResult;
 
             if (rdmoLoginInfo != null)
             {
