@@ -126,7 +126,7 @@ namespace RemoteDesktopManager.Tests
 
             // a change made elsewhere is newer than the local copy: it is downloaded
             File.WriteAllText(file, SerializationManager.SaveObjectToString(new[] { Entry("Mail", "10.0.1.2") }));
-            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            File.SetLastWriteTimeUtc(file, new DateTime(DateTime.UtcNow.AddMinutes(1).Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond, DateTimeKind.Utc));
             Assert.Equal("Mail", drive.GetConnections().Single().Name);
 
             // not modified since the download: the local copy stands even when the server's file is rewritten with the same date
@@ -150,7 +150,7 @@ namespace RemoteDesktopManager.Tests
             Assert.DoesNotContain("Bank", File.ReadAllText(file));
 
             // read back from the server's copy, decrypted with the master key
-            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            File.SetLastWriteTimeUtc(file, new DateTime(DateTime.UtcNow.AddMinutes(1).Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond, DateTimeKind.Utc));
             Assert.Equal("Bank", vault.GetConnections().Single().Name);
         }
 
