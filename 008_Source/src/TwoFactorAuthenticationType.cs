@@ -3,6 +3,7 @@ namespace Daldevel.RemoteDesktopManager
     public enum TwoFactorAuthenticationType
     {
         None,
+        NA = None,
         GoogleAuthenticator,
         Yubikey,
         Email,

@@ -1,7 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Connections;
-using System.Collections.Generic;
-using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System.IO;
 
@@ -9,10 +5,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public class AttachmentSubDataSource : SubDataSource
     {
-        public AttachmentSubDataSource()
-        {
-        }
-
         public AttachmentSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
@@ -27,40 +19,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual void DeleteAttachment(AttachmentItem attachmentItem)
-        {
-        }
-
-        public virtual void UpdateAttachment(AttachmentItem attachmentItem, string attachmentPath)
-        {
-        }
-
-        public virtual bool IsPrivateAttachmentSupported => false;
-
-        public virtual void DeleteAttachments(Connection connection, object transaction)
-        {
-        }
-
-        public virtual SortableBindingList<AttachmentItem> GetPrivateAttachments(Connection connection, PrivateAttachmentType privateSubType)
-        {
-            return default(SortableBindingList<AttachmentItem>);
-        }
-
-        public virtual SortableBindingList<AttachmentItem> GetAttachments(Connection connection)
-        {
-            return default(SortableBindingList<AttachmentItem>);
-        }
-
-        public virtual byte[] GetDocument(AttachmentItem attachmentItem)
-        {
-            return default(byte[]);
-        }
-
-        public virtual AttachmentItem GetEmbeddedAttachment(string connectionID, PrivateAttachmentType privateSubType)
-        {
-            return default(AttachmentItem);
-        }
-
-        public virtual void SaveAttachment(AttachmentItem attachmentItem)
         {
         }
     }

@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Connections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -512,89 +509,5 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
             }
         }
-
-        public virtual DataSourceSettingHistoryEntity[] GetDataSourceSettingHistories()
-        {
-            return default(DataSourceSettingHistoryEntity[]);
-        }
-
-        public virtual string GetDataSourceSettingHistoryData(int historyID)
-        {
-            return default(string);
-        }
-
-        public virtual bool DeleteDataSourceSettingHistory(int historyId)
-        {
-            return default(bool);
-        }
-
-        public virtual string GetErrorMessageInformation()
-        {
-            return default(string);
-        }
-
-        public virtual bool CanMigrateDataSource()
-        {
-            return default(bool);
-        }
-
-        public virtual void ClearCredentials()
-        {
-        }
-
-        public virtual void Dispose()
-        {
-        }
-
-        public virtual void ExecuteBatchRemoteCommands(RemoteCommandBatchContext batch)
-        {
-        }
-
-        public virtual T ExecuteRemoteCommand<T, U>(string commandName, ConnectionContext context, U parameter)
-        {
-            return default(T);
-        }
-
-        public virtual void Lock()
-        {
-        }
-
-        public virtual void ResetCredentialCache()
-        {
-        }
-
-        public virtual bool Unlock()
-        {
-            return default(bool);
-        }
-
-        public virtual bool IsServerBackupSupported => false;
-
-        public virtual bool SupportTimeBasedAccess => false;
-
-        public virtual bool SupportRoamingSettings => false;
-
-        public virtual bool SupportDataSourceInfoHtml => false;
-
-        public virtual bool SupportDynamicRootCreation => false;
-
-        public virtual bool SupportLogOff => false;
-
-        public virtual bool SupportRemoteCommandsThroughDataSource => false;
-
-        public virtual bool SupportServerCacheReset => false;
-
-        public virtual bool SupportVirtualFolders => false;
-
-        public virtual bool UnlockTwoFactor()
-        {
-            return default(bool);
-        }
-
-        public virtual bool AllowDataSourceSettingsHistory => false;
-
-        public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
-
-        public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
     }
 }

@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Connections;
-using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System;
 
@@ -8,10 +5,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public class LogSubDataSource : SubDataSource
     {
-        public LogSubDataSource()
-        {
-        }
-
         public LogSubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
         }
@@ -19,129 +12,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual ConnectionLogEntity[] GetOpenedConnectionInfo(Guid connectionID)
         {
             return new ConnectionLogEntity[0];
-        }
-
-        public virtual LoginAttemptEntity[] GetLoginAttempt(Entities.LoginAttemptFilterEntity filter)
-        {
-            return default(LoginAttemptEntity[]);
-        }
-
-        public virtual string[] GetMachineNames()
-        {
-            return default(string[]);
-        }
-
-        public virtual Entities.ConnectionLogEntity[] GetOpenedConnections()
-        {
-            return default(Entities.ConnectionLogEntity[]);
-        }
-
-        public virtual string[] GetRemoteProfilerLogs()
-        {
-            return default(string[]);
-        }
-
-        public virtual LogMessageEntity[] GetServerLogs(LogServerFilter filter)
-        {
-            return default(LogMessageEntity[]);
-        }
-
-        public virtual string[] GetUserNames()
-        {
-            return default(string[]);
-        }
-
-        public virtual void LogConnectionClosed(LogConnectionClosedInfo info)
-        {
-        }
-
-        public virtual void UpdateLog(ConnectionLogEntity connectionLog)
-        {
-        }
-
-        protected virtual void InsertLog(LogAdministrationAuditInfo info)
-        {
-        }
-
-        public virtual void DeleteEntryHistory(DateTime date)
-        {
-        }
-
-        protected virtual void InsertLog(LogVPNClosedInfo info)
-        {
-        }
-
-        protected virtual void InsertLog(LogVPNOpenedInfo info)
-        {
-        }
-
-        public virtual void DeleteHistory()
-        {
-        }
-
-        protected virtual void InsertLog(LogConnectionInfo info, ConnectionLogMessage connectionLogMessage)
-        {
-        }
-
-        public virtual void DeleteHistory(Guid connectionID)
-        {
-        }
-
-        protected virtual void InsertLog(LogMacroScriptToolExecutionInfo info)
-        {
-        }
-
-        public virtual void DeleteHistory(DateTime date)
-        {
-        }
-
-        protected virtual void InsertLog(LogConnectionOpenedInfo info)
-        {
-        }
-
-        public virtual void DeleteHistory(Guid connectionID, int historyID)
-        {
-        }
-
-        public virtual bool IsDeleteLogSupported => false;
-
-        public virtual bool IsRemoteProfilerSupported => false;
-
-        public virtual bool IsVersionHistoryDeleteSupported => false;
-
-        public virtual bool IsVersionHistorySupported => false;
-
-        public virtual void EntriesDeleteHistory()
-        {
-        }
-
-        public virtual void EntriesDeleteHistory(Guid connectionID)
-        {
-        }
-
-        public virtual string[] GetGroupNames()
-        {
-            return default(string[]);
-        }
-
-        public virtual ConnectionHistoryEntity[] GetHistory(Guid connectionID)
-        {
-            return default(ConnectionHistoryEntity[]);
-        }
-
-        public virtual string GetHistoryData(Guid connectionID, int historyID)
-        {
-            return default(string);
-        }
-
-        public virtual ConnectionHistoryEntity[] GetHistoryDeleted()
-        {
-            return default(ConnectionHistoryEntity[]);
-        }
-
-        public virtual ConnectionLogEntity[] GetLog(LogFilter filter)
-        {
-            return default(ConnectionLogEntity[]);
         }
     }
 }

@@ -9,5 +9,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string ErrorMessage { get; set; }
         public string DetailedErrorID { get; set; }
         public string DetailedErrorMessage { get; set; }
+
+        /// <summary>Whether the saved record was there before (an update rather than an insert), where the server says.</summary>
+        public bool? Exists { get; set; }
+
+        public static explicit operator string(BaseResultEntity result)
+        {
+            return result == null ? null : result.ErrorMessage;
+        }
     }
 }

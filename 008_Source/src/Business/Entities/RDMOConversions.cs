@@ -55,5 +55,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             return entity == null ? null : JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(entity));
         }
+
+        public static RDMODataSourceInfo ToRDMO(this InfoDataEntity<DataSourceInfoEntity> entity)
+        {
+            return entity == null ? null : entity.Data.ToRDMO();
+        }
+
+        public static RDMOAttachmentItem[] ToRDMOs(this InfoMultipleDataEntity<AttachmentItem> items)
+        {
+            return items == null ? null : items.Data.ToRDMOs();
+        }
+
+        public static RDMOGroupInfo[] ToRDMOs(this InfoMultipleDataEntity<GroupInfoEntity> items)
+        {
+            return items == null ? null : items.Data.ToRDMOs();
+        }
     }
 }

@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool PasswordHistory { get; set; }
 
-        public bool PromptForOfflinePassword { get; set; }
+        public PromptForOfflinePassword PromptForOfflinePassword { get; set; }
 
         public string RDMInstallerPath { get; set; }
 
@@ -102,5 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string SystemMessage { get; set; }
 
+        [Newtonsoft.Json.JsonIgnore]
+        public new RDMOConnectionInfo[] Connections { get; set; }
     }
 }

@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using System.Security.Principal;
 using Daldevel.Server.Models;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             {
                                 nxConnection = new Connection();
                                 nxConnection.ID = connectionInfo.ID;
-                                nxConnection.SecurityGroup = connectionInfo.SecurityGroup;
+                                nxConnection.SecurityGroup = connectionInfo.SecurityGroup?.ToString();
                                 nxConnection.Name = connectionInfo.MetaData.Name;
                                 nxConnection.Group = connectionInfo.MetaData.Group;
                                 nxConnection.ConnectionType = connectionInfo.MetaData.ConnectionType;
@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                                 if (nxConnection != null)
                                 {
                                     nxConnection.ID = connectionInfo.ID;
-                                    nxConnection.SecurityGroup = connectionInfo.SecurityGroup;
+                                    nxConnection.SecurityGroup = connectionInfo.SecurityGroup?.ToString();
 
                                     if (!string.IsNullOrEmpty(connectionInfo.MetaData.Name))
                                     {

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>Why a second-factor dialog is shown.</summary>
+    public enum TwoFactorUsageMode
+    {
+        Login,
+        ConfigurationOnly
+    }
+}
