@@ -42,5 +42,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             connection.SharedTemplate = false;
         }
+
+        public static Connection CreateMyPersonalCredentials(bool allowNull = false)
+        {
+            if (allowNull)
+            {
+                return null;
+            }
+
+            Connection defaultCredentialConnection = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential, false);
+            defaultCredentialConnection.Name = Properties.BusinessResources.CredentialSourceMode_MyDefault;
+            return defaultCredentialConnection;
+        }
     }
 }
