@@ -28,5 +28,9 @@ namespace Daldevel.RemoteDesktopManager
         public static ISupportService SupportService => ServiceContainer.Resolve<ISupportService>();
 
         public static IVPNService VPNService => ServiceContainer.Resolve<IVPNService>();
+
+        public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
+
+        public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
     }
 }

@@ -73,5 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public CredentialEntryAction DefaultCredentialEntryAction { get; set; }
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
+
+        public bool DisableMultiThreadLoading { get; set; }
     }
 }
