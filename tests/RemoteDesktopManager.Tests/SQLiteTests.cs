@@ -11,6 +11,7 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
+    [Collection("ConnectionManager")]
     public class SQLiteTests
     {
         public SQLiteTests()
