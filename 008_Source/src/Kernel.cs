@@ -32,5 +32,9 @@ namespace Daldevel.RemoteDesktopManager
         public static ILockService LockService => ServiceContainer.Resolve<ILockService>();
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
+
+        public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
+
+        public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
     }
 }

@@ -381,5 +381,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsAvailableInPasswordVault { get; set; }
 
         public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+
+        public bool IsTemplate { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public SerializationMode SerializationMode { get; set; }
+
+        public string GetPasswordConnectionField(bool decrypt)
+        {
+            return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
+        }
     }
 }

@@ -14,5 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
 
         public string UserSettingsValue { get; set; }
+
+        public string ToXml()
+        {
+            return SerializationManager.SaveObjectToString(this);
+        }
     }
 }
