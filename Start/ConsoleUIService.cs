@@ -223,5 +223,114 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         public ViewMode ViewMode { get; set; }
+
+        public void Invoke(Action action)
+        {
+            action();
+        }
+
+        public bool ShowErrorMessage(string message, Business.Entities.BaseResultEntity result, bool showDetails)
+        {
+            return ShowErrorMessage(result == null || string.IsNullOrEmpty(result.ErrorMessage) ? message : message + " " + result.ErrorMessage, showDetails);
+        }
+
+        /// <summary>
+        /// Asks the user name and the password, one line each; cancelled at the end of the input.
+        /// </summary>
+        public IRDMSLoginResult ShowRDMSLogin(string userName, string password, bool promptForPassword, bool allowOffline)
+        {
+            string user = Ask(string.Format("User name [{0}]:", userName));
+            string pwd = user == null ? null : Ask("Password:");
+            if (pwd == null)
+            {
+                return new DialogAnswer { Canceled = true };
+            }
+
+            return new DialogAnswer { UserName = user.Length == 0 ? userName : user, Password = pwd };
+        }
+
+        /// <summary>
+        /// The two-factor code is the answer; cancelled at an empty answer.
+        /// </summary>
+        public IRDMS2FLoginResult ShowRDMSTwoFactorLogin(TwoFactorInfo twoFactorInfo, bool allowOffline, bool required, bool firstAttempt)
+        {
+            string code = Ask(string.Format("{0} code:", twoFactorInfo?.AuthenticationType))?.Trim();
+            return new DialogAnswer { Canceled = string.IsNullOrEmpty(code), ValidationCode = code };
+        }
+
+        /// <summary>
+        /// Lists the repositories numbered from 1; cancelled unless a listed number is answered.
+        /// </summary>
+        public ISelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories)
+        {
+            for (int i = 0; i < repositories.Length; i++)
+            {
+                output.WriteLine("{0}. {1}", i + 1, repositories[i].Name);
+            }
+
+            int choice;
+            bool chosen = int.TryParse(Ask("Repository:"), out choice) && choice >= 1 && choice <= repositories.Length;
+            return new DialogAnswer { Canceled = !chosen, Repository = chosen ? repositories[choice - 1] : null };
+        }
+
+        public Business.Entities.DuoDevice SelectDuoDevice(Business.Entities.DuoDevice[] devices)
+        {
+            for (int i = 0; i < devices.Length; i++)
+            {
+                output.WriteLine("{0}. Duo device", i + 1);
+            }
+
+            int choice;
+            return int.TryParse(Ask("Duo device:"), out choice) && choice >= 1 && choice <= devices.Length ? devices[choice - 1] : null;
+        }
+
+        /// <summary>
+        /// The Duo passcode is the answer; cancelled at an empty answer.
+        /// </summary>
+        public IDuoAuthenticationResult ShowDuoAuthenticationLogin(Business.Entities.DuoDevice device, TwoFactorUsageMode mode, string userName, Func<Business.Entities.DuoCapability, string, string, Business.Entities.RDMSLoginInfo> login)
+        {
+            string passcode = Ask("Duo passcode:")?.Trim();
+            return new DialogAnswer { Canceled = string.IsNullOrEmpty(passcode), Passcode = passcode };
+        }
+
+        public bool ConfigureGoogleAuthenticatorPreconfigured(TwoFactorInfo twoFactorInfo, string accountName)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, accountName);
+        }
+
+        public bool ConfigureYubikeyPreconfigured(TwoFactorInfo twoFactorInfo)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, twoFactorInfo.AccountName);
+        }
+
+        public bool ConfigureEmailAuthenticatorPreconfigured(TwoFactorInfo twoFactorInfo, string email, SecuritySubDataSource security, Guid userID)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, email);
+        }
+
+        public bool ConfigureSmsPreconfigured(TwoFactorInfo twoFactorInfo, bool twilioActivated)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, twoFactorInfo.AccountName);
+        }
+
+        public bool ConfigureAzureMFAPreconfigured(TwoFactorInfo twoFactorInfo)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, twoFactorInfo.AccountName);
+        }
+
+        public bool ConfigureDuoPreconfigured(TwoFactorInfo twoFactorInfo, BaseConnectionDataSource dataSource, TwoFactorUsageMode mode, SecuritySubDataSource security)
+        {
+            return ConfigureTwoFactor(twoFactorInfo, twoFactorInfo.AccountName);
+        }
+
+        /// <summary>
+        /// Configured when the answered code is the one the server sent (or, when none was sent, any code).
+        /// </summary>
+        private bool ConfigureTwoFactor(TwoFactorInfo twoFactorInfo, string accountName)
+        {
+            string code = Ask(string.Format("{0} code for {1}:", twoFactorInfo.AuthenticationType, accountName))?.Trim();
+            twoFactorInfo.IsConfigured = !string.IsNullOrEmpty(code) && (string.IsNullOrEmpty(twoFactorInfo.ValidationCode) || code == twoFactorInfo.ValidationCode);
+            return twoFactorInfo.IsConfigured;
+        }
     }
 }

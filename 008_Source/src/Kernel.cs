@@ -36,5 +36,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IPingService PingService => ServiceContainer.Resolve<IPingService>();
 
         public static IActionService ActionService => ServiceContainer.Resolve<IActionService>();
+
+        public static IProfileService ProfileService => ServiceContainer.Resolve<IProfileService>();
     }
 }

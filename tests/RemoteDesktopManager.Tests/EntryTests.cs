@@ -70,6 +70,12 @@ namespace RemoteDesktopManager.Tests
             public bool IsVault => false;
 
             public string ApplicationName => "Remote Desktop Manager";
+
+            public string Version => "1.0";
+
+            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
+
+            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         private static XmlConnectionDataSource SelectXmlDataSource(string file)

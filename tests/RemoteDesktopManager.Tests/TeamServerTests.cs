@@ -155,10 +155,10 @@ namespace RemoteDesktopManager.Tests
             page.Title = "Setup v2";
             Assert.Equal(SaveResult.OK, _admin.UpdateConnectionHandbookPage(page).Result);
 
-            Assert.Equal("Setup v2", _admin.GetConnectionHandbookPage(entry, page.ID).Data.Title);
+            Assert.Equal("Setup v2", _admin.GetConnectionHandbookPage(entry, Guid.Parse(page.ID)).Data.Title);
             Assert.Equal("Setup v2", _admin.GetConnectionHandbookPagesSummary(entry).Data.Single().Title);
             Assert.Equal("Setup", _admin.GetConnectionHandbookPagesHistory(entry).Data.Single().Title);
-            Assert.Equal(SaveResult.OK, _admin.DeleteConnectionHandbookPage(page.ID).Result);
+            Assert.Equal(SaveResult.OK, _admin.DeleteConnectionHandbookPage(Guid.Parse(page.ID)).Result);
             Assert.Empty(_admin.GetConnectionHandbookPages(entry).Data);
         }
 

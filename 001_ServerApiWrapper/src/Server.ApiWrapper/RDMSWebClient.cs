@@ -41,8 +41,9 @@ namespace Daldevel.Server.ApiWrapper {
 
         #region Public Methods
 
-        public void BackupNow() {
+        public SaveInfoEntity BackupNow() {
             var info = PutRequest(WebMethods.BackupNow);
+            return info;
         }
 
         public InfoDataEntity<BackupJobEntity> GetBackupJob() {

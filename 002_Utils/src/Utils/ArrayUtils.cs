@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Daldevel.Utils
 {
@@ -24,6 +26,11 @@ namespace Daldevel.Utils
             }
 
             return !values.GetEnumerator().MoveNext();
+        }
+
+        public static bool IsNullOrEmpty<T>(IEnumerable<T> values)
+        {
+            return values == null || !values.Any();
         }
     }
 }

@@ -391,5 +391,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
         }
+
+        public string ConnectionTypeName => ConnectionType.ToString();
+
+        public bool IsSecureGroup => ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(SecurityGroup) && SecurityGroup != Guid.Empty.ToString();
     }
 }

@@ -9,6 +9,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string UserName { get; set; }
 
-        public string Password { get; set; }
+        public System.Security.SecureString Password { get; set; }
     }
 }

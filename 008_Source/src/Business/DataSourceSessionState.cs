@@ -25,5 +25,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Domain { get; set; }
 
         public string Password { get; set; }
+
+        public DataSourceSessionState(string dataSourceId, string userName, string domain, System.Security.SecureString password)
+            : this(dataSourceId, userName, domain, Daldevel.Utils.StringUtils.FromSecureString(password))
+        {
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool PasswordHistory { get; set; }
 
-        public bool PromptForOfflinePassword { get; set; }
+        public PromptForOfflinePassword PromptForOfflinePassword { get; set; }
 
         public string RDMInstallerPath { get; set; }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class LogConnectionOpenedInfo
+    public class LogConnectionOpenedInfo : LogConnectionInfo
     {
         public LogConnectionOpenedInfo()
         {
@@ -18,17 +18,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             ResultID = resultID;
         }
 
-        public Connection Connection { get; set; }
-
-        public string DataSourceID { get; set; }
-
-        public string RepositoryID { get; set; }
-
-        public string Message { get; set; }
-
         public string UserName { get; set; }
 
-        public Guid ResultID { get; set; }
+        public Guid? ResultID { get; set; }
 
         public string Prompt { get; set; }
 

@@ -1,14 +1,6 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class LogVPNClosedInfo
+    public class LogVPNClosedInfo : LogConnectionInfo
     {
-
-        public string Comment { get; set; }
-
-        public Connection Connection { get; set; }
-
-        public string Message { get; set; }
-
-        public System.DateTime StartDateTime { get; set; }
     }
 }

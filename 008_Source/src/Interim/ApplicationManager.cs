@@ -15,5 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool IsRemoteDesktopManager => true;
 
         public static bool IsVault => false;
+
+        public static ApplicationDescriptor Descriptor { get; set; } = new RemoteDesktopManagerDescriptor();
+
+        public static string Version => typeof(ApplicationManager).Assembly.GetName().Version.ToString();
     }
 }

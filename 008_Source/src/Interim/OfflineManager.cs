@@ -97,5 +97,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return false;
         }
+
+        /// <summary>
+        /// Going off line after a failed call: the off-line engine is not in the build, so the data source stays on line.
+        /// </summary>
+        public static bool GoOfflineFromException()
+        {
+            return IsOffline;
+        }
+
+        public static bool IsOfflineModeAllowed(BaseConnectionDataSource dataSource, OfflineMode mode)
+        {
+            return dataSource != null && AllowOffline(mode);
+        }
     }
 }

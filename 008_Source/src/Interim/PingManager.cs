@@ -46,5 +46,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// True when the address answers 200 within two seconds; only addresses of this machine are asked.
+        /// </summary>
+        public static bool IsUrlOnlineAndroid(string url)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.IsLoopback)
+            {
+                return false;
+            }
+
+            try
+            {
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uri);
+                request.Timeout = 2000;
+                using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+                {
+                    return response.StatusCode == System.Net.HttpStatusCode.OK;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+                return false;
+            }
+        }
     }
 }

@@ -10,5 +10,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return false;
         }
+
+        public static void ShowSaveResultError(Business.Entities.SaveResult result, string details)
+        {
+            switch (result)
+            {
+                case Business.Entities.SaveResult.Error:
+                    Kernel.UIService.ShowErrorMessage(Properties.MsgResources.UnableToSaveEntry + System.Environment.NewLine + details);
+                    break;
+                case Business.Entities.SaveResult.AccessDenied:
+                    Kernel.UIService.ShowWarningMessage(Properties.MsgResources.UnableToSaveAccessDenied);
+                    break;
+            }
+        }
     }
 }

@@ -27,5 +27,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return true;
         }
+
+        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
+        {
+            return Decrypt(dataSource as BaseConnectionDataSource, connectionID, data);
+        }
+
+        public string GetConnectionUserName(Connection connection, bool decrypt)
+        {
+            return connection?.HostUserName;
+        }
     }
 }

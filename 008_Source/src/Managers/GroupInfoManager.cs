@@ -23,5 +23,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             offlineUserGroupInfos = null;
         }
+
+        /// <summary>
+        /// True when the group was loaded from the data source (it keeps the name it was loaded with).
+        /// </summary>
+        public static bool GroupInfoExists(Business.GroupInfoRow groupInfo)
+        {
+            return !string.IsNullOrEmpty(groupInfo?.OriginalName);
+        }
     }
 }

@@ -227,5 +227,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             LocalLogManager.InsertLog(LocalLogType.Information, string.Format("Connection {0} closed by the user", connectionID));
         }
+
+        public static void LogBlock(string message)
+        {
+            LogDebug(message);
+        }
     }
 }

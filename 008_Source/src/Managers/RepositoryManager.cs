@@ -39,5 +39,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             repositories = ConnectionManager.DataSource?.Security.GetRepositories() ?? new RepositoryEntity[0];
         }
+
+        public static string DefaultRepositoryIDString => ConnectionDefinitionManager.DefaultRepositoryID.ToString();
+
+        public static bool RepositoryExists(string repositoryID, Business.DataSources.SecuritySubDataSource security)
+        {
+            return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// True when another repository than the one given already has the name.
+        /// </summary>
+        public static bool RepositoryNameExists(string name, string repositoryID, Business.DataSources.SecuritySubDataSource security)
+        {
+            return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

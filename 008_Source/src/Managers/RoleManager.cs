@@ -16,5 +16,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             roleNames = null;
         }
+
+        public static bool RoleExists(Business.Entities.RoleEntity role)
+        {
+            var roles = SecurityManager.SecurityDataSource?.GetRoles() ?? new Business.Entities.RoleEntity[0];
+            return role?.UserSecurity != null && System.Linq.Enumerable.Any(roles, r => r.UserSecurity != null && r.UserSecurity.ID == role.UserSecurity.ID);
+        }
     }
 }

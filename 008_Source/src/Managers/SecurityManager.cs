@@ -78,5 +78,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static string ConnectionUnsafePassword { get; set; }
+
+        public static string OfflineUserName { get; set; }
+
+        public static string OfflineHash { get; set; }
+
+        /// <summary>
+        /// The security of the data source in use, passed to the dialogs and checks that act on its users.
+        /// </summary>
+        public static SecuritySubDataSource DefaultManager => SecurityDataSource;
+
+        public static bool IsChangePasswordAllowed => !CustomSecurity.Invalidated;
+
+        /// <summary>
+        /// True when the user is the one who last logged in on line and the password hashes to the kept hash.
+        /// </summary>
+        public static bool IsOfflineHashValid(string userName, string password)
+        {
+            return !string.IsNullOrEmpty(OfflineHash) && string.Equals(userName, OfflineUserName, StringComparison.OrdinalIgnoreCase) && OfflineHash == EncryptionManager.CreateHash(password);
+        }
     }
 }

@@ -65,5 +65,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return owner == null ? value : ReplaceVariables(value, owner, 0, true);
         }
+
+        public static string ExpandVariables(string value)
+        {
+            return ExpandEnvironmentVariables(value);
+        }
     }
 }

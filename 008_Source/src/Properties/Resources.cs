@@ -151,5 +151,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         {
             public static string CurrentApplication_Application => "Application";
         }
+
+        public static string DataSourceRDMSLarge => "DataSourceRDMSLarge";
+
+        public static string DataSourceRDMSSmall => "DataSourceRDMSSmall";
+
+        public static string DashboardRDMSLarge => "DashboardRDMSLarge";
     }
 }

@@ -10,5 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsVault { get; }
 
         string ApplicationName { get; }
+
+        string Version { get; }
+
+        ApplicationSource ClientApplication { get; }
+
+        ApplicationPlatform ClientPlatform { get; }
     }
 }

@@ -60,5 +60,31 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureGoogleAuthenticator(TwoFactorInfo twoFactorInfo);
 
         ViewMode ViewMode { get; }
+
+        void Invoke(Action action);
+
+        bool ShowErrorMessage(string message, Business.Entities.BaseResultEntity result, bool showDetails);
+
+        IRDMSLoginResult ShowRDMSLogin(string userName, string password, bool promptForPassword, bool allowOffline);
+
+        IRDMS2FLoginResult ShowRDMSTwoFactorLogin(TwoFactorInfo twoFactorInfo, bool allowOffline, bool required, bool firstAttempt);
+
+        ISelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories);
+
+        Business.Entities.DuoDevice SelectDuoDevice(Business.Entities.DuoDevice[] devices);
+
+        IDuoAuthenticationResult ShowDuoAuthenticationLogin(Business.Entities.DuoDevice device, TwoFactorUsageMode mode, string userName, Func<Business.Entities.DuoCapability, string, string, Business.Entities.RDMSLoginInfo> login);
+
+        bool ConfigureGoogleAuthenticatorPreconfigured(TwoFactorInfo twoFactorInfo, string accountName);
+
+        bool ConfigureYubikeyPreconfigured(TwoFactorInfo twoFactorInfo);
+
+        bool ConfigureEmailAuthenticatorPreconfigured(TwoFactorInfo twoFactorInfo, string email, SecuritySubDataSource security, Guid userID);
+
+        bool ConfigureSmsPreconfigured(TwoFactorInfo twoFactorInfo, bool twilioActivated);
+
+        bool ConfigureAzureMFAPreconfigured(TwoFactorInfo twoFactorInfo);
+
+        bool ConfigureDuoPreconfigured(TwoFactorInfo twoFactorInfo, BaseConnectionDataSource dataSource, TwoFactorUsageMode mode, SecuritySubDataSource security);
     }
 }

@@ -558,7 +558,7 @@ namespace TeamServer
         private object SavePage(Call c, bool create)
         {
             var page = c.Body;
-            if (create && (page["ID"] == null || (Guid)page["ID"] == Guid.Empty))
+            if (create && (page["ID"] == null || page["ID"].Type == JTokenType.Null || (Guid)page["ID"] == Guid.Empty))
             {
                 page["ID"] = Guid.NewGuid();
             }

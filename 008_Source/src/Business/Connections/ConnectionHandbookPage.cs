@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
 {
     public class ConnectionHandbookPage
     {
-        public Guid ID { get; set; }
+        public string ID { get; set; }
         public Guid ConnectionID { get; set; }
         public string Title { get; set; }
         public string Content { get; set; }

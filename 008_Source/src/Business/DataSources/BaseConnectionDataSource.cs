@@ -629,5 +629,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             return version.Length == 8 ? BitConverter.ToInt64(version, 0) : (object)version;
         }
+
+        [XmlIgnore]
+        public TwoFactorInfo TwoFactorInfo { get; set; }
+
+        [XmlIgnore]
+        public bool IsTwoFactorChecked { get; set; }
+
+        public bool AlwaysAskForPassword { get; set; }
+
+        public PingOnlineMethod PingOnlineMethod { get; set; }
+
+        /// <summary>
+        /// True while this data source is the one in use.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsLive => ReferenceEquals(Managers.ConnectionManager.DataSource, this);
+
+        [XmlIgnore]
+        public bool IsOffline => IsLive && Managers.OfflineManager.IsOffline;
     }
 }

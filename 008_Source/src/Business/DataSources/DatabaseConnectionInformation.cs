@@ -85,5 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             Value = null;
             Data = null;
         }
+
+        public object Object { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public enum ExecuteActionLogMode
     {
         Default,
+        None,
         Event,
         Profiler
     }

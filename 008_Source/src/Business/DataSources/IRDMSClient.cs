@@ -298,5 +298,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         SaveInfoEntity UploadAttachmentDocument(Guid attachmentId, byte[] documentContent);
 
         InfoDataEntity<bool> Validate(string dsName, string password);
+
+        BaseResultEntity SendValidationCodeEmail();
+
+        InfoDataEntity<Twilio.Model.Message> SendValidationCodeSms();
     }
 }

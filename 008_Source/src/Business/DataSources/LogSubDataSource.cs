@@ -143,5 +143,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return default(ConnectionLogEntity[]);
         }
+
+        protected static Managers.SecurityProvider Provider => Managers.SecurityProviderManager.Provider;
+
+        public static object GetSecurityGoup(Connection connection)
+        {
+            return DatabaseConnectionDataSource.ToDBGuid(connection?.SecurityGroup);
+        }
+
+        public static string GetConnectionName(Connection connection)
+        {
+            return connection?.Name;
+        }
+
+        public static string GetConnectionGroup(Connection connection)
+        {
+            return connection?.Group;
+        }
     }
 }

@@ -33,5 +33,35 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return new RDMODataSourceSettings { Settings = SerializationManager.SaveObjectToString(settings) };
         }
+
+        /// <summary>The groups as a table of ID, Name and Description rows.</summary>
+        public static System.Data.DataTable ToDataTable(GroupInfoEntity[] groupInfos)
+        {
+            var table = new System.Data.DataTable("GroupInfo");
+            table.Columns.Add("ID", typeof(Guid));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Description", typeof(string));
+            foreach (var groupInfo in groupInfos ?? new GroupInfoEntity[0])
+            {
+                table.Rows.Add(groupInfo.ID, groupInfo.Name, groupInfo.Description);
+            }
+
+            return table;
+        }
+
+        public static RoleEntity[] ToRoleEntities(RoleInfoEntity[] roleInfos)
+        {
+            return (roleInfos ?? new RoleInfoEntity[0]).Cast<RoleEntity>().ToArray();
+        }
+
+        public static UserEntity[] ToUserEntities(UserInfoEntity[] userInfos)
+        {
+            return (userInfos ?? new UserInfoEntity[0]).Cast<UserEntity>().ToArray();
+        }
+
+        public static RDMOGroupInfo ToRDMOGroupInfo(GroupInfoRow groupInfo)
+        {
+            return new RDMOGroupInfo { ID = groupInfo.ID, Name = groupInfo.Name, Description = groupInfo.Description };
+        }
     }
 }

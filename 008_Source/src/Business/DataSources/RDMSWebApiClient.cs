@@ -267,5 +267,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return RetrieveValue(() => request(WebClient), logMode);
         }
+
+        public BaseResultEntity SendValidationCodeEmail()
+        {
+            return ExecuteWithRetry(() => webClient.SendValidationCodeEmail());
+        }
+
+        public InfoDataEntity<Twilio.Model.Message> SendValidationCodeSms()
+        {
+            return ExecuteWithRetry(() => webClient.SendValidationCodeSms());
+        }
     }
 }

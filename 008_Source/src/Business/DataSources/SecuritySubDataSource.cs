@@ -356,5 +356,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual void ResetUserCache()
         {
         }
+
+        public const string FirstAdminUser = "admin";
     }
 }

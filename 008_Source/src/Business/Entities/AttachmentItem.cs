@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string SafePassword { get; set; }
 
-        public string SecurityGroup { get; set; }
+        public System.Guid SecurityGroup { get; set; }
 
         public long Size { get; set; }
 

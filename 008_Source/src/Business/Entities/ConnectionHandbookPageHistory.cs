@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
     public class ConnectionHandbookPageHistory
     {
-        public int ID { get; set; }
+        public string ID { get; set; }
         public Guid PageID { get; set; }
         public string Title { get; set; }
     }

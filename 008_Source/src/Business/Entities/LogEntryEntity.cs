@@ -41,6 +41,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool? IsEmbedded { get; set; }
 
-        public string RepositoryID { get; set; }
+        public System.Guid? RepositoryID { get; set; }
     }
 }

@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string Prompt { get; set; }
 
-        public string RepositoryID { get; set; }
+        public System.Guid? RepositoryID { get; set; }
 
         public DateTime? StartDate { get; set; }
 

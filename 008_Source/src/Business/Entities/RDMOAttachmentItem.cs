@@ -5,5 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
 
         public long FileSize { get => Size; set => Size = value; }
+
+        public new string SecurityGroup { get; set; }
     }
 }

@@ -26,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string TwoFactorID { get; set; }
 
-        public TwoFactorInfo Twofactor { get; set; }
+        public string Twofactor { get; set; }
 
         public bool UseWindowsAuthentication { get; set; }
 

@@ -1,6 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
-    public class RoleInfoEntity
+    /// <summary>A role as the server lists it.</summary>
+    public class RoleInfoEntity : RoleEntity
     {
     }
 }

@@ -8,5 +8,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         SqlServer,
         ActiveDirectory,
         AD = ActiveDirectory,
+        Password,
     }
 }

@@ -14,6 +14,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public TodoStatus Status { get; set; }
 
-        public Guid UserInfoID { get; set; }
+        public Guid? UserInfoID { get; set; }
     }
 }

@@ -28,5 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 UserMustChangePasswordAtNextLogon = DataSources.DataRowHelper.GetBoolField(row, "UserMustChangePasswordAtNextLogon", false)
             };
         }
+
+        public bool IsOwner { get; set; }
     }
 }

@@ -28,5 +28,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             return UserAccount.Settings ?? (UserAccount.Settings = new DataSourceUserSettings());
         }
+
+        public System.Guid Key { get; set; }
+
+        public string[] Groups { get; set; }
+
+        public string[] RoleGroups { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }

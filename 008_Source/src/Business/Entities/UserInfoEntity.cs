@@ -1,6 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
-    public class UserInfoEntity
+    /// <summary>A user as the server lists it.</summary>
+    public class UserInfoEntity : UserEntity
     {
     }
 }

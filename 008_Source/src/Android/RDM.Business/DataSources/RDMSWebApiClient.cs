@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public void BackupNow()
         {
-            ExecuteEntityAction<InfoDataEntity<bool>>(() => WebClient.BackupNow(), ExecuteActionLogMode.Default);
+            ExecuteEntityAction<SaveInfoEntity>(() => WebClient.BackupNow(), ExecuteActionLogMode.Default);
         }
 
         public BaseResultEntity ChangePassword(Guid changePasswordID, string newPassword)
@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public bool DeleteConnection(Connection connection)
         {
-            var result = ExecuteEntityAction<DeleteInfoEntity>(() => WebClient.DeleteConnection(connection), ExecuteActionLogMode.Default);
+            var result = ExecuteEntityAction<DeleteInfoEntity>(() => WebClient.DeleteConnection(connection.ID.ToString()), ExecuteActionLogMode.Default);
 
             if (result != null)
                 return ((BaseResultEntity)result).Result == SaveResult.Ok;
@@ -276,7 +276,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             PrepareLogin();
 
-            return ExecuteDataAction<bool>(() => WebClient.GenerateAndSendAlternateEmailValidationCode());
+            return ExecuteDataAction<bool>(() => WebClient.GenerateSendAlternateEmailValidationCode());
         }
 
         public AccountInfoEntity GetAccountInfo()

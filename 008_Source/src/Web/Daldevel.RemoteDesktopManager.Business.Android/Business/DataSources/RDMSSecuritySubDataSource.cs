@@ -493,7 +493,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool ResetPassword(UserEntity user, string newPassword)
         {
-            return this.DataSource.Client.ResetPassword(user, newPassword);
+            return this.DataSource.Client.ResetPassword(user, newPassword).Result == SaveResult.OK;
         }
 
         public override void ResetServerCache(ServerCacheElement cacheElement)

@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public InfoDataEntity<Twilio.Model.Message> SendValidationCodeSms(Guid? userId, string phoneNumber, string countryCode)
         {
-            return ExecuteWithRetry(() => webClient.SendValidationCodeSms(userId, phoneNumber, countryCode));
+            return ExecuteWithRetry(() => webClient.SendValidationCodeSms(userId.GetValueOrDefault(), phoneNumber, countryCode));
         }
 
         public SaveInfoEntity TruncateHistory(DateTime beforeDate)
