@@ -34,7 +34,6 @@ namespace RemoteDesktopManager.Tests
             public string ApplicationName => "Remote Desktop Manager";
 
             public string Version => "1.0";
-
             public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
 
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;

@@ -392,8 +392,23 @@ namespace Daldevel.RemoteDesktopManager.Business
             return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public string ConnectionTypeName => ConnectionType.ToString();
 
         public bool IsSecureGroup => ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(SecurityGroup) && SecurityGroup != Guid.Empty.ToString();
+
+        /// <summary>
+        /// The settings of the entry's type; an entry holds them itself.
+        /// </summary>
+        public Connection this[ConnectionType connectionType] => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public Connection CredentialConnection => this;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string GenericUserName => HostUserName;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public string HostExpanded => Host;
     }
 }

@@ -2,5 +2,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class LogMacroScriptToolExecutionInfo : LogConnectionInfo
     {
+        public System.DateTime StartDateTimeUtc { get; set; }
     }
 }

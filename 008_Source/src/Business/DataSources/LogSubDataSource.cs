@@ -146,6 +146,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         protected static Managers.SecurityProvider Provider => Managers.SecurityProviderManager.Provider;
 
+        public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
+        {
+            return false;
+        }
+
+        public void LogConnectionOpened(LogConnectionOpenedInfo info)
+        {
+            InsertLog(info);
+        }
+
         public static object GetSecurityGoup(Connection connection)
         {
             return DatabaseConnectionDataSource.ToDBGuid(connection?.SecurityGroup);

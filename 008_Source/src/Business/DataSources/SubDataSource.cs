@@ -27,5 +27,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return string.IsNullOrEmpty(value) ? (object)System.DBNull.Value : value.Length > maxLength ? value.Substring(0, maxLength) : value;
         }
+
+        public static object ToDBGuid(string value)
+        {
+            return DatabaseConnectionDataSource.ToDBGuid(value);
+        }
+
+        public static object ToDBString(System.Guid? value)
+        {
+            return value.HasValue ? (object)value.Value.ToString() : System.DBNull.Value;
+        }
     }
 }

@@ -5,7 +5,5 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
 
         public long FileSize { get => Size; set => Size = value; }
-
-        public new string SecurityGroup { get; set; }
     }
 }

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 return;
             }
-            bool r = DataSource.Client.DeleteConnectionHandbookPage(Guid.Parse(handbook.ID));
+            bool r = DataSource.Client.DeleteConnectionHandbookPage(handbook.ID);
 
         }
         public override void DeleteHandbookPageHistory(ConnectionHandbookPageHistory handbookPageHistory)
@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 return;
             }
-            var isDeleted = DataSource.Client.DeleteConnectionHandbookHistory(handbookPageHistory.ID);
+            var isDeleted = DataSource.Client.DeleteConnectionHandbookHistory(handbookPageHistory.ID.ToString());
 
         }
         public override ConnectionHandbookPage[] GetHandbookPages(Connection connection)
