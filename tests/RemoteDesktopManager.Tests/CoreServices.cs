@@ -30,6 +30,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
                 ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
                 ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
+                ServiceContainer.Register(typeof(IProfileService), new ProfileService());
                 initialized = true;
             }
         }

@@ -1,10 +1,18 @@
+using System;
+using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
+    [Collection("ConnectionManager")]
     public class RDMSDataSourceTests : IClassFixture<TeamServerFixture>
     {
         private readonly TeamServer.TeamServer _server;
@@ -12,9 +20,21 @@ namespace RemoteDesktopManager.Tests
         public RDMSDataSourceTests(TeamServerFixture fixture)
         {
             _server = fixture.Server;
+            CoreServices.Initialize();
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
         }
 
         private string Url => $"http://127.0.0.1:{_server.Port}/";
+
+        private RDMSConnectionDataSource Connect(string password)
+        {
+            var ds = new RDMSConnectionDataSource { ID = Guid.NewGuid(), Name = "Team", Server = Url, UserName = "admin", Password = password };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            return ds;
+        }
 
         [Fact]
         public void ServerConfig_IsReadFromGetConfig_NoServerGivesNull()
@@ -26,6 +46,41 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(TwoFactorUsageType.NA, info.TwoFactorUsageType);
 
             Assert.Null(new RDMSClient("http://127.0.0.1:1/").GetServerInfo());
+        }
+
+        private RDMSConnectionDataSource Select()
+        {
+            var ds = Connect("s3cret");
+            Assert.Equal(ServerLoginResult.Successful, ds.Login(true));
+            Assert.True(ConnectionManager.RefreshConnections());
+            return ds;
+        }
+
+        [Fact]
+        public void LogIn_WrongPasswordRefused()
+        {
+            Assert.Equal(ServerLoginResult.Successful, Connect("s3cret").Login(true));
+            Assert.Throws<RDMSLoginException>(() => Connect("wrong").Login(true));
+        }
+
+        [Fact]
+        public void EntriesSavedUpdatedAndDeletedOnTheServer()
+        {
+            var ds = Select();
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Host = "10.0.0.1";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+            rdp.Host = "10.0.0.3";
+            ConnectionManager.SaveConnection(ds, rdp);
+            Assert.True(ConnectionManager.DeleteConnection(ds, ssh));
+
+            Select();
+            Assert.Equal("10.0.0.3", ConnectionManager.FindConnection(rdp.ID)?.Host);
+            Assert.Null(ConnectionManager.FindConnection(ssh.ID));
         }
     }
 }

@@ -22,7 +22,7 @@ namespace RemoteDesktopManager.Tests
             ServiceContainer.Register(typeof(IApplicationService), new Application());
         }
 
-        private sealed class Application : IApplicationService
+        internal sealed class Application : IApplicationService
         {
             public string ServiceName => "Application";
 
@@ -33,6 +33,7 @@ namespace RemoteDesktopManager.Tests
             public string ApplicationName => "Remote Desktop Manager";
 
             public string Version => "1.0";
+
             public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
 
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;

@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static event EventHandler RepositoryChanged;
 
-        public static RepositoryEntity[] Repositories => repositories ?? (repositories = new RepositoryEntity[0]);
+        public static RepositoryEntity[] Repositories => repositories ?? (repositories = ConnectionManager.DataSource?.Security?.GetRepositories(true) ?? new RepositoryEntity[0]);
 
         public static bool HasAccessToRepository(string repositoryID)
         {

@@ -50,7 +50,7 @@ namespace TeamServer
             Port = port;
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             AddUser(userName, password, true);
-            var id = Guid.NewGuid();
+            var id = new Guid("00000000-0000-0000-0000-000000000001");
             _repositories[id] = new JObject { ["ID"] = id, ["Name"] = "Default" };
             MapRoutes();
         }

@@ -263,9 +263,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return TryAndRetury(action);
         }
 
+        /// <summary>
+        /// A request on the web client as it stands (the data source's log-in asks the server's policies through it
+        /// before the session exists); without one, the log-in comes first.
+        /// </summary>
         private T DoRequest<T>(Func<RDMSWebClient, T> request, ExecuteActionLogMode logMode = ExecuteActionLogMode.Event) where T : BaseResultEntity
         {
-            return RetrieveValue(() => request(WebClient), logMode);
+            return RetrieveValue(() => request(_webClient ?? WebClient), logMode);
         }
 
         public BaseResultEntity SendValidationCodeEmail()
