@@ -37,6 +37,10 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IOfflineService OfflineService => ServiceContainer.Resolve<IOfflineService>();
 
+        public static IEmbeddedViewService EmbeddedViewService => ServiceContainer.Resolve<IEmbeddedViewService>();
+
         public static IProfileService ProfileService => ServiceContainer.Resolve<IProfileService>();
+
+        public static IFormatService FormatService => ServiceContainer.Resolve<IFormatService>();
     }
 }

@@ -167,5 +167,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceRDMSSmall => "DataSourceRDMSSmall";
 
         public static string DashboardRDMSLarge => "DashboardRDMSLarge";
+
+        public static string DashboardMariaDBLarge => "DashboardMariaDBLarge";
+
+        public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";
+
+        public static string DataSourceMariaDBSmall => "DataSourceMariaDBSmall";
     }
 }

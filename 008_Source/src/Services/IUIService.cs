@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ShowWarningMessage(string message, bool showDetails = false);
 
-        bool ShowConfirmationMessage(string message, bool defaultYes);
+        bool ShowConfirmationMessage(string message, bool defaultYes = false);
 
         bool ShowFeatureNotSupported(string message = null);
 
@@ -86,5 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureAzureMFAPreconfigured(TwoFactorInfo twoFactorInfo);
 
         bool ConfigureDuoPreconfigured(TwoFactorInfo twoFactorInfo, BaseConnectionDataSource dataSource, TwoFactorUsageMode mode, SecuritySubDataSource security);
+
+        ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }
 }

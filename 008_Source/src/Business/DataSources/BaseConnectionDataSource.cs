@@ -629,13 +629,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual DataSourceCategory DataSourceCategory => default(DataSourceCategory);
 
         public virtual DataSourceCategoryDetail DataSourceCategoryDetail => default(DataSourceCategoryDetail);
+
         [XmlIgnore]
         public TwoFactorInfo TwoFactorInfo { get; set; }
 
         [XmlIgnore]
         public bool IsTwoFactorChecked { get; set; }
-
-        public bool AlwaysAskForPassword { get; set; }
 
         public PingOnlineMethod PingOnlineMethod { get; set; }
 
@@ -647,5 +646,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         [XmlIgnore]
         public bool IsOffline => IsLive && Managers.OfflineManager.IsOffline;
+
+        public virtual bool AlwaysAskForPassword { get; set; }
     }
 }

@@ -170,5 +170,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return connection?.Group;
         }
+
+        public static string GetConnectionUserName(Connection connection)
+        {
+            return connection?.GenericUserName;
+        }
     }
 }
