@@ -82,5 +82,35 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal("10.0.0.3", ConnectionManager.FindConnection(rdp.ID)?.Host);
             Assert.Null(ConnectionManager.FindConnection(ssh.ID));
         }
+
+        [Fact]
+        public void CheckOutAndIn_AttachmentUpAndDown()
+        {
+            var ds = Select();
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Checked";
+            ConnectionManager.AddConnection(ds, rdp);
+
+            Assert.True(ds.State.CheckOut(rdp, "maintenance", null));
+            Assert.Equal("maintenance", ds.State.GetCheckOut(rdp.ID.ToString())?.Comment);
+            Assert.True(ds.State.CheckIn(rdp.ID));
+            Assert.Null(ds.State.GetCheckOut(rdp.ID.ToString())?.Comment);
+
+            var item = new AttachmentItem { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Title = "Notes" };
+            ds.Attachment.SaveAttachment(item, "notes.txt", System.Text.Encoding.UTF8.GetBytes("rack 4"));
+            var listed = ds.Attachment.GetAttachments(rdp);
+            Assert.Equal(new[] { "notes.txt" }, listed.Select(a => a.Filename));
+            Assert.Equal("rack 4", System.Text.Encoding.UTF8.GetString(ds.Attachment.GetDocument(listed[0])));
+            ds.Attachment.DeleteAttachment(listed[0]);
+            Assert.Empty(ds.Attachment.GetAttachments(rdp));
+        }
+
+        [Fact]
+        public void FeaturesFollowTheServersDatabaseVersion()
+        {
+            var security = Select().Security;
+            Assert.True(security.IsHasAccessSupported);
+            Assert.True(security.IsTransferRepositorySupported);
+        }
     }
 }

@@ -10,6 +10,8 @@ namespace A
         static readonly Dictionary<int, string> strings = new Dictionary<int, string>
         {
             { 1460, "/" },
+            { 597328, "REST: " },
+            { 597378, "4.3" },
         };
 
         public static string c3e7cfa6049f1b1d3239ae603bc5f055c(int id)

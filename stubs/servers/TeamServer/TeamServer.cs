@@ -63,6 +63,9 @@ namespace TeamServer
         /// <summary>The database version the GetConfig page reports.</summary>
         public int DatabaseVersion { get; set; } = 400;
 
+        /// <summary>The server's product version, as the information answer gives it.</summary>
+        public string Version { get; set; } = "2020.1.0.0";
+
         public void Start()
         {
             _listener.Start();
@@ -181,7 +184,7 @@ namespace TeamServer
             Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
                 new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
             Map("GET", "datasource/serverversions", c => Multi(new[] { BitConverter.GetBytes(_version) }));
-            Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey() }), true);
+            Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey(), ["Version"] = Version }), true);
             Map("POST", "authentication/login", Login, true);
             Map("POST", "authentication/login/partial", Login, true);
             Map("POST", "authentication/loginext", Login, true);

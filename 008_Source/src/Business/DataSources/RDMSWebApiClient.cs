@@ -63,8 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             _useLastStoredToken = true;
             var user = webClient.GetCurrentUser(new RDMOLoginParameters { Password = parameters.Password, SafePassword = parameters.SafePassword, RepositoryID = parameters.RepositoryID });
             info.User = user == null ? null : user.Data;
-            var versions = webClient.GetServerVersions();
-            info.ServerVersion = versions == null || versions.Data == null || versions.Data.Length == 0 ? null : new Version(versions.Data.Length, 0).ToString();
+            info.ServerVersion = webClient.GetServerInformation()?.Data?.Version;
             LogServerProfiles(info);
             return info;
         }

@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsGetRepositoryNameSupported => true;
 
-        public override bool IsHasAccessSupported => this.DataSource.IsSupportedSinceVersion("333");
+        public override bool IsHasAccessSupported => this.DataSource.ServerInfo.DatabaseVersion >= 333;
 
         public override bool IsLoginEmailSupported => this.DataSource.ServerInfo.LoginEmailEnabled;
 
@@ -122,11 +122,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsPrivateVaultDatabaseSupported => OfflineManager.IsOffline || this.DataSource.LoginInfo != null;
 
-        public override bool IsRepositoryNotificationSupported => this.DataSource.IsSupportedSinceVersion("337");
+        public override bool IsRepositoryNotificationSupported => this.DataSource.ServerInfo.DatabaseVersion >= 337;
 
         public override bool IsRepositorySupported => true;
 
-        public override bool IsRepositorySwitchSupported => this.DataSource.IsSupportedSinceVersion("337");
+        public override bool IsRepositorySwitchSupported => this.DataSource.ServerInfo.DatabaseVersion >= 337;
 
         public override bool IsSecurityHistorySupported => true;
 
@@ -147,7 +147,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-        public override bool IsTransferRepositorySupported => this.DataSource.IsSupportedSinceVersion("341");
+        public override bool IsTransferRepositorySupported => this.DataSource.ServerInfo.DatabaseVersion >= 341;
 
         public override bool IsTwoFactorServerSideSupported => true;
 
