@@ -37,5 +37,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return connection?.HostUserName;
         }
+
+        public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
+        {
+            return true;
+        }
     }
 }

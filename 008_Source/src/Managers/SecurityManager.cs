@@ -88,8 +88,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static SecuritySubDataSource DefaultManager => SecurityDataSource;
 
-        public static bool IsChangePasswordAllowed => !CustomSecurity.Invalidated;
-
         /// <summary>
         /// True when the user is the one who last logged in on line and the password hashes to the kept hash.
         /// </summary>
@@ -97,5 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return !string.IsNullOrEmpty(OfflineHash) && string.Equals(userName, OfflineUserName, StringComparison.OrdinalIgnoreCase) && OfflineHash == EncryptionManager.CreateHash(password);
         }
+
+        public static bool IsChangePasswordAllowed { get; set; } = true;
     }
 }

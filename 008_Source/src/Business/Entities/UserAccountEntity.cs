@@ -30,5 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         }
 
         public bool IsOwner { get; set; }
+
+        public bool IsChangePasswordAllowed { get; set; }
     }
 }
