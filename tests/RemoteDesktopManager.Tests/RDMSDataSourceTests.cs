@@ -112,5 +112,20 @@ namespace RemoteDesktopManager.Tests
             Assert.True(security.IsHasAccessSupported);
             Assert.True(security.IsTransferRepositorySupported);
         }
+
+        [Fact]
+        public void OpeningLogWrittenAndRead_LogOff()
+        {
+            var ds = Select();
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Logged";
+            ConnectionManager.AddConnection(ds, rdp);
+
+            ds.Log.LogConnectionOpened(new LogConnectionOpenedInfo(rdp, ds.ID.ToString(), null, "opened", "admin", Guid.NewGuid()));
+            Assert.Equal(new[] { rdp.ID }, ds.Log.GetLog(new LogFilter { ConnectionID = rdp.ID }).Select(l => l.ConnectionID.GetValueOrDefault()));
+
+            ds.Logoff();
+            Assert.False(ds.IsLogged);
+        }
     }
 }
