@@ -127,5 +127,23 @@ namespace RemoteDesktopManager.Tests
             ds.Logoff();
             Assert.False(ds.IsLogged);
         }
+
+        [Fact]
+        public void HandbookPageCreatedUpdatedAndDeleted()
+        {
+            var ds = Select();
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Documented";
+            ConnectionManager.AddConnection(ds, rdp);
+
+            var page = new Daldevel.RemoteDesktopManager.Business.Connections.ConnectionHandbookPage { ConnectionID = rdp.ID, Title = "Setup", Content = "step 1" };
+            ds.Handbook.CreateHandbookPage(page);
+            var stored = ds.Handbook.GetHandbookPages(rdp).Single();
+            stored.Title = "Setup v2";
+            ds.Handbook.UpdateHandbookPage(stored);
+            Assert.Equal("Setup", ds.Handbook.GetHandbookPagesHistory(rdp).Single().Title);
+            ds.Handbook.DeleteHandbookPage(stored);
+            Assert.Empty(ds.Handbook.GetHandbookPages(rdp));
+        }
     }
 }
