@@ -4,9 +4,9 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Daldevel.RemoteDesktopManager.Start
 {
     /// <summary>
-    /// The answer of a console dialog: log-in, two-factor code, Duo passcode or repository choice.
+    /// The answer of a console dialog: log-in, two-factor code, or Duo passcode.
     /// </summary>
-    public sealed class DialogAnswer : IRDMSLoginResult, IRDMS2FLoginResult, IDuoAuthenticationResult, ISelectRepositoryResult
+    public sealed class DialogAnswer : IRDMSLoginResult, IRDMS2FLoginResult, IDuoAuthenticationResult
     {
         public bool Canceled { get; set; }
 
@@ -21,7 +21,5 @@ namespace Daldevel.RemoteDesktopManager.Start
         public string Passcode { get; set; }
 
         public RDMSLoginInfo LoginInfo { get; set; }
-
-        public RepositoryEntity Repository { get; set; }
     }
 }

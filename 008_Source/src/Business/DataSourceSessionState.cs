@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             Password = password;
         }
 
+        public DataSourceSessionState(string dataSourceId, string userName, string domain, System.Security.SecureString password)
+            : this(dataSourceId, userName, domain, Daldevel.Utils.StringUtils.FromSecureString(password))
+        {
+        }
+
         public string DataSourceId { get; set; }
 
         public string UserName { get; set; }
@@ -25,10 +30,5 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Domain { get; set; }
 
         public string Password { get; set; }
-
-        public DataSourceSessionState(string dataSourceId, string userName, string domain, System.Security.SecureString password)
-            : this(dataSourceId, userName, domain, Daldevel.Utils.StringUtils.FromSecureString(password))
-        {
-        }
     }
 }

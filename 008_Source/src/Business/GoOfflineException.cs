@@ -2,7 +2,9 @@ using System;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    /// <summary>The data source cannot be reached; the app goes on offline.</summary>
+    /// <summary>
+    /// Raised when the user chooses to work offline instead of retrying a data source that can't be reached.
+    /// </summary>
     public class GoOfflineException : Exception
     {
         public GoOfflineException()

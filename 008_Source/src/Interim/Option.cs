@@ -111,6 +111,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public ConnectionDisplayMode DefaultDataEntryDisplayMode { get; set; }
 
+        public string WakeOnLANBroadcastIPAddress { get; set; }
+
+        public int WakeOnLanPort { get; set; } = 9;
+
         public SortableBindingList<string> QuickConnect { get; set; } = new SortableBindingList<string>();
 
         public int QuickConnectMaxItem { get; set; } = 10;

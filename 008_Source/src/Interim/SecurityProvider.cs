@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SerializationManager.SaveObjectToString(connection);
         }
 
-        public string Decrypt(BaseConnectionDataSource dataSource, Guid connectionID, string data)
+        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
         {
             return data;
         }
@@ -26,11 +26,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public bool Initialize(BaseConnectionDataSource dataSource, string settings)
         {
             return true;
-        }
-
-        public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data)
-        {
-            return Decrypt(dataSource as BaseConnectionDataSource, connectionID, data);
         }
 
         public string GetConnectionUserName(Connection connection, bool decrypt)

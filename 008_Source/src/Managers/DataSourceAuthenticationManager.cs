@@ -1,18 +1,29 @@
+using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The credentials kept for a data source's log-in.
+    /// Keeps which data sources are signed in; logging off forgets one.
     /// </summary>
     public static class DataSourceAuthenticationManager
     {
-        /// <summary>
-        /// Forgets the credentials kept for the data source, so that the next log-in asks them again.
-        /// </summary>
+        private static readonly HashSet<string> authenticated = new HashSet<string>();
+
+        public static bool IsAuthenticated(BaseConnectionDataSource dataSource)
+        {
+            lock (authenticated)
+            {
+                return dataSource != null && authenticated.Contains(dataSource.ID.ToString());
+            }
+        }
+
         public static void Logoff(BaseConnectionDataSource dataSource)
         {
-            DataSourceManager.RemovePowerShellCredentials(dataSource.ID.ToString());
+            lock (authenticated)
+            {
+                authenticated.Remove(dataSource.ID.ToString());
+            }
         }
     }
 }

@@ -234,5 +234,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             LogDebug(message);
         }
+
+        public static void LogInfo(params string[] messages)
+        {
+            LogInfo(string.Concat(messages));
+        }
     }
 }

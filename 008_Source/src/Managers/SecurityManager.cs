@@ -79,9 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string ConnectionUnsafePassword { get; set; }
 
+        public static string OfflineHash { get; set; }
+
         public static string OfflineUserName { get; set; }
 
-        public static string OfflineHash { get; set; }
+        public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
 
         /// <summary>
         /// The security of the data source in use, passed to the dialogs and checks that act on its users.
@@ -95,7 +97,5 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return !string.IsNullOrEmpty(OfflineHash) && string.Equals(userName, OfflineUserName, StringComparison.OrdinalIgnoreCase) && OfflineHash == EncryptionManager.CreateHash(password);
         }
-
-        public static bool IsChangePasswordAllowed { get; set; } = true;
     }
 }

@@ -69,8 +69,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         IRDMS2FLoginResult ShowRDMSTwoFactorLogin(TwoFactorInfo twoFactorInfo, bool allowOffline, bool required, bool firstAttempt);
 
-        ISelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories);
-
         Business.Entities.DuoDevice SelectDuoDevice(Business.Entities.DuoDevice[] devices);
 
         IDuoAuthenticationResult ShowDuoAuthenticationLogin(Business.Entities.DuoDevice device, TwoFactorUsageMode mode, string userName, Func<Business.Entities.DuoCapability, string, string, Business.Entities.RDMSLoginInfo> login);
@@ -86,6 +84,14 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ConfigureAzureMFAPreconfigured(TwoFactorInfo twoFactorInfo);
 
         bool ConfigureDuoPreconfigured(TwoFactorInfo twoFactorInfo, BaseConnectionDataSource dataSource, TwoFactorUsageMode mode, SecuritySubDataSource security);
+
+        bool ShowChangePassword(bool canCancel);
+
+        SelectRepositoryResult ShowSelectRepository(Business.Entities.RepositoryEntity[] repositories);
+
+        ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity);
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
 
         ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
     }

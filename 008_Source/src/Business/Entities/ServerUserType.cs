@@ -8,6 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         SqlServer,
         ActiveDirectory,
         AD = ActiveDirectory,
+        WindowsLogin = Windows,
+        SQLLogin = SqlServer,
+        IdentityManagement,
         Password,
     }
 }
