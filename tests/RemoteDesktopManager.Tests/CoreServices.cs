@@ -37,6 +37,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
                 ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
                 ServiceContainer.Register(typeof(IProfileService), new ProfileService());
+                ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
                 ServiceContainer.Register(typeof(IPingService), new PingService());
                 initialized = true;
             }

@@ -446,5 +446,48 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string WakeOnLANBroadcastIPAddress { get; set; }
 
         public int WakeOnLANPort { get; set; }
+        public string TemplateName { get; set; }
+
+        public bool LocalTemplate { get; set; }
+
+        public string TemplateSecurityGroup { get; set; }
+
+        public string TemplateSourceID { get; set; }
+
+        public string Description { get; set; }
+
+        public string DescriptionRtf { get; set; }
+
+        public string DescriptionUrl { get; set; }
+
+        public string Image { get; set; }
+
+        public Connection Clone()
+        {
+            return Clone(true);
+        }
+
+        public Connection Copy()
+        {
+            return Copy(null);
+        }
+
+        public static void ResetID(Connection connection)
+        {
+            connection.ID = Guid.NewGuid();
+        }
+
+        public bool IncludeInFavorite { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsShortcut { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsShortcutRoot { get; set; }
+
+        public void ClearFavoriteStatus()
+        {
+            Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
+        }
     }
 }

@@ -133,10 +133,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DefaultBoolean AllowSubConnection { get; set; }
 
-        public bool AllowLocalPasswordTemplates { get; set; }
-
-        public bool AllowLocalTemplates { get; set; }
-
         public bool IsLockedDownByDefault { get; set; }
+
+        public bool AllowSharedTemplates { get; set; } = true;
+
+        public bool AllowLocalTemplates { get; set; } = true;
+
+        public bool AllowLocalPasswordTemplates { get; set; } = true;
     }
 }

@@ -110,5 +110,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource != null && AllowOffline(mode);
         }
+
+        public static void RemoveConnection(BaseConnectionDataSource dataSource, Connection connection)
+        {
+        }
     }
 }

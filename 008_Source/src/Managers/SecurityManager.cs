@@ -97,5 +97,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return !string.IsNullOrEmpty(OfflineHash) && string.Equals(userName, OfflineUserName, StringComparison.OrdinalIgnoreCase) && OfflineHash == EncryptionManager.CreateHash(password);
         }
+
+        public static string GetSecurityGroupIDByName(string name)
+        {
+            // The data sources in the build keep no security groups: no name is found.
+            return string.Empty;
+        }
     }
 }

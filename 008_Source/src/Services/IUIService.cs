@@ -94,5 +94,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, string error, bool allowOffline);
 
         ConnectionPlayList ShowLastOpenPlayList(Connection[] connections);
+
+        IConnectionEditorResult ShowConnectionEditor(IConnectionEditorParameters parameters);
+
+        SelectCredentialTypeResult SelectCredentialType();
+
+        SelectTemplateResult ShowSelectTemplate(Connection[] templates, bool includeDefault = false, bool multiSelect = false);
     }
 }

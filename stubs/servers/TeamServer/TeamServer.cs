@@ -43,6 +43,7 @@ namespace TeamServer
         private readonly Dictionary<Guid, JObject> _pages = new Dictionary<Guid, JObject>();
         private readonly List<JObject> _pageHistory = new List<JObject>();
         private readonly Dictionary<Guid, JObject> _todos = new Dictionary<Guid, JObject>();
+        private readonly Dictionary<string, JObject> _roamingSettings = new Dictionary<string, JObject>();
         private readonly Dictionary<Guid, JObject> _groups = new Dictionary<Guid, JObject>();
 
         public TeamServer(int port, string userName, string password)
@@ -196,6 +197,10 @@ namespace TeamServer
             // repositories
             Map("GET", "repository", c => Multi(_repositories.Values));
             Map("PUT", "repository", c => Save(_repositories, c.Body));
+
+            // the user's roaming settings, one per user and cache id
+            Map("PUT", "roamingsetting", c => { _roamingSettings[c.Session.UserName + "/" + (string)c.Body["CacheID"]] = c.Body; return Ok(); });
+            Map("POST", "roamingsetting/@get", c => Info(_roamingSettings.TryGetValue(c.Session.UserName + "/" + (string)c.Body["CacheID"], out var setting) ? setting : null));
             Map("GET", "repository/{0}", c => Info(Find(_repositories, c.Args[0])));
             Map("GET", "repository/{0}/name", c => Info((string)Find(_repositories, c.Args[0])["Name"]));
             Map("GET", "repository/{0}/isempty", c => Info(!_entries.Values.Any(e => (string)e["RepositoryID"] == c.Args[0])));
