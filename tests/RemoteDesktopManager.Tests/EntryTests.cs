@@ -74,6 +74,9 @@ namespace RemoteDesktopManager.Tests
             public bool IsInternetConnected => true;
 
             public string Version => "1.0";
+            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
+
+            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         private static XmlConnectionDataSource SelectXmlDataSource(string file)

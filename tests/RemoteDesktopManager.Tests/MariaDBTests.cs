@@ -38,6 +38,10 @@ namespace RemoteDesktopManager.Tests
             public string Version => "1.0";
 
             public bool IsInternetConnected => true;
+
+            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
+
+            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         private string NewSchema()

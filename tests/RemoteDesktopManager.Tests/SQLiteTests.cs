@@ -22,7 +22,7 @@ namespace RemoteDesktopManager.Tests
             ServiceContainer.Register(typeof(IApplicationService), new Application());
         }
 
-        private sealed class Application : IApplicationService
+        internal sealed class Application : IApplicationService
         {
             public string ServiceName => "Application";
 
@@ -35,6 +35,10 @@ namespace RemoteDesktopManager.Tests
             public string Version => "1.0";
 
             public bool IsInternetConnected => true;
+
+            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
+
+            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         private static string TempDatabase()

@@ -374,6 +374,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        public RootConnection Root { get; set; } = new RootConnection();
+
+        public bool IsMultiGroup => Groups.Length > 1;
+
+        public bool IsAvailableInPasswordVault { get; set; }
+
+        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+
         public bool IsTemplate { get; set; }
 
         [System.Xml.Serialization.XmlIgnore]
@@ -384,13 +392,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             return Managers.SecurityManager.GetConnectionPassword(this, decrypt);
         }
 
-        public RootConnection Root { get; set; } = new RootConnection();
+        [System.Xml.Serialization.XmlIgnore]
+        public string ConnectionTypeName => ConnectionType.ToString();
 
-        public bool IsMultiGroup => Groups.Length > 1;
-
-        public bool IsAvailableInPasswordVault { get; set; }
-
-        public PrivateVaultGlobalAvailability PrivateVaultGlobalAvailability { get; set; } = PrivateVaultGlobalAvailability.Default;
+        public bool IsSecureGroup => ConnectionType == ConnectionType.Group && !string.IsNullOrEmpty(SecurityGroup) && SecurityGroup != Guid.Empty.ToString();
 
         public string HostWithPort
         {
@@ -429,9 +434,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [System.Xml.Serialization.XmlIgnore]
         public string GenericUserName => HostUserName;
-
-        [System.Xml.Serialization.XmlIgnore]
-        public string ConnectionTypeName => ConnectionType.ToString();
 
         [System.Xml.Serialization.XmlIgnore]
         public string HostExpanded => Host;

@@ -2,7 +2,7 @@ using System;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class LogConnectionOpenedInfo
+    public class LogConnectionOpenedInfo : LogConnectionInfo
     {
         public LogConnectionOpenedInfo()
         {
@@ -17,14 +17,6 @@ namespace Daldevel.RemoteDesktopManager.Business
             UserName = userName;
             ResultID = resultID;
         }
-
-        public Connection Connection { get; set; }
-
-        public string DataSourceID { get; set; }
-
-        public string RepositoryID { get; set; }
-
-        public string Message { get; set; }
 
         public string UserName { get; set; }
 

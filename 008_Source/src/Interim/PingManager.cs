@@ -149,11 +149,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// True when the address answers 200 within two seconds; only addresses of this machine are asked.
+        /// </summary>
         public static bool IsUrlOnlineAndroid(string url)
         {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.IsLoopback)
+            {
+                return false;
+            }
+
             try
             {
-                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uri);
                 request.UserAgent = "Test";
                 request.KeepAlive = false;
                 request.Timeout = 2000;

@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
+        public string GetConnectionUserName(Connection connection, bool decrypt)
+        {
+            return connection?.HostUserName;
+        }
+
         public bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult)
         {
             return true;

@@ -11,13 +11,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public OfflineMode OfflineMode { get; set; }
 
+        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
+
+        public string UserSettingsValue { get; set; }
+
         public string ToXml()
         {
             return SerializationManager.SaveObjectToString(this);
         }
-
-        public DataSourceUserSettings UserSettings { get; set; } = new DataSourceUserSettings();
-
-        public string UserSettingsValue { get; set; }
     }
 }

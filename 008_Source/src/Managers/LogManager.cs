@@ -230,6 +230,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LocalLogManager.InsertLog(LocalLogType.Information, string.Format("Connection {0} closed by the user", connectionID));
         }
 
+        public static void LogBlock(string message)
+        {
+            LogDebug(message);
+        }
+
         public static void LogInfo(params string[] messages)
         {
             LogInfo(string.Concat(messages));

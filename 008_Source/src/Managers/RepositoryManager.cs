@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static event EventHandler RepositoryChanged;
 
-        public static RepositoryEntity[] Repositories => repositories ?? (repositories = new RepositoryEntity[0]);
+        public static RepositoryEntity[] Repositories => repositories ?? (repositories = ConnectionManager.DataSource?.Security?.GetRepositories(true) ?? new RepositoryEntity[0]);
 
         public static bool HasAccessToRepository(string repositoryID)
         {
@@ -38,6 +38,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void Refresh(bool force)
         {
             repositories = ConnectionManager.DataSource?.Security.GetRepositories() ?? new RepositoryEntity[0];
+        }
+
+        public static string DefaultRepositoryIDString => ConnectionDefinitionManager.DefaultRepositoryID.ToString();
+
+        public static bool RepositoryExists(string repositoryID, Business.DataSources.SecuritySubDataSource security)
+        {
+            return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// True when another repository than the one given already has the name.
+        /// </summary>
+        public static bool RepositoryNameExists(string name, string repositoryID, Business.DataSources.SecuritySubDataSource security)
+        {
+            return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

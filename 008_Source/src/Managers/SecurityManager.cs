@@ -85,6 +85,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsChangePasswordAllowed => SecurityDataSource?.IsChangePasswordAllowed ?? false;
 
+        /// <summary>
+        /// The security of the data source in use, passed to the dialogs and checks that act on its users.
+        /// </summary>
+        public static SecuritySubDataSource DefaultManager => SecurityDataSource;
+
+        /// <summary>
+        /// True when the user is the one who last logged in on line and the password hashes to the kept hash.
+        /// </summary>
+        public static bool IsOfflineHashValid(string userName, string password)
+        {
+            return !string.IsNullOrEmpty(OfflineHash) && string.Equals(userName, OfflineUserName, StringComparison.OrdinalIgnoreCase) && OfflineHash == EncryptionManager.CreateHash(password);
+        }
+
         public static string GetSecurityGroupIDByName(string name)
         {
             // The data sources in the build keep no security groups: no name is found.

@@ -178,6 +178,12 @@ namespace Daldevel.RemoteDesktopManager.Properties
             public static string DefaultRepositoryID => "00000000-0000-0000-0000-000000000000";
         }
 
+        public static string DataSourceRDMSLarge => "DataSourceRDMSLarge";
+
+        public static string DataSourceRDMSSmall => "DataSourceRDMSSmall";
+
+        public static string DashboardRDMSLarge => "DashboardRDMSLarge";
+
         public static string DashboardMariaDBLarge => "DashboardMariaDBLarge";
 
         public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";

@@ -14,5 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsInternetConnected { get; }
 
         string Version { get; }
+
+        ApplicationSource ClientApplication { get; }
+
+        ApplicationPlatform ClientPlatform { get; }
     }
 }

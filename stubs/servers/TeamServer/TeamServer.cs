@@ -43,6 +43,7 @@ namespace TeamServer
         private readonly Dictionary<Guid, JObject> _pages = new Dictionary<Guid, JObject>();
         private readonly List<JObject> _pageHistory = new List<JObject>();
         private readonly Dictionary<Guid, JObject> _todos = new Dictionary<Guid, JObject>();
+        private readonly Dictionary<string, JObject> _roamingSettings = new Dictionary<string, JObject>();
         private readonly Dictionary<Guid, JObject> _groups = new Dictionary<Guid, JObject>();
 
         public TeamServer(int port, string userName, string password)
@@ -50,7 +51,7 @@ namespace TeamServer
             Port = port;
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             AddUser(userName, password, true);
-            var id = Guid.NewGuid();
+            var id = new Guid("00000000-0000-0000-0000-000000000001");
             _repositories[id] = new JObject { ["ID"] = id, ["Name"] = "Default" };
             MapRoutes();
         }
@@ -62,6 +63,9 @@ namespace TeamServer
 
         /// <summary>The database version the GetConfig page reports.</summary>
         public int DatabaseVersion { get; set; } = 400;
+
+        /// <summary>The server's product version, as the information answer gives it.</summary>
+        public string Version { get; set; } = "2020.1.0.0";
 
         public void Start()
         {
@@ -181,7 +185,7 @@ namespace TeamServer
             Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
                 new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
             Map("GET", "datasource/serverversions", c => Multi(new[] { BitConverter.GetBytes(_version) }));
-            Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey() }), true);
+            Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey(), ["Version"] = Version }), true);
             Map("POST", "authentication/login", Login, true);
             Map("POST", "authentication/login/partial", Login, true);
             Map("POST", "authentication/loginext", Login, true);
@@ -193,6 +197,10 @@ namespace TeamServer
             // repositories
             Map("GET", "repository", c => Multi(_repositories.Values));
             Map("PUT", "repository", c => Save(_repositories, c.Body));
+
+            // the user's roaming settings, one per user and cache id
+            Map("PUT", "roamingsetting", c => { _roamingSettings[c.Session.UserName + "/" + (string)c.Body["CacheID"]] = c.Body; return Ok(); });
+            Map("POST", "roamingsetting/@get", c => Info(_roamingSettings.TryGetValue(c.Session.UserName + "/" + (string)c.Body["CacheID"], out var setting) ? setting : null));
             Map("GET", "repository/{0}", c => Info(Find(_repositories, c.Args[0])));
             Map("GET", "repository/{0}/name", c => Info((string)Find(_repositories, c.Args[0])["Name"]));
             Map("GET", "repository/{0}/isempty", c => Info(!_entries.Values.Any(e => (string)e["RepositoryID"] == c.Args[0])));

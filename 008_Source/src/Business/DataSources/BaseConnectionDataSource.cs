@@ -719,6 +719,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        [XmlIgnore]
+        public TwoFactorInfo TwoFactorInfo { get; set; }
+
+        [XmlIgnore]
+        public bool IsTwoFactorChecked { get; set; }
+
+        /// <summary>
+        /// True while this data source is the one in use.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsLive => ReferenceEquals(Managers.ConnectionManager.DataSource, this);
+
         public virtual bool AlwaysAskForPassword { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
@@ -71,5 +72,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 DateTime = DataRowHelper.GetDateTimeField(row, "Log_DateTime")
             }).ToArray();
         }
+
+        public static LogEntryEntity ToLogEntryEntity(ConnectionLogEntity log)
+        {
+            return new LogEntryEntity
+            {
+                ConnectionID = log.ConnectionID ?? Guid.Empty,
+                UserName = log.LoggedUserName ?? log.Username,
+                ConnectionUserName = log.ConnectionUsername,
+                MachineName = log.MachineName,
+                StartDateTime = log.StartDateTime ?? DateTime.Now,
+                Prompt = log.Prompt
+            };
+        }
+
     }
 }

@@ -144,6 +144,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return default(ConnectionLogEntity[]);
         }
 
+        protected static Managers.SecurityProvider Provider => Managers.SecurityProviderManager.Provider;
+
         public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
         {
             return false;

@@ -63,8 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             _useLastStoredToken = true;
             var user = webClient.GetCurrentUser(new RDMOLoginParameters { Password = parameters.Password, SafePassword = parameters.SafePassword, RepositoryID = parameters.RepositoryID });
             info.User = user == null ? null : user.Data;
-            var versions = webClient.GetServerVersions();
-            info.ServerVersion = versions == null || versions.Data == null || versions.Data.Length == 0 ? null : new Version(versions.Data.Length, 0).ToString();
+            info.ServerVersion = webClient.GetServerInformation()?.Data?.Version;
             LogServerProfiles(info);
             return info;
         }
@@ -263,9 +262,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return TryAndRetury(action);
         }
 
+        /// <summary>
+        /// A request on the web client as it stands (the data source's log-in asks the server's policies through it
+        /// before the session exists); without one, the log-in comes first.
+        /// </summary>
         private T DoRequest<T>(Func<RDMSWebClient, T> request, ExecuteActionLogMode logMode = ExecuteActionLogMode.Event) where T : BaseResultEntity
         {
-            return RetrieveValue(() => request(WebClient), logMode);
+            return RetrieveValue(() => request(_webClient ?? WebClient), logMode);
+        }
+
+        public BaseResultEntity SendValidationCodeEmail()
+        {
+            return ExecuteWithRetry(() => webClient.SendValidationCodeEmail());
+        }
+
+        public InfoDataEntity<Twilio.Model.Message> SendValidationCodeSms()
+        {
+            return ExecuteWithRetry(() => webClient.SendValidationCodeSms());
         }
     }
 }

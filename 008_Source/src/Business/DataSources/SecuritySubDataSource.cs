@@ -359,6 +359,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
+        public const string FirstAdminUser = "admin";
+
         public virtual bool IsSQLWindowsAuthenticationSupported => false;
 
         public virtual bool IsConnectionSecured => false;

@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool PasswordHistory { get; set; }
 
-        public bool PromptForOfflinePassword { get; set; }
+        public PromptForOfflinePassword PromptForOfflinePassword { get; set; }
 
         public string RDMInstallerPath { get; set; }
 
@@ -105,5 +105,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public bool DisableRdmAgentAndJump { get; set; }
 
         public string JumpSerial { get; set; }
+
+        /// <summary>
+        /// The entries as record types; the answer's entries (read into the base list) are turned once on the first read.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public new RDMOConnectionInfo[] Connections
+        {
+            get => base.Connections as RDMOConnectionInfo[] ?? (RDMOConnectionInfo[])(base.Connections = base.Connections.ToRDMOs());
+            set => base.Connections = value;
+        }
     }
 }

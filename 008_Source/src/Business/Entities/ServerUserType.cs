@@ -11,5 +11,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         WindowsLogin = Windows,
         SQLLogin = SqlServer,
         IdentityManagement,
+        Password,
     }
 }

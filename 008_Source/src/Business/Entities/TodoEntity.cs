@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public TodoStatus Status { get; set; }
 
-        public Guid UserInfoID { get; set; }
+        public Guid? UserInfoID { get; set; }
 
         public DateTime CreationDate { get; set; }
 

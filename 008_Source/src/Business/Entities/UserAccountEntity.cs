@@ -29,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             };
         }
 
+        public bool IsOwner { get; set; }
+
         public bool IsChangePasswordAllowed { get; set; } = true;
 
         public UserEntityPasswordFormat PasswordFormat { get; set; }

@@ -30,5 +30,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             return UserAccount.Settings ?? (UserAccount.Settings = new DataSourceUserSettings());
         }
+
+        public System.Guid Key { get; set; }
+
+        public string[] RoleGroups { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }

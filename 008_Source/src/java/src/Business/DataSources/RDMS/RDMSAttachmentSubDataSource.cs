@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -153,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 SafePassword = attachmentItem.SafePassword
             };
 
-            if (attachmentItem.SecurityGroup == Guid.Empty)
+            if (attachmentItem.SecurityGroup.ToGuid() == Guid.Empty)
                 rdmAttachment.SecurityGroup = string.Empty;
             else
                 rdmAttachment.SecurityGroup = attachmentItem.SecurityGroup.ToString();
