@@ -196,5 +196,27 @@ namespace RemoteDesktopManager.Tests
         {
             return ds.ExecuteScalar<byte[]>("SELECT [Document] FROM [Attachment] WHERE [ID] = @id", ds.CreateParameter("@id", ds.GetGuidValue(id)));
         }
-    }
+
+        [Fact]
+        public void TodoIsReadBackAndItsStatusUpdated()
+        {
+            var schema = TempDatabase();
+            var ds = Select(schema);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            var todo = new TodoEntity { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Name = "Patch", Priority = 2 };
+            var user = new TodoUsersEntity { ID = Guid.NewGuid(), TodoID = todo.ID, ConnectionID = rdp.ID, Comment = "tonight", Status = TodoStatus.Open };
+            ds.Todo.SaveTodo(todo, user);
+            ds.Todo.SaveTodoUsers(user);
+
+            var read = Select(schema).Todo.GetTodo(new TodoFilter { ConnectionID = rdp.ID }).Single();
+            Assert.Equal(new object[] { "Patch", 2, "tonight", TodoStatus.Open }, new object[] { read.Todo.Name, read.Todo.Priority, read.TodoUsers[0].Comment, read.TodoUsers[0].Status });
+
+            user.Status = TodoStatus.Completed;
+            ConnectionManager.DataSource.Todo.SaveTodoUsers(user);
+            var filter = new TodoFilter { ConnectionID = rdp.ID, Status = new[] { TodoStatus.Completed } };
+            Assert.Equal(new[] { todo.ID }, ConnectionManager.DataSource.Todo.GetTodo(filter).Select(t => t.Todo.ID));
+        }
+}
 }

@@ -320,5 +320,10 @@ CREATE TABLE `vwConnectionsHandbookHistory` (`ID` INT NOT NULL AUTO_INCREMENT PR
         {
             return new MySQLInformationSubDataSource();
         }
+
+        protected override TodoSubDataSource CreateTodoSubDataSource()
+        {
+            return new MySQLTodoSubDataSource();
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
+using Daldevel.RemoteDesktopManager.Business.DataSources.SQLite;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -240,6 +241,11 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
         protected override SecuritySubDataSource CreateSecuritySubDataSource()
         {
             return new SQLiteSecuritySubDataSource();
+        }
+
+        protected override TodoSubDataSource CreateTodoSubDataSource()
+        {
+            return new SQLiteTodoSubDataSource();
         }
     }
 }

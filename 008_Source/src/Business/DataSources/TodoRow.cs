@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
-    /// The to-do columns of a row read from the Todo table.
+    /// The to-do columns (aliased Todo*) of a row read from the Todo table.
     /// </summary>
     public class TodoRow
     {
@@ -16,23 +16,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             this.row = row;
         }
 
-        public Guid ID => DataRowHelper.GetGuidField(row, "ID");
+        public Guid ID => DataRowHelper.GetGuidField(row, "TodoID");
 
         public TodoEntity ToEntity()
         {
-            var dueDate = DataRowHelper.GetDateTimeField(row, "DueDate");
+            var dueDate = DataRowHelper.GetDateTimeField(row, "TodoDueDate");
             return new TodoEntity
             {
                 ID = ID,
-                ConnectionID = DataRowHelper.GetGuidField(row, "ConnectionID"),
-                CreationDate = DataRowHelper.GetDateTimeField(row, "CreationDate"),
+                ConnectionID = DataRowHelper.GetGuidField(row, "TodoConnectionID"),
+                CreationDate = DataRowHelper.GetDateTimeField(row, "TodoCreationDate"),
                 DueDate = dueDate == DateTime.MinValue ? (DateTime?)null : dueDate,
-                Name = DataRowHelper.GetStringField(row, "Name"),
-                Priority = DataRowHelper.GetIntField(row, "Priority"),
-                Data = DataRowHelper.GetStringField(row, "Data"),
-                UserInfoID = DataRowHelper.GetGuidField(row, "UserInfoID"),
-                ModifiedDate = DataRowHelper.GetDateTimeField(row, "ModifiedDate"),
-                PrimaryTodoUsersID = DataRowHelper.GetNullableGuidField(row, "PrimaryTodoUsersID")
+                Name = DataRowHelper.GetStringField(row, "TodoName"),
+                Priority = DataRowHelper.GetIntField(row, "TodoPriority"),
+                Data = DataRowHelper.GetStringField(row, "TodoData"),
+                UserInfoID = DataRowHelper.GetGuidField(row, "TodoUserInfoID"),
+                ModifiedDate = DataRowHelper.GetDateTimeField(row, "TodoModifiedDate"),
+                PrimaryTodoUsersID = DataRowHelper.GetNullableGuidField(row, "TodoPrimaryTodoUsersID")
             };
         }
     }

@@ -212,7 +212,7 @@ SELECT Todo.ID as TodoID
      ,TodoTgSub.TodoUsersModifiedDate
  FROM Todo
       INNER JOIN(SELECT * FROM TodoUsers WHERE TodoUsers.TodoUsersID = 
-(SELECT MIN(TodoUsers.TodoUsersID) FROM TodoUsers WHERE TodoUsers.TodoUsersTodoID = Todo.ID)) TodoTgSub ON Todo.ID = TodoTgSub.TodoUsersTodoID
+(SELECT MIN(U.TodoUsersID) FROM TodoUsers U WHERE U.TodoUsersTodoID = TodoUsers.TodoUsersTodoID)) TodoTgSub ON Todo.ID = TodoTgSub.TodoUsersTodoID
 ");
             if (lstParams.Count > 0)
             {
