@@ -177,5 +177,31 @@ namespace Daldevel.RemoteDesktopManager.Start
             Guid id;
             return Guid.TryParse(answer?.Trim(), out id) ? new Business.Connection { ID = id } : null;
         }
+
+        public bool ShowOKCancelConfirmationMessage(string message)
+        {
+            return ShowConfirmationMessage(message, false);
+        }
+
+        /// <summary>
+        /// The value is the next line of the input; cancelled at the end of the input.
+        /// </summary>
+        public Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword)
+        {
+            string answer = Ask(title + ": " + message);
+            value = answer == null ? null : global::IxdaZo.Classes.SecretStringUtils.FromString(answer);
+            return answer == null ? Android.App.Result.Canceled : Android.App.Result.Ok;
+        }
+
+        /// <summary>
+        /// The answer names a button: the first cancels, the second is the first user button, any other is OK;
+        /// cancelled at the end of the input.
+        /// </summary>
+        public Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons)
+        {
+            string answer = Ask(title + ": " + message + " [" + string.Join("/", buttons) + "]")?.Trim();
+            int index = answer == null ? 0 : Array.FindIndex(buttons, b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
+            return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
+        }
     }
 }

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
+    [Collection("DataSources")]
     public class EntryTests
     {
         public EntryTests()

@@ -248,7 +248,7 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(NetworkUtils.IsCurrentMachine("127.0.0.1"));
             Assert.True(NetworkUtils.IsCurrentMachine("LocalHost"));
-            Assert.True(NetworkUtils.IsCurrentMachine(Environment.MachineName));
+            Assert.True(NetworkUtils.IsCurrentMachine(System.Environment.MachineName));
             Assert.False(NetworkUtils.IsCurrentMachine("203.0.113.77"));
             Assert.False(NetworkUtils.IsCurrentMachine(""));
         }

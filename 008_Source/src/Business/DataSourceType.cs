@@ -16,6 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         WebDavFile,
         DropBox,
         AddOn,
+        S3,
         Demo,
         Off,
     }

@@ -9,7 +9,7 @@ using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -89,8 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             DoRemove(connections, connection);
 
-            PerformPutToS3Async(SerializationManager.SaveObjectToString(connections.ToArray()));
-            return true;
+            return PerformPutToS3Async(SerializationManager.SaveObjectToString(connections.ToArray()));
         }
         private static string HashKey() { return "2C632319D"; }
         public override Connection[] GetConnections()
@@ -119,8 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             connections.Add(connection);
 
-            PerformPutToS3Async(SerializationManager.SaveObjectToString(connections.ToArray()));
-            return true;
+            return PerformPutToS3Async(SerializationManager.SaveObjectToString(connections.ToArray()));
         }
 
         public override void SetDefaultSettings()
@@ -163,9 +161,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 AmazonS3Config myconfig = new AmazonS3Config();
                 myconfig.RegionEndpoint = RegionEndpoint.USEast1;
+                var serviceUrl = System.Environment.GetEnvironmentVariable("RDM_S3_SERVICE_URL");
+                if (!string.IsNullOrEmpty(serviceUrl))
+                {
+                    myconfig.ServiceURL = serviceUrl;
+                    myconfig.ForcePathStyle = true;
+                }
 
                 amazonS3Client = new AmazonS3Client(this.AccessKeyId, this.SecretAccessKey, myconfig);
-                amazonS3Client.ListBucketsAsync();
+                amazonS3Client.ListBucketsAsync().GetAwaiter().GetResult();
 
                 return amazonS3Client;
             }
@@ -254,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return false;
             }
         }
-        private void PerformPutToS3Async(string newValue)
+        private bool PerformPutToS3Async(string newValue)
         {
             amazonS3Client = InitAws();
 
@@ -271,7 +275,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (response == null || response.HttpStatusCode != System.Net.HttpStatusCode.OK)
                 {
                     LogManager.LogSilentError("S3 Customer Passwords upload error");
+                    return false;
                 }
+                return true;
             }
             catch (AmazonS3Exception s3Exception)
             {
@@ -281,6 +287,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 LogManager.LogSilentError(ex);
             }
+            return false;
         }
     }
 }

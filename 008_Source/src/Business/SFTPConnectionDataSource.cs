@@ -1,6 +1,6 @@
 using Core.Graphics;
 using IxdaZo;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
@@ -141,11 +141,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             switch (code)
             {
-                case CompletionCode.Success:
-                case CompletionCode.CodeSshHostKeyUnknown:
+                case CompletionCode.SUCCESS:
+                case CompletionCode.FAIL_CERTIFICATE_UNTRUSTED:
                     return true;
 
-                case CompletionCode.CodeSocketConnectionFailed:
+                case CompletionCode.FAIL_CONNECTION_REFUSED:
                     throw new global::Android.Accounts.NetworkErrorException("UnableToDetectTheInternet");
 
                 default:

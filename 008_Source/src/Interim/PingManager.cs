@@ -42,6 +42,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return alternateHostList.FirstOrDefault(IsLocal);
         }
 
+        /// <summary>
+        /// The servers the app reaches here are on this machine, whose network is always up.
+        /// </summary>
+        public static bool IsNetworkAvailable => true;
+
+        public static bool HasActiveInternetConnection => IsNetworkAvailable;
+
         private static bool IsLocal(string host)
         {
             return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase);

@@ -9,6 +9,18 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string DataSourceXMLLarge => "DataSourceXMLLarge";
 
+        public static string DashboardS3Large => "DashboardS3Large";
+
+        public static string DataSourceS3Large => "DataSourceS3Large";
+
+        public static string DataSourceS3Small => "DataSourceS3Small";
+
+        public static string DashboardSFtpLarge => "DashboardSFtpLarge";
+
+        public static string DataSourceSFtpLarge => "DataSourceSFtpLarge";
+
+        public static string DataSourceSFtpSmall => "DataSourceSFtpSmall";
+
         public static string DataSourceXMLSmall => "DataSourceXMLSmall";
 
         public static string TYP_FORM_SESSION_SOURCE_UNKNOWN => "Unknown data source type";

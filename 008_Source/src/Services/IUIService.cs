@@ -49,5 +49,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         void RefreshView(bool reload);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
+
+        bool ShowOKCancelConfirmationMessage(string message);
+
+        global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
+
+        global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
     }
 }

@@ -407,6 +407,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
+        /// The schema version of a database data source; 0 where there is none.
+        /// </summary>
+        [XmlIgnore]
+        public virtual int DatabaseVersion { get; set; }
+
+        public virtual DataSourceCategory DataSourceCategory => DataSourceCategory.Default;
+
+        public virtual DataSourceCategoryDetail DataSourceCategoryDetail => DataSourceCategoryDetail.None;
+
+        /// <summary>
+        /// What tells apart data sources of one type (an add-on's id).
+        /// </summary>
+        public virtual string SubTypeValue => string.Empty;
+
+        /// <summary>
+        /// Whether the app works offline now (from the offline copy of the data source).
+        /// </summary>
+        [XmlIgnore]
+        public virtual bool IsOffline => Managers.OfflineManager.IsOffline;
+
+        /// <summary>
         /// Where a data source's file goes when the edition changes, and the copy itself.
         /// </summary>
         public class EditionMigrationFileInformation

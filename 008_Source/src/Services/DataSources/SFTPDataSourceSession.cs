@@ -3,9 +3,8 @@ using System.Linq;
 using System.Threading;
 using IxdaZo;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
@@ -103,16 +102,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 if (!PingManager.HasActiveInternetConnection)
                 {
-                    return CompletionCode.ConnectFailed;
+                    return CompletionCode.SSH_FAIL_CONNECTION;
                 }
-                return CompletionCode.Success;
+                return CompletionCode.SUCCESS;
             }
 
             _ftpConnection = ftpCon;
             var builder = new SftpClientBuilder(ftpCon);
             _sftpConnection = builder.ProtocolConnection((SftpClient)_sftpConnection);
             var result = _sftpConnection.Connect();
-            if (result != CompletionCode.Success && result != CompletionCode.ProtocolDisconnect)
+            if (result != CompletionCode.SUCCESS && result != CompletionCode.SSH_FAIL_LOST_CONNETION)
             {
                 return result;
             }
@@ -126,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 if (!PingManager.IsNetworkAvailable)
                 {
-                    return CompletionCode.ConnectFailed;
+                    return CompletionCode.SSH_FAIL_CONNECTION;
                 }
                 else
                 {
@@ -134,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            return CompletionCode.Success;
+            return CompletionCode.SUCCESS;
         }
 
         public bool GetConnections()
@@ -158,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             var data = new byte[item.Size];
                             var downloadTransferId = ((SftpClient)_sftpConnection).Download(_GetFullRemoteFilePath, data);
                             result = _GetResult(downloadTransferId);
-                            if (result == null || result.Result != CompletionCode.Success)
+                            if (result == null || result.Result != CompletionCode.SUCCESS)
                             {
                                 FileModifiedDate = null;
                                 return false;
@@ -323,18 +322,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             switch (dialogResult)
             {
                 case global::Android.App.Result.Canceled:
-                    return SshServerAuthenticationResponse.Abort;
+                    return SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ABORT;
                 case global::Android.App.Result.FirstUser:
-                    return SshServerAuthenticationResponse.Accept;
+                    return SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ABORT;
                 default:
-                    return SshServerAuthenticationResponse.Reject;
+                    return SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ONE_TIME;
             }
         }
         #endregion
 
         private bool _CheckResultSucceed(IIxdaZoResult result, bool showErrorMessage = false)
         {
-            if (result == null || result.Result != CompletionCode.Success)
+            if (result == null || result.Result != CompletionCode.SUCCESS)
             {
                 if (!_isConnected)
                 {
@@ -351,12 +350,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     var error = string.Empty;
                     if (result == null)
                     {
-                        error += CompletionCode.Unknown;
+                        error += CompletionCode.FAIL;
                     }
                     else
                     {
                         error += result.Result;
-                        if (result.Result == CompletionCode.SftpNoSuchFileOrDirectory)
+                        if (result.Result == CompletionCode.FAIL_PATH_DOES_NOT_EXIST)
                         {
                             error += Environment.NewLine +
                                      MsgResources.ErrorTryingToDownloadTheFilePleaseMakeSureThePathExistsAndIsCorrect;

@@ -5,7 +5,7 @@ using IxdaZo.Classes;
 
 namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
 {
-    public class SftpClientBuilder : IxdaZo.BaseClientBuilder
+    public class SftpClientBuilder : global::IxdaZo.BaseClientBuilder
     {
         public SftpClientBuilder( Daldevel.RemoteDesktopManager.Business.FtpConnection ftpConnection )
         {
@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
             this.PrivateKeyPassPhrase = ftpConnection.PrivateKeyPassPhrase;
             this.VerboseLevel = (short)ftpConnection.VerboseLevel;
 
-            if (ftpConnection != null && ftpConnection.PrivateKeyType != Daldevel.RemoteDesktopManager.Business.PrivateKeyType.None)
+            if (ftpConnection != null && ftpConnection.PrivateKeyType != Daldevel.RemoteDesktopManager.PrivateKeyType.None)
             {
                 var temporaryFile = PrivateKeyManager.CreateTemporaryPrivateKeyFile(ftpConnection.PrivateKeyType,
                     ftpConnection.PrivateKeyData, ftpConnection.PrivateKeyFileName);
@@ -116,22 +116,22 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
 
                 if (FtpProxyType == Daldevel.RemoteDesktopManager.FtpProxyType.HTTP_CONNECT)
                 {
-                    sftpClient.ProxyType = IxdaZo.ProxyType.HTTP;
+                    sftpClient.ProxyType = global::IxdaZo.ProxyType.PROXY_TYPE_HTTP;
                     sftpClient.ProxyPort = sftpClient.ProxyPort == 0 ? 80 : sftpClient.ProxyPort;
                 }
                 else if (FtpProxyType == Daldevel.RemoteDesktopManager.FtpProxyType.SOCKS4)
                 {
-                    sftpClient.ProxyType = IxdaZo.ProxyType.SOCKS4;
+                    sftpClient.ProxyType = global::IxdaZo.ProxyType.PROXY_TYPE_SOCKS4;
                     sftpClient.ProxyPort = sftpClient.ProxyPort == 0 ? 1080 : sftpClient.ProxyPort;
                 }
                 else if (FtpProxyType == Daldevel.RemoteDesktopManager.FtpProxyType.SOCKS4a)
                 {
-                    sftpClient.ProxyType = IxdaZo.ProxyType.SOCKS4a;
+                    sftpClient.ProxyType = global::IxdaZo.ProxyType.PROXY_TYPE_SOCKS4A;
                     sftpClient.ProxyPort = sftpClient.ProxyPort == 0 ? 1080 : sftpClient.ProxyPort;
                 }
                 else if (FtpProxyType == Daldevel.RemoteDesktopManager.FtpProxyType.SOCKS5)
                 {
-                    sftpClient.ProxyType = IxdaZo.ProxyType.SOCKS5;
+                    sftpClient.ProxyType = global::IxdaZo.ProxyType.PROXY_TYPE_SOCKS5;
                     sftpClient.ProxyPort = sftpClient.ProxyPort == 0 ? 1080 : sftpClient.ProxyPort;
                 }
             }
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
             return sftpClient;
         }
 
-        public override IxdaZo.IIxdaZoClient ProtocolConnection()
+        public override global::IxdaZo.IIxdaZoClient ProtocolConnection()
         {
             var client = new SftpClient();
             return ProtocolConnection(client);

@@ -16,7 +16,7 @@ namespace Android.Content
 
         public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));
 
-        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager" };
+        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = "net.daldevel.remotedesktopmanager", DataDir = Path.GetDirectoryName(Folder("files")) };
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Android.Accounts;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

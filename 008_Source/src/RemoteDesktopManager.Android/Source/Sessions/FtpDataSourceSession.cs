@@ -5,7 +5,7 @@ using System.Threading;
 using Android.Accounts;
 using IxdaZo;
 using Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;

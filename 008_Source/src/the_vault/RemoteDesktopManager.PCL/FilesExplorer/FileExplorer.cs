@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Android.App;
 using Android.OS;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils.Android;
 using Environment = Android.OS.Environment;
 

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DataSourceCategory
+    {
+        Default,
+        Database,
+        SQLServer,
+        Advanced,
+        Cloud,
+        File,
+        Team,
+    }
+}

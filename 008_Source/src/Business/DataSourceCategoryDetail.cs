@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum DataSourceCategoryDetail
+    {
+        None,
+        Generic,
+        SQLServer,
+        Server,
+        Cloud,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The buttons a modal message dialog shows.
+    /// </summary>
+    public enum DialogType
+    {
+        YesNoCancel,
+    }
+}

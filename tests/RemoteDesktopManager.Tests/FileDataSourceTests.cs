@@ -1,0 +1,201 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
+using Xunit;
+
+namespace RemoteDesktopManager.Tests
+{
+    [Collection("DataSources")]
+    public class FileDataSourceTests : IClassFixture<SshServer>
+    {
+        readonly SshServer sshServer;
+        StringWriter uiOutput;
+
+        public FileDataSourceTests(SshServer sshServer)
+        {
+            CoreServices.Initialize();
+            this.sshServer = sshServer;
+            global::IxdaZo.IxdaZo.SshKnownHostsPath = null;
+        }
+
+        /// <summary>
+        /// The console user interface answering each question with the given line (the same line every time).
+        /// </summary>
+        void Answer(string line)
+        {
+            uiOutput = new StringWriter();
+            var input = string.Concat(Enumerable.Repeat(line + "\n", 50));
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(input), uiOutput));
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
+        }
+
+        sealed class ApplicationKind : IApplicationService
+        {
+            public string ServiceName => "Application";
+
+            public bool IsRemoteDesktopManager => true;
+
+            public bool IsVault => false;
+        }
+
+        static void Select(BaseConnectionDataSource ds)
+        {
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.Same(ds, ConnectionManager.DataSource);
+        }
+
+        /// <summary>
+        /// Saves three entries (one changed, one deleted) through ConnectionManager, then loads them in a new data
+        /// source made by <paramref name="create"/> and checks that they are the same.
+        /// </summary>
+        static void RoundTrip(Func<BaseConnectionDataSource> create)
+        {
+            var ds = create();
+            Select(ds);
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            rdp.Host = "10.0.0.1";
+            ConnectionManager.AddConnection(ds, rdp);
+            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+            ssh.Name = "Router";
+            ConnectionManager.AddConnection(ds, ssh);
+            var note = ConnectionManager.CreateConnectionInstance(ConnectionType.DataEntry);
+            note.Name = "Wifi";
+            ConnectionManager.AddConnection(ds, note);
+            rdp.Host = "10.0.0.3";
+            ConnectionManager.SaveConnection(ds, rdp);
+            Assert.True(ConnectionManager.DeleteConnection(ds, note));
+
+            Select(create());
+            Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+            Assert.Equal("10.0.0.3", ConnectionManager.FindConnection(rdp.ID).Host);
+        }
+
+        SFTPConnectionDataSource Sftp(string password)
+        {
+            var ds = new SFTPConnectionDataSource { ID = Guid.NewGuid(), Name = "SFTP", Filename = sshServer.RemoteDir + "/vault.rdm" };
+            ds.FtpConnection.Host = "127.0.0.1";
+            ds.FtpConnection.Port = sshServer.Port;
+            ds.FtpConnection.UserName = SshServer.User;
+            ds.FtpConnection.Password = password;
+            return ds;
+        }
+
+        [Fact]
+        public void SftpDataSourceKeepsEntriesInTheRemoteFile()
+        {
+            Answer("But yes");
+            RoundTrip(() => Sftp(SshServer.Password));
+            Assert.True(File.Exists(sshServer.RemoteDir + "/vault.rdm"));
+        }
+
+        [Fact]
+        public void SftpDataSourceRefusesAWrongPasswordOrHostKey()
+        {
+            Answer("But yes");
+            Assert.False(Sftp("wrong").Initialize());
+            Answer("But no");
+            var rejected = Sftp(SshServer.Password);
+            rejected.Initialize();
+            Assert.Throws<Android.Accounts.NetworkErrorException>(() => rejected.GetConnections());
+        }
+
+        [Fact]
+        public void S3DataSourceKeepsEntriesInTheBucket()
+        {
+            using (var s3 = new S3Server())
+            {
+                Answer("y");
+                RoundTrip(() => s3.DataSource("vault"));
+            }
+        }
+
+        [Fact]
+        public void S3DataSourceReportsAWrongBucket()
+        {
+            using (var s3 = new S3Server())
+            {
+                Answer("y");
+                var entry = new Connection { ID = Guid.NewGuid(), Name = "Server" };
+                Assert.False(s3.DataSource("missing").SaveConnection(entry));
+                Assert.Contains("bucket not found", uiOutput.ToString());
+            }
+        }
+
+        /// <summary>
+        /// moto's S3 server (Python package moto[server], installed by .ci/run) on a free loopback port, with one
+        /// bucket "vault"; it keeps the objects in memory and takes any key pair.
+        /// </summary>
+        sealed class S3Server : IDisposable
+        {
+            readonly Process process;
+
+            public S3Server()
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+
+                process = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {Port}")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardError = true,
+                });
+                process.ErrorDataReceived += (s, e) => { };
+                process.BeginErrorReadLine();
+                for (int i = 0; ; i++)
+                {
+                    try
+                    {
+                        using (var client = new TcpClient())
+                        {
+                            client.Connect(IPAddress.Loopback, Port);
+                            break;
+                        }
+                    }
+                    catch (SocketException) when (i < 100 && !process.HasExited)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+
+                Url = "http://127.0.0.1:" + Port;
+                new WebClient().UploadString(Url + "/vault", "PUT", string.Empty);
+                Environment.SetEnvironmentVariable("RDM_S3_SERVICE_URL", Url);
+            }
+
+            public string Url { get; }
+
+            public int Port { get; }
+
+            public S3ConnectionDataSource DataSource(string bucket)
+            {
+                return new S3ConnectionDataSource { ID = Guid.NewGuid(), Name = "S3", AccessKeyId = "key", SecretAccessKey = "secret", BucketName = bucket, KeyName = "vault.rdm" };
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited)
+                {
+                    process.Kill();
+                    process.WaitForExit();
+                }
+
+            }
+        }
+    }
+}
