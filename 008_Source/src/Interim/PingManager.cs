@@ -43,6 +43,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The servers the app reaches here are on this machine, whose network is always up.
+        /// </summary>
+        public static bool IsNetworkAvailable => true;
+
+        /// <summary>
         /// Whether the address that answers the internet check (HTTP 204) is reached. The full manager asks a fixed
         /// outside address; here the environment variable RDM_INTERNET_CHECK_URL names it, by default this machine.
         /// </summary>
