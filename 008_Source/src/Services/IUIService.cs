@@ -110,5 +110,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         SelectCredentialTypeResult SelectCredentialType();
 
         SelectTemplateResult ShowSelectTemplate(Connection[] templates, bool includeDefault = false, bool multiSelect = false);
+
+        bool ShowOKCancelConfirmationMessage(string message);
+
+        global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
+
+        global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
     }
 }
