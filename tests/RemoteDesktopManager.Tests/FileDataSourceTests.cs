@@ -77,6 +77,12 @@ namespace RemoteDesktopManager.Tests
             public string ApplicationName => "Remote Desktop Manager";
 
             public string Version => "1.0";
+
+            public bool IsInternetConnected => true;
+
+            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
+
+            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         static void Select(BaseConnectionDataSource ds)

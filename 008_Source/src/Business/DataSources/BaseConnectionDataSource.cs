@@ -529,12 +529,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual string SubTypeValue => string.Empty;
 
         /// <summary>
-        /// Whether the app works offline now (from the offline copy of the data source).
-        /// </summary>
-        [XmlIgnore]
-        public virtual bool IsOffline => Managers.OfflineManager.IsOffline;
-
-        /// <summary>
         /// Where a data source's file goes when the edition changes, and the copy itself.
         /// </summary>
         public class EditionMigrationFileInformation
