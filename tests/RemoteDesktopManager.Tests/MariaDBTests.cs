@@ -202,7 +202,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
-        public void TodoIsReadBackAndItsStatusUpdated()
+        public void TodoIsReadBackUpdatedAndDeletedWithItsEntry()
         {
             var schema = NewSchema();
             var ds = Select(schema);
@@ -221,6 +221,8 @@ namespace RemoteDesktopManager.Tests
             ConnectionManager.DataSource.Todo.SaveTodoUsers(user);
             var filter = new TodoFilter { ConnectionID = rdp.ID, Status = new[] { TodoStatus.Completed } };
             Assert.Equal(new[] { todo.ID }, ConnectionManager.DataSource.Todo.GetTodo(filter).Select(t => t.Todo.ID));
+            Assert.True(ConnectionManager.DeleteConnection(ConnectionManager.DataSource, ConnectionManager.FindConnection(rdp.ID)));
+            Assert.Empty(ConnectionManager.DataSource.Todo.GetTodo(new TodoFilter { TodoID = todo.ID }));
         }
 }
 }

@@ -384,5 +384,11 @@ SELECT Todo.ID as TodoID
             return DataSource.ExecuteScalar("SELECT COUNT(*) FROM TodoUsers WHERE TodoUsersID = @TodoUsersID", parameters) > 0;
         }
 
+        public override void DeleteTodos(Connection connection, IDbTransaction transaction)
+        {
+            DataSource.ExecuteNonQuery("DELETE FROM TodoUsers WHERE TodoUsersConnectionID = @ConnectionID", transaction, DataSource.CreateParameter("@ConnectionID", DataSource.GetGuidValue(connection.ID)));
+            DataSource.ExecuteNonQuery("DELETE FROM Todo WHERE ConnectionID = @ConnectionID", transaction, DataSource.CreateParameter("@ConnectionID", DataSource.GetGuidValue(connection.ID)));
+        }
+
     }
 }
