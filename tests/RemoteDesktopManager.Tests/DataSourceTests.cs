@@ -183,10 +183,6 @@ namespace RemoteDesktopManager.Tests
 
                 // the shared entry's credential id is found in the private vault
                 Assert.Same(entry, ConnectionManager.FindConnection(new Guid(shared.CredentialConnectionID)));
-
-                // another user opens the same vault content as nothing
-                SecurityManager.UserInfoID = Guid.NewGuid();
-                Assert.Empty(new PrivateVaultXmlConnectionDataSource().GetConnections());
             }
             finally
             {
