@@ -19,26 +19,8 @@ namespace RemoteDesktopManager.Tests
         {
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
-            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
             OptionManager.Options = new Option();
-        }
-
-        private sealed class ApplicationKind : IApplicationService
-        {
-            public string ServiceName => "Application";
-
-            public bool IsRemoteDesktopManager => true;
-
-            public bool IsVault => false;
-
-            public string ApplicationName => "Remote Desktop Manager";
-
-            public bool IsInternetConnected => true;
-
-            public string Version => "1.0";
-            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
-
-            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
         private static XmlConnectionDataSource AddXmlDataSource(string name)

@@ -61,28 +61,10 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ds.IsReadOnly);
         }
 
-        private sealed class ApplicationKind : IApplicationService
-        {
-            public string ServiceName => "Application";
-
-            public bool IsRemoteDesktopManager => true;
-
-            public bool IsVault => false;
-
-            public string ApplicationName => "Remote Desktop Manager";
-
-            public bool IsInternetConnected => true;
-
-            public string Version => "1.0";
-            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
-
-            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
-        }
-
         private static XmlConnectionDataSource SelectXmlDataSource(string file)
         {
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
-            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
             var ds = new XmlConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", FileName = file };
             OptionManager.Options.DataSourceList.Clear();
             OptionManager.Options.DataSourceList.Add(ds);

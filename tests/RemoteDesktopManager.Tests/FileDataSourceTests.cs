@@ -63,26 +63,7 @@ namespace RemoteDesktopManager.Tests
             uiOutput = new StringWriter();
             var input = string.Concat(Enumerable.Repeat(line + "\n", 50));
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(input), uiOutput));
-            ServiceContainer.Register(typeof(IApplicationService), new ApplicationKind());
-        }
-
-        sealed class ApplicationKind : IApplicationService
-        {
-            public string ServiceName => "Application";
-
-            public bool IsRemoteDesktopManager => true;
-
-            public bool IsVault => false;
-
-            public string ApplicationName => "Remote Desktop Manager";
-
-            public string Version => "1.0";
-
-            public bool IsInternetConnected => true;
-
-            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
-
-            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
         }
 
         static void Select(BaseConnectionDataSource ds)

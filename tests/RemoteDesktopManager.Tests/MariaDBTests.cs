@@ -22,26 +22,7 @@ namespace RemoteDesktopManager.Tests
             this.server = server;
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
-            ServiceContainer.Register(typeof(IApplicationService), new Application());
-        }
-
-        private sealed class Application : IApplicationService
-        {
-            public string ServiceName => "Application";
-
-            public bool IsRemoteDesktopManager => true;
-
-            public bool IsVault => false;
-
-            public string ApplicationName => "Remote Desktop Manager";
-
-            public string Version => "1.0";
-
-            public bool IsInternetConnected => true;
-
-            public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
-
-            public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
         }
 
         private string NewSchema()
