@@ -172,6 +172,23 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(ds.Security.ResetPassword(user, "Pw-3"));
             Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+
+            Assert.True(ds.Security.DeleteUser(user));
+            Assert.DoesNotContain(name, ds.Security.GetUsers().Select(u => u.UserSecurity.Name));
+            Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+        }
+
+        [Fact]
+        public void RolesAreSavedListedAndDeleted()
+        {
+            var ds = Select(NewSchema());
+            var role = new RoleEntity(new UserAccountEntity { ID = Guid.NewGuid(), FullName = "Operators" }, new UserSecurityEntity { Name = "Operators", UserType = (int)UserType.Role, CanEdit = true }, new UserProfileEntity());
+            role.UserSecurity.ID = role.UserAccount.ID;
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveRole(role, new Guid[0]));
+            Assert.Equal(SaveDataRowResult.Updated, ds.Security.SaveRole(role, new Guid[0]));
+            Assert.Equal(new[] { "Operators" }, ds.Security.GetRoles().Select(r => r.UserSecurity.Name));
+            Assert.True(ds.Security.DeleteRole(role));
+            Assert.Empty(ds.Security.GetRoles());
         }
 
         [Fact]

@@ -85,7 +85,7 @@ CREATE VIEW `03_User_V` AS SELECT u.`ID`, u.`Name`, u.`FullName`, u.`Email`, 0 A
     p.`UserID`, p.`FirstName` AS `UserFirstName`, p.`LastName` AS `UserLastName`, p.`CompanyName` AS `UserCompanyName`, p.`Telephone` AS `UserPhone`, p.`Fax` AS `UserFax`,
     p.`RegionOrState` AS `UserState`, p.`Address` AS `UserAddress`, p.`Country` AS `UserCountryCode`, p.`CountryName` AS `UserCountryName`, p.`GravatarEmail`, NULL AS `Culture`,
     p.`WorkPhone` AS `UserWorkPhone`, p.`MobilePhone` AS `UserCellPhone`, NULL AS `UserJobTitle`, NULL AS `UserDepartment`
-    FROM `UserInfo` u LEFT JOIN `UserProfile` p ON p.`UserID` = u.`ID` WHERE u.`Type` = 0;
+    FROM `UserInfo` u LEFT JOIN `UserProfile` p ON p.`UserID` = u.`ID`;
 CREATE TABLE `ConnectionState` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `RepositoryID` CHAR(36), `UserID` CHAR(36), `State` INT, `Comment` TEXT,
     `ExpirationDate` DATETIME(3), `MachineName` VARCHAR(256), `CreationDate` DATETIME(3), `CreationUsername` VARCHAR(256), `CreationLoggedUserName` VARCHAR(256), `IsRemoteConnection` TINYINT(1));
 CREATE TABLE `Todo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `CreationDate` DATETIME(3), `DueDate` DATETIME(3), `Name` VARCHAR(512), `Priority` INT, `Data` LONGTEXT,

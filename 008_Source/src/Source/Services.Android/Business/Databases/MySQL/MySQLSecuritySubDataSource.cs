@@ -819,10 +819,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             if (userId != null)
             {
-                return "SELECT * FROM `03_User_V` u WHERE u.ID = ?UserID";
+                return "SELECT * FROM `03_User_V` u WHERE u.ID = ?UserID AND u.Type = ?UserType";
             }
 
-            return "SELECT * FROM `03_User_V` u";
+            return "SELECT * FROM `03_User_V` u WHERE u.Type = ?UserType";
         }
 
         #endregion
