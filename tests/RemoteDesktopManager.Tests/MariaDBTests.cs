@@ -71,11 +71,20 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Theory]
-        [InlineData("wrong", 0, "Access denied")]
-        [InlineData(MariaDbServer.Password, 1, "Unable to connect")]
-        public void AWrongPasswordOrAClosedPortIsRefused(string password, int portOffset, string message)
+        [InlineData("wrong", false, "Access denied")]
+        [InlineData(MariaDbServer.Password, true, "Unable to connect")]
+        public void AWrongPasswordOrAClosedPortIsRefused(string password, bool closedPort, string message)
         {
-            var connectionString = server.ConnectionString(null, MariaDbServer.User, password).Replace("Port=" + server.Port, "Port=" + (server.Port + portOffset));
+            var port = server.Port;
+            if (closedPort)
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+
+            var connectionString = server.ConnectionString(null, MariaDbServer.User, password).Replace("Port=" + server.Port, "Port=" + port);
             Assert.Contains(message, MySQLHelper.TestSchemaConnection(connectionString));
         }
 
