@@ -151,6 +151,10 @@ namespace RemoteDesktopManager.Tests
             ConnectionManager.SaveConnection(ds, rdp);
             var version = ds.Log.GetHistory(rdp.ID).Single();
             Assert.Contains("10.0.0.1", ds.Log.GetHistoryData(rdp.ID, version.ID));
+            ds.Log.DeleteHistory(DateTime.Now.AddDays(1));
+            Assert.Empty(ds.Log.GetHistory(rdp.ID));
+            rdp.Host = "10.0.0.4";
+            ConnectionManager.SaveConnection(ds, rdp);
             Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
             Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
         }

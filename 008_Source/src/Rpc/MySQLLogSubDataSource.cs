@@ -927,7 +927,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         }
 
                         query += where;
-                        query += " [Date] < @Date ";
+                        query += " [Date] < @DeletedDate ";
 
                         parameters.Add(DataSource.CreateParameter("DeletedDate", olderThan.Value));
                     }

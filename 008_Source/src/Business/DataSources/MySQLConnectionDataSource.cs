@@ -60,9 +60,9 @@ CREATE TABLE `ConnectionLog` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Username` VAR
     `CustomerID` VARCHAR(256), `Comment` TEXT, `LoggedUserName` VARCHAR(256), `Prompt` TEXT, `SecurityGroup` CHAR(36), `Cost` DECIMAL(19,4), `Data` LONGTEXT, `UserInfoID` VARCHAR(36),
     `SupportClose` TINYINT(1), `CloseMode` INT, `OpenMode` INT, `HostName` VARCHAR(256), `Application` VARCHAR(100), `Version` VARCHAR(100), `IsEmbedded` TINYINT(1), `Status` VARCHAR(50), `ClosePrompt` TEXT,
     `CloseDateTimeReal` DATETIME(3), `CloseUserNameReal` VARCHAR(256));
-CREATE TABLE `History` (`ID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY, `ConnectionID` CHAR(36), `DateCopy` DATETIME(3), `Data` LONGTEXT, `Deleted` TINYINT(1) NOT NULL DEFAULT 0, `DateDeleted` DATETIME(3));
+CREATE TABLE `History` (`ID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY, `ConnectionID` CHAR(36), `Date` DATETIME(3), `Data` LONGTEXT, `Deleted` TINYINT(1) NOT NULL DEFAULT 0, `DateDeleted` DATETIME(3));
 CREATE TRIGGER `Connection_History_Update` AFTER UPDATE ON `Connection` FOR EACH ROW
-    INSERT INTO `History` (`ConnectionID`, `DateCopy`, `Data`) SELECT OLD.`ID`, UTC_TIMESTAMP(3), OLD.`Data` FROM DUAL WHERE NOT (OLD.`Data` <=> NEW.`Data`);
+    INSERT INTO `History` (`ConnectionID`, `Date`, `Data`) SELECT OLD.`ID`, UTC_TIMESTAMP(3), OLD.`Data` FROM DUAL WHERE NOT (OLD.`Data` <=> NEW.`Data`);
 CREATE TRIGGER `Connection_History_Delete` AFTER DELETE ON `Connection` FOR EACH ROW
     UPDATE `History` SET `Deleted` = 1, `DateDeleted` = UTC_TIMESTAMP(3) WHERE `ConnectionID` = OLD.`ID`;
 CREATE TABLE `ConnectionSyncLog` (`Category` INT, `MessageType` INT, `UserName` VARCHAR(256), `Text` TEXT, `Log_DateTime` DATETIME(3));

@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// </summary>
     public static class Queries
     {
-        private const string HistoryColumns = "SELECT `ID`, `ConnectionID`, `DateCopy`, `DateDeleted` FROM `History`";
+        private const string HistoryColumns = "SELECT `ID`, `ConnectionID`, `Date` AS `DateCopy`, `DateDeleted` FROM `History`";
 
         private const string OpenedConnections = "SELECT * FROM `ConnectionLog` WHERE `MessageType` = @MessageType AND `StartDateTime` >= @StartDateTime AND `EndDateTime` IS NULL";
 
@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public static readonly QueryText GetEmbeddedAttachment = new QueryText(
             "SELECT `Settings` FROM `Attachment` WHERE `ConnectionID` = @ID AND `IsPrivate` = 1 AND `PrivateType` = @Type ORDER BY `LastModificationDateTime` DESC LIMIT 1");
 
-        public static readonly QueryText SelectHistoryWithDate = new QueryText(HistoryColumns + " WHERE `ConnectionID` = @ConnectionID ORDER BY `DateCopy` DESC");
+        public static readonly QueryText SelectHistoryWithDate = new QueryText(HistoryColumns + " WHERE `ConnectionID` = @ConnectionID ORDER BY `Date` DESC");
 
         public static readonly QueryText SelectHistoryData = new QueryText("SELECT `Data` FROM `History` WHERE `ID` = @ID AND `ConnectionID` = @ConnectionID");
 
