@@ -58,11 +58,20 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Theory]
-        [InlineData("wrong", 0, "Access denied")]
-        [InlineData(MariaDbServer.Password, 1, "Unable to connect")]
-        public void AWrongPasswordOrAClosedPortIsRefused(string password, int portOffset, string message)
+        [InlineData("wrong", false, "Access denied")]
+        [InlineData(MariaDbServer.Password, true, "Unable to connect")]
+        public void AWrongPasswordOrAClosedPortIsRefused(string password, bool closedPort, string message)
         {
-            var connectionString = server.ConnectionString(null, MariaDbServer.User, password).Replace("Port=" + server.Port, "Port=" + (server.Port + portOffset));
+            var port = server.Port;
+            if (closedPort)
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+
+            var connectionString = server.ConnectionString(null, MariaDbServer.User, password).Replace("Port=" + server.Port, "Port=" + port);
             Assert.Contains(message, MySQLHelper.TestSchemaConnection(connectionString));
         }
 
@@ -129,6 +138,10 @@ namespace RemoteDesktopManager.Tests
             ConnectionManager.SaveConnection(ds, rdp);
             var version = ds.Log.GetHistory(rdp.ID).Single();
             Assert.Contains("10.0.0.1", ds.Log.GetHistoryData(rdp.ID, version.ID));
+            ds.Log.DeleteHistory(DateTime.Now.AddDays(1));
+            Assert.Empty(ds.Log.GetHistory(rdp.ID));
+            rdp.Host = "10.0.0.4";
+            ConnectionManager.SaveConnection(ds, rdp);
             Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
             Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
         }
@@ -159,6 +172,23 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(ds.Security.ResetPassword(user, "Pw-3"));
             Assert.Equal(string.Empty, MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+
+            Assert.True(ds.Security.DeleteUser(user));
+            Assert.DoesNotContain(name, ds.Security.GetUsers().Select(u => u.UserSecurity.Name));
+            Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
+        }
+
+        [Fact]
+        public void RolesAreSavedListedAndDeleted()
+        {
+            var ds = Select(NewSchema());
+            var role = new RoleEntity(new UserAccountEntity { ID = Guid.NewGuid(), FullName = "Operators" }, new UserSecurityEntity { Name = "Operators", UserType = (int)UserType.Role, CanEdit = true }, new UserProfileEntity());
+            role.UserSecurity.ID = role.UserAccount.ID;
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveRole(role, new Guid[0]));
+            Assert.Equal(SaveDataRowResult.Updated, ds.Security.SaveRole(role, new Guid[0]));
+            Assert.Equal(new[] { "Operators" }, ds.Security.GetRoles().Select(r => r.UserSecurity.Name));
+            Assert.True(ds.Security.DeleteRole(role));
+            Assert.Empty(ds.Security.GetRoles());
         }
 
         [Fact]

@@ -60,9 +60,9 @@ CREATE TABLE `ConnectionLog` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Username` VAR
     `CustomerID` VARCHAR(256), `Comment` TEXT, `LoggedUserName` VARCHAR(256), `Prompt` TEXT, `SecurityGroup` CHAR(36), `Cost` DECIMAL(19,4), `Data` LONGTEXT, `UserInfoID` VARCHAR(36),
     `SupportClose` TINYINT(1), `CloseMode` INT, `OpenMode` INT, `HostName` VARCHAR(256), `Application` VARCHAR(100), `Version` VARCHAR(100), `IsEmbedded` TINYINT(1), `Status` VARCHAR(50), `ClosePrompt` TEXT,
     `CloseDateTimeReal` DATETIME(3), `CloseUserNameReal` VARCHAR(256));
-CREATE TABLE `History` (`ID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY, `ConnectionID` CHAR(36), `DateCopy` DATETIME(3), `Data` LONGTEXT, `Deleted` TINYINT(1) NOT NULL DEFAULT 0, `DateDeleted` DATETIME(3));
+CREATE TABLE `History` (`ID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY, `ConnectionID` CHAR(36), `Date` DATETIME(3), `Data` LONGTEXT, `Deleted` TINYINT(1) NOT NULL DEFAULT 0, `DateDeleted` DATETIME(3));
 CREATE TRIGGER `Connection_History_Update` AFTER UPDATE ON `Connection` FOR EACH ROW
-    INSERT INTO `History` (`ConnectionID`, `DateCopy`, `Data`) SELECT OLD.`ID`, UTC_TIMESTAMP(3), OLD.`Data` FROM DUAL WHERE NOT (OLD.`Data` <=> NEW.`Data`);
+    INSERT INTO `History` (`ConnectionID`, `Date`, `Data`) SELECT OLD.`ID`, UTC_TIMESTAMP(3), OLD.`Data` FROM DUAL WHERE NOT (OLD.`Data` <=> NEW.`Data`);
 CREATE TRIGGER `Connection_History_Delete` AFTER DELETE ON `Connection` FOR EACH ROW
     UPDATE `History` SET `Deleted` = 1, `DateDeleted` = UTC_TIMESTAMP(3) WHERE `ConnectionID` = OLD.`ID`;
 CREATE TABLE `ConnectionSyncLog` (`Category` INT, `MessageType` INT, `UserName` VARCHAR(256), `Text` TEXT, `Log_DateTime` DATETIME(3));
@@ -85,7 +85,7 @@ CREATE VIEW `03_User_V` AS SELECT u.`ID`, u.`Name`, u.`FullName`, u.`Email`, 0 A
     p.`UserID`, p.`FirstName` AS `UserFirstName`, p.`LastName` AS `UserLastName`, p.`CompanyName` AS `UserCompanyName`, p.`Telephone` AS `UserPhone`, p.`Fax` AS `UserFax`,
     p.`RegionOrState` AS `UserState`, p.`Address` AS `UserAddress`, p.`Country` AS `UserCountryCode`, p.`CountryName` AS `UserCountryName`, p.`GravatarEmail`, NULL AS `Culture`,
     p.`WorkPhone` AS `UserWorkPhone`, p.`MobilePhone` AS `UserCellPhone`, NULL AS `UserJobTitle`, NULL AS `UserDepartment`
-    FROM `UserInfo` u LEFT JOIN `UserProfile` p ON p.`UserID` = u.`ID` WHERE u.`Type` = 0;
+    FROM `UserInfo` u LEFT JOIN `UserProfile` p ON p.`UserID` = u.`ID`;
 CREATE TABLE `ConnectionState` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `RepositoryID` CHAR(36), `UserID` CHAR(36), `State` INT, `Comment` TEXT,
     `ExpirationDate` DATETIME(3), `MachineName` VARCHAR(256), `CreationDate` DATETIME(3), `CreationUsername` VARCHAR(256), `CreationLoggedUserName` VARCHAR(256), `IsRemoteConnection` TINYINT(1));
 CREATE TABLE `Todo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `ConnectionID` CHAR(36), `CreationDate` DATETIME(3), `DueDate` DATETIME(3), `Name` VARCHAR(512), `Priority` INT, `Data` LONGTEXT,
