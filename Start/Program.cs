@@ -76,6 +76,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
+            ServiceContainer.Register(typeof(IPasswordComplexityService), new PasswordComplexityService());
+            ServiceContainer.Register(typeof(IPasswordTemplateService), new PasswordTemplateService());
         }
     }
 }

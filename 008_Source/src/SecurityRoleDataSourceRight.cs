@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum SecurityRoleDataSourceRight
     {
-        ConnectionsTree
+        ConnectionsTree,
+        PasswordTemplateManager
     }
 }

@@ -120,6 +120,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public RDPConnection RDP { get; set; } = new RDPConnection();
 
+        public ILOConnection ILO { get; set; } = new ILOConnection();
+
         public VNCConnection VNC { get; set; } = new VNCConnection();
 
         public FtpConnection Ftp { get; set; } = new FtpConnection();
@@ -488,6 +490,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void ClearFavoriteStatus()
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
+        }
+
+        public CredentialInfo ResolveCredential(string credentialConnectionID, CredentialRepositoryDestination destination, CredentialResolveMode resolveMode)
+        {
+            return CredentialTypeManager.GetCredentialResolved(this, credentialConnectionID, destination, resolveMode);
         }
     }
 }

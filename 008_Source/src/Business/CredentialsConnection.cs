@@ -60,5 +60,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string OnePasswordMasterPassword { get; set; }
 
         public string OnePasswordEntry { get; set; }
+
+        public LastPassModeType LastPassMode { get; set; }
+
+        public LastPassTwoFactorAuthenticationType LastPassTwoFactorAuthenticationMode { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -142,5 +143,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AllowLocalTemplates { get; set; } = true;
 
         public bool AllowLocalPasswordTemplates { get; set; } = true;
+
+        public bool AllowSharedPasswordTemplates { get; set; } = true;
+
+        public string DefaultPasswordTemplate { get; set; }
+
+        public List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; } = new List<PasswordConfiguration>();
+
+        public List<PasswordComplexity> PasswordComplexities { get; set; } = new List<PasswordComplexity>();
+
+        public PasswordComplexityUsage PasswordComplexityUsage { get; set; }
     }
 }

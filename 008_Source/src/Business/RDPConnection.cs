@@ -35,5 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string GatewayPassword { get; set; }
 
         public string GatewayHostname { get; set; }
+
+        public RDPType RDPType { get; set; }
     }
 }

@@ -12,5 +12,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public SecurityRoleOverride RoleOverride { get; set; }
+
+        public string PasswordComplexityId { get; set; }
+
+        public PasswordComplexityUsage PasswordComplexityUsageOverride { get; set; }
+
+        public int PasswordComplexityCustomMinimumLength { get; set; }
+
+        public int PasswordComplexityCustomMinimumLowerCase { get; set; }
+
+        public int PasswordComplexityCustomMinimumUpperCase { get; set; }
+
+        public int PasswordComplexityCustomMinimumNumeric { get; set; }
+
+        public int PasswordComplexityCustomMinimumSymbol { get; set; }
     }
 }

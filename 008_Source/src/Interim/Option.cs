@@ -150,5 +150,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+
+        public int ClearClipboardDelay { get; set; } = 10;
+
+        public bool OpenWebSessionsInExternalBrowserWhenDisplayModeIsExternal { get; set; }
     }
 }

@@ -28,5 +28,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SecurityManager.IsAdministrator;
         }
+
+        /// <summary>
+        /// Administrators have every right; other users hold the given default, as no role names the right for them.
+        /// </summary>
+        public static bool HasAccess(SecurityRoleDataSourceRight right, bool defaultValue)
+        {
+            return SecurityManager.IsAdministrator || defaultValue;
+        }
     }
 }

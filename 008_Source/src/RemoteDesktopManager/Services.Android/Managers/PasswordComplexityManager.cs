@@ -204,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsPasswordComplexityList(string passwordComplexityID)
         {
-            return !IsPasswordComplexityInherited(passwordComplexityID) && !IsPasswordComplexityCustom(passwordComplexityID) && passwordComplexityID != "$NONE$";
+            return !IsPasswordComplexityInherited(passwordComplexityID) && !IsPasswordComplexityCustom(passwordComplexityID) && passwordComplexityID != "$NONE$" && DataSourceManager.DataSourceSettings.PasswordConfigurationTemplates.Any(t => t.ID == passwordComplexityID);
         }
 
         public static PasswordComplexity PasswordTemplateToDefaultComplexity(PasswordConfiguration template)
