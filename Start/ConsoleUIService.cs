@@ -139,6 +139,19 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// Asks for a value until one passes the check; null at the end of the input.
+        /// </summary>
+        public string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword)
+        {
+            string value;
+            while ((value = Ask(title)) != null && validate != null && !validate(value))
+            {
+            }
+
+            return value;
+        }
+
+        /// <summary>
         /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
         /// </summary>
         public string ShowSelectFromStringList(string icon, string title, string[] items)

@@ -2,6 +2,12 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum CertificateKeySize
     {
-        KEY2048
+        KEY2048,
+        tiny,
+        small,
+        medium,
+        large,
+        veryLarge,
+        huge
     }
 }

@@ -14,7 +14,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual bool NeedConfiguration => false;
 
-        public abstract SecurityProviderConfigurationResult Configure(IConnectionDataSource dataSource);
+        /// <summary>
+        /// Asks what the provider needs to protect the data source; a provider that needs nothing has no configuration.
+        /// </summary>
+        public virtual SecurityProviderConfigurationResult Configure(IConnectionDataSource dataSource)
+        {
+            return null;
+        }
 
         public abstract string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string value);
 
@@ -30,6 +36,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         protected static bool IsDecrypted(string value)
         {
             return value.TrimStart().StartsWith("<", StringComparison.Ordinal);
+        }
+
+        public virtual ISecurityProvider Clone()
+        {
+            return (ISecurityProvider)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// The user name the log keeps for an entry.
+        /// </summary>
+        public virtual string GetConnectionUserName(Connection connection, bool decrypt)
+        {
+            return connection?.GenericUserName;
         }
 
         string ISecurityProvider.Encrypt(BaseConnectionDataSource dataSource, Connection connection)

@@ -15,5 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string data);
 
         bool Initialize(IConnectionDataSource dataSource, SecurityProviderConfigurationResult configurationResult);
+
+        bool Initialize(IConnectionDataSource dataSource, string configuration);
+
+        ISecurityProvider Clone();
+
+        string GetConnectionUserName(Connection connection, bool decrypt);
     }
 }

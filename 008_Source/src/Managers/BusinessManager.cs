@@ -16,5 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static ISecurityProviderService SecurityProviderService => ServiceContainer.Resolve<ISecurityProviderService>();
 
         public static IRepositoryService RepositoryService => ServiceContainer.Resolve<IRepositoryService>();
+
+        public static IDataSourceService DataSourceService => ServiceContainer.Resolve<IDataSourceService>();
     }
 }

@@ -39,6 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         UserLoginResult ShowUserLogin(string userName, string domain, string password);
 
+        string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword);
+
         string ShowSelectFromStringList(string icon, string title, string[] items);
 
         bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);

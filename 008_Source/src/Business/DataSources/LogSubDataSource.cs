@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return default(ConnectionLogEntity[]);
         }
 
-        protected static Managers.SecurityProvider Provider => Managers.SecurityProviderManager.Provider;
+        protected static ISecurityProvider Provider => Managers.SecurityProviderManager.Provider;
 
         public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
         {

@@ -1,5 +1,5 @@
 using Daldevel.StickyPasswordManagement;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System;
 
 namespace Daldevel.RemoteDesktopManager.Managers

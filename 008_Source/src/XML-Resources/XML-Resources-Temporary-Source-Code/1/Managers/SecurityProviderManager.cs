@@ -100,6 +100,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             _providers.Add((ISecurityProvider)provider);
         }
 
+        public static bool IsUsingOfflineCache { get; set; }
+
         
         #endregion
     }

@@ -6,7 +6,7 @@ using LastPassManagement;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System.Net;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business;
 using OptionManager = Daldevel.RemoteDesktopManager.Options.OptionManager;
 
