@@ -1,14 +1,14 @@
-// Stands in for the Android host (Xamarin.Android / Mono.Android) that the app runs on.
+// Stands in for the Android host's Android.Widget.Toast: a shown toast is written to the console.
+using System;
 using Android.Content;
 
 namespace Android.Widget
 {
-    // A short message shown over the app: here its text goes to the host's log (the console).
-    public class Toast : Java.Lang.Object
+    public class Toast
     {
-        readonly string text;
+        private readonly string text;
 
-        Toast(string text)
+        private Toast(string text)
         {
             this.text = text;
         }
@@ -20,7 +20,7 @@ namespace Android.Widget
 
         public void Show()
         {
-            Android.Util.Log.Debug("Toast", text);
+            Console.Error.WriteLine("Toast: " + text);
         }
     }
 }
