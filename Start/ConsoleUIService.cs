@@ -493,5 +493,13 @@ namespace Daldevel.RemoteDesktopManager.Start
             int index = answer == null ? 0 : Array.FindIndex(buttons, b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
             return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
         }
+
+        /// <summary>
+        /// The Dropbox access token is the answer; empty at the end of the input.
+        /// </summary>
+        public string GetDropboxAccessToken(string apiKey)
+        {
+            return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
+        }
     }
 }

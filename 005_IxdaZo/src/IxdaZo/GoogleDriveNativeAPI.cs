@@ -133,5 +133,31 @@ namespace IxdaZo
 
         [DllImport("IxdaZo", EntryPoint = "TransferContextSeekNextItem", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SeekNextTransferItem(IntPtr transfer);
+
+        [DllImport("IxdaZo", EntryPoint = "GoogleDriveGetListItemCount", CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GetListItemCount(IntPtr transfer);
+
+        [DllImport("IxdaZo", EntryPoint = "GoogleDriveGetListItem", CallingConvention = CallingConvention.Cdecl)]
+        public static extern IntPtr GetListItem(IntPtr transfer, uint index);
+
+        [DllImport("IxdaZo", EntryPoint = "GoogleDriveGetListItemId", CallingConvention = CallingConvention.Cdecl)]
+        public static extern IntPtr GetListItemId(IntPtr transfer, uint index);
+
+        /// <summary>
+        /// A listed item as the library keeps it (the month counts from 0).
+        /// </summary>
+        public struct Item
+        {
+            public IntPtr FileName;
+            public long FileSize;
+            public short Year;
+            public sbyte Month;
+            public sbyte Day;
+            public sbyte Hour;
+            public sbyte Min;
+            public sbyte Sec;
+            public byte Dummy;
+            public byte IsDirectory;
+        }
     }
 }

@@ -11,12 +11,38 @@ namespace IxdaZo
         {
         }
 
+        /// <summary>
+        /// A listed file or folder, with the id that names it in the other transfers.
+        /// </summary>
+        public class ListItem : IIxdaZoResultListItem
+        {
+            internal ListItem(GoogleDriveNativeAPI.Item raw, string id)
+            {
+                Id = id;
+                Name = IxdaZoHelper.StringFromNativeUtf8(raw.FileName);
+                Size = raw.FileSize;
+                LastModified = new DateTime(raw.Year, raw.Month + 1, raw.Day, raw.Hour, raw.Min, raw.Sec, DateTimeKind.Utc);
+                IsDirectory = raw.IsDirectory != 0;
+            }
+
+            public string Id { get; }
+
+            public bool IsDirectory { get; }
+
+            public DateTime LastModified { get; }
+
+            public string Name { get; }
+
+            public long Size { get; }
+        }
+
         readonly IntPtr buffer;
         readonly ResultType commandType;
         readonly bool isResumable;
         readonly CompletionCode result;
         readonly IntPtr transferId;
         readonly TransferItem[] transferItems;
+        readonly ListItem[] listItems = new ListItem[0];
 
         internal GoogleDriveResult(IntPtr transfer)
         {
@@ -32,7 +58,16 @@ namespace IxdaZo
             isResumable = GoogleDriveNativeAPI.IsTransferResumable(transfer) != 0;
             transferId = GoogleDriveNativeAPI.GetTransferTag(transfer);
 
-            if (commandType != ResultType.List)
+            if (commandType == ResultType.List)
+            {
+                listItems = new ListItem[GoogleDriveNativeAPI.GetListItemCount(transfer)];
+                for (uint i = 0; i < listItems.Length; i++)
+                {
+                    var raw = (GoogleDriveNativeAPI.Item)System.Runtime.InteropServices.Marshal.PtrToStructure(GoogleDriveNativeAPI.GetListItem(transfer, i), typeof(GoogleDriveNativeAPI.Item));
+                    listItems[i] = new ListItem(raw, IxdaZoHelper.StringFromNativeUtf8(GoogleDriveNativeAPI.GetListItemId(transfer, i)));
+                }
+            }
+            else
             {
                 buffer = GoogleDriveNativeAPI.GetTransferBuffer(transfer);
                 uint count = GoogleDriveNativeAPI.GetTransferItemCount(transfer);
@@ -70,7 +105,7 @@ namespace IxdaZo
 
         public IIxdaZoResultListItem[] GetList()
         {
-            return new IIxdaZoResultListItem[0];
+            return listItems;
         }
     }
 }

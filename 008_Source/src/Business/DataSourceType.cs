@@ -20,5 +20,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         Demo,
         Off,
         MySQL,
+        GoogleDrive,
     }
 }

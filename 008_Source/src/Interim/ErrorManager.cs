@@ -5,7 +5,7 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The member of ErrorManager (RemoteDesktopManager.Android/Services.Android/Utils/ErrorManager.cs) that the database state sub data source calls.
+    /// The members of ErrorManager (RemoteDesktopManager.Android/Services.Android/Utils/ErrorManager.cs) that the database state sub data source and the Dropbox data source call.
     /// </summary>
     public static class ErrorManager
     {
@@ -32,6 +32,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return IsSQLException(exception.InnerException, errorCodes);
+        }
+
+        public static bool IsException<T>(System.Exception exception, params string[] messages) where T : System.Exception
+        {
+            if (exception == null)
+            {
+                return false;
+            }
+
+            var typedException = exception as T;
+            if (typedException != null)
+            {
+                if (ArrayUtils.IsNullOrEmpty(messages))
+                {
+                    return true;
+                }
+            }
+
+            if (typedException != null && messages != null)
+            {
+                if (messages.Any(c => !string.IsNullOrEmpty(c) && typedException.Message.Contains(c)))
+                {
+                    return true;
+                }
+            }
+
+            return IsException<T>(exception.InnerException, messages);
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string NameTooLongReplaceText => ResourceManager.GetString("NameTooLongReplaceText", Culture);
         public static string NameTooLongSearchText => ResourceManager.GetString("NameTooLongSearchText", Culture);
         public static string NameTooLongTableColumn => ResourceManager.GetString("NameTooLongTableColumn", Culture);
+        public static string RoyalTsImportVaultNotSupportedErrorMsg => ResourceManager.GetString("RoyalTsImportVaultNotSupportedErrorMsg", Culture);
         public static string ReEncryptBinaryByIdFailedMessage => ResourceManager.GetString("ReEncryptBinaryByIdFailedMessage", Culture);
         public static string ReEncryptBinaryDataColumn => ResourceManager.GetString("ReEncryptBinaryDataColumn", Culture);
         public static string ReEncryptBinaryFailedMessage => ResourceManager.GetString("ReEncryptBinaryFailedMessage", Culture);

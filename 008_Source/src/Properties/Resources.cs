@@ -201,5 +201,17 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";
 
         public static string DataSourceMariaDBSmall => "DataSourceMariaDBSmall";
+
+        public static string DashboardFtpLarge => "DashboardFtpLarge";
+
+        public static string DataSourceFtpLarge => "DataSourceFtpLarge";
+
+        public static string DataSourceFtpSmall => "DataSourceFtpSmall";
+
+        public static string DashboardDropBoxLarge => "DashboardDropBoxLarge";
+
+        public static string DataSourceDropBoxLarge => "DataSourceDropBoxLarge";
+
+        public static string DataSourceDropBoxSmall => "DataSourceDropBoxSmall";
     }
 }

@@ -116,5 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
+
+        string GetDropboxAccessToken(string apiKey);
     }
 }

@@ -256,10 +256,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             switch (completionCode)
             {
-                case CompletionCode.Success:
-                case CompletionCode.FileNotFound:// a new datasource
+                case CompletionCode.SUCCESS:
+                case CompletionCode.FAIL_PATH_DOES_NOT_EXIST:// a new datasource
                     return (true);
-                case CompletionCode.Authentication:
+                case CompletionCode.FTP_FAIL_LOGGIN_DENIED:
                     throw new NetworkErrorException("The specified login/password is not authorized for the requested Ftp.");
                 default:
                     UIService.ShowMessage(

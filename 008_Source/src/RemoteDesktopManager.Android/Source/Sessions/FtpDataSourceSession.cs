@@ -95,9 +95,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
             if (_isConnectionAlive)
             {
                 if (!PingManager.HasActiveInternetConnection)
-                    return CompletionCode.NotConnected;
+                    return CompletionCode.FAIL_NOT_CONNECTED;
 
-                return CompletionCode.Success;
+                return CompletionCode.SUCCESS;
             }
 
             _ftpConn = ftpConn;
@@ -107,13 +107,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
             var result = _protocolClient.Connect();
             switch (result)
             {
-                case CompletionCode.Success:
-                case CompletionCode.PasswordRequired:
+                case CompletionCode.SUCCESS:
+                case CompletionCode.FAIL_NEED_PASSWORD:
                     ConnectionWitAutoResetEvent.Reset();
                     ConnectionWitAutoResetEvent.WaitOne();
                     if (_isConnectionAlive)
                     {
-                        return CompletionCode.Success;
+                        return CompletionCode.SUCCESS;
                     }
                     else if (PingManager.IsNetworkAvailable)
                     {
@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
                     }
                     else
                     {
-                        return CompletionCode.NotConnected;
+                        return CompletionCode.FAIL_NOT_CONNECTED;
                     }
                 default:
                     return result;
@@ -147,7 +147,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
                             byte[] byteArray = new byte[item.Size];
                             taskRes = ((FtpClient)_protocolClient).Download(RealFilePath, byteArray);
                             result = WaitForResult(taskRes, ExecutionTimeout);
-                            if (result is null || result.Result != CompletionCode.Success)
+                            if (result is null || result.Result != CompletionCode.SUCCESS)
                             {
                                 FileModifiedDate = null;
                                 return false;
@@ -297,19 +297,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
 
         private SshServerAuthenticationResponse HandleSshServerAuthentication(object sender, SshServerAuthenticationCode authenticationCode, string fingerprint)
         {
-            string message = String.Format(MsgResources.SSHCheckFingerPrintWarning, ((SftpClient)_protocolClient).ProxyHost, fingerprint);
-            switch (UIService.ShowGenericModalMessageDialog(UIResources.gbNewFingerprint, message, DialogType.MessageBoxButtonsYesNoCancel, new[] { UIResources.butCancel, UIResources.butNo, UIResources.butYes}))
+            string message = String.Format(MsgResources.SSHCheckFingerPrintWarning, ((FtpClient)_protocolClient).ProxyHost, fingerprint);
+            switch (UIService.ShowGenericModalMessageDialog(UIResources.gbNewFingerprint, message, DialogType.YesNoCancel, new[] { UIResources.butCancel, UIResources.butNo, UIResources.butYes}))
             {
-                case Result.Canceled: return SshServerAuthenticationResponse.Cancel;
-                case Result.FirstUser: return SshServerAuthenticationResponse.Deny;
-                default: return SshServerAuthenticationResponse.Allow;
+                case Result.Canceled: return SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ABORT;
+                case Result.FirstUser: return SshServerAuthenticationResponse.SSH_DENY;
+                default: return SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ONE_TIME;
             }
         }
 
         private bool IsResultSuccess(IIxdaZoResult result, bool throwIfError = false)
         {
             // if no result or error code
-            if (result == null || result.Result != CompletionCode.Success)
+            if (result == null || result.Result != CompletionCode.SUCCESS)
             {
                 if (!_isConnectionAlive)
                 {
@@ -324,12 +324,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
 					var exceptionMessage = string.Empty;
 					if (result is null)
 					{
-						exceptionMessage += CompletionCode.Timeout;
+						exceptionMessage += CompletionCode.FAIL_TIMEOUT;
 					}
 					else
 					{
 						exceptionMessage += result.Result;
-						if (result.Result == CompletionCode.NotExistingFile)
+						if (result.Result == CompletionCode.FAIL_PATH_DOES_NOT_EXIST)
 						{
 							exceptionMessage += Environment.NewLine + MsgResources.ErrorTryingToDownloadTheFilePleaseMakeSureThePathExistsAndIsCorrect;
 						}

@@ -5,13 +5,16 @@ namespace Services.Android.IxdaZo.ClientBuilders
 {
     public class GoogleDriveClientBuilder
     {
+        private readonly GoogleDriveConnection connection;
+
         public GoogleDriveClientBuilder(GoogleDriveConnection connection)
         {
+            this.connection = connection;
         }
 
         public GoogleDriveClient GoogleDriveConnection()
         {
-            return null;
+            return new GoogleDriveClient { Auth_RefreshToken = connection.RefreshToken };
         }
     }
 }

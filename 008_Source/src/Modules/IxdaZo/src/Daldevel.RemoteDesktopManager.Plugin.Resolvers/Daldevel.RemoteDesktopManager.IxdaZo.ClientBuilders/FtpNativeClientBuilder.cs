@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
 
             if (this.UseFtpOverSsh == true)
             {
-                ftpClient.ProxyType = ProxyType.Ssh;
+                ftpClient.ProxyType = ProxyType.PROXY_TYPE_SSH;
                 ftpClient.ProxyHost = this.SshHostname;
                 ftpClient.ProxyPort = this.SshPort == 0 ? 22 : this.SshPort;
                 ftpClient.ProxyUser = this.SshUsername;
@@ -175,22 +175,22 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
                 }
                 if (this.FtpProxyType == FtpProxyType.Http)
                 {
-                    ftpClient.ProxyType = ProxyType.Http;
+                    ftpClient.ProxyType = ProxyType.PROXY_TYPE_HTTP;
                     ftpClient.ProxyPort = ftpClient.ProxyPort == 0 ? 80 : ftpClient.ProxyPort;
                 }
                 else if (this.FtpProxyType == FtpProxyType.Socks4)
                 {
-                    ftpClient.ProxyType = ProxyType.Socks4;
+                    ftpClient.ProxyType = ProxyType.PROXY_TYPE_SOCKS4;
                     ftpClient.ProxyPort = ftpClient.ProxyPort == 0 ? 1080 : ftpClient.ProxyPort;
                 }
                 else if (this.FtpProxyType == FtpProxyType.Socks4a)
                 {
-                    ftpClient.ProxyType = ProxyType.Socks4a;
+                    ftpClient.ProxyType = ProxyType.PROXY_TYPE_SOCKS4A;
                     ftpClient.ProxyPort = ftpClient.ProxyPort == 0 ? 1080 : ftpClient.ProxyPort;
                 }
                 else if (this.FtpProxyType == FtpProxyType.Socks5)
                 {
-                    ftpClient.ProxyType = ProxyType.Socks5;
+                    ftpClient.ProxyType = ProxyType.PROXY_TYPE_SOCKS5;
                     ftpClient.ProxyPort = ftpClient.ProxyPort == 0 ? 1080 : ftpClient.ProxyPort;
                 }
             }
@@ -203,11 +203,11 @@ namespace Daldevel.RemoteDesktopManager.IxdaZo.ClientBuilders
                 ftpClient.IsDataChannelSecure = this.SecureTransfers;
                 if (this.SecurityType == FtpSecurityType.Ssl)
                 {
-                    ftpClient.Security = FtpClient.SecurityType.Ssl;
+                    ftpClient.Security = FtpClient.SecurityType.Implicit;
                 }
                 else if (this.SecurityType == FtpSecurityType.Tls)
                 {
-                    ftpClient.Security = FtpClient.SecurityType.Tls;
+                    ftpClient.Security = FtpClient.SecurityType.Explicit;
                 }
             }
 
