@@ -497,17 +497,8 @@ EXPORT void TransferContextRelease(void *p)
 
 EXPORT void *WebDavGetHomeDir(void) { return "/"; }
 
-/* ---- Google Drive: the service is not reachable from here, so a connection is refused ---- */
+/* ---- Google Drive (the rest is in gdrive.c) ---- */
 
-EXPORT void *GoogleDriveNew(uint16_t h, ixz_callback_t cb, uint8_t conflicts, uint8_t teamDrives)
-{
-    (void)conflicts; (void)teamDrives;
-    return ixz_conn_new(0, h, cb, NULL);
-}
-EXPORT int16_t GoogleDriveConnect(void *c) { (void)c; return C_NOT_IMPLEMENTED; }
-EXPORT void GoogleDriveRelease(void *c) { ixz_release(c); }
-EXPORT void GoogleDriveDisconnect(void *c) { (void)c; }
-EXPORT void GoogleDriveAbort(void *c, void *t) { (void)c; (void)t; }
 EXPORT void GoogleDriveChangeIncludeTeamDrivesTo(void *c, uint8_t v) { (void)c; (void)v; }
 EXPORT void GoogleDriveGenerateCodeVerifier(void *buf, uint32_t size)
 {

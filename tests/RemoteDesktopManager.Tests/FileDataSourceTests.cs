@@ -145,6 +145,81 @@ namespace RemoteDesktopManager.Tests
             }
         }
 
+        static FtpConnectionDataSource Ftp(int port, string password)
+        {
+            var ds = new FtpConnectionDataSource { ID = Guid.NewGuid(), Name = "FTP", Filename = "/vault.rdm" };
+            ds.FtpConnection.Host = "127.0.0.1";
+            ds.FtpConnection.Port = port;
+            ds.FtpConnection.UserName = FileServers.User;
+            ds.FtpConnection.Password = password;
+            return ds;
+        }
+
+        [Fact]
+        public void FtpDataSourceKeepsEntriesOnTheServer()
+        {
+            using (var servers = new FileServers())
+            {
+                Answer("y");
+                RoundTrip(() => Ftp(servers.FtpPort, FileServers.Password));
+                Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.FtpRoot, "vault.rdm")));
+            }
+        }
+
+        [Fact]
+        public void FtpDataSourceRefusesAWrongPasswordOrAClosedPort()
+        {
+            using (var servers = new FileServers())
+            {
+                Answer("y");
+                Assert.Throws<Android.Accounts.NetworkErrorException>(() => Ftp(servers.FtpPort, "wrong").Initialize());
+                Assert.False(Ftp(ClosedPort(), FileServers.Password).Initialize());
+            }
+        }
+
+        static int ClosedPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        static string TempFolder(string variable)
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-" + Guid.NewGuid().ToString("N"))).FullName;
+            Environment.SetEnvironmentVariable(variable, folder);
+            return folder;
+        }
+
+        [Fact]
+        public void DropBoxDataSourceKeepsEntriesInTheAccount()
+        {
+            var root = TempFolder("RDM_DROPBOX_ROOT");
+            Answer("token");
+            RoundTrip(() => new DropBoxConnectionDataSource { ID = Guid.NewGuid(), Name = "Dropbox", Directory = "vaults", FileName = "vault.rdm", UserToken = "token" });
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(root, "vaults", "vault.rdm")));
+        }
+
+        static GoogleDriveConnectionDataSource GoogleDrive(string refreshToken)
+        {
+            var ds = new GoogleDriveConnectionDataSource { ID = Guid.NewGuid(), Name = "Google Drive", FileName = "vault.rdm" };
+            ds.GoogleDriveConnection.RefreshToken = refreshToken;
+            return ds;
+        }
+
+        [Fact]
+        public void GoogleDriveDataSourceKeepsEntriesInTheDrive()
+        {
+            var root = TempFolder("IXDAZO_GOOGLEDRIVE_ROOT");
+            Answer("y");
+            RoundTrip(() => GoogleDrive("refresh-token"));
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(root, "vault.rdm")));
+            Assert.False(GoogleDrive(string.Empty).Initialize());
+            Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
+        }
+
         /// <summary>
         /// moto's S3 server (Python package moto[server], installed by .ci/run) on a free loopback port, with one
         /// bucket "vault"; it keeps the objects in memory and takes any key pair.

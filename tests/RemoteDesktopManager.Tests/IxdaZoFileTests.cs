@@ -178,14 +178,5 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(CompletionCode.FAIL_PERMISSION_DENIED, client.DisconnectionReason);
             Assert.Equal(ConnectionState.Disconnected, client.State);
         }
-
-        [Fact]
-        public void GoogleDrive_Connect_FailsCleanly()
-        {
-            var client = new GoogleDriveClient();
-            Assert.Equal(CompletionCode.FAIL_NOT_IMPLEMENTED, client.Connect());
-            Assert.Equal(ConnectionState.Disconnected, client.State);
-            Assert.Equal(IntPtr.Zero, client.Context);
-        }
     }
 }

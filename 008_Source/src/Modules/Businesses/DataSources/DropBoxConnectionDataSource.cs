@@ -369,7 +369,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             catch (Exception e)
             {
-                if (ErrorManager.IsException<ApiException<GetMetadataError>>(e, string.Empty))
+                if (ErrorManager.IsException<ApiException<GetMetadataError>>(e))
                 {
                     LogManager.LogSilentError(e);
                     return new Connection[0];
