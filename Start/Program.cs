@@ -76,6 +76,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
         }
     }
 }

@@ -142,5 +142,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AllowLocalTemplates { get; set; } = true;
 
         public bool AllowLocalPasswordTemplates { get; set; } = true;
+
+        public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
     }
 }

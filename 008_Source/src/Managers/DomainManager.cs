@@ -77,5 +77,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return domain + "\\" + userName;
         }
+
+        /// <summary>
+        /// The user name with the domain put in front when it has none.
+        /// </summary>
+        public static string EnsureDomain(string userName, string domain)
+        {
+            return GetUserFullName(domain, userName);
+        }
+
+        /// <summary>
+        /// Splits DOMAIN\user or user@domain into its two parts; false when the name has no domain.
+        /// </summary>
+        public static bool SplitDomainAndUserName(string fullUserName, out string userName, out string domain)
+        {
+            domain = GetDomain(fullUserName);
+            userName = TrimDomain(fullUserName);
+            return !string.IsNullOrEmpty(domain);
+        }
     }
 }

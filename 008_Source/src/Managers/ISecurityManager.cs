@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public interface ISecurityManager
     {
         ServerUserType[] SupportedServerUserTypes();
+
+        RepositoryEntity[] GetRepositories(bool includeDefault = false);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -50,9 +51,49 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// True when another repository than the one given already has the name.
         /// </summary>
-        public static bool RepositoryNameExists(string name, string repositoryID, Business.DataSources.SecuritySubDataSource security)
+        public static bool RepositoryNameExists(string name, string repositoryID, ISecurityManager security)
         {
             return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Whether the selected data source keeps entries in repositories.
+        /// </summary>
+        public static bool IsSupported => ConnectionManager.DataSource?.Security?.IsRepositorySupported ?? false;
+
+        /// <summary>
+        /// Stands for "no repository" where one may be chosen; no repository has this ID.
+        /// </summary>
+        public static Guid NoneRepositoryID { get; } = new Guid("ffffffff-ffff-ffff-ffff-ffffffffffff");
+
+        /// <summary>
+        /// All the repositories of the selected data source, the default one included, as the server has them now.
+        /// </summary>
+        public static RepositoryEntity[] GetAllRepositories()
+        {
+            return ConnectionManager.DataSource?.Security?.GetRepositories(true) ?? new RepositoryEntity[0];
+        }
+
+        public static bool IsRepositoryEmpty(Guid repositoryID)
+        {
+            return ConnectionManager.DataSource.Security.IsRepositoryEmpty(repositoryID);
+        }
+
+        public static SaveDataRowResult SaveRepository(RepositoryEntity repository)
+        {
+            var result = ConnectionManager.DataSource.Security.SaveRepository(repository);
+            ResetCache();
+            return result;
+        }
+
+        /// <summary>
+        /// Deletes a repository; its entries move to <paramref name="newRepositoryID"/>, or go with it when none is given.
+        /// </summary>
+        public static bool DeleteRepository(Guid repositoryID, Guid? newRepositoryID)
+        {
+            var deleted = ConnectionManager.DataSource.Security.DeleteRepository(repositoryID, newRepositoryID);
+            ResetCache();
+            return deleted;
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static CultureInfo Culture { get; set; }
 
+        public static string BackupConfigFile => ResourceManager.GetString("BackupConfigFile", Culture);
         public static string FrmLoginProxyPassword_WizardTitle => ResourceManager.GetString("FrmLoginProxyPassword_WizardTitle", Culture);
         public static string FrmSelectRDPDrives_DevicesThatIPlugInLater => ResourceManager.GetString("FrmSelectRDPDrives_DevicesThatIPlugInLater", Culture);
         public static string FrmSelectRDPDrives_DiskDrives => ResourceManager.GetString("FrmSelectRDPDrives_DiskDrives", Culture);
@@ -76,6 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblBackupConfigured => ResourceManager.GetString("lblBackupConfigured", Culture);
         public static string lblBadKey => ResourceManager.GetString("lblBadKey", Culture);
         public static string lblBasicSubscription => ResourceManager.GetString("lblBasicSubscription", Culture);
+        public static string lblBlackListedLicense => ResourceManager.GetString("lblBlackListedLicense", Culture);
         public static string lblByte => ResourceManager.GetString("lblByte", Culture);
         public static string lblBytes => ResourceManager.GetString("lblBytes", Culture);
         public static string lblCheckedOut => ResourceManager.GetString("lblCheckedOut", Culture);
@@ -155,6 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblMonthsLowercase => ResourceManager.GetString("lblMonthsLowercase", Culture);
         public static string lblName => ResourceManager.GetString("lblName", Culture);
         public static string lblNo => ResourceManager.GetString("lblNo", Culture);
+        public static string lblNoExpirationSubscriptionLicense => ResourceManager.GetString("lblNoExpirationSubscriptionLicense", Culture);
         public static string lblNotYetOccured => ResourceManager.GetString("lblNotYetOccured", Culture);
         public static string lblNumericCharacterCountX => ResourceManager.GetString("lblNumericCharacterCountX", Culture);
         public static string lblOfflineMode => ResourceManager.GetString("lblOfflineMode", Culture);

@@ -274,7 +274,7 @@ namespace Daldevel.Utils
             }
         }
 
-        public static int ExecuteNonQuery(string sql, string connectionString)
+        public static int ExecuteNonQuery(this string sql, string connectionString)
         {
             return ExecuteNonQuery(sql, null, connectionString);
         }

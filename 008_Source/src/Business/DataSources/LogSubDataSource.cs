@@ -156,6 +156,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             InsertLog(info);
         }
 
+        public void LogAdministrationAudit(LogAdministrationAuditInfo info)
+        {
+            InsertLog(info);
+        }
+
         public static object GetSecurityGoup(Connection connection)
         {
             return DatabaseConnectionDataSource.ToDBGuid(connection?.SecurityGroup);

@@ -262,6 +262,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return TryAndRetury(action);
         }
 
+        private T RunSafe<T>(Func<T> action) where T : BaseResultEntity
+        {
+            return RetrieveValue(action);
+        }
+
         /// <summary>
         /// A request on the web client as it stands (the data source's log-in asks the server's policies through it
         /// before the session exists); without one, the log-in comes first.

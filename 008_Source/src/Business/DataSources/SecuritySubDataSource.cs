@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// <summary>
     /// Users, repositories and the user's private vault of a data source; a file data source has none.
     /// </summary>
-    public class SecuritySubDataSource : SubDataSource
+    public class SecuritySubDataSource : SubDataSource, Managers.ISecurityManager
     {
         public SecuritySubDataSource(BaseConnectionDataSource parent) : base(parent)
         {
@@ -198,6 +198,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public virtual bool DeleteRepository(Guid repositoryId, Guid? newRepositoryID)
+        {
+            return default(bool);
+        }
+
+        public virtual bool FixSqlLogin(UserEntity user)
         {
             return default(bool);
         }

@@ -12,5 +12,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         SQLLogin = SqlServer,
         IdentityManagement,
         Password,
+        Basic,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -2,5 +2,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Twilio.Model
 {
     public class Message
     {
+        public string ErrorMessage { get; set; }
+
+        public string Sid { get; set; }
     }
 }

@@ -1,18 +1,12 @@
 using System;
 using System.Web.Services;
 
-using Daldevel.Exceptions;
-using Daldevel.Exceptions.DataSource;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Entities.ServerManagement;
-using Daldevel.RemoteDesktopManager.Business.LogManagement;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Tools;
 using Daldevel.RemoteDesktopManager.Business.Twilio.Model;
-using Daldevel.RemoteDesktopManager.Business.Vault;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
 

@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			this.Instance = instance;
 			this._sqlDataSources.ForceConnectionString = instance.ConnectionString;
 			this._sqlDataSources.IsRDMSMode = true;
-			this._sqlDataSources.Connect(this);
+			this._sqlDataSources.SetSecurityManagerOverride(this);
 		}
 		
 		public bool DeleteGroupInfo(Guid groupInfoID)

@@ -1,0 +1,20 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// Splits, joins and trims the domain part of user names.
+    /// </summary>
+    public interface IDomainService : IService
+    {
+        bool ContainsDomain(string username);
+
+        string EnsureDomain(string userName, string domain);
+
+        string GetDomain(string userName);
+
+        string GetUserFullName(string domain, string username);
+
+        bool SplitDomainAndUserName(string fullUserName, out string userName, out string domain);
+
+        string TrimDomain(string userName);
+    }
+}
