@@ -129,6 +129,52 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void RepositoriesListedAndSwitched()
+        {
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
+            var ds = Select();
+            var inDefault = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            inDefault.Name = "In default";
+            ConnectionManager.AddConnection(ds, inDefault);
+
+            var repositories = BusinessManager.RepositoryService;
+            var lab = new RepositoryEntity { ID = Guid.NewGuid(), Name = "Lab" };
+            Assert.Equal(SaveDataRowResult.Inserted, repositories.SaveRepository(lab));
+            Assert.Equal(new[] { "Default", "Lab" }, repositories.GetAllRepositories().Select(r => r.Name).OrderBy(n => n));
+
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader("2"), TextWriter.Null));
+            Assert.Equal(lab.ID, ds.SelectRepository()?.ID);
+            try
+            {
+                ds.RepositoryID = RepositoryManager.RepositoryID = lab.ID.ToString();
+                Assert.True(ConnectionManager.RefreshConnections());
+                Assert.Equal(lab.ID.ToString(), ds.RepositoryID);
+                Assert.Null(ConnectionManager.FindConnection(inDefault.ID));
+                var inLab = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
+                inLab.Name = "In lab";
+                ConnectionManager.AddConnection(ds, inLab);
+
+                ds.RepositoryID = RepositoryManager.RepositoryID = RepositoryManager.DefaultRepositoryIDString;
+                Assert.True(ConnectionManager.RefreshConnections());
+                Assert.NotNull(ConnectionManager.FindConnection(inDefault.ID));
+                Assert.Null(ConnectionManager.FindConnection(inLab.ID));
+            }
+            finally
+            {
+                RepositoryManager.RepositoryID = null;
+            }
+        }
+
+        [Fact]
+        public void ServerDown_LogInOffersOfflineMode()
+        {
+            var ds = Connect("s3cret");
+            ds.Server = "http://127.0.0.1:1/";
+            Assert.Throws<TryGoOfflineException>(() => ds.Login(true));
+            Assert.False(ds.IsLogged);
+        }
+
+        [Fact]
         public void HandbookPageCreatedUpdatedAndDeleted()
         {
             var ds = Select();

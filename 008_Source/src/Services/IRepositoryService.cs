@@ -8,5 +8,9 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IRepositoryService
     {
         Guid GlobalRepositoryID { get; }
+
+        Business.Entities.RepositoryEntity[] GetAllRepositories();
+
+        Business.DataSources.SaveDataRowResult SaveRepository(Business.Entities.RepositoryEntity repository);
     }
 }

@@ -16,6 +16,9 @@ namespace TeamServer
 
         public string UserName { get; }
 
+        /// <summary>The repository the session works in: the one it last loaded, at first the default one.</summary>
+        public string RepositoryID { get; set; } = TeamServer.DefaultRepositoryID;
+
         /// <summary>The AES key sent at login under the server's RSA key; null after a legacy login.</summary>
         public byte[] Key { get; }
 

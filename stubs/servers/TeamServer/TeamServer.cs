@@ -20,6 +20,7 @@ namespace TeamServer
     {
         private const int OK = 0, AccessDenied = 1, Error = 2;
         private const string LegacyPassPhrase = "PuCU5sDXSACGrCNdGcvnPduEKZwyNxba";
+        public const string DefaultRepositoryID = "00000000-0000-0000-0000-000000000001";
 
         private readonly HttpListener _listener = new HttpListener();
         private readonly RSACryptoServiceProvider _rsa = new RSACryptoServiceProvider(2048);
@@ -51,7 +52,7 @@ namespace TeamServer
             Port = port;
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             AddUser(userName, password, true);
-            var id = new Guid("00000000-0000-0000-0000-000000000001");
+            var id = new Guid(DefaultRepositoryID);
             _repositories[id] = new JObject { ["ID"] = id, ["Name"] = "Default" };
             MapRoutes();
         }
@@ -437,6 +438,11 @@ namespace TeamServer
                 return Refuse(AccessDenied, "The entry is locked by " + holder);
             }
 
+            if (string.IsNullOrEmpty((string)entry["RepositoryID"]))
+            {
+                entry["RepositoryID"] = c.Session.RepositoryID;
+            }
+
             _entries[id] = entry;
             _version++;
             AddHistory(entry, c.Session.UserName, false);
@@ -479,8 +485,13 @@ namespace TeamServer
         private object LoadData(Call c)
         {
             var repository = (string)c.Body["RepositoryID"];
-            var entries = _entries.Values.Where(e => repository == null || (string)e["RepositoryID"] == repository);
-            return Info(new JObject { ["Connections"] = new JArray(entries) });
+            if (!string.IsNullOrEmpty(repository))
+            {
+                c.Session.RepositoryID = repository;
+            }
+
+            var entries = _entries.Values.Where(e => string.Equals((string)e["RepositoryID"], c.Session.RepositoryID, StringComparison.OrdinalIgnoreCase));
+            return Info(new JObject { ["Connections"] = new JArray(entries), ["RepositoryID"] = c.Session.RepositoryID });
         }
 
         private object Take(Dictionary<Guid, JObject> states, Call c, JObject state)
