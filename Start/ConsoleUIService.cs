@@ -139,6 +139,19 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// Asks for a value until one passes the check; null at the end of the input.
+        /// </summary>
+        public string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword)
+        {
+            string value;
+            while ((value = Ask(title)) != null && validate != null && !validate(value))
+            {
+            }
+
+            return value;
+        }
+
+        /// <summary>
         /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
         /// </summary>
         public string ShowSelectFromStringList(string icon, string title, string[] items)
@@ -492,6 +505,14 @@ namespace Daldevel.RemoteDesktopManager.Start
             string answer = Ask(title + ": " + message + " [" + string.Join("/", buttons) + "]")?.Trim();
             int index = answer == null ? 0 : Array.FindIndex(buttons, b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
             return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
+        }
+
+        /// <summary>
+        /// The Dropbox access token is the answer; empty at the end of the input.
+        /// </summary>
+        public string GetDropboxAccessToken(string apiKey)
+        {
+            return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
     }
 }
