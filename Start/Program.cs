@@ -79,6 +79,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
             ServiceContainer.Register(typeof(IPasswordComplexityService), new PasswordComplexityService());
             ServiceContainer.Register(typeof(IPasswordTemplateService), new PasswordTemplateService());
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
         }
     }
 }

@@ -153,5 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public List<PasswordComplexity> PasswordComplexities { get; set; } = new List<PasswordComplexity>();
 
         public PasswordComplexityUsage PasswordComplexityUsage { get; set; }
+
+        public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
     }
 }
