@@ -48,5 +48,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IConnectionService ConnectionService => ServiceContainer.Resolve<IConnectionService>();
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
+
+        public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
+
+        public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
     }
 }

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     using System.Linq;
     using System.Net;
     using System.Text;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Itenso.Rtf;
     using Itenso.Rtf.Parser;
@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             }
                             else if (tag.ValueAsText == "u")
                             {
-                                result.Append("<br/>");
+                                result.Append("<u>");
                             }
                             else if (tag.ValueAsText == "u0")
                             {
