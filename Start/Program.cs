@@ -78,6 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
             ServiceContainer.Register(typeof(IReportService), new ReportService());
             ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
+            ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
         }
     }
 }

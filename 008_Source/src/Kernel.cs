@@ -52,5 +52,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
 
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
+
+        public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
     }
 }

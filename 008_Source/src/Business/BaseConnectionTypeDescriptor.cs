@@ -30,5 +30,29 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual string TypeID => TypeValue + (SubType ?? string.Empty);
 
         public virtual bool IsSupported => Kernel.SupportService == null || Kernel.SupportService.IsSupported(this);
+
+        /// <summary>
+        /// The client applications this type opens its entries with: the installation paths of ClientInstallationPaths marked for this type.
+        /// </summary>
+        public virtual InstallationPathInfo[] InstallationPathInfos
+        {
+            get
+            {
+                var infos = new System.Collections.Generic.List<InstallationPathInfo>();
+
+                foreach (var property in typeof(global::Client.ClientInstallationPaths).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                {
+                    foreach (ClientForConnectionTypeAttribute attribute in property.GetCustomAttributes(typeof(ClientForConnectionTypeAttribute), false))
+                    {
+                        if (attribute.DescriptorType.IsInstanceOfType(this))
+                        {
+                            infos.Add((InstallationPathInfo)property.GetValue(null, null));
+                        }
+                    }
+                }
+
+                return infos.ToArray();
+            }
+        }
     }
 }

@@ -57,5 +57,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return ConnectionTypes.Count > 0 ? ConnectionTypes[0].SubConnectionType : string.Empty;
         }
+
+        public string Software { get; set; } = string.Empty;
+
+        public string SoftwareLanguage { get; set; } = string.Empty;
     }
 }

@@ -16,5 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         string TypeID { get; }
 
         bool IsSupported { get; }
+
+        InstallationPathInfo[] InstallationPathInfos { get; }
     }
 }

@@ -150,5 +150,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+
+        public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
+
+        public List<CustomInstallationPath> ExecutableOverrideList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] ExecutableOverrideArray => ExecutableOverrideList.ToArray();
+
+        public class CustomInstallationPath
+        {
+            public string Name { get; set; }
+
+            public string Path { get; set; }
+        }
     }
 }

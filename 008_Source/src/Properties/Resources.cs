@@ -201,5 +201,87 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceMariaDBLarge => "DataSourceMariaDBLarge";
 
         public static string DataSourceMariaDBSmall => "DataSourceMariaDBSmall";
+
+        public static string ConnectedStateLarge => "ConnectedStateLarge";
+
+        public static string ConnectedStateSmall => "ConnectedStateSmall";
+
+        public static string ContactDefaultLarge => "ContactDefaultLarge";
+
+        public static string ContactDefaultSmall => "ContactDefaultSmall";
+
+        public static string CredentialDefaultLarge => "CredentialDefaultLarge";
+
+        public static string CredentialDefaultSmall => "CredentialDefaultSmall";
+
+        public static string DataEntryAccountLarge => "DataEntryAccountLarge";
+
+        public static string DataEntryAccountSmall => "DataEntryAccountSmall";
+
+        public static string DocumentDefaultLarge => "DocumentDefaultLarge";
+
+        public static string DocumentDefaultSmall => "DocumentDefaultSmall";
+
+        public static string DocumentOfficeLarge => "DocumentOfficeLarge";
+
+        public static string DocumentOfficeSmall => "DocumentOfficeSmall";
+
+        public static string DocumentPDFLarge => "DocumentPDFLarge";
+
+        public static string DocumentPDFSmall => "DocumentPDFSmall";
+
+        public static string DocumentVisioLarge => "DocumentVisioLarge";
+
+        public static string DocumentVisioSmall => "DocumentVisioSmall";
+
+        public static string GroupLarge => "GroupLarge";
+
+        public static string GroupRootLarge => "GroupRootLarge";
+
+        public static string GroupRootSmall => "GroupRootSmall";
+
+        public static string GroupSmall => "GroupSmall";
+
+        public static string InformationLarge => "InformationLarge";
+
+        public static string RibbonImportLarge => "RibbonImportLarge";
+
+        public static string RibbonPhoneLarge => "RibbonPhoneLarge";
+
+        public static string SessionAddOnLarge => "SessionAddOnLarge";
+
+        public static string SessionAddOnSmall => "SessionAddOnSmall";
+
+        public static string SessionExplorerLarge => "SessionExplorerLarge";
+
+        public static string SessionExplorerSmall => "SessionExplorerSmall";
+
+        public static string SessionLarge => "SessionLarge";
+
+        public static string SessionRDPLarge => "SessionRDPLarge";
+
+        public static string SessionRDPSmall => "SessionRDPSmall";
+
+        public static string SessionSmall => "SessionSmall";
+
+        public static string SessionToolLarge => "SessionToolLarge";
+
+        public static string SessionToolSmall => "SessionToolSmall";
+
+        public static string SessionVMRCLarge => "SessionVMRCLarge";
+
+        public static string SessionVMRCSmall => "SessionVMRCSmall";
+
+        public static string TemplateGroupLarge => "TemplateGroupLarge";
+
+        public static string TemplateGroupSmall => "TemplateGroupSmall";
+
+        public static string TheGreenBowVPNLarge => "TheGreenBowVPNLarge";
+
+        public static string TheGreenBowVPNSmall => "TheGreenBowVPNSmall";
+
+        public static string VPNCustomLarge => "VPNCustomLarge";
+
+        public static string VPNCustomSmall => "VPNCustomSmall";
     }
 }

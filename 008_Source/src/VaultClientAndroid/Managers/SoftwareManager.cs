@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq; 
 using Android.Content; 
 using Daldevel.RemoteDesktopManager.Business; 
-using Daldevel.RemoteDesktopManager.Server; 
 using Daldevel.Utils; 
 using Android.Runtime;
 

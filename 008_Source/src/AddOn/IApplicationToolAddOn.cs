@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+    /// <summary>
+    /// An add-on that adds a tool to the application.
+    /// </summary>
+    public interface IApplicationToolAddOn : IAddOn
+    {
+    }
+}
