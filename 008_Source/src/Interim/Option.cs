@@ -165,5 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
             public string Path { get; set; }
         }
+
+        public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
     }
 }

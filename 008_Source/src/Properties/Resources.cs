@@ -283,5 +283,17 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string VPNCustomLarge => "VPNCustomLarge";
 
         public static string VPNCustomSmall => "VPNCustomSmall";
+
+        public static string DashboardFtpLarge => "DashboardFtpLarge";
+
+        public static string DataSourceFtpLarge => "DataSourceFtpLarge";
+
+        public static string DataSourceFtpSmall => "DataSourceFtpSmall";
+
+        public static string DashboardDropBoxLarge => "DashboardDropBoxLarge";
+
+        public static string DataSourceDropBoxLarge => "DataSourceDropBoxLarge";
+
+        public static string DataSourceDropBoxSmall => "DataSourceDropBoxSmall";
     }
 }
