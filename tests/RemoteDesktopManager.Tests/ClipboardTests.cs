@@ -1,3 +1,4 @@
+using System;
 using Android.Support.V4.App;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -7,14 +8,21 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
-    public class ClipboardTests
+    public class ClipboardTests : IDisposable
     {
+        private readonly FragmentActivity previousActivity = ApplicationUtils.CurrentActivity;
+
         public ClipboardTests()
         {
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
             ServiceContainer.Register(typeof(IConnectionTypeService), new ConnectionTypeService());
             ApplicationUtils.SetCurrentActivity(new FragmentActivity());
+        }
+
+        public void Dispose()
+        {
+            ApplicationUtils.SetCurrentActivity(previousActivity);
         }
 
         [Fact]
