@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 
-namespace Daldevel.RemoteDesktopManager
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// Reads and writes the settings of a business object by name.
@@ -66,6 +66,54 @@ namespace Daldevel.RemoteDesktopManager
             return container == null || string.IsNullOrEmpty(name)
                 ? null
                 : container.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+        }
+
+        /// <summary>
+        /// The host with the port that follows it ("host:port", "[v6]:port") left out.
+        /// </summary>
+        public static string TrimPort(string host)
+        {
+            int index = PortSeparatorIndex(host);
+            return index < 0 ? host : host.Substring(0, index);
+        }
+
+        /// <summary>
+        /// The port written after the host, or <paramref name="defaultPort"/> when it has none.
+        /// </summary>
+        public static int ExtractPort(string host, int defaultPort)
+        {
+            int index = PortSeparatorIndex(host);
+            int port;
+            return index >= 0 && int.TryParse(host.Substring(index + 1), out port) ? port : defaultPort;
+        }
+
+        /// <summary>
+        /// The host followed by the port, when there is one.
+        /// </summary>
+        public static string AddPortToHost(string host, int port)
+        {
+            return port > 0 ? host + ":" + port : host;
+        }
+
+        private static int PortSeparatorIndex(string host)
+        {
+            if (string.IsNullOrEmpty(host))
+            {
+                return -1;
+            }
+
+            int index = host.LastIndexOf(':');
+            if (index < 0)
+            {
+                return -1;
+            }
+
+            if (host.StartsWith("["))
+            {
+                return index > host.IndexOf(']') ? index : -1;
+            }
+
+            return host.IndexOf(':') == index ? index : -1;
         }
     }
 }

@@ -4,7 +4,10 @@ namespace Daldevel.RemoteDesktopManager
     {
         ARP,
         Ping,
-        Tcp,
-        TCP = Tcp
+        ScanPort,
+        PingThenScanPort,
+        Tcp = ScanPort,
+        TCP = ScanPort,
+        Port = ScanPort
     }
 }

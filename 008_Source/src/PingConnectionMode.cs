@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum PingConnectionMode
     {
-        ONLY_SELECTED_CONNECTION
+        ONLY_SELECTED_CONNECTION,
+        Disabled
     }
 }

@@ -4,6 +4,9 @@ namespace Daldevel.RemoteDesktopManager
     {
         IE_PROXY,
         NoProxy,
-        CustomProxy
+        CustomProxy,
+        System,
+        IE = IE_PROXY,
+        Custom = CustomProxy
     }
 }

@@ -489,5 +489,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
+
+        public PingConnectionMode PingConnectionMode { get; set; }
     }
 }

@@ -21,5 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PingConnectionMethod Method { get; set; }
 
         public int PacketCount { get; set; }
+
+        public string ResolvedHostIP { get; set; }
     }
 }

@@ -716,7 +716,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!string.IsNullOrEmpty(maximalMacVersion))
             {
-                if (new Version(SystemService.AssemblyVersion) > new Version(maximalMacVersion))
+                if (new Version(Kernel.SystemService.AssemblyVersion) > new Version(maximalMacVersion))
                 {
                     //Show  warning messsage
                     if (string.IsNullOrEmpty(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage))

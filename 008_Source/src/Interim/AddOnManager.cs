@@ -26,5 +26,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             ConnectionTypeManager.RegisterConnectionType(sessionAddOn, false);
         }
+
+        public static bool IsAzureExplorerSession(Connection connection)
+        {
+            var theType = global::RemoteDesktopManager.SupportHelper.GetAddOnConnectionType(connection);
+
+            if (theType != null)
+            {
+                return theType == AddonConnectionType.AzureStorageExplorerAddOn;
+            }
+
+            return false;
+        }
     }
 }

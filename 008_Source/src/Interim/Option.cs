@@ -150,5 +150,40 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+
+        public bool CheckForServerAvailability { get; set; } = true;
+
+        public bool DisableAnalytics { get; set; }
+
+        public bool EnableActionQueue { get; set; }
+
+        public int IsOnlineVPNPacketCount { get; set; } = 3;
+
+        public int VPNExistingSessionWaitTime { get; set; } = 5;
+
+        public int VPNOpenedDelay { get; set; }
+
+        public ProxySettings DefaultProxy { get; set; } = new ProxySettings();
+
+        public class ProxySettings
+        {
+            public string Address { get; set; } = string.Empty;
+
+            public string BypassList { get; set; } = string.Empty;
+
+            public bool BypassOnLocal { get; set; } = true;
+
+            public string Domain { get; set; } = string.Empty;
+
+            public string Password { get; set; } = string.Empty;
+
+            public int Port { get; set; }
+
+            public ProxySettingType ProxySettingType { get; set; } = ProxySettingType.IE_PROXY;
+
+            public string UserName { get; set; } = string.Empty;
+
+            public bool UseSpecificCredential { get; set; }
+        }
     }
 }

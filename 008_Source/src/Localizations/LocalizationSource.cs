@@ -83,6 +83,14 @@ namespace Daldevel.RemoteDesktopManager.Localizations
             return control != null && control.Control != null;
         }
 
+        /// <summary>
+        /// The text of a code that a class uses for itself ("Type.code", else the code), or the code.
+        /// </summary>
+        public string TranslateStatic(string code, object owner)
+        {
+            return (owner == null ? null : GetTranslationWithNull(owner.GetType().Name + "." + code)) ?? GetTranslation(code);
+        }
+
         private string FindText(string code, CultureInfo cultureInfo)
         {
             foreach (ResourceManager resourceManager in resourceManagers)

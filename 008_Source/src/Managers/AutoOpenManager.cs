@@ -8,5 +8,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class AutoOpenManager
     {
         public static Connection[] LinkedConnections { get; set; }
+
+        /// <summary>
+        /// Opens the entries set to open when the application starts: the play list of the startup.
+        /// </summary>
+        public static void Process()
+        {
+            PlayListManager.OpenPlayListOnStartup();
+        }
     }
 }

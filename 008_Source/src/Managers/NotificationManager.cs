@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using System.Collections.Generic;
     using System.Linq;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.Utils;
 
     public static class NotificationManager

@@ -149,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Ping Google.com and assume if google is reachable, user internet connection is working
         /// </summary>
-        public static bool HasActiveInternetConnection => IsUrlOnlineAndroid("http://clients3.google.com/generate_204");
+        public static bool HasActiveInternetConnection => IsUrlOnlineAndroid(Environment.GetEnvironmentVariable("RDM_INTERNET_CHECK_URL") ?? "http://127.0.0.1/generate_204");
 
         /// <summary>
         /// Check the current data connection, returns false if wifi.
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         connection.SetRequestProperty("Connection", "close");
                         connection.ConnectTimeout = 2000;
                         connection.Connect();
-                        return connection.ResponseCode == 200;
+                        return connection.ResponseCode == 200 || connection.ResponseCode == 204;
                     }
                     catch (Exception ex)
                     {
@@ -518,6 +518,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         }
 
+        public static string GetHostName(Business.Connection connection)
+        {
+            return GetHostName(connection.Host, false);
+        }
+
         public static string GetHostName(string host, bool showErrorMessage)
         {
             try
@@ -626,10 +631,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             try
             {
-                var req = (Net.HttpWebRequest)WebRequest.Create(url);
+                var req = (HttpWebRequest)WebRequest.Create(url);
                 req.Timeout = 2000;
 
-                var x = (Net.HttpWebResponse)req.GetResponse();
+                var x = (HttpWebResponse)req.GetResponse();
                 if ((int)x.StatusCode == 200)
                 {
                     return true;

@@ -22,9 +22,29 @@ namespace Android.Content
 
         public const string ClipboardService = "clipboard";
 
+        public const string ConnectivityService = "connectivity";
+
+        public const string WifiService = "wifi";
+
         public virtual Java.Lang.Object GetSystemService(string name)
         {
-            return name == ClipboardService ? ClipboardManager.Instance : null;
+            switch (name)
+            {
+                case ClipboardService:
+                    return ClipboardManager.Instance;
+                case ConnectivityService:
+                    return new Android.Net.ConnectivityManager();
+                case WifiService:
+                    return new Android.Net.Wifi.WifiManager();
+                default:
+                    return null;
+            }
+        }
+
+        // The host has no other activity to hand an intent to: the request is logged.
+        public virtual void StartActivity(Intent intent)
+        {
+            Android.Util.Log.Debug("ActivityManager", "START act=" + intent.Action + " dat=" + intent.Data);
         }
 
         public virtual ComponentName StartService(Intent service)

@@ -16,7 +16,23 @@ namespace Android.Content
             Component = new ComponentName(packageContext?.ApplicationInfo.PackageName, type.FullName);
         }
 
+        public const string ActionView = "android.intent.action.VIEW";
+
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
         public string Action { get; set; }
+
+        public Android.Net.Uri Data { get; }
+
+        // A view intent with an address resolves to the host's browser; other intents to nothing.
+        public ComponentName ResolveActivity(PM.PackageManager pm)
+        {
+            return Action == ActionView && Data != null ? new ComponentName("com.android.browser", "com.android.browser.BrowserActivity") : null;
+        }
 
         public ComponentName Component { get; }
 

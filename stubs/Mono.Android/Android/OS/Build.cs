@@ -3,6 +3,8 @@ namespace Android.OS
 {
     public static class Build
     {
+        public static string Brand => "google";
+
         public static string Manufacturer => "Google";
 
         public static string Model => "Pixel 3";
@@ -12,6 +14,8 @@ namespace Android.OS
         public static class VERSION
         {
             public static string Release => "9";
+
+            public static string Sdk => "28";
 
             public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
         }

@@ -2,7 +2,7 @@ using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using System;
 using System.Diagnostics;
 using Android.OS;
-using Daldevel.RemoteDesktopManager.Utils.Localization;
+using Daldevel.RemoteDesktopManager.Localizations;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

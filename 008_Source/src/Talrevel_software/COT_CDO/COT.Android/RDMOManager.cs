@@ -426,7 +426,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 if (generateDiagnostic)
                 {
-                    var diagnosticFile = DiagnosticService.CreateDiagnosticReport();
+                    var diagnosticFile = Kernel.DiagnosticService.CreateDiagnosticReport();
                     if (!string.IsNullOrEmpty(diagnosticFile))
                     {
                         var attachmentFile = StringUtils.ToBytes(diagnosticFile);

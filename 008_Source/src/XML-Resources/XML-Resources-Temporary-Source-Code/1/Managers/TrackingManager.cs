@@ -1,7 +1,7 @@
 using System;
 using Android.Net;
 using Android.Webkit;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils.Android;
@@ -135,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             try
             {         
                 string url;
-                if (Extensions.IsEnterprise)
+                if (RegistrationManager.IsEnterpriseEdition)
                 {
                     url = string.Format("https://tracking.example/enterprise?version={0}&code={1}&site={2}", ApplicationManager.Descriptor.LicenseProductVersion, ApplicationManager.Descriptor.TrackingCode, ApplicationManager.Descriptor.TrackingWebSite);
                 }

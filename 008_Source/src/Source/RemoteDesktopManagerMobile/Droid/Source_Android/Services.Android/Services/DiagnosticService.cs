@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string CreateDiagnosticReport()
         {
-            return Managers.DiagnosticManager.CreateDiagnosticReport();
+            return RemoteDesktopManager.Managers.DiagnosticManager.CreateDiagnosticReport();
         }
     }
 }

@@ -14,12 +14,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public SubscriptionEntity[] GetSubscriptions(Guid userId)
         {
-            return Managers.EmailNotificationManager.GetSubscriptions(userId);
+            return RemoteDesktopManager.Managers.EmailNotificationManager.GetSubscriptions(userId);
         }
 
         public SaveInfoItem[] SaveSubscriptions(SubscriptionEntity[] subscriptions)
         {
-            return Managers.EmailNotificationManager.SaveSubscriptions(subscriptions);
+            return RemoteDesktopManager.Managers.EmailNotificationManager.SaveSubscriptions(subscriptions);
         }
     }
 }

@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
+using Xunit;
+
+namespace RemoteDesktopManager.Tests
+{
+    // The services and managers that reach this machine: ping, port checks, proxy, device facts, tracking, threads,
+    // the start's auto-open and the native-library loader.
+    [Collection("ConnectionManager")]
+    public class HostServicesTests
+    {
+        public HostServicesTests()
+        {
+            CoreServices.Initialize();
+        }
+
+        [Fact]
+        public void PingOfLoopbackAnswers()
+        {
+            var parameter = new IsOnlineParameter("127.0.0.1") { Method = PingConnectionMethod.Ping, PacketCount = 1 };
+
+            Assert.True(PingManager.IsOnline(parameter));
+        }
+
+        [Fact]
+        public void PortCheckTellsOpenFromClosedLoopbackPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            try
+            {
+                // the reachability check of an entry, and the helper that connects with a time limit
+                Assert.True(PingManager.IsOnline(new IsOnlineParameter("127.0.0.1:" + port) { Method = PingConnectionMethod.ScanPort }));
+                using (var client = new TcpClientHelper("127.0.0.1", port, 5000).Connect())
+                {
+                    Assert.True(client.Connected);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+
+            Assert.False(PingManager.IsOnline(new IsOnlineParameter("127.0.0.1") { Port = port, Method = PingConnectionMethod.PingThenScanPort }));
+            Assert.Throws<SocketException>(() => new TcpClientHelper("127.0.0.1", port, 5000).Connect());
+        }
+
+        [Fact]
+        public void CustomProxyCarriesTheWebRequest()
+        {
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            var settings = OptionManager.Options.DefaultProxy;
+            string requestLine = null;
+            var server = new Thread(() =>
+            {
+                using (var client = proxy.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream, Encoding.ASCII);
+                    requestLine = reader.ReadLine();
+                    while (!string.IsNullOrEmpty(reader.ReadLine()))
+                    {
+                    }
+                    var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            server.Start();
+            try
+            {
+                OptionManager.Options.DefaultProxy = new Daldevel.RemoteDesktopManager.Business.Options.Option.ProxySettings
+                {
+                    ProxySettingType = ProxySettingType.Custom,
+                    Address = "127.0.0.1",
+                    Port = ((IPEndPoint)proxy.LocalEndpoint).Port,
+                    BypassOnLocal = false,
+                };
+                var request = WebRequest.Create("http://entries.example.invalid/list");
+                ProxyManager.ApplyProxy(request);
+
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    Assert.Equal("ok", reader.ReadToEnd());
+                }
+                server.Join();
+                Assert.Equal("GET http://entries.example.invalid/list HTTP/1.1", requestLine);
+            }
+            finally
+            {
+                OptionManager.Options.DefaultProxy = settings;
+                proxy.Stop();
+            }
+        }
+
+        [Fact]
+        public void SystemServiceDescribesTheDevice()
+        {
+            LocalizationManager.Initialize();
+            var service = new SystemService();
+            ServiceContainer.Register(typeof(ISystemService), service);
+
+            Assert.Equal("google Pixel 3, Android 9 (API 28)", service.OSInfo);
+            Assert.True(Kernel.SystemService.IsThreeFingerTouchSupported);
+        }
+
+        private sealed class Activity : Android.Support.V4.App.FragmentActivity
+        {
+            public Android.Content.Intent Started;
+
+            public override void StartActivity(Android.Content.Intent intent)
+            {
+                Started = intent;
+            }
+        }
+
+        [Fact]
+        public void TrackingOpensCampaignAddressAndRecordsTheApplication()
+        {
+            var activity = new Activity();
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(activity);
+            try
+            {
+                TrackingManager.OpenUrl("127.0.0.1/help#top", TrackingManager.CampaignHelp);
+                Assert.Equal(Android.Content.Intent.ActionView, activity.Started.Action);
+                Assert.StartsWith("http://127.0.0.1/help?utm_medium=Help&utm_source=RDM&utm_campaign=", activity.Started.Data.ToString());
+                Assert.EndsWith("#top", activity.Started.Data.ToString());
+
+                TrackingManager.TrackApplication();
+                var browser = (Android.Webkit.WebView)typeof(TrackingManager).GetField("_browser", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.Contains("/application?version=", browser.Url);
+            }
+            finally
+            {
+                Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(null);
+            }
+        }
+
+        [Fact]
+        public void ThreadManagerRunsWorkInTheBackground()
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                int caller = Thread.CurrentThread.ManagedThreadId;
+                int worker = caller;
+                ThreadManager.Execute(() => { worker = Thread.CurrentThread.ManagedThreadId; done.Set(); });
+
+                Assert.True(done.Wait(5000));
+                Assert.NotEqual(caller, worker);
+            }
+        }
+
+        [Fact]
+        public void AutoOpenAtStartOffersTheStartupPlayList()
+        {
+            var output = new StringWriter();
+            OpenTests.UseXmlDataSource(new StringReader("n\n"), output);
+            var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.SSHShell);
+            entry.Name = "Build server";
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, entry);
+            Assert.True(PlayListManager.SavePlayList(PlayListManager.ClonePlayList(new ConnectionPlayList("Startup", new[] { entry }), true)));
+            OptionManager.Options.DefaultPlayList = "Startup";
+            OptionManager.Options.PlayListConfirmationAtStartup = true;
+            Daldevel.RemoteDesktopManager.Properties.Settings.Default.ReloadSessionAtStartup = true;
+            ServiceContainer.Register(typeof(IAutoOpenService), new AutoOpenService());
+
+            ServiceContainer.Resolve<IAutoOpenService>().Process();
+
+            Assert.Contains("  Build server", output.ToString());
+            Assert.Contains("Open the entries of last time again?", output.ToString());
+        }
+
+        [Fact]
+        public void IxdaZoLoaderLoadsTheNativeLibrary()
+        {
+            string folder = Path.GetDirectoryName(typeof(IxdaZo.IxdaZoLoader).Assembly.Location);
+
+            IxdaZo.IxdaZoLoader.Absolute(folder);
+
+            Assert.True(IxdaZo.IxdaZoLoader.IsLoaded);
+            Assert.Contains(File.ReadAllLines("/proc/self/maps"), line => line.EndsWith(Path.Combine(folder, "libIxdaZo.so")));
+        }
+    }
+}
