@@ -493,5 +493,23 @@ namespace Daldevel.RemoteDesktopManager.Start
             int index = answer == null ? 0 : Array.FindIndex(buttons, b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
             return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
         }
+
+        /// <summary>
+        /// The console shows no modal dialog that stays open.
+        /// </summary>
+        public IntPtr ModalSession => IntPtr.Zero;
+
+        /// <summary>
+        /// The message given, else the exception's.
+        /// </summary>
+        public DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, Exception exception, string message, bool allowOffline = false)
+        {
+            return ShowUnableToConnectToDataSource(dataSource, message ?? exception?.Message, allowOffline);
+        }
+
+        public void ShowRequiredInstall(string message, string path)
+        {
+            output.WriteLine("{0} ({1})", message, path);
+        }
     }
 }

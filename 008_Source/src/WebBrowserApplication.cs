@@ -2,6 +2,10 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum WebBrowserApplication
     {
-        INTERNAL
+        INTERNAL,
+        Safari,
+        Firefox,
+        Chrome,
+        Opera
     }
 }

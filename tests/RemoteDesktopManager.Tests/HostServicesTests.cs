@@ -193,5 +193,50 @@ namespace RemoteDesktopManager.Tests
             Assert.True(IxdaZo.IxdaZoLoader.IsLoaded);
             Assert.Contains(File.ReadAllLines("/proc/self/maps"), line => line.EndsWith(Path.Combine(folder, "libIxdaZo.so")));
         }
+
+        [Fact]
+        public void WebBrowserServiceBuildsTheAddressAndHandsItToTheShell()
+        {
+            ServiceContainer.Register(typeof(IWebBrowserService), new WebBrowserService());
+            var browser = ServiceContainer.Resolve<IWebBrowserService>();
+            Assert.Equal("http://CORP%5cbob:p%40ss@127.0.0.1:8080/app?x=1", browser.InsertBasicAuthentication("http://127.0.0.1:8080/app?x=1", "bob", "CORP", "p@ss", false));
+
+            // the shell that opens an address in the default browser, recording what it is given
+            string folder = Path.Combine(Path.GetTempPath(), "rdm-shell-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string log = Path.Combine(folder, "opened");
+            File.WriteAllText(Path.Combine(folder, "explorer.exe"), "#!/bin/sh\necho \"$@\" >> '" + log + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(folder, "explorer.exe")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                var entry = new Connection { ConnectionType = ConnectionType.WebBrowser, Name = "Intranet" };
+                var result = browser.OpenBrowser(entry, null, "http://127.0.0.1:8080/app", WebBrowserApplication.Safari, OpenConnectionMode.Normal);
+
+                result.Process.WaitForExit();
+                Assert.Same(entry, result.Connection);
+                Assert.Equal("-g http://127.0.0.1:8080/app", File.ReadAllText(log).Trim());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
+        public void ErrorServiceShowsLoginFailuresAndAsksToReconnectOnNetworkFailures()
+        {
+            var output = new StringWriter();
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), output);
+            ServiceContainer.Register(typeof(IErrorService), new ErrorService());
+            var errors = ServiceContainer.Resolve<IErrorService>();
+
+            Assert.True(errors.HandleError(new Daldevel.RemoteDesktopManager.Business.RDMSLoginException("Wrong password for admin")));
+            Assert.Contains("Wrong password for admin", output.ToString());
+
+            Assert.True(errors.HandleError(new SocketException((int)SocketError.ConnectionRefused)));
+            Assert.Contains("Unable to connect to Local", output.ToString());
+        }
     }
 }

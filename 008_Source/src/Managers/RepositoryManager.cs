@@ -54,5 +54,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
         }
+
+        /// <summary>
+        /// Whether the data source goes offline without asking when it cannot be reached.
+        /// </summary>
+        public static bool KeepOfflineMode { get; set; }
     }
 }

@@ -116,5 +116,17 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
+
+        /// <summary>
+        /// The modal dialog being shown (zero when none).
+        /// </summary>
+        System.IntPtr ModalSession { get; }
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, System.Exception exception, string message, bool allowOffline = false);
+
+        /// <summary>
+        /// Says that a program must be installed for the feature, and where it is looked for.
+        /// </summary>
+        void ShowRequiredInstall(string message, string path);
     }
 }

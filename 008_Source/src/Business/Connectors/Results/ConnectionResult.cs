@@ -8,6 +8,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
     /// </summary>
     public class ConnectionResult
     {
+        public ConnectionResult()
+        {
+        }
+
+        public ConnectionResult(ConnectionType connectionType, Connection connection, OpenConnectionMode mode, Process process)
+        {
+            ConnectionType = connectionType;
+            Connection = connection;
+            Mode = mode;
+            Process = process;
+        }
+
+        public ConnectionType ConnectionType { get; set; }
+
+        public OpenConnectionMode Mode { get; set; }
+
         public Guid ID { get; set; } = Guid.NewGuid();
 
         public Connection Connection { get; set; }

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// Where the outside applications are installed.
+    /// </summary>
+    public interface IInstallationPathService : IService
+    {
+        string GetFullPathForApplication(string name);
+    }
+}
