@@ -185,5 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
             public bool UseSpecificCredential { get; set; }
         }
+
+        public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
     }
 }
