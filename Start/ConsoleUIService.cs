@@ -532,5 +532,20 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
+
+        public void ShowWaitingForVPN(int seconds)
+        {
+            output.WriteLine("Waiting {0} s for the VPN", seconds);
+            Thread.Sleep(seconds * 1000);
+        }
+
+        /// <summary>
+        /// "y" closes the VPN, "l" asks again later, anything else keeps it open.
+        /// </summary>
+        public DialogResult ShowVPNAutocloseConfirmation(Connection connection)
+        {
+            string answer = Ask(string.Format("Close the VPN of {0} (y), ask later (l) or keep it:", connection.Name))?.Trim();
+            return answer == "y" ? DialogResult.OK : answer == "l" ? DialogResult.None : DialogResult.Cancel;
+        }
     }
 }

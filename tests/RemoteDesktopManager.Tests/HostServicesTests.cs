@@ -238,5 +238,43 @@ namespace RemoteDesktopManager.Tests
             Assert.True(errors.HandleError(new SocketException((int)SocketError.ConnectionRefused)));
             Assert.Contains("Unable to connect to Local", output.ToString());
         }
+
+        [Fact]
+        public void VPNOfEntriesConnectsWithItsCredentialsAndClosesWithTheLastEntryOfItsGroup()
+        {
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            ServiceContainer.Register(typeof(IVPNService), new VPNService());
+            var account = new Connection { ID = Guid.NewGuid(), Name = "VPN account", ConnectionType = ConnectionType.Credential };
+            account.Credentials.UserName = "jdoe";
+            account.Credentials.Password = "s3cret";
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, account);
+            Connection Entry(string name)
+            {
+                var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+                entry.Name = name;
+                entry.VPN.Enabled = true;
+                entry.VPN.Application = VPNApplication.Cisco;
+                entry.VPN.VPNName = "Office";
+                entry.VPN.VPNGroupName = "HQ";
+                entry.VPN.VPNCredentialConnectionID = account.ID.ToString();
+                return entry;
+            }
+            var first = Entry("srv1");
+            var second = Entry("srv2");
+            var vpn = Kernel.VPNService;
+
+            var result = vpn.OpenVPN(first);
+            Assert.True(result.Opened);
+            Assert.Equal("Office", result.Name);
+            Assert.Equal("jdoe", first.VPN.UserName);
+            Assert.True(vpn.OpenVPN(second).Opened);
+
+            // the VPN stays up while an entry of its group uses it
+            Assert.True(vpn.CloseVPN(first));
+            Assert.Equal(new[] { "Office" }, vpn.GetOpenedConnections().Select(c => c.Name));
+            Assert.True(vpn.CloseVPN(second));
+            Assert.Empty(vpn.GetOpenedConnections());
+            Assert.False(vpn.CloseVPN(second, true));
+        }
     }
 }

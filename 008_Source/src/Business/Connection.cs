@@ -491,5 +491,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public PingConnectionMode PingConnectionMode { get; set; }
+
+        /// <summary>
+        /// The descriptor of the entry's type.
+        /// </summary>
+        public ConnectionTypeDescriptor GetConnectionTypeDescriptor()
+        {
+            return Managers.ConnectionTypeManager.Find(ConnectionType, ConnectionSubType);
+        }
     }
 }

@@ -12,6 +12,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         Offline,
         OpenVPN,
         OpenVPN_CE,
-        PulseSecure
+        PulseSecure,
+        Microsoft,
+        Cisco,
+        SonicWall,
+        Apple,
+        JumpHost,
+        ExistingSSH,
+        SSHNative,
+        AddOn
     }
 }

@@ -644,7 +644,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool TryOpenIPSecVPN(Connection connection, ref VpnResult vpnResult)
         {
-            return false;
+            vpnResult = VPNManager.OpenVPN(connection);
+            return vpnResult != null && vpnResult.Opened;
         }
 
         #endregion

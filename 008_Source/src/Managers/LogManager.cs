@@ -186,6 +186,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LocalLogManager.InsertLog(LocalLogType.Information, "VPN opened");
         }
 
+        public static void LogVPNOpened(Connection connection)
+        {
+            LogVPNOpened(new LogVPNOpenedInfo { Connection = connection, StartDateTime = DateTime.Now, StartDateTimeUtc = DateTime.UtcNow });
+        }
+
+        public static void LogVPNClosed(Connection owner, Connection connection)
+        {
+            LogVPNClosed(new LogVPNClosedInfo { Connection = connection ?? owner, EndDateTime = DateTime.Now, EndDateTimeUtc = DateTime.UtcNow });
+        }
+
         public static void WriteToFile(string fileName, string text)
         {
             File.WriteAllText(fileName, text);

@@ -308,7 +308,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static VpnResult OpenVPN(Connection connection)
         {
             VPNConnection vpn = connection.VPN;
-            bool intergreted = Security.CredentialManager.GetCredentialFromConnection(connection, connection.VPN.VPNCredentialConnectionID,
+            bool intergreted = CredentialTypeManager.ApplyCredentials(connection, connection.VPN.VPNCredentialConnectionID,
                 CredentialRepositoryDestination.VPN, connection.VPN.PrivateVaultSearchString,
                 CredentialResolveMode.NonInteractive);
             LogManager.LogDebug("VPN.CredentialManager.GetCredentialFromConnection:", DebugLevel.Assert);

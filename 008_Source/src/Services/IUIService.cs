@@ -132,5 +132,16 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ShowRequiredInstall(string message, string path);
 
         string GetDropboxAccessToken(string apiKey);
+
+        /// <summary>
+        /// Waits the given seconds for the VPN to come up, showing the wait.
+        /// </summary>
+        void ShowWaitingForVPN(int seconds);
+
+        /// <summary>
+        /// Asks whether the VPN of the entry, open for its time limit, is closed: OK closes it, None asks again later,
+        /// Cancel keeps it open.
+        /// </summary>
+        DialogResult ShowVPNAutocloseConfirmation(Connection connection);
     }
 }

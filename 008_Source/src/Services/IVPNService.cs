@@ -7,5 +7,10 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public interface IVPNService : IBaseConnectionTypeService<VPNApplication, VPNTypeDescriptor>
     {
+        VpnResult OpenVPN(Connection connection);
+
+        bool CloseVPN(Connection connection, bool forceClose = false);
+
+        OpenedConnection[] GetOpenedConnections();
     }
 }

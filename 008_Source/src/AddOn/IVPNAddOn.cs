@@ -1,0 +1,14 @@
+using System;
+
+namespace RemoteDesktopManager.AddOn
+{
+    /// <summary>
+    /// An add-on that adds a VPN type.
+    /// </summary>
+    public interface IVPNAddOn
+    {
+        Guid AddOnID { get; }
+
+        string Name { get; }
+    }
+}
