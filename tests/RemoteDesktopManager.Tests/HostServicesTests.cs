@@ -131,6 +131,7 @@ namespace RemoteDesktopManager.Tests
         public void TrackingOpensCampaignAddressAndRecordsTheApplication()
         {
             var activity = new Activity();
+            var previous = Daldevel.Utils.Android.ApplicationUtils.CurrentActivity;
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(activity);
             try
             {
@@ -145,7 +146,7 @@ namespace RemoteDesktopManager.Tests
             }
             finally
             {
-                Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(null);
+                Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previous);
             }
         }
 
@@ -275,6 +276,52 @@ namespace RemoteDesktopManager.Tests
             Assert.True(vpn.CloseVPN(second));
             Assert.Empty(vpn.GetOpenedConnections());
             Assert.False(vpn.CloseVPN(second, true));
+        }
+
+        [Fact]
+        public void TeamServerMailsSubscribersOfEditedEntriesAndRunsRemoteCommands()
+        {
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
+            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
+            using (var smtp = new SmtpListener())
+            using (var server = TeamServerFixture.Start(true))
+            {
+                server.SmtpPort = smtp.Port;
+                var ds = new Daldevel.RemoteDesktopManager.Business.DataSources.RDMSConnectionDataSource { ID = Guid.NewGuid(), Name = "Team", Server = $"http://127.0.0.1:{server.Port}/", UserName = "admin", Password = "s3cret" };
+                OptionManager.Options.DataSourceList.Clear();
+                OptionManager.Options.DataSourceList.Add(ds);
+                ConnectionManager.DataSource = ds;
+                Assert.Equal(Daldevel.RemoteDesktopManager.Business.Entities.ServerLoginResult.Successful, ds.Login(true));
+                Assert.True(ConnectionManager.RefreshConnections());
+                var admin = ds.Security.GetUser();
+                admin.UserAccount.Email = "admin@team.test";
+                ds.Security.SaveUser(admin, true, null, null, null, Daldevel.RemoteDesktopManager.Business.Entities.SaveUserElement.All);
+
+                ServiceContainer.Register(typeof(IEmailNotificationService), new EmailNotificationService());
+                var notifications = ServiceContainer.Resolve<IEmailNotificationService>();
+                var subscription = new Daldevel.RemoteDesktopManager.Business.Entities.SubscriptionEntity { UserID = admin.UserSecurity.ID, IsActive = true, IsEdit = true, GroupNames = new[] { "Servers" } };
+                Assert.Equal(Daldevel.RemoteDesktopManager.Business.Entities.SaveResult.OK, notifications.SaveSubscriptions(new[] { subscription }).Single().Result);
+                Assert.True(notifications.GetSubscriptions(admin.UserSecurity.ID).Single().IsEdit);
+
+                var outside = ConnectionManager.CreateConnectionInstance(ConnectionType.SSHShell);
+                outside.Name = "Router";
+                ConnectionManager.AddConnection(ds, outside);
+                ConnectionManager.SaveConnection(ds, outside);
+                var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+                entry.Name = "Build server";
+                entry.Group = "Servers";
+                ConnectionManager.AddConnection(ds, entry);
+                entry.Host = "127.0.0.1";
+                ConnectionManager.SaveConnection(ds, entry);
+
+                var mail = smtp.Received(1).Single();
+                Assert.Equal("admin@team.test", mail.Key);
+                Assert.Contains("Subject: Entry edited: Build server", mail.Value);
+
+                ServiceContainer.Register(typeof(IRemoteCommandService), new RemoteCommandService());
+                Assert.True(ServiceContainer.Resolve<IRemoteCommandService>().SupportsRemoteCommands(entry));
+                Assert.Equal("hi", ds.ExecuteRemoteCommand<string, string>("Echo", null, "hi"));
+            }
         }
     }
 }

@@ -45,6 +45,7 @@ namespace TeamServer
         private readonly Dictionary<Guid, JObject> _todos = new Dictionary<Guid, JObject>();
         private readonly Dictionary<string, JObject> _roamingSettings = new Dictionary<string, JObject>();
         private readonly Dictionary<Guid, JObject> _groups = new Dictionary<Guid, JObject>();
+        private readonly Dictionary<Guid, JObject> _subscriptions = new Dictionary<Guid, JObject>();
 
         public TeamServer(int port, string userName, string password)
         {
@@ -66,6 +67,9 @@ namespace TeamServer
 
         /// <summary>The server's product version, as the information answer gives it.</summary>
         public string Version { get; set; } = "2020.1.0.0";
+
+        /// <summary>The port of the SMTP server on 127.0.0.1 that e-mail notifications go to; 0 sends none.</summary>
+        public int SmtpPort { get; set; }
 
         public void Start()
         {
@@ -183,7 +187,7 @@ namespace TeamServer
         {
             // session
             Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
-                new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false))), true);
+                new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false), new XElement("ProxyEnabled", true))), true);
             Map("GET", "datasource/serverversions", c => Multi(new[] { BitConverter.GetBytes(_version) }));
             Map("GET", "authentication/information", c => Info(new JObject { ["PublicKey"] = PublicKey(), ["Version"] = Version }), true);
             Map("POST", "authentication/login", Login, true);
@@ -276,6 +280,10 @@ namespace TeamServer
             Map("GET", "command/definitions/{0}", c => Commands().TryGetValue(c.Args[0], out var d) ? Info(new JObject { ["Name"] = c.Args[0], ["Description"] = d }) : Refuse(Error, "No such command"));
             Map("POST", "command/{0}/execute", c => Info(Execute(c.Args[0], (string)c.Body["Argument"])));
             Map("POST", "command/batch", c => Info(new JObject { ["Results"] = new JArray(c.Body["Commands"].Select(i => Execute((string)i["Name"], (string)i["Argument"]))) }));
+
+            // e-mail notifications: each user's subscriptions to entries added, edited or deleted (in the given folders)
+            Map("GET", "subscription/{0}", c => Multi(_subscriptions.Values.Where(s => (string)s["UserID"] == c.Args[0])));
+            Map("PUT", "subscription", c => Multi(c.Body["Subscriptions"].Select(s => SaveSubscription((JObject)s))));
 
             // browser extension
             Map("POST", "browserlinker", BrowserLinker);
@@ -437,9 +445,11 @@ namespace TeamServer
                 return Refuse(AccessDenied, "The entry is locked by " + holder);
             }
 
+            bool added = !_entries.ContainsKey(id);
             _entries[id] = entry;
             _version++;
             AddHistory(entry, c.Session.UserName, false);
+            Notify(entry, added ? "IsAdd" : "IsEdit", added ? "added" : "edited", c.Session.UserName);
             return Ok();
         }
 
@@ -460,6 +470,7 @@ namespace TeamServer
             _entries.Remove(id);
             _version++;
             AddHistory(entry, c.Session.UserName, true);
+            Notify(entry, "IsDelete", "deleted", c.Session.UserName);
             return Ok();
         }
 
@@ -681,6 +692,60 @@ namespace TeamServer
 
             store[(Guid)item["ID"]] = item;
             return Ok();
+        }
+
+        private JObject SaveSubscription(JObject subscription)
+        {
+            var id = (Guid?)subscription["ID"] ?? Guid.Empty;
+            if (id == Guid.Empty)
+            {
+                id = Guid.NewGuid();
+                subscription["ID"] = id;
+            }
+
+            var mode = (int?)subscription["SaveMode"] ?? 0;
+            if (mode == 2)
+            {
+                _subscriptions.Remove(id);
+            }
+            else
+            {
+                _subscriptions[id] = subscription;
+            }
+
+            return new JObject { ["ID"] = id, ["Result"] = OK, ["SaveMode"] = mode };
+        }
+
+        // Mails the users whose active subscriptions cover the event on the entry (its folder among theirs, if any).
+        private void Notify(JObject entry, string kind, string verb, string byUser)
+        {
+            if (SmtpPort == 0)
+            {
+                return;
+            }
+
+            var group = (string)(entry["MetaData"] as JObject)?["Group"] ?? String.Empty;
+            foreach (var subscription in _subscriptions.Values.Where(s => ((bool?)s["IsActive"] ?? false) && ((bool?)s[kind] ?? false)))
+            {
+                var folders = subscription["GroupNames"] as JArray;
+                if (folders != null && folders.Count > 0 && !folders.Any(f => group.StartsWith((string)f, StringComparison.OrdinalIgnoreCase)))
+                {
+                    continue;
+                }
+
+                var user = _users.Values.FirstOrDefault(u => (string)u["UserSecurity"]["ID"] == (string)subscription["UserID"]);
+                var email = (string)user?["UserAccount"]?["Email"];
+                if (String.IsNullOrEmpty(email))
+                {
+                    continue;
+                }
+
+                using (var smtp = new System.Net.Mail.SmtpClient("127.0.0.1", SmtpPort))
+                {
+                    smtp.Send("server@localhost", email, String.Format("Entry {0}: {1}", verb, (string)entry["Name"]),
+                        String.Format("The entry {0} in {1} was {2} by {3}.", (string)entry["Name"], group.Length == 0 ? "the root" : group, verb, byUser));
+                }
+            }
         }
 
         private static JObject Public(JObject item)
