@@ -76,6 +76,12 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
+            ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
+            ServiceContainer.Register(typeof(IMRUService), new MRUService());
+            ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
+            ServiceContainer.Register(typeof(IActionService), new ConsoleActionService());
+            ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
         }
     }
 }

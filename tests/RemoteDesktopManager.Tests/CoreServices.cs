@@ -39,6 +39,8 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IProfileService), new ProfileService());
                 ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
                 ServiceContainer.Register(typeof(IPingService), new PingService());
+                ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
+                ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Start.ConsoleUserNotificationService(TextWriter.Null));
                 initialized = true;
             }
 

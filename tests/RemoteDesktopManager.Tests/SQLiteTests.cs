@@ -41,14 +41,14 @@ namespace RemoteDesktopManager.Tests
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
         }
 
-        private static string TempDatabase()
+        internal static string TempDatabase()
         {
             var folder = Path.Combine(Path.GetTempPath(), "rdm-sqlite-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return Path.Combine(folder, "entries.db");
         }
 
-        private static SQLiteConnectionDataSource Select(string file)
+        internal static SQLiteConnectionDataSource Select(string file)
         {
             var ds = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = file };
             OptionManager.Options.DataSourceList.Clear();

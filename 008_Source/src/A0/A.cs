@@ -4,12 +4,12 @@ using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Commun;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-	internal static class ConnectionOverrideManager
+	internal static partial class OverrideManager
 	{
 		private static List<BaseConnectionOverride> m_globalConnectionOverrides = new List<BaseConnectionOverride>();
 		private static List<BaseConnectionOverride> m_localConnectionOverrides = new List<BaseConnectionOverride>();

@@ -25,5 +25,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Domain { get; set; }
 
         public string Password { get; set; }
+
+        public System.Guid ConnectionID { get; set; }
+
+        public bool OverrideCredential { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsEmpty => !OverrideCredential;
     }
 }

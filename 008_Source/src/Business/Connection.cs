@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public MetaInformationConnection MetaInformation { get; set; } = new MetaInformationConnection();
 
-        public EventsConnection Events { get; set; } = new EventsConnection();
+        public ConnectionEvents Events { get; set; } = new ConnectionEvents();
 
         public SecurityConnection Security { get; set; } = new SecurityConnection();
 
@@ -489,5 +489,29 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
+
+        public void ApplyOverride(BaseConnectionOverride connectionOverride, bool applyCredentials)
+        {
+            if (!applyCredentials || !connectionOverride.OverrideCredential)
+            {
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(connectionOverride.CredentialConnectionID))
+            {
+                CredentialConnectionID = connectionOverride.CredentialConnectionID;
+            }
+
+            if (!string.IsNullOrEmpty(connectionOverride.UserName))
+            {
+                Credentials.UserName = connectionOverride.UserName;
+                Credentials.Domain = connectionOverride.Domain;
+                Credentials.Password = connectionOverride.Password;
+            }
+        }
+
+        public string StatusMessage { get; set; }
+
+        public string StatusLockedBy { get; set; }
     }
 }

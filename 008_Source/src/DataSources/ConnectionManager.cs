@@ -313,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
             }
-            MRUService.AddMRU(connection.ID);
+            Kernel.MRUService.AddMRU(connection.ID);
 
             EventManager.ExecuteOnAfterConnect(connection);
 

@@ -150,5 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+
+        public int MRUMaxItem { get; set; } = 10;
     }
 }

@@ -30,5 +30,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public string UUID { get; set; } = Guid.NewGuid().ToString();
 
         public bool UUIDRegistered { get; set; }
+
+        public List<MRUItem> MRU { get; set; } = new List<MRUItem>();
+
+        public string ConnectionLocalOverrides { get; set; }
     }
 }

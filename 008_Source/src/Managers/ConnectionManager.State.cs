@@ -211,7 +211,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void DoMergeConnections(BaseConnectionDataSource dataSource, List<Connection> connections, bool save)
+        public static void DoMergeConnections(BaseConnectionDataSource dataSource, IEnumerable<Connection> connections, bool save)
         {
             foreach (var connection in connections)
             {
@@ -232,6 +232,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void RemoveConnectionByID(Guid connectionID)
         {
             c62273871ea77f8b16084f29ff92180a6.RemoveAll(c => c.ID == connectionID);
+        }
+
+        public static bool RemoveConnectionsInGroup(Connection connectionGroup, List<Connection> result, bool dispose)
+        {
+            var count = c62273871ea77f8b16084f29ff92180a6.List.Count();
+            RemoveConnectionsInGroup(connectionGroup.Group, result, dispose);
+            return c62273871ea77f8b16084f29ff92180a6.List.Count() < count;
         }
 
         public static void RemoveConnectionsInGroup(string group, List<Connection> result, bool dispose)

@@ -88,5 +88,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource == null ? null : SerializationManager.SaveObjectToString(dataSource);
         }
+
+        public static void BeginTable(StringBuilder sb, string title, string width, string labelWidth)
+        {
+            if (!string.IsNullOrEmpty(title))
+            {
+                sb.Append("<h3>").Append(Encode(title)).Append("</h3>");
+            }
+
+            sb.Append("<table");
+            AppendAttribute(sb, "width", width);
+            sb.Append(">");
+            if (!string.IsNullOrEmpty(labelWidth))
+            {
+                sb.Append("<col");
+                AppendAttribute(sb, "width", labelWidth);
+                sb.Append("/>");
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using System.Linq;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.DataSources;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.Utils;
 
     public static class MigrationConnectionManager

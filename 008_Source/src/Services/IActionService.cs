@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IActionService : IService
     {
         void RefreshConnections(bool reload, bool keepSelection, bool forceRefresh = false, Connection selectedConnection = null);
+
+        bool CanEdit(Connection connection);
     }
 }

@@ -6,5 +6,13 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IConnectionService : IService
     {
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
+
+        Business.Connection[] Connections { get; }
+
+        Business.Connection[] Groups { get; }
+
+        void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
+
+        Business.Connectors.Results.ConnectionResult OpenConnection(Business.Connection connection, OpenConnectionMode mode);
     }
 }

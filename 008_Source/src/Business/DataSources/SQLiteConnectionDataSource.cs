@@ -247,5 +247,10 @@ CREATE TABLE [vwConnectionsHandbookHistory] ([ID] INTEGER PRIMARY KEY AUTOINCREM
         {
             return new SQLiteTodoSubDataSource();
         }
+
+        protected override InformationSubDataSource CreateInformationSubDataSource()
+        {
+            return new SQLiteInformationSubDataSource();
+        }
     }
 }

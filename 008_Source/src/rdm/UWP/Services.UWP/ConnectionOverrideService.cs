@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return ConnectionOverrideManager.ConnectionLocalOverrideEnabled;
+                return OverrideManager.CanEditLocalOverride;
             }
         }
 
@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return ConnectionOverrideManager.ConnectionUserOverrideEnabled;
+                return OverrideManager.IsConnectionUserOverrideSupported;
             }
         }
 
@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
             set
             {
-                ConnectionOverrideManager.ConnectionUserOverridesSaverString = value;
+                OverrideManager.LocalOverrideString = value;
             }
         }
 
@@ -48,37 +48,37 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void AddConnectionOverride(Connection connection, BaseConnectionOverride connectionOverride, OverrideMode overrideMode)
         {
-            ConnectionOverrideManager.AddConnectionOverride(connection, connectionOverride, overrideMode);
+            OverrideManager.SetConnectionOverride(connection, connectionOverride, overrideMode);
         }
 
         public void ApplyOverride(Connection connection, OverrideMode mode, bool applyCredentials = true)
         {
-            ConnectionOverrideManager.ApplyOverride(connection, mode, applyCredentials);
+            OverrideManager.ApplyConnectionOverride(connection, mode, applyCredentials);
         }
 
         public void EditConnectionOverride(Connection currentConnection, OverrideMode overrideMode)
         {
-            ConnectionOverrideManager.EditConnectionOverride(currentConnection, overrideMode);
+            OverrideManager.ConfigOverride(currentConnection, overrideMode);
         }
 
         public BaseConnectionOverride GetConnectionOverride(Connection connection, OverrideMode mode)
         {
-            return ConnectionOverrideManager.GetConnectionOverride(connection, mode);
+            return OverrideManager.GetConnectionOverride(connection, mode);
         }
 
         public ConnectionSettingOverrideMode GetOverrideMode(Connection connection)
         {
-            return ConnectionOverrideManager.GetOverrideMode(connection);
+            return OverrideManager.GetConnectionOverrideMode(connection);
         }
 
         public bool HasCredentialsOverride(Connection connection, OverrideMode mode = OverrideMode.Combine)
         {
-			return ConnectionOverrideManager.HasCredentialsOverride(connection, mode);
+			return OverrideManager.ConnectionOverrideHasCredential(connection, mode);
         }
 
         public bool HasOverride(Connection connection, OverrideMode mode = OverrideMode.Combine)
         {
-            return ConnectionOverrideManager.HasOverride(connection, mode);
+            return OverrideManager.HasConnectionOverride(connection, mode);
         }
 
 		#endregion

@@ -14,12 +14,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public List<Business.Connection> GetConnectionGroupList(Business.Connection[] connections, bool showCredentialGroupOnly = false, bool loadCredentialsInSessions = true)
         {
-            return Managers.GroupConnectionManager.GetConnectionGroupList(connections, showCredentialGroupOnly, loadCredentialsInSessions);
+            return RemoteDesktopManager.Managers.GroupConnectionManager.GetConnectionGroupList(connections, showCredentialGroupOnly, loadCredentialsInSessions);
         }
 
         public Business.Connection[] GetAvailableGroups(Business.Connection[] allConnections, Business.Connection includeConnection)
         {
-            return Managers.GroupConnectionManager.GetAvailableGroups(allConnections, includeConnection);
+            return RemoteDesktopManager.Managers.GroupConnectionManager.GetAvailableGroups(allConnections, includeConnection);
         }
     }
 }

@@ -14,32 +14,32 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public DataTable CreateGroupInfoDataTable()
         {
-            return Managers.GroupInfoManager.CreateGroupInfoDataTable();
+            return RemoteDesktopManager.Managers.GroupInfoManager.CreateGroupInfoDataTable();
         }
 
         public bool DeleteGroupInfo(Guid groupInfoID)
         {
-            return Managers.GroupInfoManager.DeleteGroupInfo(groupInfoID);
+            return RemoteDesktopManager.Managers.GroupInfoManager.DeleteGroupInfo(groupInfoID);
         }
 
-        public bool DuplicateExists(string name, string existingID, Managers.ISecurityManager manager)
+        public bool DuplicateExists(string name, string existingID, RemoteDesktopManager.Managers.ISecurityManager manager)
         {
-            return Managers.GroupInfoManager.DuplicateExists(name, existingID, manager);
+            return RemoteDesktopManager.Managers.GroupInfoManager.DuplicateExists(name, existingID, manager);
         }
 
         public DataTable GetAllGroupInfos()
         {
-            return Managers.GroupInfoManager.GetAllGroupInfos();
+            return RemoteDesktopManager.Managers.GroupInfoManager.GetAllGroupInfos();
         }
 
         public DataTable GetGroupInfos(Guid userInfoID)
         {
-            return Managers.GroupInfoManager.GetGroupInfos(userInfoID, true);
+            return RemoteDesktopManager.Managers.GroupInfoManager.GetGroupInfos(userInfoID, true);
         }
 
         public SaveDataRowResult SaveGroupInfo(Business.GroupInfoRow groupInfo)
         {
-            return Managers.GroupInfoManager.SaveGroupInfo(groupInfo);
+            return RemoteDesktopManager.Managers.GroupInfoManager.SaveGroupInfo(groupInfo);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLite
 			DataSourceInformationManager.AddRow(sb, Properties.UIResources.lblDatabase, Path.GetFileName(dbPath), sqliteVersion, dbPath);
 			DataSourceInformationManager.AddRow(sb, Properties.UIResources.gbDataSourceType, LocalizationManager.GetEnumText(DataSourceManager.DataSource.DataSourceType));
 			DataSourceInformationManager.AddRow(sb, Properties.UIResources.lblRequiresPassword, database.RequiresPassword);
-			DataSourceInformationManager.AddRow(sb, Properties.UIResources.lblBackupConfigured, DataSourceManager.DataSource.BackupConnectionType != Connection.BackupType.None);
+			DataSourceInformationManager.AddRow(sb, Properties.UIResources.lblBackupConfigured, DataSourceManager.DataSource.BackupConnectionType != BackupConnectionType.None);
 			DataSourceInformationManager.EndTable(sb);
 		}
 		#endregion

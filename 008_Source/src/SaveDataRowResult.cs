@@ -1,4 +1,4 @@
-namespace Daldevel.RemoteDesktopManager.Business.DataSources
+namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
     /// The outcome of saving one row of a data source's security tables.

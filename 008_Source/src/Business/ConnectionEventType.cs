@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum ConnectionEventType
+    {
+        None,
+        CommandLine,
+        Script,
+        Prompt,
+        MacroFile,
+        CopyToClipboard
+    }
+}
