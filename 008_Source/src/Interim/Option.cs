@@ -152,5 +152,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string CurrentLanguage { get; set; } = "en-US";
 
         public int MRUMaxItem { get; set; } = 10;
+
+        public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
     }
 }
