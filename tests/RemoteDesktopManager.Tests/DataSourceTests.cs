@@ -157,7 +157,7 @@ namespace RemoteDesktopManager.Tests
                 ConnectionManager.SaveConnection(team, shared);
 
                 // the shared file holds only the shared entry; the vault is stored encrypted with the user's id
-                Assert.Equal(new[] { "Server" }, new XmlConnectionDataSource { FileName = file }.GetConnections().Select(c => c.Name));
+                Assert.Equal(new[] { "Server" }, new XmlConnectionDataSource { FileName = file }.GetConnections().Where(c => !c.IsRoot).Select(c => c.Name));
                 Assert.DoesNotContain("My admin", team.VaultContent);
                 var entry = PrivateConnectionManager.Connections.Single();
                 Assert.Equal("My admin", entry.Name);
