@@ -66,7 +66,6 @@ namespace Daldevel.RemoteDesktopManager
         UtilPing,
         MetaInformation,
         SharedFile,
-        RDP,
         CredentialsPlaceHolder,
         CredentialFile,
         CustomLink,
@@ -184,6 +183,7 @@ namespace Daldevel.RemoteDesktopManager
         WebDav,
         WindowsVirtualPC,
         XWindow,
-        XenServer
+        XenServer,
+        RDP = RDPConfigured
     }
 }
