@@ -82,6 +82,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
             ServiceContainer.Register(typeof(IActionService), new ConsoleActionService());
             ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
         }
     }
 }
