@@ -1,3 +1,4 @@
+using System.IO;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
@@ -5,10 +6,18 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Daldevel.RemoteDesktopManager.Start
 {
     /// <summary>
-    /// The actions on entries that the phone's screens carry out; on the console they run on the current data source.
+    /// The actions on entries that the phone's screens carry out; on the console they run on the current data source
+    /// and what would be typed into a session is written to the output.
     /// </summary>
     public sealed class ConsoleActionService : IActionService
     {
+        private readonly TextWriter output;
+
+        public ConsoleActionService(TextWriter output = null)
+        {
+            this.output = output ?? TextWriter.Null;
+        }
+
         public string ServiceName => "Action Service";
 
         public void RefreshConnections(bool reload, bool keepSelection, bool forceRefresh = false, Connection selectedConnection = null)
@@ -22,6 +31,19 @@ namespace Daldevel.RemoteDesktopManager.Start
         public bool CanEdit(Connection connection)
         {
             return SecurityManager.EnableEdit(connection);
+        }
+
+        public void ExecuteMacroScript(Connection connection, Connection macroConnection, ExecuteMacroScriptMode mode)
+        {
+            if (macroConnection != null)
+            {
+                output.WriteLine("Macro {0} on {1}", macroConnection.Name, connection.Name);
+            }
+        }
+
+        public void ExecuteTypingMacro(Connection macroConnection, ExecuteMacroScriptMode mode, Connection connection)
+        {
+            ExecuteMacroScript(connection, macroConnection, mode);
         }
     }
 }

@@ -514,5 +514,10 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
+
+        public bool PromptBeforeConnectionMessage(ConnectionEvents events)
+        {
+            return ShowConfirmationMessage(events.BeforeConnectionPromptMessage, true);
+        }
     }
 }

@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
             ServiceContainer.Register(typeof(IMRUService), new MRUService());
             ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
-            ServiceContainer.Register(typeof(IActionService), new ConsoleActionService());
+            ServiceContainer.Register(typeof(IActionService), new ConsoleActionService(output));
             ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());

@@ -114,5 +114,25 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains(Path.GetFileName(file), page);
             Assert.Contains("SQLite: " + ds.DatabaseVersion, page);
         }
+
+        [Theory]
+        [InlineData("y", true)]
+        [InlineData("n", false)]
+        public void EventsRunBeforeAndAfterAnEntryOpens(string answer, bool opened)
+        {
+            OpenTests.UseXmlDataSource(new StringReader(answer), output);
+            var mark = Path.Combine(Path.GetTempPath(), "rdm-event-" + Guid.NewGuid().ToString("N"));
+            var entry = Add(ConnectionType.SSHShell, "Router");
+            entry.Host = "router";
+            entry.Events.BeforeConnectionPromptMessage = "Change window?";
+            entry.Events.BeforeConnectEvent = new ConnectionEventInfo { EventType = ConnectionEventType.CommandLine, CommandLine = "echo $0 > " + mark, WaitForExit = true, Timeout = 10 };
+            entry.Events.AfterConnectEvent = new ConnectionEventInfo { EventType = ConnectionEventType.Prompt, PromptMessage = "Logged in" };
+
+            ConnectionManager.OpenConnection(entry, OpenConnectionMode.Default);
+
+            Assert.Equal(opened, File.Exists(mark));
+            Assert.Equal(opened, output.ToString().Contains("Open Router (SSHShell) router"));
+            Assert.Equal(opened, output.ToString().Contains("Logged in"));
+        }
     }
 }

@@ -154,5 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int MRUMaxItem { get; set; } = 10;
 
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
+
+        public int ClearClipboardDelay { get; set; } = 10;
     }
 }

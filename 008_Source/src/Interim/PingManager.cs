@@ -182,5 +182,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
         }
+
+        public static bool ExecutePortScan(string host, int port, int timeout)
+        {
+            using (var client = new System.Net.Sockets.TcpClient())
+            {
+                var connection = client.BeginConnect(host, port, null, null);
+                try
+                {
+                    if (!connection.AsyncWaitHandle.WaitOne(new TimeSpan(0, 0, timeout), false))
+                    {
+                        return false;
+                    }
+
+                    client.EndConnect(connection);
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+        }
     }
 }

@@ -10,5 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         void RefreshConnections(bool reload, bool keepSelection, bool forceRefresh = false, Connection selectedConnection = null);
 
         bool CanEdit(Connection connection);
+
+        void ExecuteMacroScript(Connection connection, Connection macroConnection, ExecuteMacroScriptMode mode);
+
+        void ExecuteTypingMacro(Connection macroConnection, ExecuteMacroScriptMode mode, Connection connection);
     }
 }

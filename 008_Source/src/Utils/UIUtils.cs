@@ -14,5 +14,13 @@ namespace Daldevel.Utils
         {
             Toast.MakeText(global::Android.App.Application.Context, message, length).Show();
         }
+
+        /// <summary>
+        /// Shows a message over the given activity (over the application when there is none).
+        /// </summary>
+        public static void ShowToast(global::Android.Content.Context context, string message, ToastLength length)
+        {
+            Toast.MakeText(context ?? global::Android.App.Application.Context, message, length).Show();
+        }
     }
 }

@@ -11,5 +11,7 @@ namespace Android.Content
         }
 
         public ClipData PrimaryClip { get; set; }
+
+        public bool HasPrimaryClip => PrimaryClip != null;
     }
 }
