@@ -45,5 +45,17 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             ExecuteMacroScript(connection, macroConnection, mode);
         }
+
+        public void CheckOut(Connection connection)
+        {
+            ConnectionManager.DataSource.State.CheckOut(connection, null, null);
+            ConnectionStateManager.RefreshConnectionStates();
+        }
+
+        public void CheckIn(Connection connection)
+        {
+            ConnectionManager.DataSource.State.CheckIn(connection.ID);
+            ConnectionStateManager.RefreshConnectionStates();
+        }
     }
 }

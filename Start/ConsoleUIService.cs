@@ -519,5 +519,23 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             return ShowConfirmationMessage(events.BeforeConnectionPromptMessage, true);
         }
+
+        /// <summary>
+        /// OK unless the answer starts with c (cancel) or the input has ended.
+        /// </summary>
+        public DialogResult ShowOKCancelWarningMessage(string message)
+        {
+            string answer = Ask("Warning: " + message + " [OK/cancel]");
+            return answer == null || answer.Trim().StartsWith("c", StringComparison.OrdinalIgnoreCase) ? DialogResult.Cancel : DialogResult.OK;
+        }
+
+        /// <summary>
+        /// The status message is the next line of the input (the proposed one when empty); cancelled at the end of the input.
+        /// </summary>
+        public ConnectionStatusMessageResult ShowConnectionStatusMessage(Connection connection, string message)
+        {
+            string answer = Ask(string.Format("Status message of {0} [{1}]:", connection.Name, message));
+            return new ConnectionStatusMessageResult { Canceled = answer == null, Message = string.IsNullOrEmpty(answer) ? message : answer };
+        }
     }
 }

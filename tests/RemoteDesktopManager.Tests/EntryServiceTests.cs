@@ -134,5 +134,25 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(opened, output.ToString().Contains("Open Router (SSHShell) router"));
             Assert.Equal(opened, output.ToString().Contains("Logged in"));
         }
+
+        [Theory]
+        [InlineData("Disabled", "", false)]
+        [InlineData("Locked", "", false)]
+        [InlineData("Warning", "cancel", false)]
+        [InlineData("Warning", "ok", true)]
+        [InlineData("#EXPIRED#", "", false)]
+        [InlineData("Review", "", true)]
+        public void AnEntryOpensOnlyWhenItsStatusAllowsIt(string status, string answer, bool opened)
+        {
+            OpenTests.UseXmlDataSource(new StringReader(answer), output);
+            var entry = Add(ConnectionType.SSHShell, "Router");
+            entry.Host = "router";
+            entry.Status = status;
+            entry.StatusLockedBy = "someone else";
+
+            ConnectionManager.OpenConnection(entry, OpenConnectionMode.Default);
+
+            Assert.True(opened == output.ToString().Contains("Open Router (SSHShell)"), output.ToString());
+        }
     }
 }

@@ -3,6 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public enum AllowOffline
     {
         Default,
-        Connect
+        Connect,
+        Disabled
     }
 }

@@ -513,5 +513,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string StatusMessage { get; set; }
 
         public string StatusLockedBy { get; set; }
+
+        /// <summary>
+        /// The credential entry this entry takes its credentials from, when it names one that is loaded.
+        /// </summary>
+        public Connection GetCredentialEntryConnection()
+        {
+            Guid id;
+            return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
+        }
     }
 }

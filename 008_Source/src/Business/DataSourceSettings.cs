@@ -144,5 +144,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AllowLocalPasswordTemplates { get; set; } = true;
 
         public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
+
+        public TimeBasedUsageSettings TimeBasedUsage { get; set; } = new TimeBasedUsageSettings();
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return TimeBasedUsage;
+        }
     }
 }

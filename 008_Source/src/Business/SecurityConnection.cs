@@ -12,5 +12,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public SecurityRoleOverride RoleOverride { get; set; }
+
+        public CheckOutMode CheckOutMode { get; set; }
+
+        public TimeBasedUsageSettings TimeBasedUsage { get; set; } = new TimeBasedUsageSettings();
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return TimeBasedUsage;
+        }
     }
 }

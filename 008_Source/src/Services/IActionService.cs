@@ -14,5 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ExecuteMacroScript(Connection connection, Connection macroConnection, ExecuteMacroScriptMode mode);
 
         void ExecuteTypingMacro(Connection macroConnection, ExecuteMacroScriptMode mode, Connection connection);
+
+        void CheckOut(Connection connection);
+
+        void CheckIn(Connection connection);
     }
 }

@@ -49,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void LoadAllConnectionView(bool refresh);
 
-        void RefreshView(bool reload);
+        void RefreshView(bool reload = false);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
 
@@ -122,5 +122,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         string GetDropboxAccessToken(string apiKey);
 
         bool PromptBeforeConnectionMessage(Business.ConnectionEvents events);
+
+        System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
+
+        ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
     }
 }

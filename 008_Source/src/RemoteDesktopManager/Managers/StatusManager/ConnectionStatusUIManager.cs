@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 
-			if (!ConnectionStatusManager.IsDisabled(connection) && !ConnectionStatusManager.IsLocked(connection, SecurityManager.CurrentLoggedUserName) && !ConnectionStatusManager.IsWarning(connection) && ConnectionStatusManager.IsExpired(connection) && !ConnectionStatusManager.IsDefault(connection))
+			if (!ConnectionStatusManager.IsDisabled(connection) && !ConnectionStatusManager.IsLocked(connection, SecurityManager.CurrentLoggedUserName) && !ConnectionStatusManager.IsWarning(connection) && !ConnectionStatusManager.IsExpired(connection) && !ConnectionStatusManager.IsDefault(connection))
 			{
 				return true;
 			}
