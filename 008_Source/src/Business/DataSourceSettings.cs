@@ -142,5 +142,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AllowLocalTemplates { get; set; } = true;
 
         public bool AllowLocalPasswordTemplates { get; set; } = true;
+
+        public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
+
+        public TimeBasedUsageSettings TimeBasedUsage { get; set; } = new TimeBasedUsageSettings();
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return TimeBasedUsage;
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void LoadAllConnectionView(bool refresh);
 
-        void RefreshView(bool reload);
+        void RefreshView(bool reload = false);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
 
@@ -143,5 +143,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Cancel keeps it open.
         /// </summary>
         DialogResult ShowVPNAutocloseConfirmation(Connection connection);
+
+        bool PromptBeforeConnectionMessage(Business.ConnectionEvents events);
+
+        System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
+
+        ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
     }
 }

@@ -27,5 +27,10 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             return InstallationPathManager.GetPath(name, fullPath, withDefault, select);
         }
+
+        public string GetFullPathForApplication(string name)
+        {
+            return InstallationPathManager.GetPath(name, true, true, false);
+        }
     }
 }
