@@ -166,6 +166,33 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void UserAddedByTheAdministratorLogsInAsNoAdministrator()
+        {
+            var admin = Select();
+            var bob = UserEntity.Create();
+            bob.UserSecurity.Name = "bob";
+            Assert.Equal(SaveDataRowResult.Inserted, admin.Security.SaveUser(bob, false, "b0b", null, null, default(SaveUserElement)));
+            Assert.Contains(admin.Security.GetUsers(), u => u.UserSecurity.Name == "bob" && !u.UserSecurity.IsAdministrator);
+
+            var ds = new RDMSConnectionDataSource { ID = Guid.NewGuid(), Name = "Team", Server = Url, UserName = "bob", Password = "b0b" };
+            ConnectionManager.DataSource = ds;
+            Assert.Equal(ServerLoginResult.Successful, ds.Login(true));
+            Assert.False(ds.Security.GetUser().UserSecurity.IsAdministrator);
+        }
+
+        [Fact]
+        public void ToDoSavedAndRead()
+        {
+            var ds = Select();
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Patched";
+            ConnectionManager.AddConnection(ds, rdp);
+
+            ds.Todo.SaveTodo(new TodoEntity { ID = Guid.NewGuid(), ConnectionID = rdp.ID, Name = "Patch", Description = "KB 123" }, null);
+            Assert.Equal(new[] { "Patch" }, ds.Todo.GetTodo(new TodoFilter { ConnectionID = rdp.ID }).Select(t => t.Todo.Name));
+        }
+
+        [Fact]
         public void ServerDown_LogInOffersOfflineMode()
         {
             var ds = Connect("s3cret");
