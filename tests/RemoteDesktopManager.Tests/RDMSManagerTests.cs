@@ -60,6 +60,45 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void TwoFactorCodeTextedThroughTwilio()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            using (var twilio = new System.Net.HttpListener())
+            {
+                twilio.Prefixes.Add(url);
+                twilio.Start();
+                var request = twilio.GetContextAsync().ContinueWith(t =>
+                {
+                    var context = t.Result;
+                    var form = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    var answer = System.Text.Encoding.UTF8.GetBytes("{\"sid\":\"SM1\",\"error_message\":null}");
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                    return context.Request.RawUrl + " " + context.Request.Headers["Authorization"] + " " + Uri.UnescapeDataString(form.Replace('+', ' '));
+                });
+                Environment.SetEnvironmentVariable("RDM_TWILIO_URL", url);
+                try
+                {
+                    var message = new RDMSService().SendTwoFactorSmsTwilio("AC1", "token", "+15550100", new TwoFactorInfo { AccountName = "+15550101", ValidationCode = "271828" });
+                    Assert.Equal("SM1", message.Sid);
+                    Assert.Null(message.ErrorMessage);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("RDM_TWILIO_URL", null);
+                }
+
+                var sent = request.Result;
+                Assert.StartsWith("/2010-04-01/Accounts/AC1/Messages.json Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("AC1:token")), sent);
+                Assert.Contains("To=+15550101", sent);
+                Assert.Contains("271828", sent);
+            }
+        }
+
+        [Fact]
         public void TwoFactorCodeWithoutMailServerOrTwilioAccountFails()
         {
             var rdms = new RDMSService();
