@@ -151,6 +151,21 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string CurrentLanguage { get; set; } = "en-US";
 
+        public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
+
+        public List<CustomInstallationPath> ExecutableOverrideList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] ExecutableOverrideArray => ExecutableOverrideList.ToArray();
+
+        public class CustomInstallationPath
+        {
+            public string Name { get; set; }
+
+            public string Path { get; set; }
+        }
+
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
     }
 }
