@@ -79,6 +79,12 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
             ServiceContainer.Register(typeof(IPasswordComplexityService), new PasswordComplexityService());
             ServiceContainer.Register(typeof(IPasswordTemplateService), new PasswordTemplateService());
+            ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
+            ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
+            ServiceContainer.Register(typeof(IMRUService), new MRUService());
+            ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
+            ServiceContainer.Register(typeof(IActionService), new ConsoleActionService(output));
+            ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
             ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());

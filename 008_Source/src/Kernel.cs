@@ -49,6 +49,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
 
+        public static IUserNotificationService UserNotificationService => ServiceContainer.Resolve<IUserNotificationService>();
+
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
 
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();

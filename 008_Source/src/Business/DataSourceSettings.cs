@@ -155,5 +155,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PasswordComplexityUsage PasswordComplexityUsage { get; set; }
 
         public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
+
+        public TimeBasedUsageSettings TimeBasedUsage { get; set; } = new TimeBasedUsageSettings();
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return TimeBasedUsage;
+        }
     }
 }

@@ -26,5 +26,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int PasswordComplexityCustomMinimumNumeric { get; set; }
 
         public int PasswordComplexityCustomMinimumSymbol { get; set; }
+
+        public CheckOutMode CheckOutMode { get; set; }
+
+        public TimeBasedUsageSettings TimeBasedUsage { get; set; } = new TimeBasedUsageSettings();
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return TimeBasedUsage;
+        }
     }
 }

@@ -8,5 +8,15 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IActionService : IService
     {
         void RefreshConnections(bool reload, bool keepSelection, bool forceRefresh = false, Connection selectedConnection = null);
+
+        bool CanEdit(Connection connection);
+
+        void ExecuteMacroScript(Connection connection, Connection macroConnection, ExecuteMacroScriptMode mode);
+
+        void ExecuteTypingMacro(Connection macroConnection, ExecuteMacroScriptMode mode, Connection connection);
+
+        void CheckOut(Connection connection);
+
+        void CheckIn(Connection connection);
     }
 }

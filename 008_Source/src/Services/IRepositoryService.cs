@@ -11,6 +11,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         Business.Entities.RepositoryEntity[] GetAllRepositories();
 
-        Business.DataSources.SaveDataRowResult SaveRepository(Business.Entities.RepositoryEntity repository);
+        SaveDataRowResult SaveRepository(Business.Entities.RepositoryEntity repository);
     }
 }
