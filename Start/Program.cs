@@ -85,6 +85,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
             ServiceContainer.Register(typeof(IActionService), new ConsoleActionService(output));
             ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
+            ServiceContainer.Register(typeof(IOptionService), new OptionService());
+            ServiceContainer.Register(typeof(ISystemService), new SystemService());
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
             ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());

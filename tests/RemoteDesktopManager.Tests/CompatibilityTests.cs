@@ -18,7 +18,7 @@ namespace RemoteDesktopManager.Tests
         public CompatibilityTests()
         {
             CoreServices.Initialize();
-            OptionManager.Options = new Option();
+            OptionManager.ApplyImportedOptions(new Option());
         }
 
         [Fact]

@@ -27,6 +27,7 @@ namespace RemoteDesktopManager.Tests
                 }
                 var home = Path.Combine(Path.GetTempPath(), "rdm-core-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("RDM_ANDROID_HOME", home);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(home, ".config")).FullName);
                 Environment.SetEnvironmentVariable("RDM_WAKEONLAN_BROADCAST", "127.0.0.1");
                 ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
                 ServiceContainer.Register(typeof(ICountryService), new CountryService());
@@ -41,6 +42,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IPingService), new PingService());
                 ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
                 ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Start.ConsoleUserNotificationService(TextWriter.Null));
+                ServiceContainer.Register(typeof(ISystemService), new SystemService());
                 initialized = true;
             }
 

@@ -20,7 +20,7 @@ namespace RemoteDesktopManager.Tests
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
             ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
-            OptionManager.Options = new Option();
+            OptionManager.ApplyImportedOptions(new Option());
         }
 
         private static XmlConnectionDataSource AddXmlDataSource(string name)
@@ -183,7 +183,7 @@ namespace RemoteDesktopManager.Tests
             profiles.ShowProfiles();
             Assert.Equal(string.Empty, output.ToString());
 
-            OptionManager.Options.DebugLevel = DebugLevel.Profiling;
+            OptionManager.Options.DebugLevel = (int)DebugLevel.Profiling;
             profiles.StartProfile("load");
             profiles.StopProfile("load", false);
             profiles.ShowProfiles();

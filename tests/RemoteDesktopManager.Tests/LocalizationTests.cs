@@ -28,6 +28,7 @@ namespace RemoteDesktopManager.Tests
             try
             {
                 OptionManager.Options.CurrentLanguage = "de";
+                OptionManager.SaveOptions();
                 OptionManager.LoadOptions();
                 Assert.Equal("de-DE", CultureInfo.CurrentUICulture.Name);
 
@@ -43,6 +44,7 @@ namespace RemoteDesktopManager.Tests
             finally
             {
                 OptionManager.Options.CurrentLanguage = "en-US";
+                OptionManager.SaveOptions();
                 Thread.CurrentThread.CurrentCulture = culture;
                 Thread.CurrentThread.CurrentUICulture = uiCulture;
             }

@@ -29,7 +29,7 @@ namespace RemoteDesktopManager.Tests
             ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
             ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
             Environment.SetEnvironmentVariable("RDM_INTERNET_CHECK_URL", online.Url + "generate_204");
-            OptionManager.Options = new Option();
+            OptionManager.ApplyImportedOptions(new Option());
         }
 
         private static void UseConsole(string input)

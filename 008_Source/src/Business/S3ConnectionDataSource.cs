@@ -14,7 +14,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable]
-    [System.Xml.Serialization.XmlSerializerAssembly("Services.XmlSerializers")]
     public class S3ConnectionDataSource : BaseConnectionDataSource
     {
         private IAmazonS3 amazonS3Client;

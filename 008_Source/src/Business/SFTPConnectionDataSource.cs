@@ -9,7 +9,6 @@ using System.Linq;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable]
-    [System.Xml.Serialization.XmlSerializerAssembly("Services.XmlSerializers")]
     public class SFTPConnectionDataSource : BaseXmlConnectionDataSource
     {
         private readonly SFTPDataSourceSession sftpDataSourceSession = new SFTPDataSourceSession();

@@ -120,5 +120,76 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return path;
             }
         }
+
+        public const string DefaultConfigurationBaseName = "Default.cfg";
+
+        public enum OptionSourceEnum
+        {
+            Unknown,
+            InstallDir,
+            LocalApplicationSettings,
+            RoamingApplicationSettings,
+            Registry,
+            Override
+        }
+
+        public static OptionSourceEnum OptionSource { get; private set; } = OptionSourceEnum.Unknown;
+
+        public static string BaseOptionFileName
+        {
+            get { return Services.ApplicationManager.Descriptor.OptionFileName; }
+        }
+
+        public static string BackupOptionFileName
+        {
+            get { return Path.ChangeExtension(CurrentOptionFileName, ".bak"); }
+        }
+
+        public static string CurrentOptionExtensionFileName
+        {
+            get { return Path.Combine(Application.Context.FilesDir.AbsolutePath, Services.ApplicationManager.Descriptor.OptionExtensionFileName); }
+        }
+
+        public static string BackupOptionExtensionFileName
+        {
+            get { return Path.ChangeExtension(CurrentOptionExtensionFileName, ".bak"); }
+        }
+
+        public static string CurrentOptionLayoutFileName
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Services.ApplicationManager.Descriptor.OptionLayoutFileName); }
+        }
+
+        public static string DefaultConfigurationFileName
+        {
+            get { return DefaultConfigurationBaseName; }
+        }
+
+        public static string LocalApplicationSubDirectory
+        {
+            get { return Services.ApplicationManager.Descriptor.LocalApplicationSubDirectory; }
+        }
+
+        public static string LocalOptionFileNameRaw
+        {
+            get { return BaseOptionFileName; }
+        }
+
+        public static string LocalRoamingOptionFileNameRaw
+        {
+            get { return BaseOptionFileName; }
+        }
+
+        public static string RootOptionFileName
+        {
+            get { return BaseOptionFileName; }
+        }
+
+        public static string GetFileMD5Hash(string filename)
+        {
+            if (string.IsNullOrEmpty(filename)) return null;
+            if (!File.Exists(filename)) return null;
+            return Daldevel.Utils.EncryptionUtils.CreateMD5Hash(File.ReadAllText(filename));
+        }
     }
 }

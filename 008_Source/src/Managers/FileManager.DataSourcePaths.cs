@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string CurrentOptionFileName
         {
-            get { return Path.Combine(Application.Context.FilesDir.AbsolutePath, "RemoteDesktopManager.cfg"); }
+            get { return Path.Combine(Application.Context.FilesDir.AbsolutePath, BaseOptionFileName); }
         }
 
         public static string GetDataSourcesDirectory()

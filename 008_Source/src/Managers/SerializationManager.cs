@@ -80,5 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return string.IsNullOrEmpty(value) ? value : value.TrimStart('\uFEFF');
         }
+
+        public static bool UseConnectionLoaderManager { get; set; }
     }
 }

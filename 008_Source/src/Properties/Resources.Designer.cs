@@ -457,5 +457,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string TokenKeyColumn => ResourceManager.GetString("TokenKeyColumn", Culture);
         public static string TokenKeyParameterFormat => ResourceManager.GetString("TokenKeyParameterFormat", Culture);
         public static string MruSessionName => ResourceManager.GetString("MruSessionName", Culture);
+        public static string DataSourceFileName => ResourceManager.GetString("DataSourceFileName", Culture);
+        public static string DefaultRegistrationName => ResourceManager.GetString("DefaultRegistrationName", Culture);
     }
 }

@@ -23,7 +23,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// A data source stored in an Ftp server.
     /// </summary>
     [Serializable]
-    [XmlSerializerAssembly("Services.XmlSerializers")]
     public class FtpConnectionDataSource : BaseXmlConnectionDataSource
     {
         private Connection[] connections;

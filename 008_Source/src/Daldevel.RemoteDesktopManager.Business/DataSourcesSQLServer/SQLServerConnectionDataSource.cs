@@ -24,7 +24,6 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable]
-    [XmlSerializerAssembly("Services.XmlSerializers")]
     public class SQLServerConnectionDataSource : DatabaseConnectionDataSource
     {
         private string[] indexes;

@@ -401,7 +401,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            ConnectionOverrides.LocalConnectionOverrides = OptionExtension.ConnectionLocalOverrides;
+            ConnectionOverrideManager.LocalOverrideString = OptionExtension.ConnectionLocalOverrides;
         }
 
         private static void CreateBackupAndLoadMostRecent()
@@ -410,7 +410,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (FileUtils.FileIsValid(FileManager.BackupOptionFileName))
                 {
-                    Options = DeSerializeFileOption(FileManager.BackupOptionFileName, false);
+                    Options = DeSerializeFileOption(FileManager.BackupOptionFileName, true);
                     MigrateImportedOption(Options);
                 }
                 else

@@ -12,7 +12,6 @@ using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
-	[XmlSerializerAssembly("Services.XmlSerializers")]
 	[Serializable]
 	public partial class RDMSConnectionDataSource : BaseConnectionDataSource, IRDMSConnectionDataSource
     {

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 {
 	#region RestartOptions
 
-	[Serializable, XmlSerializerAssembly("RemoteDesktopManager.Core.XmlSerializers")]
+	[Serializable]
 	public class RestartOptions
     {
         public RestartOptions()

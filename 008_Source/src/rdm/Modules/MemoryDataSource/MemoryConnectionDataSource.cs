@@ -18,7 +18,6 @@ using System.Xml.Xsl;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable]
-    [XmlSerializerAssembly("Services.XmlSerializers")]
     public class XmlConnectionDataSource : BaseXmlConnectionDataSource
     {
         public static string path; // for powershell usage to avoid changing file also the properties path is modified for the map drive (powershell) to avoid saving to file

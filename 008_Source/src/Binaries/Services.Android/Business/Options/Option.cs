@@ -20,7 +20,6 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Business.Options
 {
 	[Serializable]
-	[XmlSerializerAssemblyAttribute("RemoteDesktopManager.Core.XmlSerializers")]
 	public class Option : IOption
 	{
 
@@ -301,7 +300,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 			ConfirmBeforeCancellingChanges = true;
 			HelpMessageTagsSeen = new List<string>();
 			InstalledCertificates = new List<global::Services.Android.CertificateItem>();
-			SessionEnableFullScreenGesture = SystemService.IsThreeFingerTouchSupported;
+			SessionEnableFullScreenGesture = Kernel.SystemService.IsThreeFingerTouchSupported;
 			SessionShowAndroidStatusBar = false;
 			SessionTabBarDisplayMode = SessionTabBarDisplayMode.ShowAll;
 			ApplicationLockTimerMs = 60000;
@@ -699,7 +698,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 		[XmlArrayItem(typeof(DataSources.SFTPConnectionDataSource))]
 		[XmlArrayItem(typeof(DataSources.RDMSConnectionDataSource))]
 		[XmlArrayItem(typeof(DataSources.GoogleDriveConnectionDataSource))]
-		[XmlArrayItem(typeof(DataSources.DropBoxConnectionDataSource))]
 		public DataSources.BaseConnectionDataSource[] DataSources
 		{
 			get
@@ -1016,7 +1014,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 						int iTypeSeparatorIndex = decString.IndexOf("|", StringComparison.Ordinal);
 						string typeString = decString.Substring(0, iTypeSeparatorIndex);
 						string subString = decString.Substring(iTypeSeparatorIndex + 1);
-						Type t = DataSourceTypeManager.FindType(typeString.Trim());
+						Type t = DataSourceTypeManager.FindType(typeString.Replace("Type:", string.Empty).Trim());
 						if (t == null)
 						{
 							LogManager.LogDebug(Resources.TYP_FORM_SESSION_SOURCE_UNKNOWN, RemoteDesktopManager.DebugLevel.GENERAL, false);
@@ -2234,7 +2232,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 		public bool ServerRemoteManagementWebBrowserEmbedded
 		{ get; set; }
 
-		[DefaultValue("1000")]
+		[DefaultValue(1000)]
 		public int ServicesSearchTimeout
 		{ get; set; }
 
@@ -3174,6 +3172,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 				return Consts.RDP_SCREEN_WIDTH[(int)RDPScreenSizeOverride];
 			}
 		}
+
+		[DefaultValue(false)]
+		public bool DefaultBrowserEmbedded { get; set; }
 
 		[Serializable]
 		public class CustomInstallationPath

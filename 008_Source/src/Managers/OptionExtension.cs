@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public class OptionExtension
     {
+        [System.Xml.Serialization.XmlIgnore]
         public bool SaveStatesEnabled { get; private set; } = true;
 
         public void DisableSaveStates()
@@ -34,5 +35,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public List<MRUItem> MRU { get; set; } = new List<MRUItem>();
 
         public string ConnectionLocalOverrides { get; set; }
+
+        public List<string> OpenedNodeListByDataSource { get; set; } = new List<string>();
+
+        [System.Xml.Serialization.XmlIgnore]
+        public HostValue SelectHostByOptionMac { get; set; }
+
+        public string HttpBrowserLinkerApplicationKey { get; set; }
     }
 }
