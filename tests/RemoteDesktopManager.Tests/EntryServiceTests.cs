@@ -154,5 +154,26 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(opened == output.ToString().Contains("Open Router (SSHShell)"), output.ToString());
         }
+
+        [Fact]
+        public void AnOpenedEntryIsTrackedWithItsParentUntilClosed()
+        {
+            var server = Add(ConnectionType.SSHShell, "Server");
+            server.Host = "server";
+            var console = new Connection { ConnectionType = ConnectionType.SSHShell, Name = "Console", Host = "server-console" };
+            server.AddChild(console);
+
+            ConnectionManager.OpenConnection(console, OpenConnectionMode.Default);
+
+            Assert.True(OpenedConnectionManager.IsOpened(console));
+            Assert.True(OpenedConnectionManager.HasOpenedSubConnection(server));
+            Assert.False(OpenedConnectionManager.IsOpened(server));
+            Assert.Contains(console.ID, OpenedConnectionManager.OpenedConnections.Select(c => c.ID));
+
+            OpenedConnectionManager.Close(SessionID.FromConnection(console));
+
+            Assert.False(OpenedConnectionManager.IsOpened(console));
+            Assert.False(OpenedConnectionManager.HasOpenedSubConnection(server));
+        }
     }
 }

@@ -522,5 +522,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
         }
+
+        public string RemoteAppName { get; set; }
+
+        /// <summary>
+        /// Whether this opened entry runs the given remote application (any entry matches when none is named).
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -39,5 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return AfterConnectEvent;
         }
+
+        public bool CloseCommentPrompt { get; set; }
     }
 }

@@ -36,5 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return (VPNConnection)MemberwiseClone();
         }
+
+        public bool UseAdapterToDetectOpened { get; set; }
     }
 }

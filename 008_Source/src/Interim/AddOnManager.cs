@@ -26,5 +26,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             ConnectionTypeManager.RegisterConnectionType(sessionAddOn, false);
         }
+
+        public static ConnectionLogCloseMode GetAddOnCloseProcessMode(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionTypeManager.GetModeSendCloseActionLogAudit(connectionType, connectionSubType);
+        }
+
+        public static ConnectionLogCloseMode GetAddOnCustomLogProcessMode(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionTypeManager.GetModeSendCloseActionLogAudit(connectionType, connectionSubType);
+        }
     }
 }

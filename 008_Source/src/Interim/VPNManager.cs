@@ -31,5 +31,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return Descriptors.OfType<VPNTypeDescriptor>().FirstOrDefault(d => d.IsOfType(application, subType));
         }
+
+        public static bool CloseVPN(Connection connection, bool forceClose = false)
+        {
+            return true;
+        }
+
+        public static bool CloseVPN(VpnResult vpnResult)
+        {
+            return true;
+        }
     }
 }

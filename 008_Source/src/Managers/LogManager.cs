@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LogConnection(connection, string.Format("Checked out until {0}: {1}", expirationDate, comment));
         }
 
-        public static void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo, bool viaAgent)
+        public static void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo, bool viaAgent = false)
         {
             LocalLogManager.InsertLog(LocalLogType.Information, "Connection closed");
             ConnectionManager.DataSource?.Log.LogConnectionClosed(logConnectionClosedInfo);

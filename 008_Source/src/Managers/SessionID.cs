@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static SessionID FromConnection(Connection connection)
         {
-            return new SessionID(connection.ID, connection.DataSourceID.ToString());
+            return new SessionID(connection.ID, connection.DataSourceID.ToString()) { ConnectionGroupMain = connection.GroupMain };
         }
 
         public override bool Equals(object obj)
@@ -33,5 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ConnectionID.GetHashCode();
         }
+
+        public string ConnectionGroupMain { get; private set; }
     }
 }

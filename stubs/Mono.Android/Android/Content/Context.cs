@@ -46,5 +46,10 @@ namespace Android.Content
             }
             return Directory.CreateDirectory(Path.Combine(home, name)).FullName;
         }
+
+        // Broadcasts go to the receivers registered for their action; the app registers none, so they end here.
+        public virtual void SendBroadcast(Intent intent)
+        {
+        }
     }
 }

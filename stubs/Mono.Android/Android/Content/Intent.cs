@@ -49,5 +49,20 @@ namespace Android.Content
         {
             return extras.TryGetValue(name, out object value) ? value as IParcelable : null;
         }
+
+        readonly List<string> categories = new List<string>();
+
+        public Intent(string action)
+        {
+            Action = action;
+        }
+
+        public ICollection<string> Categories => categories;
+
+        public Intent AddCategory(string category)
+        {
+            categories.Add(category);
+            return this;
+        }
     }
 }

@@ -22,5 +22,41 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
         {
             AfterConnected?.Invoke(this, EventArgs.Empty);
         }
+
+        public DateTime OpenedDate { get; } = DateTime.Now;
+
+        public DateTime? ClosedDate { get; private set; }
+
+        public ConnectionType ConnectionType => Connection == null ? default(ConnectionType) : Connection.ConnectionType;
+
+        public string ConnectionSubType => Connection?.ConnectionSubType;
+
+        public Guid DataSourceID => Connection == null ? Guid.Empty : Connection.DataSourceID;
+
+        /// <summary>
+        /// The seconds the session has been (or was) open.
+        /// </summary>
+        public double ActiveTime => ((ClosedDate ?? DateTime.Now) - OpenedDate).TotalSeconds;
+
+        /// <summary>
+        /// Ends the session: its outside program, if any, is closed.
+        /// </summary>
+        public virtual void Close()
+        {
+            if (Process != null)
+            {
+                Managers.OpenedConnectionManager.CloseProcess(Process);
+            }
+
+            ClosedDate = DateTime.Now;
+            IsClosed = true;
+        }
+
+        /// <summary>
+        /// Brings the session forward; the host's user interface does this for the sessions it shows.
+        /// </summary>
+        public virtual void Focus()
+        {
+        }
     }
 }

@@ -563,7 +563,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return cloneList.ToArray();
 		}
 
-		public static Connection Prepare(Connection connection, bool applyCredentials, bool applyAlternate, bool applyVPN, bool copy = true, bool applyOverrideCredentials = true, CredentialResolveMode credentialResolveMode = CredentialResolveMode.ResolveSubstitution)
+		public static Connection Prepare(Connection connection, bool applyCredentials, bool applyAlternate, bool applyVPN, bool copy = true, bool applyOverrideCredentials = true, CredentialResolveMode credentialResolveMode = CredentialResolveMode.ResolveSubstitution, bool skipDependentConnections = false)
 		{
 			if (connection == null)
 				return null;
