@@ -537,5 +537,44 @@ namespace Daldevel.RemoteDesktopManager.Start
             string answer = Ask(string.Format("Status message of {0} [{1}]:", connection.Name, message));
             return new ConnectionStatusMessageResult { Canceled = answer == null, Message = string.IsNullOrEmpty(answer) ? message : answer };
         }
+
+        public BaseConnectionOverride ShowGroupOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowCredentialOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowDataEntryOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowConnectionOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        /// <summary>
+        /// The override's credentials are the credential entry whose ID is answered; an empty answer removes the override,
+        /// the end of the input cancels.
+        /// </summary>
+        private BaseConnectionOverride AskCredentialOverride(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            string answer = Ask(string.Format("Credential entry ID overriding {0} ({1}):", connection.Name, overrideMode));
+            if (answer == null)
+            {
+                return null;
+            }
+
+            Guid id;
+            var result = connectionOverride ?? new BaseConnectionOverride();
+            result.OverrideCredential = Guid.TryParse(answer.Trim(), out id);
+            result.CredentialConnectionID = result.OverrideCredential ? id.ToString() : null;
+            return result;
+        }
     }
 }

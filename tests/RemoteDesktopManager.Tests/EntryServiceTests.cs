@@ -175,5 +175,24 @@ namespace RemoteDesktopManager.Tests
             Assert.False(OpenedConnectionManager.IsOpened(console));
             Assert.False(OpenedConnectionManager.HasOpenedSubConnection(server));
         }
+
+        [Fact]
+        public void AUserOverrideIsReadBackAndGivesTheEntryItsCredentials()
+        {
+            var admin = Add(ConnectionType.Credential, "Admin");
+            var server = Add(ConnectionType.SSHShell, "Server");
+            ConnectionManager.DataSourceSettings.AllowUserSpecificSettings = true;
+            var service = new ConnectionOverrideService();
+
+            service.AddConnectionOverride(server, new BaseConnectionOverride { OverrideCredential = true, CredentialConnectionID = admin.ID.ToString() }, OverrideMode.Local);
+            var saved = service.ConnectionUserOverridesSaverString;
+            service.AddConnectionOverride(server, null, OverrideMode.Local);
+            Assert.Equal(ConnectionSettingOverrideMode.None, service.GetOverrideMode(server));
+
+            service.ConnectionUserOverridesSaverString = saved;
+            Assert.Equal(ConnectionSettingOverrideMode.Local, service.GetOverrideMode(server));
+            service.ApplyOverride(server, OverrideMode.LocalThenGlobal);
+            Assert.Equal(admin.ID.ToString(), server.CredentialConnectionID);
+        }
     }
 }

@@ -532,5 +532,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
         }
+
+        public bool DisableUserSpecificSettings { get; set; }
     }
 }

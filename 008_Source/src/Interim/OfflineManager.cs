@@ -128,5 +128,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void RemoveConnection(BaseConnectionDataSource dataSource, Connection connection)
         {
         }
+
+        public static void SetUserOverrides(string content)
+        {
+        }
     }
 }

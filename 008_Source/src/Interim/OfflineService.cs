@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool IsOffline => OfflineManager.IsOffline;
 
         public string ServiceName => nameof(OfflineService);
+
+        public void SetUserOverrides(string content)
+        {
+            OfflineManager.SetUserOverrides(content);
+        }
     }
 }

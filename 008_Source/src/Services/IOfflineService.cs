@@ -3,5 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IOfflineService : IService
     {
         bool IsOffline { get; }
+
+        void SetUserOverrides(string content);
     }
 }

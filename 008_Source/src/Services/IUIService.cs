@@ -126,5 +126,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
 
         ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
+
+        BaseConnectionOverride ShowGroupOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowCredentialOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowDataEntryOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowConnectionOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
     }
 }

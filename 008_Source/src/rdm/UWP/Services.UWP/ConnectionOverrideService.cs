@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             get
             {
-                return string.Empty;
+                return OverrideManager.LocalOverrideString;
             }
             set
             {
