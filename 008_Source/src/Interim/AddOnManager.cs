@@ -36,5 +36,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ConnectionTypeManager.GetModeSendCloseActionLogAudit(connectionType, connectionSubType);
         }
+
+        public static bool IsAzureExplorerSession(Connection connection)
+        {
+            var theType = global::RemoteDesktopManager.SupportHelper.GetAddOnConnectionType(connection);
+
+            if (theType != null)
+            {
+                return theType == AddonConnectionType.AzureStorageExplorerAddOn;
+            }
+
+            return false;
+        }
     }
 }

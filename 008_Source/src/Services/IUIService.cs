@@ -119,7 +119,30 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
 
+        /// <summary>
+        /// The modal dialog being shown (zero when none).
+        /// </summary>
+        System.IntPtr ModalSession { get; }
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, System.Exception exception, string message, bool allowOffline = false);
+
+        /// <summary>
+        /// Says that a program must be installed for the feature, and where it is looked for.
+        /// </summary>
+        void ShowRequiredInstall(string message, string path);
+
         string GetDropboxAccessToken(string apiKey);
+
+        /// <summary>
+        /// Waits the given seconds for the VPN to come up, showing the wait.
+        /// </summary>
+        void ShowWaitingForVPN(int seconds);
+
+        /// <summary>
+        /// Asks whether the VPN of the entry, open for its time limit, is closed: OK closes it, None asks again later,
+        /// Cancel keeps it open.
+        /// </summary>
+        DialogResult ShowVPNAutocloseConfirmation(Connection connection);
 
         bool PromptBeforeConnectionMessage(Business.ConnectionEvents events);
 

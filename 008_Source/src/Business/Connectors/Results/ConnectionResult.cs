@@ -8,6 +8,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
     /// </summary>
     public class ConnectionResult
     {
+        public ConnectionResult()
+        {
+        }
+
+        public ConnectionResult(ConnectionType connectionType, Connection connection, OpenConnectionMode mode, Process process)
+        {
+            ConnectionType = connectionType;
+            Connection = connection;
+            Mode = mode;
+            Process = process;
+        }
+
+        public ConnectionType ConnectionType { get; set; }
+
+        public OpenConnectionMode Mode { get; set; }
+
         public Guid ID { get; set; } = Guid.NewGuid();
 
         public Connection Connection { get; set; }
@@ -26,8 +42,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
         public DateTime OpenedDate { get; } = DateTime.Now;
 
         public DateTime? ClosedDate { get; private set; }
-
-        public ConnectionType ConnectionType => Connection == null ? default(ConnectionType) : Connection.ConnectionType;
 
         public string ConnectionSubType => Connection?.ConnectionSubType;
 
