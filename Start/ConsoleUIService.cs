@@ -152,6 +152,56 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// Asks for the authenticator's code; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowGoogleAuthenticatorLogin(string title)
+        {
+            string code = Ask(title + " code:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        /// <summary>
+        /// Asks for the Yubikey's one-time password; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowYubikeyLogin()
+        {
+            string code = Ask("Yubikey:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        public VaultLoginResult ShowLastPassLogin(string accountName)
+        {
+            return AskVaultPassword("LastPass", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("LastPass");
+        }
+
+        public VaultLoginResult ShowPasswordBoxLogin(string accountName)
+        {
+            return AskVaultPassword("PasswordBox", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("PasswordBox");
+        }
+
+        private VaultLoginResult AskVaultPassword(string vault, string accountName)
+        {
+            string password = Ask(string.Format("{0} password for {1}:", vault, accountName));
+            return new VaultLoginResult { Passphrase = password, Canceled = password == null };
+        }
+
+        private SelectVaultEntryResult AskVaultEntry(string vault)
+        {
+            string id = Ask(vault + " entry ID:");
+            return new SelectVaultEntryResult { UuId = id, Canceled = string.IsNullOrEmpty(id) };
+        }
+
+        /// <summary>
         /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
         /// </summary>
         public string ShowSelectFromStringList(string icon, string title, string[] items)

@@ -76,6 +76,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
+            ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
+            ServiceContainer.Register(typeof(ILockService), new LockService());
         }
     }
 }

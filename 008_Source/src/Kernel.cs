@@ -48,5 +48,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IConnectionService ConnectionService => ServiceContainer.Resolve<IConnectionService>();
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
+
+        public static IPrivateKeyService PrivateKeyService => ServiceContainer.Resolve<IPrivateKeyService>();
     }
 }

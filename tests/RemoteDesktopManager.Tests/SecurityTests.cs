@@ -125,5 +125,95 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ds.SaveConnection(entry));
             Assert.Equal("Vaulted", Open().GetConnections().Single(c => c.ID == entry.ID).Name);
         }
+
+        [Fact]
+        public void PrivateKey_StoredInCredentialEntry_AppliedThroughService()
+        {
+            ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
+            var folder = Path.Combine(Path.GetTempPath(), "rdm-keys-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var ds = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Keys", DatabasePath = Path.Combine(folder, "keys.db") };
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(DataSourceManager.UpgradeDatabase());
+            Assert.True(ConnectionManager.RefreshConnections());
+
+            var key = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
+            key.Name = "Deploy key";
+            key.Credentials.CredentialType = CredentialResolverConnectionType.PrivateKey;
+            key.Credentials.PrivateKey = new DataPrivateKey { PrivateKeyType = PrivateKeyType.PrivateKeyData, PrivateKeyData = "-----BEGIN OPENSSH PRIVATE KEY-----", PrivateKeyPassPhrase = "pp" };
+            ConnectionManager.AddConnection(ds, key);
+            var user = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
+            user.Name = "Deployer";
+            user.PrivateKeyConnectionID = key.ID.ToString();
+            ConnectionManager.AddConnection(ds, user);
+            Assert.True(ConnectionManager.RefreshConnections());
+
+            var loaded = ConnectionManager.FindConnection(user.ID);
+            Kernel.PrivateKeyService.ApplyPrivateKey(loaded);
+            Assert.Equal("pp", loaded.Credentials.PrivateKey.PrivateKeyPassPhrase);
+            Assert.Empty(loaded.PrivateKeyConnectionID);
+            var file = PrivateKeyManager.CreateTemporaryPrivateKeyFile(loaded.Credentials.PrivateKey.PrivateKeyType, loaded.Credentials.PrivateKey.PrivateKeyData, null);
+            Assert.Equal("-----BEGIN OPENSSH PRIVATE KEY-----", File.ReadAllText(file));
+            File.Delete(file);
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>The authenticator's current six-digit code (RFC 6238, HMAC-SHA1, 30 s) for a base-32 secret.</summary>
+        private static string Totp(string secret)
+        {
+            var seconds = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            if (seconds % 30 > 25)
+            {
+                System.Threading.Thread.Sleep(6000);
+                seconds = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            }
+
+            var key = new System.Collections.Generic.List<byte>();
+            int buffer = 0, bits = 0;
+            foreach (var c in secret)
+            {
+                buffer = buffer << 5 | "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567".IndexOf(c);
+                if ((bits += 5) >= 8)
+                {
+                    key.Add((byte)(buffer >> (bits -= 8)));
+                }
+            }
+
+            var counter = BitConverter.GetBytes(seconds / 30);
+            Array.Reverse(counter);
+            var hash = new System.Security.Cryptography.HMACSHA1(key.ToArray()).ComputeHash(counter);
+            var offset = hash[19] & 0xF;
+            return ((((hash[offset] & 0x7F) << 24) | (hash[offset + 1] << 16) | (hash[offset + 2] << 8) | hash[offset + 3]) % 1000000).ToString("D6");
+        }
+
+        [Fact]
+        public void ApplicationLock_PasswordThenAuthenticator()
+        {
+            ServiceContainer.Register(typeof(ILockService), new LockService());
+            var ds = new XmlConnectionDataSource { Name = "Local" };
+            OptionManager.Options.DataSourceList.Add(ds);
+            var lockService = Kernel.LockService;
+
+            lockService.SaveApplicationLogon("app pw");
+            lockService.Lock(false);
+            Assert.True(lockService.IsLocked);
+            Assert.False(lockService.EnsureApplicationUnlocked("wrong"));
+            Assert.True(lockService.IsLocked);
+            Assert.True(lockService.EnsureApplicationUnlocked("app pw"));
+            Assert.False(lockService.IsLocked);
+
+            lockService.GoogleAuthenticatorKey = GoogleAuthenticatorManager.GenerateSecret();
+            lockService.Lock(false);
+            UseConsole("000000\n");
+            Assert.False(lockService.EnsureApplicationUnlocked("app pw"));
+            UseConsole(Totp(lockService.GoogleAuthenticatorKey) + "\n");
+            Assert.True(lockService.EnsureApplicationUnlocked("app pw"));
+
+            lockService.GoogleAuthenticatorKey = null;
+            lockService.ClearApplicationLogon();
+            lockService.Lock(false);
+            Assert.False(lockService.IsLocked);
+        }
     }
 }

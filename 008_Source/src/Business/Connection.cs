@@ -489,5 +489,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
+
+        /// <summary>
+        /// The entry whose private key this entry uses.
+        /// </summary>
+        public string PrivateKeyConnectionID { get; set; }
     }
 }

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			DataPrivateKey privateKey = PrivateKeyManager.ResolvePrivateKey(connection);
 
-			ConnectionExtensions.SetPrivateKey(connection, privateKey);
+			ConnectionTypeManager.SetPrivateKey(connection, privateKey);
 			
 			connection.PrivateKeyConnectionID = string.Empty;
 		}
@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			if (string.IsNullOrEmpty(connection.PrivateKeyConnectionID))
 			{
-				return ConnectionExtensions.GetPrivateKey(connection, false);
+				return ConnectionTypeManager.GetPrivateKey(connection, false);
 			}
 
 			return PrivateKeyManager.ResolvePrivateKey(ConnectionManager.FindConnection(connection.PrivateKeyConnectionID));
@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 			
-			if (ConnectionExtensions.GetCredentialLink(connection).SupportPrivateKey)
+			if (ConnectionTypeManager.GetConnectionTypeDescriptor(connection)?.SupportPrivateKey == true)
 			{
 				return true;
 			}

@@ -41,6 +41,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword);
 
+        TwoFactorLoginResult ShowGoogleAuthenticatorLogin(string title);
+
+        TwoFactorLoginResult ShowYubikeyLogin();
+
+        VaultLoginResult ShowLastPassLogin(string accountName);
+
+        SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials);
+
+        VaultLoginResult ShowPasswordBoxLogin(string accountName);
+
+        SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials);
+
         string ShowSelectFromStringList(string icon, string title, string[] items);
 
         bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);

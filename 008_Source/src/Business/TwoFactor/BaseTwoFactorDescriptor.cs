@@ -15,5 +15,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return twoFactorInfo != null && twoFactorInfo.AuthenticationType == AuthenticationType;
         }
+
+        /// <summary>
+        /// Checks the second factor that unlocks the application; a factor the application does not use passes.
+        /// </summary>
+        public virtual bool ValidateApplicationMode()
+        {
+            return true;
+        }
     }
 }

@@ -11,5 +11,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return "Google Authenticator"; }
         }
+
+        /// <summary>
+        /// Asks for the authenticator's code when the application is protected by one; it must be the current code of the key.
+        /// </summary>
+        public override bool ValidateApplicationMode()
+        {
+            if (!Managers.ApplicationSettingsManager.UsingGoogleAuthenticator)
+            {
+                return true;
+            }
+
+            var login = Kernel.UIService.ShowGoogleAuthenticatorLogin(Name);
+            return login != null && !login.Canceled
+                && Managers.GoogleAuthenticatorManager.GetPassword(Managers.ApplicationSettingsManager.GoogleAuthenticatorKey, TwoFactorHelper.DefaultInterval) == login.Key;
+        }
     }
 }

@@ -332,9 +332,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (dataSourceSettings.ForceApplicationPasswordWindows)
             {
-                if (!ApplicationPasswordManager.IsLocked)
+                if (!ApplicationSettingsManager.IsLocked)
                 {
-                    ApplicationPasswordManager.Lock("Login");
+                    ApplicationSettingsManager.Lock("Login");
                 }
             }
 
@@ -367,7 +367,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             
             if (dataSourceSettings.ForceApplicationGoogleAuthentification)
             {
-                if (string.IsNullOrEmpty(ApplicationPasswordManager.GoogleAuthenticatorKey))
+                if (string.IsNullOrEmpty(ApplicationSettingsManager.GoogleAuthenticatorKey))
                 {
                     if (UIService.ShowQuestionMessage(MsgResources.YouNeedToHaveAGoogleAuthenticatorAccountToLogonDoYouWantToConfigureIt, UIResources.butConfigure, UIResources.butCancel) == DialogResult.Cancel)
                         return false;

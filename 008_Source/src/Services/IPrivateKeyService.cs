@@ -1,0 +1,9 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IPrivateKeyService : IService
+    {
+        void ApplyPrivateKey(Connection connection);
+    }
+}
