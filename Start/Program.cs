@@ -79,6 +79,10 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
             ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
             ServiceContainer.Register(typeof(ILockService), new LockService());
+            ServiceContainer.Register(typeof(ILastPassService), new LastPassService());
+            ServiceContainer.Register(typeof(IZohoVaultService), new ZohoVaultService());
+            ServiceContainer.Register(typeof(IStickyPasswordService), new StickyPasswordService());
+            ServiceContainer.Register(typeof(IPasswordBoxService), new PasswordBoxService());
         }
     }
 }

@@ -50,5 +50,13 @@ namespace Daldevel.RemoteDesktopManager
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
 
         public static IPrivateKeyService PrivateKeyService => ServiceContainer.Resolve<IPrivateKeyService>();
+
+        public static ILastPassService LastPassService => ServiceContainer.Resolve<ILastPassService>();
+
+        public static IZohoVaultService ZohoVaultService => ServiceContainer.Resolve<IZohoVaultService>();
+
+        public static IStickyPasswordService StickyPasswordService => ServiceContainer.Resolve<IStickyPasswordService>();
+
+        public static IPasswordBoxService PasswordBoxService => ServiceContainer.Resolve<IPasswordBoxService>();
     }
 }

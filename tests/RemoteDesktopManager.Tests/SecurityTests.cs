@@ -160,7 +160,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         /// <summary>The authenticator's current six-digit code (RFC 6238, HMAC-SHA1, 30 s) for a base-32 secret.</summary>
-        private static string Totp(string secret)
+        internal static string Totp(string secret)
         {
             var seconds = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             if (seconds % 30 > 25)

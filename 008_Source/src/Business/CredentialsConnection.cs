@@ -60,5 +60,23 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string OnePasswordMasterPassword { get; set; }
 
         public string OnePasswordEntry { get; set; }
+
+        public string LastPassAccountName { get; set; }
+
+        public string LastPassPassword { get; set; }
+
+        public string LastPassName { get; set; }
+
+        public bool LastPassAlwaysPromptForPassword { get; set; }
+
+        public LastPassTwoFactorAuthenticationType LastPassTwoFactorAuthenticationMode { get; set; }
+
+        public string PasswordBoxAccountName { get; set; }
+
+        public string PasswordBoxPassword { get; set; }
+
+        public string PasswordBoxName { get; set; }
+
+        public bool PasswordBoxAlwaysPromptForPassword { get; set; }
     }
 }

@@ -29,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public string UUID { get; set; } = Guid.NewGuid().ToString();
 
+        public string MobPortID { get; set; }
+
         public bool UUIDRegistered { get; set; }
     }
 }

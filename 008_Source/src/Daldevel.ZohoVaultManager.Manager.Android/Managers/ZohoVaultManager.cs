@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             catch (Exception ex)
             {
-                LogService.LogDebug(ex);
+                Kernel.LogService.LogDebug(ex);
 
                 UIService.ShowErrorMessage(ex.Message, false);
             }

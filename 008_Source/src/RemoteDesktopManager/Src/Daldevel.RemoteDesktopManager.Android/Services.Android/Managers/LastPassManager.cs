@@ -8,7 +8,6 @@ using Daldevel.Utils;
 using System.Net;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business;
-using OptionManager = Daldevel.RemoteDesktopManager.Options.OptionManager;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -302,6 +301,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Adebug(string.Format("{0} - InitVault step", m_debugTag), "InitVault");
                 switch (credentialsConnection.LastPassTwoFactorAuthenticationMode)
                 {
+                    case LastPassTwoFactorAuthenticationType.None:
                     case LastPassTwoFactorAuthenticationType.Authenticator:
                         return LoginTwoFactorAuthenticator(credentialsConnection);
                     case LastPassTwoFactorAuthenticationType.Yubikey:

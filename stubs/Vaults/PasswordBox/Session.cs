@@ -1,0 +1,7 @@
+// Stands in for the PasswordBox client library's Session, which the caller keeps per user.
+namespace Daldevel.PasswordBoxManagement
+{
+    public class Session
+    {
+    }
+}
