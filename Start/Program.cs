@@ -86,6 +86,15 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IZohoVaultService), new ZohoVaultService());
             ServiceContainer.Register(typeof(IStickyPasswordService), new StickyPasswordService());
             ServiceContainer.Register(typeof(IPasswordBoxService), new PasswordBoxService());
+            ServiceContainer.Register(typeof(ITeamPassService), new TeamPassService());
+            ServiceContainer.Register(typeof(ITemplateService), new TemplateService());
+            ServiceContainer.Register(typeof(IThreadService), new ThreadService());
+            ServiceContainer.Register(typeof(ITrackingService), new TrackingService());
+            ServiceContainer.Register(typeof(ITwoFactorService), new TwoFactorService());
+            ServiceContainer.Register(typeof(IUpdateService), new UpdateService());
+            ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
+            ServiceContainer.Register(typeof(IUserService), new UserService());
+            ServiceContainer.Register(typeof(IVariableService), new VariableService());
         }
     }
 }

@@ -58,5 +58,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IStickyPasswordService StickyPasswordService => ServiceContainer.Resolve<IStickyPasswordService>();
 
         public static IPasswordBoxService PasswordBoxService => ServiceContainer.Resolve<IPasswordBoxService>();
+
+        public static ITeamPassService TeamPassService => ServiceContainer.Resolve<ITeamPassService>();
     }
 }

@@ -124,5 +124,28 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(2, service.AccountList().Count());
             Daldevel.RemoteDesktopManager.Managers.PasswordBoxManager.ClearAll();
         }
+
+        [Fact]
+        public void TeamPass_ItemCredentialsThroughService()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (var server = new TeamPass.TeamPassServer(port, "k3y"))
+            {
+                server.Start();
+                var host = $"http://127.0.0.1:{port}/";
+                TeamPassManagement.TeamPassHelper.Uri = host;
+                TeamPassManagement.TeamPassHelper.ApiKey = "k3y";
+                var folder = TeamPassManagement.TeamPassHelper.AddFolder("Servers", "0", "0", "0", "0").Result;
+                var id = TeamPassManagement.TeamPassHelper.AddItem("db", "s3cret", "", folder, "sa", "", "", new string[0], false).Result;
+                ServiceContainer.Register(typeof(ITeamPassService), new TeamPassService());
+
+                var item = Kernel.TeamPassService.GetItem(host, "k3y", id);
+                Assert.Equal("sa:s3cret", item[0, 0] + ":" + item[0, 1]);
+                Assert.ThrowsAny<Exception>(() => Kernel.TeamPassService.GetItem(host, "wrong", id));
+            }
+        }
     }
 }

@@ -9,8 +9,6 @@ using Daldevel.RemoteDesktopManager.Data.Services;
 using Daldevel.RemoteDesktopManager.Data.ViewModel.Model;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Security;
-using Daldevel.RemoteDesktopManager.Utils.Interface;
-using Daldevel.RemoteDesktopManager.Utils.Interface.Service;
 using Daldevel.Utils;
 using Core.Graphics;
 using Core.IO;
@@ -19,9 +17,6 @@ using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Data.Services.Common;
 using Daldevel.RemoteDesktopManager.Data.Services.PersonalSettings;
 using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.Utils.Generic;
-using Daldevel.RemoteDesktopManager.Utils.General;
-using Daldevel.RemoteDesktopManager.Utils.ServiceInt;
 using RemoteDesktopManager.AddOn;
 using TeamPassManagement;
 
@@ -318,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return UserManager.GetUserNamesForComboBox();
         }
 
-        public Daldevel.RemoteDesktopManager.SaveDataRowResult SaveUser(Daldevel.RemoteDesktopManager.Business.Entities.UserEntity user, System.Boolean editMode, System.String password, Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource.SaveUserInfoCustomData customData, System.Guid[] userGroupInfos, Daldevel.RemoteDesktopManager.SaveUserElement saveElement)
+        public SaveDataRowResult SaveUser(Daldevel.RemoteDesktopManager.Business.Entities.UserEntity user, System.Boolean editMode, System.String password, Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource.SaveUserInfoCustomData customData, System.Guid[] userGroupInfos, SaveUserElement saveElement)
         {
             return UserManager.SaveUser(user, editMode, password, customData, userGroupInfos, saveElement);
         }

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// Receives the notifications posted to the user.
+    /// </summary>
+    public delegate void UserNotificationDelegate(Core.IUserNotification notification);
+}
