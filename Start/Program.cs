@@ -70,15 +70,6 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
             ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
-            ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
-            ServiceContainer.Register(typeof(IBackupService), new BackupService());
-
-            ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
-            ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
-            ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
-            ServiceContainer.Register(typeof(IDomainService), new DomainService());
-            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
-            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
             ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
             ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
             ServiceContainer.Register(typeof(ILockService), new LockService());
@@ -95,6 +86,18 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
             ServiceContainer.Register(typeof(IUserService), new UserService());
             ServiceContainer.Register(typeof(IVariableService), new VariableService());
+            ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
+            ServiceContainer.Register(typeof(IBackupService), new BackupService());
+
+            ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
+            ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
+            ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
+            ServiceContainer.Register(typeof(IReportService), new ReportService());
+            ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
+            ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
         }
     }
 }

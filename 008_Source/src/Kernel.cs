@@ -49,6 +49,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
 
+<<<<<<< HEAD
         public static IPrivateKeyService PrivateKeyService => ServiceContainer.Resolve<IPrivateKeyService>();
 
         public static ILastPassService LastPassService => ServiceContainer.Resolve<ILastPassService>();
@@ -60,5 +61,12 @@ namespace Daldevel.RemoteDesktopManager
         public static IPasswordBoxService PasswordBoxService => ServiceContainer.Resolve<IPasswordBoxService>();
 
         public static ITeamPassService TeamPassService => ServiceContainer.Resolve<ITeamPassService>();
+=======
+        public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
+
+        public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
+
+        public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
+>>>>>>> main
     }
 }
