@@ -49,7 +49,6 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
 
-<<<<<<< HEAD
         public static IPrivateKeyService PrivateKeyService => ServiceContainer.Resolve<IPrivateKeyService>();
 
         public static ILastPassService LastPassService => ServiceContainer.Resolve<ILastPassService>();
@@ -61,12 +60,11 @@ namespace Daldevel.RemoteDesktopManager
         public static IPasswordBoxService PasswordBoxService => ServiceContainer.Resolve<IPasswordBoxService>();
 
         public static ITeamPassService TeamPassService => ServiceContainer.Resolve<ITeamPassService>();
-=======
+
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
 
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
 
         public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
->>>>>>> main
     }
 }
