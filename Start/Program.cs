@@ -86,6 +86,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
             ServiceContainer.Register(typeof(IUserService), new UserService());
             ServiceContainer.Register(typeof(IVariableService), new VariableService());
+            ServiceContainer.Register(typeof(IRoleService), new RoleService());
+            ServiceContainer.Register(typeof(ISecurityRoleService), new SecurityRoleService());
+            ServiceContainer.Register(typeof(ISecurityGroupService), new SecurityGroupService());
             ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
             ServiceContainer.Register(typeof(IBackupService), new BackupService());
 

@@ -61,6 +61,12 @@ namespace Daldevel.RemoteDesktopManager
 
         public static ITeamPassService TeamPassService => ServiceContainer.Resolve<ITeamPassService>();
 
+        public static IRoleService RoleService => ServiceContainer.Resolve<IRoleService>();
+
+        public static ISecurityRoleService SecurityRoleService => ServiceContainer.Resolve<ISecurityRoleService>();
+
+        public static ISecurityGroupService SecurityGroupService => ServiceContainer.Resolve<ISecurityGroupService>();
+
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
 
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();

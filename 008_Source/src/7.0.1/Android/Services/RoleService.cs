@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using System;
 
 namespace Daldevel.RemoteDesktopManager.Services
