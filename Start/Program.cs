@@ -83,7 +83,6 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ITrackingService), new TrackingService());
             ServiceContainer.Register(typeof(ITwoFactorService), new TwoFactorService());
             ServiceContainer.Register(typeof(IUpdateService), new UpdateService());
-            ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
             ServiceContainer.Register(typeof(IUserService), new UserService());
             ServiceContainer.Register(typeof(IVariableService), new VariableService());
             ServiceContainer.Register(typeof(IRoleService), new RoleService());
@@ -95,6 +94,14 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
+            ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
+            ServiceContainer.Register(typeof(IMRUService), new MRUService());
+            ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
+            ServiceContainer.Register(typeof(IActionService), new ConsoleActionService(output));
+            var notifications = new UserNotificationService();
+            notifications.AddObserver(n => output.WriteLine(string.IsNullOrEmpty(n.Title) ? n.Message : n.Title + ": " + n.Message));
+            ServiceContainer.Register(typeof(IUserNotificationService), notifications);
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
             ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());

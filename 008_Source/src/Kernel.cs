@@ -67,6 +67,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public static ISecurityGroupService SecurityGroupService => ServiceContainer.Resolve<ISecurityGroupService>();
 
+        public static IUserNotificationService UserNotificationService => ServiceContainer.Resolve<IUserNotificationService>();
+
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();
 
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();

@@ -151,6 +151,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string CurrentLanguage { get; set; } = "en-US";
 
+        public int MRUMaxItem { get; set; } = 10;
+
         public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
 
         public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
@@ -167,5 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
+
+        public int ClearClipboardDelay { get; set; } = 10;
     }
 }

@@ -32,5 +32,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public string MobPortID { get; set; }
 
         public bool UUIDRegistered { get; set; }
+
+        public List<MRUItem> MRU { get; set; } = new List<MRUItem>();
+
+        public string ConnectionLocalOverrides { get; set; }
     }
 }

@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void LoadAllConnectionView(bool refresh);
 
-        void RefreshView(bool reload);
+        void RefreshView(bool reload = false);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
 
@@ -132,5 +132,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
 
         string GetDropboxAccessToken(string apiKey);
+
+        bool PromptBeforeConnectionMessage(Business.ConnectionEvents events);
+
+        System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
+
+        ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
     }
 }
