@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RemoteDesktopManager.Tests
 {
-    // Roles of a MariaDB data source (which keeps them) through the role services.
+    // Roles and security groups of a MariaDB data source (which keeps them) through the role and security services.
     [Collection("ConnectionManager")]
     public class RoleTests : IClassFixture<MariaDbServer>
     {
@@ -26,6 +26,7 @@ namespace RemoteDesktopManager.Tests
             ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
             ServiceContainer.Register(typeof(IRoleService), new RoleService());
             ServiceContainer.Register(typeof(ISecurityRoleService), new SecurityRoleService());
+            ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
         }
 
         private static RoleEntity Role(string name)
@@ -59,6 +60,15 @@ namespace RemoteDesktopManager.Tests
             Assert.True(Kernel.RoleService.DeleteRole(operators));
             Assert.Equal(new[] { "Auditors" }, Kernel.RoleService.GetAllRoles().Select(r => r.UserSecurity.Name));
             Assert.Equal(new[] { "Auditors" }, Kernel.RoleService.GetAllRoleNames());
+
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveGroupInfo(new GroupInfoRow { Name = "Servers" }));
+            Assert.Equal(SaveDataRowResult.Inserted, ds.Security.SaveGroupInfo(new GroupInfoRow { Name = "Desktops" }));
+            var groups = Kernel.SecurityService.GetUserGroupInfosForAdministration();
+            Assert.Equal(new[] { "Desktops", "Servers" }, groups.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]).OrderBy(n => n));
+            var servers = groups.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["Name"] == "Servers")["ID"].ToString();
+            var entry = new Daldevel.RemoteDesktopManager.Business.Connection { Name = "Db", SecurityGroup = servers };
+            Assert.Equal("Servers", Kernel.SecurityService.GetSecurityGroupNames(entry));
+            Assert.Equal(CanSaveResult.Allowed, Kernel.SecurityService.CanEdit(entry));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// The security state loaded for the selected data source.
     /// </summary>
-    public class CustomSecurityInfo
+    public class CustomSecurityInfo : Business.Entities.CustomSecurity
     {
         public bool Invalidated { get; set; }
 
