@@ -558,11 +558,44 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// The console shows no modal dialog that stays open.
+        /// </summary>
+        public IntPtr ModalSession => IntPtr.Zero;
+
+        /// <summary>
+        /// The message given, else the exception's.
+        /// </summary>
+        public DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, Exception exception, string message, bool allowOffline = false)
+        {
+            return ShowUnableToConnectToDataSource(dataSource, message ?? exception?.Message, allowOffline);
+        }
+
+        public void ShowRequiredInstall(string message, string path)
+        {
+            output.WriteLine("{0} ({1})", message, path);
+        }
+
+        /// <summary>
         /// The Dropbox access token is the answer; empty at the end of the input.
         /// </summary>
         public string GetDropboxAccessToken(string apiKey)
         {
             return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
+        }
+
+        public void ShowWaitingForVPN(int seconds)
+        {
+            output.WriteLine("Waiting {0} s for the VPN", seconds);
+            Thread.Sleep(seconds * 1000);
+        }
+
+        /// <summary>
+        /// "y" closes the VPN, "l" asks again later, anything else keeps it open.
+        /// </summary>
+        public DialogResult ShowVPNAutocloseConfirmation(Connection connection)
+        {
+            string answer = Ask(string.Format("Close the VPN of {0} (y), ask later (l) or keep it:", connection.Name))?.Trim();
+            return answer == "y" ? DialogResult.OK : answer == "l" ? DialogResult.None : DialogResult.Cancel;
         }
 
         public bool PromptBeforeConnectionMessage(ConnectionEvents events)

@@ -495,6 +495,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string PrivateKeyConnectionID { get; set; }
 
+        public PingConnectionMode PingConnectionMode { get; set; }
+
+        /// <summary>
+        /// The descriptor of the entry's type.
+        /// </summary>
+        public ConnectionTypeDescriptor GetConnectionTypeDescriptor()
+        {
+            return Managers.ConnectionTypeManager.Find(ConnectionType, ConnectionSubType);
+        }
+
         public void ApplyOverride(BaseConnectionOverride connectionOverride, bool applyCredentials)
         {
             if (!applyCredentials || !connectionOverride.OverrideCredential)

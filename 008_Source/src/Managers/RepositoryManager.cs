@@ -57,6 +57,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Whether the data source goes offline without asking when it cannot be reached.
+        /// </summary>
+        public static bool KeepOfflineMode { get; set; }
+
+        /// <summary>
         /// Whether the selected data source keeps entries in repositories.
         /// </summary>
         public static bool IsSupported => ConnectionManager.DataSource?.Security?.IsRepositorySupported ?? false;
