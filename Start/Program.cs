@@ -70,6 +70,24 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(ISupportService), new global::Services.Android.Support.FileSystemSupport());
             ServiceContainer.Register(typeof(ISecurityService), new SecurityService());
+            ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
+            ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
+            ServiceContainer.Register(typeof(ILockService), new LockService());
+            ServiceContainer.Register(typeof(ILastPassService), new LastPassService());
+            ServiceContainer.Register(typeof(IZohoVaultService), new ZohoVaultService());
+            ServiceContainer.Register(typeof(IStickyPasswordService), new StickyPasswordService());
+            ServiceContainer.Register(typeof(IPasswordBoxService), new PasswordBoxService());
+            ServiceContainer.Register(typeof(ITeamPassService), new TeamPassService());
+            ServiceContainer.Register(typeof(ITemplateService), new TemplateService());
+            ServiceContainer.Register(typeof(IThreadService), new ThreadService());
+            ServiceContainer.Register(typeof(ITrackingService), new TrackingService());
+            ServiceContainer.Register(typeof(ITwoFactorService), new TwoFactorService());
+            ServiceContainer.Register(typeof(IUpdateService), new UpdateService());
+            ServiceContainer.Register(typeof(IUserService), new UserService());
+            ServiceContainer.Register(typeof(IVariableService), new VariableService());
+            ServiceContainer.Register(typeof(IRoleService), new RoleService());
+            ServiceContainer.Register(typeof(ISecurityRoleService), new SecurityRoleService());
+            ServiceContainer.Register(typeof(ISecurityGroupService), new SecurityGroupService());
             ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
             ServiceContainer.Register(typeof(IBackupService), new BackupService());
 
@@ -81,7 +99,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IMRUService), new MRUService());
             ServiceContainer.Register(typeof(IGroupInfoService), new GroupInfoService());
             ServiceContainer.Register(typeof(IActionService), new ConsoleActionService(output));
-            ServiceContainer.Register(typeof(IUserNotificationService), new ConsoleUserNotificationService(output));
+            var notifications = new UserNotificationService();
+            notifications.AddObserver(n => output.WriteLine(string.IsNullOrEmpty(n.Title) ? n.Message : n.Title + ": " + n.Message));
+            ServiceContainer.Register(typeof(IUserNotificationService), notifications);
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
             ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
