@@ -490,6 +490,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
 
+        /// <summary>
+        /// The entry whose private key this entry uses.
+        /// </summary>
+        public string PrivateKeyConnectionID { get; set; }
+
         public PingConnectionMode PingConnectionMode { get; set; }
 
         /// <summary>
