@@ -4,6 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Xunit;
@@ -193,6 +194,29 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(ConnectionSettingOverrideMode.Local, service.GetOverrideMode(server));
             service.ApplyOverride(server, OverrideMode.LocalThenGlobal);
             Assert.Equal(admin.ID.ToString(), server.CredentialConnectionID);
+        }
+
+        [Fact]
+        public void ToDosAreSavedGivenAStatusAndHiddenOnceDeleted()
+        {
+            var ds = SQLiteTests.Select(SQLiteTests.TempDatabase());
+            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            rdp.Name = "Server";
+            ConnectionManager.AddConnection(ds, rdp);
+            var todo = TodoManager.NewTodoAdapter();
+            todo.Todo.ConnectionID = rdp.ID;
+            todo.Todo.Name = "Patch";
+
+            TodoManager.SaveTodoAdapter(rdp, todo);
+            TodoManager.AssignTodoStatus(rdp, todo, TodoStatus.Completed);
+
+            var filter = new TodoFilter { ConnectionID = rdp.ID };
+            var read = TodoManager.GetTodos(filter).Single();
+            Assert.Equal(new object[] { "Patch", TodoStatus.Completed }, new object[] { read.Todo.Name, read.Status });
+            TodoManager.AssignTodoStatus(rdp, read, TodoStatus.Deleted);
+            Assert.Empty(TodoManager.GetTodos(filter));
+            filter.IncludeDeleted = true;
+            Assert.Equal(TodoStatus.Deleted, TodoManager.GetTodos(filter).Single().Status);
         }
     }
 }

@@ -28,5 +28,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             RaiseListChangedEvents = raise;
             ResetBindings();
         }
+
+        public SortableBindingList()
+        {
+        }
+
+        public SortableBindingList(IList<T> list) : base(list)
+        {
+        }
     }
 }

@@ -361,5 +361,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SecurityDataSource != null && SecurityDataSource.ValidateUserName(userName, isWindowsAuthentication, isNew);
         }
+
+        /// <summary>
+        /// What the current user runs: the edition of the application.
+        /// </summary>
+        public static InfoManager CurrentUser => InfoManager.Instance;
     }
 }

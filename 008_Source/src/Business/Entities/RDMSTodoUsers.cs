@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public string TodoUsersComment { get => Comment; set => Comment = value; }
 
-        public Guid TodoUsersConnectionID { get => ConnectionID; set => ConnectionID = value; }
+        public Guid? TodoUsersConnectionID { get => ConnectionID; set => ConnectionID = value; }
 
         public Guid TodoUsersID { get => ID; set => ID = value; }
 

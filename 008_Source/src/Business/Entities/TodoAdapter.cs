@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
@@ -24,5 +25,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public TodoEntity Todo { get; }
 
         public List<TodoUsersEntity> TodoUsers { get; }
+
+        /// <summary>
+        /// The task of the user the to-do is assigned to first.
+        /// </summary>
+        public TodoTask PrimaryTask
+        {
+            get
+            {
+                var primary = TodoUsers.FirstOrDefault(u => u.ID == Todo.PrimaryTodoUsersID) ?? TodoUsers.FirstOrDefault();
+                return primary == null ? null : new TodoTask(primary);
+            }
+        }
+
+        public TodoStatus Status => PrimaryTask == null ? TodoStatus.NotStarted : (TodoStatus)PrimaryTask.Status;
     }
 }

@@ -22,5 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public Guid? TodoID { get; set; }
 
         public Guid[] UserInfoID { get; set; }
+
+        public bool IncludeDeleted { get; set; }
     }
 }

@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         Open,
         InProgress,
         Completed,
-        Cancelled
+        Cancelled,
+        Deleted,
+        NotStarted = Open
     }
 }

@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         public string Comment { get; set; }
 
-        public Guid ConnectionID { get; set; }
+        public Guid? ConnectionID { get; set; }
 
         public Guid ID { get; set; }
 
@@ -19,5 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public DateTime CreationDate { get; set; }
 
         public DateTime ModifiedDate { get; set; }
+
+        public TodoStatus StatusValue
+        {
+            get { return Status; }
+            set { Status = value; }
+        }
     }
 }
