@@ -57,5 +57,22 @@ namespace Daldevel.RemoteDesktopManager.Start
             ConnectionManager.DataSource.State.CheckIn(connection.ID);
             ConnectionStateManager.RefreshConnectionStates();
         }
+
+        /// <summary>
+        /// Makes the sub-entries entries of their own, in their parent's folder.
+        /// </summary>
+        public void UnParentSubConnections(Connection[] connections)
+        {
+            foreach (var connection in connections)
+            {
+                var parent = connection.Parent;
+                if (parent != null)
+                {
+                    parent.RemoveChild(connection);
+                    connection.Group = parent.Group;
+                    ConnectionManager.SaveConnection(ConnectionManager.DataSource, connection);
+                }
+            }
+        }
     }
 }

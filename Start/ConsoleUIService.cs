@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Start
     {
         private readonly TextReader input;
         private readonly TextWriter output;
+        private bool exitRequested;
 
         public ConsoleUIService(TextReader input, TextWriter output)
         {
@@ -33,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Start
         public string Ask(string question)
         {
             output.WriteLine(question);
-            return input.ReadLine();
+            return exitRequested ? null : input.ReadLine();
         }
 
         public bool ShowErrorMessage(string message, bool showDetails = false)
@@ -658,6 +659,14 @@ namespace Daldevel.RemoteDesktopManager.Start
             result.OverrideCredential = Guid.TryParse(answer.Trim(), out id);
             result.CredentialConnectionID = result.OverrideCredential ? id.ToString() : null;
             return result;
+        }
+
+        /// <summary>
+        /// Ends the application: the console input is closed, so the start's command loop ends.
+        /// </summary>
+        public void ExitApplication()
+        {
+            exitRequested = true;
         }
     }
 }

@@ -218,5 +218,62 @@ namespace RemoteDesktopManager.Tests
             filter.IncludeDeleted = true;
             Assert.Equal(TodoStatus.Deleted, TodoManager.GetTodos(filter).Single().Status);
         }
+
+        [Fact]
+        public void AnEC2SynchronizerAddsThenMovesTheEntriesOfItsInstances()
+        {
+            var service = new SyncTypeService();
+            var ec2 = service.Find(SyncConnectionType.EC2, null);
+            Assert.Equal(new[] { ec2 }, service.Descriptors);
+            Assert.Equal("SyncEC2", service.GetTypeID(SyncConnectionType.EC2, null));
+
+            var listener = new System.Net.HttpListener();
+            var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            port.Start();
+            var url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/";
+            port.Stop();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var instances = new[] { "<item><instanceId>i-1</instanceId><dnsName>web.example</dnsName><tagSet><item><key>Name</key><value>Web</value></item></tagSet></item>",
+                "<item><instanceId>i-2</instanceId><dnsName></dnsName><privateIpAddress>10.0.0.2</privateIpAddress></item>" }.ToList();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    var body = System.Text.Encoding.UTF8.GetBytes("<DescribeInstancesResponse xmlns=\"http://ec2.amazonaws.com/doc/2016-11-15/\"><reservationSet><item><instancesSet>"
+                        + string.Concat(context.Request.Headers["Authorization"].StartsWith("AWS4-HMAC-SHA256 Credential=AK/") ? instances : new System.Collections.Generic.List<string>())
+                        + "</instancesSet></item></reservationSet></DescribeInstancesResponse>");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                var sync = Add(ConnectionType.Sync, "Cloud");
+                sync.Sync = new SyncConnection { SyncType = SyncConnectionType.EC2, Region = "us-east-1", ServiceUrl = url, AccessKey = "AK", SecretKey = "SK", DestinationGroup = "Cloud", EntryMismatchDestinationGroup = "Gone" };
+
+                SyncTypeManager.Synchronize(sync);
+                Assert.Contains(Daldevel.RemoteDesktopManager.Properties.MsgResources.SynchronizationIsOnlySupportedInTheEnterpriseEdition, output.ToString());
+
+                Synchronize(ec2, sync);
+                Assert.Equal(new[] { "Cloud\\i-2\\10.0.0.2", "Cloud\\Web\\web.example" }, ConnectionManager.Connections.Where(c => c.CreationSource == sync.ID.ToString()).Select(c => c.Group + "\\" + c.Name + "\\" + c.Host).OrderBy(n => n.Length));
+
+                instances.RemoveAt(0);
+                Synchronize(ec2, sync);
+                Assert.Equal(new[] { "Cloud\\i-2", "Gone\\Web" }, ConnectionManager.DataSource.GetConnections().Where(c => c.QuickConnectValue != null).Select(c => c.Group + "\\" + c.Name).OrderBy(n => n));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        private static void Synchronize(SyncTypeDescriptor descriptor, Connection sync)
+        {
+            var result = new SyncConnectionResult(1, DataSourceManager.DataSourceID, RepositoryManager.RepositoryID);
+            descriptor.Sync(result, sync);
+            Assert.NotNull(SyncTypeManager.ProcessResult(result));
+        }
     }
 }

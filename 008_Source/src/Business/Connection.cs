@@ -549,5 +549,24 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public bool DisableUserSpecificSettings { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        /// <summary>
+        /// Where the entry came from when a synchronizer made it: the synchronizer entry's ID.
+        /// </summary>
+        public string CreationSource { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => (Name ?? string.Empty).ExpandVariables();
+
+        public void RemoveChild(Connection child)
+        {
+            Children = Children.Where(c => c != child).ToArray();
+            if (child.Parent == this)
+            {
+                child.Parent = null;
+            }
+        }
     }
 }

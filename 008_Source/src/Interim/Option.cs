@@ -206,5 +206,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
 
         public int ClearClipboardDelay { get; set; } = 10;
+
+        public bool SynchronizerEnableExecution { get; set; } = true;
+
+        public bool SynchronizerForceAutomaticRefresh { get; set; }
+
+        public int SynchronizerAutomaticRefreshTimer { get; set; } = 60;
     }
 }

@@ -16,5 +16,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             PlayListManager.OpenPlayListOnStartup();
         }
+
+        /// <summary>
+        /// Whether the application ends when its last session closes (it was started to open entries).
+        /// </summary>
+        public static bool CloseOnDisconnnect { get; set; }
     }
 }

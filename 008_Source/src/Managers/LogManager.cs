@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionManager.DataSource?.Log.LogConnectionClosed(logConnectionClosedInfo);
         }
 
-        public static void LogConnectionInformation(Connection connection, string message, bool viaAgent)
+        public static void LogConnectionInformation(Connection connection, string message, bool viaAgent = false)
         {
             LogConnection(connection, message);
         }

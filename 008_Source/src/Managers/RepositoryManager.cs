@@ -100,5 +100,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ResetCache();
             return deleted;
         }
+
+        /// <summary>
+        /// Whether the data source and repository named are the ones in use.
+        /// </summary>
+        public static bool IsCurrentRepository(string dataSourceID, string repositoryID)
+        {
+            return string.Equals(dataSourceID, DataSourceManager.DataSourceID, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(repositoryID ?? string.Empty, RepositoryID ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

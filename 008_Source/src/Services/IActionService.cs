@@ -18,5 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         void CheckOut(Connection connection);
 
         void CheckIn(Connection connection);
+
+        void UnParentSubConnections(Connection[] connections);
     }
 }

@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IEmbeddedViewService : IService
     {
         IEmbeddedConnectionConnected[] EmbeddedConnectionsConnected { get; }
+
+        int ConnectionCount { get; }
     }
 }

@@ -169,5 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         BaseConnectionOverride ShowDataEntryOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
 
         BaseConnectionOverride ShowConnectionOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        void ExitApplication();
     }
 }
