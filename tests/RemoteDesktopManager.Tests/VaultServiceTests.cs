@@ -77,6 +77,12 @@ namespace RemoteDesktopManager.Tests
             var account = service.SelectLastPassEntry(credentials);
             Assert.Equal("ann:m4il", account.Username + ":" + account.Password);
             Daldevel.RemoteDesktopManager.Managers.LastPassManager.ClearAll();
+
+            // an account without a second factor signs in with its password alone
+            Store("lastpass", "101", "102");
+            service.Init(new CredentialsConnection { LastPassAccountName = "ann", LastPassPassword = "pw" });
+            Assert.True(service.IsInitialized);
+            Daldevel.RemoteDesktopManager.Managers.LastPassManager.ClearAll();
         }
 
         [Fact]
