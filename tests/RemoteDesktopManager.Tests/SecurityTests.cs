@@ -124,6 +124,7 @@ namespace RemoteDesktopManager.Tests
             Assert.DoesNotContain("Vaulted", BusinessManager.SecurityProviderService.Provider.Encrypt(ds, entry));
             Assert.True(ds.SaveConnection(entry));
             Assert.Equal("Vaulted", Open().GetConnections().Single(c => c.ID == entry.ID).Name);
+            SecurityProviderManager.Clear();
         }
 
         [Fact]
