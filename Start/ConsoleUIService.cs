@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Start
     {
         private readonly TextReader input;
         private readonly TextWriter output;
+        private bool exitRequested;
 
         public ConsoleUIService(TextReader input, TextWriter output)
         {
@@ -33,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Start
         public string Ask(string question)
         {
             output.WriteLine(question);
-            return input.ReadLine();
+            return exitRequested ? null : input.ReadLine();
         }
 
         public bool ShowErrorMessage(string message, bool showDetails = false)
@@ -149,6 +150,56 @@ namespace Daldevel.RemoteDesktopManager.Start
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// Asks for the authenticator's code; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowGoogleAuthenticatorLogin(string title)
+        {
+            string code = Ask(title + " code:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        /// <summary>
+        /// Asks for the Yubikey's one-time password; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowYubikeyLogin()
+        {
+            string code = Ask("Yubikey:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        public VaultLoginResult ShowLastPassLogin(string accountName)
+        {
+            return AskVaultPassword("LastPass", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("LastPass");
+        }
+
+        public VaultLoginResult ShowPasswordBoxLogin(string accountName)
+        {
+            return AskVaultPassword("PasswordBox", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("PasswordBox");
+        }
+
+        private VaultLoginResult AskVaultPassword(string vault, string accountName)
+        {
+            string password = Ask(string.Format("{0} password for {1}:", vault, accountName));
+            return new VaultLoginResult { Passphrase = password, Canceled = password == null };
+        }
+
+        private SelectVaultEntryResult AskVaultEntry(string vault)
+        {
+            string id = Ask(vault + " entry ID:");
+            return new SelectVaultEntryResult { UuId = id, Canceled = string.IsNullOrEmpty(id) };
         }
 
         /// <summary>
@@ -569,6 +620,53 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             string answer = Ask(string.Format("Status message of {0} [{1}]:", connection.Name, message));
             return new ConnectionStatusMessageResult { Canceled = answer == null, Message = string.IsNullOrEmpty(answer) ? message : answer };
+        }
+
+        public BaseConnectionOverride ShowGroupOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowCredentialOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowDataEntryOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowConnectionOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        /// <summary>
+        /// The override's credentials are the credential entry whose ID is answered; an empty answer removes the override,
+        /// the end of the input cancels.
+        /// </summary>
+        private BaseConnectionOverride AskCredentialOverride(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            string answer = Ask(string.Format("Credential entry ID overriding {0} ({1}):", connection.Name, overrideMode));
+            if (answer == null)
+            {
+                return null;
+            }
+
+            Guid id;
+            var result = connectionOverride ?? new BaseConnectionOverride();
+            result.OverrideCredential = Guid.TryParse(answer.Trim(), out id);
+            result.CredentialConnectionID = result.OverrideCredential ? id.ToString() : null;
+            return result;
+        }
+
+        /// <summary>
+        /// Ends the application: the console input is closed, so the start's command loop ends.
+        /// </summary>
+        public void ExitApplication()
+        {
+            exitRequested = true;
         }
     }
 }

@@ -49,6 +49,24 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IDiagnosticService DiagnosticService => ServiceContainer.Resolve<IDiagnosticService>();
 
+        public static IPrivateKeyService PrivateKeyService => ServiceContainer.Resolve<IPrivateKeyService>();
+
+        public static ILastPassService LastPassService => ServiceContainer.Resolve<ILastPassService>();
+
+        public static IZohoVaultService ZohoVaultService => ServiceContainer.Resolve<IZohoVaultService>();
+
+        public static IStickyPasswordService StickyPasswordService => ServiceContainer.Resolve<IStickyPasswordService>();
+
+        public static IPasswordBoxService PasswordBoxService => ServiceContainer.Resolve<IPasswordBoxService>();
+
+        public static ITeamPassService TeamPassService => ServiceContainer.Resolve<ITeamPassService>();
+
+        public static IRoleService RoleService => ServiceContainer.Resolve<IRoleService>();
+
+        public static ISecurityRoleService SecurityRoleService => ServiceContainer.Resolve<ISecurityRoleService>();
+
+        public static ISecurityGroupService SecurityGroupService => ServiceContainer.Resolve<ISecurityGroupService>();
+
         public static IUserNotificationService UserNotificationService => ServiceContainer.Resolve<IUserNotificationService>();
 
         public static IRtfHelperService RtfHelperService => ServiceContainer.Resolve<IRtfHelperService>();

@@ -41,7 +41,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
                 ServiceContainer.Register(typeof(IPingService), new PingService());
                 ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
-                ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Start.ConsoleUserNotificationService(TextWriter.Null));
+                ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
                 ServiceContainer.Register(typeof(ISystemService), new SystemService());
                 initialized = true;
             }

@@ -497,6 +497,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             return CredentialTypeManager.GetCredentialResolved(this, credentialConnectionID, destination, resolveMode);
         }
 
+        /// <summary>
+        /// The entry whose private key this entry uses.
+        /// </summary>
+        public string PrivateKeyConnectionID { get; set; }
+
         public PingConnectionMode PingConnectionMode { get; set; }
 
         /// <summary>
@@ -538,6 +543,37 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
+        }
+
+        public string RemoteAppName { get; set; }
+
+        /// <summary>
+        /// Whether this opened entry runs the given remote application (any entry matches when none is named).
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool DisableUserSpecificSettings { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        /// <summary>
+        /// Where the entry came from when a synchronizer made it: the synchronizer entry's ID.
+        /// </summary>
+        public string CreationSource { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => (Name ?? string.Empty).ExpandVariables();
+
+        public void RemoveChild(Connection child)
+        {
+            Children = Children.Where(c => c != child).ToArray();
+            if (child.Parent == this)
+            {
+                child.Parent = null;
+            }
         }
     }
 }

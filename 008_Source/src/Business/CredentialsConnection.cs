@@ -63,6 +63,22 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public LastPassModeType LastPassMode { get; set; }
 
+        public string LastPassAccountName { get; set; }
+
+        public string LastPassPassword { get; set; }
+
+        public string LastPassName { get; set; }
+
+        public bool LastPassAlwaysPromptForPassword { get; set; }
+
         public LastPassTwoFactorAuthenticationType LastPassTwoFactorAuthenticationMode { get; set; }
+
+        public string PasswordBoxAccountName { get; set; }
+
+        public string PasswordBoxPassword { get; set; }
+
+        public string PasswordBoxName { get; set; }
+
+        public bool PasswordBoxAlwaysPromptForPassword { get; set; }
     }
 }

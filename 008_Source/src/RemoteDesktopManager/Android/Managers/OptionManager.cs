@@ -401,7 +401,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            ConnectionOverrideManager.LocalOverrideString = OptionExtension.ConnectionLocalOverrides;
+            OverrideManager.LocalOverrideString = OptionExtension.ConnectionLocalOverrides;
         }
 
         private static void CreateBackupAndLoadMostRecent()

@@ -1,4 +1,4 @@
-namespace Daldevel.RemoteDesktopManager
+namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
     /// The second factor a LastPass account signs in with.
