@@ -493,5 +493,45 @@ namespace Daldevel.RemoteDesktopManager.Start
             int index = answer == null ? 0 : Array.FindIndex(buttons, b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
             return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
         }
+
+        // No data-source list is drawn on the console.
+        public void RefreshDataSources()
+        {
+        }
+
+        /// <summary>
+        /// Lists the offline changes and applies them all when confirmed.
+        /// </summary>
+        public bool ShowSyncOfflineChanges(System.Collections.Generic.List<OfflineChange> offlineChanges, bool refreshConnections)
+        {
+            foreach (var change in offlineChanges)
+            {
+                output.WriteLine("Offline {0}: {1}", change.Offline.OfflineAction, change.Offline.Name);
+            }
+
+            if (!ShowConfirmationMessage("Apply the offline changes to the data source?", true))
+            {
+                return false;
+            }
+
+            offlineChanges.ForEach(change => change.Accept = true);
+            return true;
+        }
+
+        public void ShowDiagnoseSQLiteOfflineCache(BaseConnectionDataSource dataSource, bool showDetails)
+        {
+            dataSource.OfflineEngine.PerformCacheAnalysis(output.WriteLine);
+        }
+
+        public void ShowDiagnoseMCDFOfflineCache(BaseConnectionDataSource dataSource)
+        {
+            dataSource.OfflineEngine.PerformCacheAnalysis(output.WriteLine);
+        }
+
+        public OfflinePasswordResult ShowOfflinePassword(string message, bool confirm)
+        {
+            string password = Ask(string.IsNullOrEmpty(message) ? "Offline password:" : message);
+            return new OfflinePasswordResult { Canceled = password == null, Password = password };
+        }
     }
 }

@@ -55,6 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
             ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
+            ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
             ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
             ServiceContainer.Register(typeof(IPrivateConnectionService), new PrivateConnectionService());
             ServiceContainer.Register(typeof(IRootConnectionService), new RootConnectionService());

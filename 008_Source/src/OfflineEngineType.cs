@@ -2,6 +2,10 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum OfflineEngineType
     {
-        DALDEVEL
+        DALDEVEL,
+        None,
+        OpenMCDF,
+        OpenMCDFv2,
+        SQLite
     }
 }

@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum OfflineSecurity
     {
-        NO_ENCRYPTION
+        NO_ENCRYPTION,
+        Password
     }
 }

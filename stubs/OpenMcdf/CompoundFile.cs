@@ -1,5 +1,6 @@
 // Stands in for OpenMcdf 2.x's CompoundFile over OpenMcdf 3.3's RootStorage. Files opened read-only are loaded to
 // memory first, as 3.3 refuses writes to them; files opened for update are transacted, so only Commit writes them.
+// Files are opened shared for reading and writing, as 2.x opens them.
 using System;
 using System.IO;
 
@@ -21,17 +22,29 @@ namespace OpenMcdf
         public CompoundFile(string fileName, CFSUpdateMode updateMode, CFSConfiguration configuration)
         {
             readOnly = updateMode == CFSUpdateMode.ReadOnly;
-            if (readOnly)
+            var file = new FileStream(fileName, FileMode.Open, readOnly ? FileAccess.Read : FileAccess.ReadWrite, FileShare.ReadWrite);
+            try
             {
-                var bytes = File.ReadAllBytes(fileName);
-                memory = new MemoryStream();
-                memory.Write(bytes, 0, bytes.Length);
-                memory.Position = 0;
-                root = OpenMcdf.RootStorage.Open(memory, StorageModeFlags.LeaveOpen);
+                if (readOnly)
+                {
+                    memory = new MemoryStream();
+                    using (file)
+                    {
+                        file.CopyTo(memory);
+                    }
+
+                    memory.Position = 0;
+                    root = OpenMcdf.RootStorage.Open(memory, StorageModeFlags.LeaveOpen);
+                }
+                else
+                {
+                    root = OpenMcdf.RootStorage.Open(file, StorageModeFlags.Transacted);
+                }
             }
-            else
+            catch
             {
-                root = OpenMcdf.RootStorage.Open(fileName, FileMode.Open, FileAccess.ReadWrite, StorageModeFlags.Transacted);
+                file.Dispose();
+                throw;
             }
 
             RootStorage = new CFStorage(null, root, "Root Entry");

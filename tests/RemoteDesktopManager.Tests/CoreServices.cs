@@ -35,6 +35,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
                 ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
                 ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
+                ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
                 ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
                 ServiceContainer.Register(typeof(IProfileService), new ProfileService());
                 ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());

@@ -148,7 +148,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public IntelligentCacheAction IntelligentCacheAction { get; set; }
 
-        [XmlIgnore]
         public OfflineAction OfflineAction { get; set; }
 
         [XmlIgnore]
@@ -272,14 +271,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             return clone;
         }
 
-        public Connection Copy(ConnectionCopyParameters parameters)
+        /// <summary>
+        /// A deep copy of the entry that keeps its ID and its children's (callers that need new ones reset them).
+        /// </summary>
+        public Connection Copy(ConnectionCopyParameters parameters = null)
         {
-            var copy = Clone(true, false);
-            foreach (var child in copy.Children)
-            {
-                child.ID = Guid.NewGuid();
-            }
-
+            var copy = Clone(true, true);
             if (parameters != null && parameters.ResetGroupName)
             {
                 copy.Group = null;
@@ -488,6 +485,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void ClearFavoriteStatus()
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
+        }
+
+        public string OfflineOriginalData { get; set; }
+
+        public bool ShouldSerializeOfflineAction()
+        {
+            return OfflineAction != OfflineAction.None;
         }
     }
 }

@@ -1,8 +1,19 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class LogConnectionClosedInfo
+    public class LogConnectionClosedInfo : LogConnectionInfo
     {
-        public System.DateTime? EndDateTime { get; set; }
+        public LogConnectionClosedInfo()
+        {
+        }
+
+        public LogConnectionClosedInfo(string resultID, string dataSourceID, string repositoryID, Connection connection, string closePrompt, double? activeTime)
+            : base(connection, dataSourceID, null)
+        {
+            ResultID = resultID;
+            RepositoryID = repositoryID;
+            ClosePrompt = closePrompt;
+            ActiveTime = activeTime ?? 0;
+        }
 
         public string ClosePrompt { get; set; }
 
@@ -14,10 +25,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public LogConnectionClosedMode CloseMode { get; set; }
-
-        public System.DateTime StartDateTime { get; set; }
-
-        public System.DateTime? EndDateTimeUtc { get; set; }
 
         public double ActiveTime { get; set; }
 

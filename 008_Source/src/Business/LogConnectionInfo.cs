@@ -3,6 +3,17 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// <summary>An activity-log entry about one entry.</summary>
     public class LogConnectionInfo
     {
+        public LogConnectionInfo()
+        {
+        }
+
+        public LogConnectionInfo(Connection connection, string dataSourceID, string message)
+        {
+            Connection = connection;
+            DataSourceID = dataSourceID;
+            Message = message;
+        }
+
         public Connection Connection { get; set; }
 
         public string DataSourceID { get; set; }

@@ -6,9 +6,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public LogConnectionOpenedInfo()
         {
+            StartDateTime = DateTime.Now;
+            StartDateTimeUtc = DateTime.UtcNow;
         }
 
         public LogConnectionOpenedInfo(Connection connection, string dataSourceID, string repositoryID, string message, string userName, Guid resultID)
+            : this()
         {
             Connection = connection;
             DataSourceID = dataSourceID;
@@ -22,8 +25,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public Guid? ResultID { get; set; }
 
-        public string Prompt { get; set; }
-
         public OpenConnectionMode OpenConnectionMode { get; set; }
 
         public bool SupportClose { get; set; }
@@ -32,13 +33,5 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 
         public string ConnectionUserName => UserName;
-
-        public DateTime StartDateTime { get; set; } = DateTime.Now;
-
-        public DateTime StartDateTimeUtc { get; set; } = DateTime.UtcNow;
-
-        public string Comment { get; set; }
-
-        public bool HandleException { get; set; } = true;
     }
 }

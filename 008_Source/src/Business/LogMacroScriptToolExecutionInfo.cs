@@ -2,8 +2,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class LogMacroScriptToolExecutionInfo : LogConnectionInfo
     {
-        public System.DateTime StartDateTimeUtc { get; set; }
+        public LogMacroScriptToolExecutionInfo()
+        {
+        }
 
-        public bool HandleException { get; set; } = true;
+        public LogMacroScriptToolExecutionInfo(Connection connection, string dataSourceID, string repositoryID, string message, string comment)
+            : base(connection, dataSourceID, message)
+        {
+            RepositoryID = repositoryID;
+            Comment = comment;
+        }
+
     }
 }

@@ -2,10 +2,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class LogVPNClosedInfo : LogConnectionInfo
     {
-        public System.DateTime StartDateTimeUtc { get; set; }
+        public LogVPNClosedInfo()
+        {
+        }
 
-        public System.DateTime? EndDateTimeUtc { get; set; }
+        public LogVPNClosedInfo(Connection connection, string dataSourceID, string repositoryID)
+            : base(connection, dataSourceID, null)
+        {
+            RepositoryID = repositoryID;
+        }
 
-        public bool HandleException { get; set; } = true;
     }
 }

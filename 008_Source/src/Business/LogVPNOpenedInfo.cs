@@ -2,8 +2,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public class LogVPNOpenedInfo : LogConnectionInfo
     {
-        public System.DateTime StartDateTimeUtc { get; set; }
+        public LogVPNOpenedInfo()
+        {
+        }
 
-        public bool HandleException { get; set; } = true;
+        public LogVPNOpenedInfo(Connection connection, string dataSourceID, string repositoryID)
+            : base(connection, dataSourceID, null)
+        {
+            RepositoryID = repositoryID;
+        }
+
     }
 }

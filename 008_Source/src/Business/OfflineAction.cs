@@ -1,14 +1,17 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
+    /// <summary>
+    /// What was done to an entry while offline; Added and Updated are the names one fragment gives to Add and Edit.
+    /// </summary>
     public enum OfflineAction
     {
         None,
         Add,
-        Added,
+        Added = Add,
         Delete,
         Edit,
         MissingGroupMethod,
         Update,
-        Updated
+        Updated = Edit
     }
 }

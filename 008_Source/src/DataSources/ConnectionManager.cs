@@ -559,7 +559,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 try
                 {
-                    OfflineManager.DoOfflineChanges(conflictChanges, true);
+                    OfflineManager.SaveOfflineChangesToOffline(conflictChanges, true);
                 }
                 catch (UserCancelConnectionException)
                 {

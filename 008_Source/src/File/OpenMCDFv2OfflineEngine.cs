@@ -7,7 +7,7 @@ using System.Text;
 using OpenMcdf;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using Daldevel.RemoteDesktopManager.StringResources;
 using Daldevel.Utils;

@@ -120,5 +120,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return path;
             }
         }
+
+        public static string OfflineDataDirectory
+        {
+            get { return Path.Combine(LocalApplicationDirectory, ConnectionManager.DataSource.ID.ToString().ToUpper()); }
+        }
+
+        public static string RepositoriesFileName
+        {
+            get { return Path.Combine(OfflineDataDirectory, "repositories.json"); }
+        }
+
+        public static string[] GetOfflineDataFileNames()
+        {
+            var directory = OfflineDataDirectory;
+            return Directory.Exists(directory) ? Directory.GetFiles(directory, "*.dat") : new string[0];
+        }
+
+        public static string GetOfflineUserInfoFileName(BaseConnectionDataSource connectionDataSource)
+        {
+            return connectionDataSource.ID + "-UserInfo.xml";
+        }
     }
 }

@@ -150,5 +150,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+        public List<string> DeleteOnStartUp { get; set; } = new List<string>();
+
+        public bool DisableOfflineMultiThread { get; set; }
+
+        public bool EnableOfflineReadWriteLocks { get; set; }
+
+        public System.Security.SecureString OfflinePassword { get; set; }
+
+        public OfflineSecurity OfflineSecurity { get; set; }
+
+        public bool PromptForOfflineAccess { get; set; }
     }
 }

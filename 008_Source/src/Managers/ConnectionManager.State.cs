@@ -498,7 +498,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void SaveConnectionOffline(BaseConnectionDataSource dataSource, Connection connection, bool refreshTree)
         {
-            OfflineManager.AddOrUpdate(connection, dataSource);
+            RefreshMissingGroups(dataSource, connection, refreshTree);
         }
 
         private static Connection[] RebuildConnectionFromCache(Connection[] connections, bool rebuild)

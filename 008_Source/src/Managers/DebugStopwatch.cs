@@ -42,5 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 LocalLogManager.InsertLog(LocalLogType.Information, string.Format("{0}: {1} ms", name, stopwatch.ElapsedMilliseconds));
             }
         }
+
+        public int Count { get; set; }
     }
 }

@@ -35,5 +35,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return "    " + (message != null && message.Contains("{0}") ? string.Format(message, values) : message + string.Join(" ", values));
         }
+
+        public static string AppendThreadId(string message)
+        {
+            return string.Format("{0} [thread {1}]", message, System.Threading.Thread.CurrentThread.ManagedThreadId);
+        }
     }
 }

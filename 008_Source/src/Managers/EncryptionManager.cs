@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Reads an object written by SaveObjectToEncryptedFile on the given machine (this machine when null).
         /// </summary>
-        public static T LoadObjectFromEncryptedFile<T>(string fileName, bool createAnInstanceIfNotExists, string machineName = null)
+        public static T LoadObjectFromEncryptedFile<T>(string fileName, bool createAnInstanceIfNotExists = false, string machineName = null)
         {
             if (!File.Exists(fileName))
             {
@@ -130,6 +130,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string HashPassword(string password, string salt, string algorithmType)
         {
             return Daldevel.Utils.EncryptionUtils.HashPassword(password, salt, algorithmType);
+        }
+
+        public static string CreateHashLegacy(string value)
+        {
+            return EncryptionUtils.CreateMD5Hash(value);
         }
     }
 }

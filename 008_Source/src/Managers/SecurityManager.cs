@@ -103,5 +103,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The data sources in the build keep no security groups: no name is found.
             return string.Empty;
         }
+
+        public static SecurityInfo GetOfflineSecurityInfo()
+        {
+            var user = GetCurrentLoggedInUser()?.UserSecurity;
+            return new SecurityInfo
+            {
+                IsAdministrator = IsAdministrator,
+                UserInfoID = UserInfoID,
+                CanAdd = IsAdministrator || user?.CanAdd == true,
+                CanEdit = IsAdministrator || user?.CanEdit == true,
+                CanDelete = IsAdministrator || user?.CanDelete == true,
+                UserOverrideString = CustomSecurity.UserOverrides,
+            };
+        }
+
+        public static void SetOfflineSecurityInfo(SecurityInfo info)
+        {
+            UserInfoID = info.UserInfoID;
+            CustomSecurity.UserOverrides = info.UserOverrideString;
+            CustomSecurity.Invalidated = false;
+        }
+
+        public static bool LoadOfflineSecurity()
+        {
+            return OfflineManager.LoadSecurity(ConnectionManager.DataSource);
+        }
     }
 }

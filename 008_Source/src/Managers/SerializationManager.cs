@@ -80,5 +80,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return string.IsNullOrEmpty(value) ? value : value.TrimStart('\uFEFF');
         }
+
+        // The offline file keeps the data source settings under this name (a compound-file stream name: 31 characters at most).
+        public const string ConnectionDataSourceDictionaryItems = "DataSourceSettings";
     }
 }

@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public string ConnectionString(BaseConnectionDataSource dataSource)
 		{
-			return OfflineManager.ConnectionString(dataSource);
+			return OfflineManager.GetOfflineConnectionString(dataSource);
 		}
 
 		public bool DiagnoseOfflineCache(BaseConnectionDataSource dataSource)
@@ -134,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public string OfflineFileName(BaseConnectionDataSource dataSource)
 		{
-			return OfflineManager.OfflineFileName(dataSource);
+			return OfflineManager.GetOfflineFileName(dataSource);
 		}
 
 		public long OfflineFileSize(BaseConnectionDataSource dataSource)

@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IConnectionService : IService
     {
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
+
+        bool RefreshConnections();
     }
 }

@@ -116,5 +116,14 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
+        void RefreshDataSources();
+
+        bool ShowSyncOfflineChanges(System.Collections.Generic.List<OfflineChange> offlineChanges, bool refreshConnections);
+
+        void ShowDiagnoseSQLiteOfflineCache(BaseConnectionDataSource dataSource, bool showDetails);
+
+        void ShowDiagnoseMCDFOfflineCache(BaseConnectionDataSource dataSource);
+
+        OfflinePasswordResult ShowOfflinePassword(string message, bool confirm);
     }
 }

@@ -491,7 +491,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         [XmlIgnore]
-        public Managers.BaseOfflineEngine OfflineEngine { get; set; }
+        public Managers.BaseOfflineEngine OfflineEngine => Managers.OfflineManager.GetOfflineEngine(this);
 
         public static byte[] MaxVersion => BitConverter.GetBytes(long.MaxValue);
 
@@ -737,5 +737,28 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public bool IsLive => ReferenceEquals(Managers.ConnectionManager.DataSource, this);
 
         public virtual bool AlwaysAskForPassword { get; set; }
+
+        [XmlIgnore]
+        public bool IsOfflineInitialized { get; set; }
+
+        [XmlIgnore]
+        public int OfflineVersion { get; set; } = -1;
+
+        public virtual bool IsSecuritySupported => Security.IsUserSupported;
+
+        private System.Security.SecureString offlinePassword;
+
+        [XmlIgnore]
+        public System.Security.SecureString OfflinePassword => offlinePassword ?? (offlinePassword = Managers.OfflineManager.Password);
+
+        public void ResetOfflinePassword()
+        {
+            offlinePassword = null;
+        }
+
+        public bool AllowOffline(OfflineMode mode)
+        {
+            return (OfflineMode & (SupportOfflineMode ? OfflineMode.AllowAll : OfflineMode.None) & mode) == mode;
+        }
     }
 }

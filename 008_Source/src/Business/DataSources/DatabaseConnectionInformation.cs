@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-        public void DeserializeData(bool logError)
+        public void DeserializeData(bool logError = false)
         {
             try
             {
@@ -86,6 +86,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             Value = null;
             Data = null;
+        }
+
+        public static IEnumerable<Connection> DeserializeData(List<DatabaseConnectionInformation> list)
+        {
+            foreach (var information in list)
+            {
+                information.DeserializeData(true);
+            }
+
+            return list.Select(i => i.Connection).ToList();
         }
     }
 }

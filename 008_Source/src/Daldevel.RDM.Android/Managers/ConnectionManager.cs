@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (LoadFromCache(ds)) return true;
             }
 
-            if (!File.Exists(OfflineManager.GetDataSourceFile(ds)))
+            if (!File.Exists(OfflineManager.GetOfflineFileName(ds)))
             {
                 if (!ds.SupportOfflineMode)
                 {

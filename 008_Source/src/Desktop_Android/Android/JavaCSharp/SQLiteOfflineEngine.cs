@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             OfflineDatamodelUpdates.Add("ALTER TABLE [_preference] ADD [filterActive] BOOLEAN");
             OfflineDatamodelUpdates.Add(@"CREATE TABLE [_userTab] ( [id] INTEGER PRIMARY KEY AUTOINCREMENT, [connectionId] VARCHAR(50) UNIQUE, [name] NTEXT, [image] IMAGE, [isOpen] BOOLEAN,  [order]  INTEGER )");
             OfflineDatamodelUpdates.Add("ALTER TABLE [_preference] ADD [savedSessionTabsLayout] NTEXT");
-            OfflineDatamodelUpdates.Add("CREATE NONCLUSTERED INDEX [_connectionIdIndex] ON  [_offline] ([ID] ASC)");
+            OfflineDatamodelUpdates.Add("CREATE INDEX [_connectionIdIndex] ON  [_offline] ([ID] ASC)");
             OfflineDatamodelUpdates.Add("ALTER TABLE [_preference] ADD [roNotificationDisplayName] NVARCHAR(255)");
             OfflineDatamodelUpdates.Add("UPDATE [_offline] SET parent=(CASE WHEN RTRIM(parent)='' THEN '00000000-0000-0000-0000-000000000000' ELSE parent END)");
             OfflineDatamodelUpdates.Add("UPDATE [_preference] SET recentConnections=(CASE WHEN RTRIM(recentConnections)='' THEN '00000000-0000-0000-0000-000000000000' ELSE recentConnections END)");
@@ -345,7 +345,7 @@ UPDATE [_baseProperties] set propertyValue=@propertyValue where propertyName=@pr
 
                     while (reader.Read())
                     {
-                        serializedConnection_newinsert.Add(new DatabaseConnectionInformation { ConnectionID = reader.GetGuid(0), Data = reader.GetString(1) });
+                        serializedConnection_newinsert.Add(new DatabaseConnectionInformation { ConnectionID = reader.GetGuid(0), Data = EncryptionManager.DecryptWithSalt(reader.GetString(1), CurrentVersionKey, OfflineSeed) });
                     }
 
 
@@ -388,6 +388,8 @@ UPDATE [_baseProperties] set propertyValue=@propertyValue where propertyName=@pr
             {
                 SqliteConnection.CreateFile(dbFile);
             }
+
+            SQLiteHelper.CreateOfflineTables(connectionString);
 
             var newVersion = SQLiteHelper.SetPassword(connectionString);
 
@@ -770,7 +772,7 @@ UPDATE [_cacheInformation] set version=@version,expiration=@expiration,cacheId=@
 
             if (!File.Exists(dbFile))
             {
-                OfflineManager.LogOrUpdateProgress(String.Format("Creating the offline file...\r\n {0}", dbFile), updateProgress);
+                OfflineManager.HandleReport(String.Format("Creating the offline file...\r\n {0}", dbFile), updateProgress);
                 return true;
             }
 
@@ -788,7 +790,7 @@ UPDATE [_cacheInformation] set version=@version,expiration=@expiration,cacheId=@
                     Thread.Sleep(100);
 
                     File.Delete(dbFile);
-                    OfflineManager.LogOrUpdateProgress("Deleted corrupt offline file and recreating it...", updateProgress);
+                    OfflineManager.HandleReport("Deleted corrupt offline file and recreating it...", updateProgress);
 
                     retries = 0;
                     dbFileWasDeleted = true;
@@ -796,14 +798,14 @@ UPDATE [_cacheInformation] set version=@version,expiration=@expiration,cacheId=@
                 }
                 catch (IOException io)
                 {
-                    OfflineManager.LogOrUpdateProgress(String.Format("Retry deleting [{0}].", dbFile), updateProgress);
-                    OfflineManager.LogOrUpdateProgress(io, updateProgress);
+                    OfflineManager.HandleReport(String.Format("Retry deleting [{0}].", dbFile), updateProgress);
+                    OfflineManager.HandleReport(io, updateProgress);
                     --retries;
                 }
                 catch (Exception ex)
                 {
-                    OfflineManager.LogOrUpdateProgress(String.Format("Retry deleting [{0}].", dbFile), updateProgress);
-                    OfflineManager.LogOrUpdateProgress(ex, updateProgress);
+                    OfflineManager.HandleReport(String.Format("Retry deleting [{0}].", dbFile), updateProgress);
+                    OfflineManager.HandleReport(ex, updateProgress);
                     throw;
                 }
             }
@@ -832,7 +834,7 @@ UPDATE [_cacheInformation] set version=@version,expiration=@expiration,cacheId=@
             {
                 if (!ArrayUtils.IsNullOrEmpty(parameters))
                 {
-                    errorMessage = Environment.NewLine + "Parameters:" + Environment.NewLine + parameters.Select(parameter => new { ParameterName = parameter.ParameterName, Value = parameter.Value.ToString(), IsSecure = (parameter.ParameterName.ToLower().Contains("registryflag") || parameter.ParameterName.ToLower().Contains("roflag")) && parameter.Value.ToString().ToLower() != "true" && parameter.Value.ToString().ToLower() != "false" }).Select(item => new { ParameterName = item.ParameterName, Value = !item.IsSecure ? item.Value : (item.Value.Length > 8 ? item.Value.Substring(0, 3) + new string('*', item.Value.Length - 3) : "***") }).Select(item => String.Format("{0} = {1}", item.ParameterName, item.Value)).Aggregate((current, next) => current + Environment.NewLine + next, string.Empty);
+                    errorMessage = System.Environment.NewLine + "Parameters:" + System.Environment.NewLine + parameters.Select(parameter => new { ParameterName = parameter.ParameterName, Value = parameter.Value.ToString(), IsSecure = (parameter.ParameterName.ToLower().Contains("registryflag") || parameter.ParameterName.ToLower().Contains("roflag")) && parameter.Value.ToString().ToLower() != "true" && parameter.Value.ToString().ToLower() != "false" }).Select(item => new { ParameterName = item.ParameterName, Value = !item.IsSecure ? item.Value : (item.Value.Length > 8 ? item.Value.Substring(0, 3) + new string('*', item.Value.Length - 3) : "***") }).Select(item => String.Format("{0} = {1}", item.ParameterName, item.Value)).Aggregate((current, next) => current + System.Environment.NewLine + next, string.Empty);
                 }
                 else
                 {

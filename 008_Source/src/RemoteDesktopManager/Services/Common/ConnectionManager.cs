@@ -512,7 +512,7 @@ using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
             if (OfflineManager.HasOfflineChanges)
             {
                 var stopwatchIndent = DebugStopwatchManager.IndentMessage("SecurityManager.UserInfoID: ", DebugLevel.Full);
-                return OfflineManager.RefreshOfflineChanges(dataSource);
+                return OfflineManager.GetOfflineEdits(dataSource);
             }
 
             return null;

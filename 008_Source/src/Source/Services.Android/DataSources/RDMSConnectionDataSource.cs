@@ -1058,7 +1058,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool CachingEnabled
         {
-            get { return base.CachingEnabled && OfflineManager.IsOfflineModeAllowed(this, OfflineMode.Cache); }
+            get { return base.CachingEnabled && OfflineManager.AllowOffline(this, OfflineMode.Cache); }
         }
 
         public override bool IsServerBackupSupported

@@ -1278,9 +1278,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static string GetSupportDetails(string message)
         {
             string details = string.Empty;
-            if (ConnectionService.DataSource != null)
+            if (Kernel.ConnectionService.DataSource != null)
             {
-                details = "Data source: " + ConnectionService.DataSource.DataSourceType.ToString() + Environment.NewLine;
+                details = "Data source: " + Kernel.ConnectionService.DataSource.DataSourceType.ToString() + Environment.NewLine;
             }
 
             if (!string.IsNullOrEmpty(SystemManager.RunningArchitectureBit))

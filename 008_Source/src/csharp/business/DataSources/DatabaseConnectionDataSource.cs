@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get
             {
-                return base.CachingEnabled && OfflineManager.SupportOfflineMode(this, OfflineMode.ConnectionCache);
+                return base.CachingEnabled && OfflineManager.AllowOffline(this, OfflineMode.ConnectionCache);
             }
         }
 
