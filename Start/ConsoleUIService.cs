@@ -139,6 +139,19 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// Asks for a value until one passes the check; null at the end of the input.
+        /// </summary>
+        public string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword)
+        {
+            string value;
+            while ((value = Ask(title)) != null && validate != null && !validate(value))
+            {
+            }
+
+            return value;
+        }
+
+        /// <summary>
         /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
         /// </summary>
         public string ShowSelectFromStringList(string icon, string title, string[] items)
@@ -532,6 +545,14 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             string password = Ask(string.IsNullOrEmpty(message) ? "Offline password:" : message);
             return new OfflinePasswordResult { Canceled = password == null, Password = password };
+        }
+
+        /// <summary>
+        /// The Dropbox access token is the answer; empty at the end of the input.
+        /// </summary>
+        public string GetDropboxAccessToken(string apiKey)
+        {
+            return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
     }
 }

@@ -77,6 +77,12 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
+            ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());
+            ServiceContainer.Register(typeof(IReportService), new ReportService());
+            ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
+            ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
         }
     }
 }

@@ -150,6 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PlayListConfirmationAtStartup { get; set; }
 
         public string CurrentLanguage { get; set; } = "en-US";
+
         public List<string> DeleteOnStartUp { get; set; } = new List<string>();
 
         public bool DisableOfflineMultiThread { get; set; }
@@ -161,5 +162,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public OfflineSecurity OfflineSecurity { get; set; }
 
         public bool PromptForOfflineAccess { get; set; }
+
+        public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
+
+        public List<CustomInstallationPath> ExecutableOverrideList { get; set; } = new List<CustomInstallationPath>();
+
+        public CustomInstallationPath[] ExecutableOverrideArray => ExecutableOverrideList.ToArray();
+
+        public class CustomInstallationPath
+        {
+            public string Name { get; set; }
+
+            public string Path { get; set; }
+        }
+
+        public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
     }
 }

@@ -39,6 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         UserLoginResult ShowUserLogin(string userName, string domain, string password);
 
+        string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword);
+
         string ShowSelectFromStringList(string icon, string title, string[] items);
 
         bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);
@@ -116,6 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowSecureValuePromptDialog(string title, string message, out global::IxdaZo.SecretString value, bool isPassword);
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
+
         void RefreshDataSources();
 
         bool ShowSyncOfflineChanges(System.Collections.Generic.List<OfflineChange> offlineChanges, bool refreshConnections);
@@ -125,5 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ShowDiagnoseMCDFOfflineCache(BaseConnectionDataSource dataSource);
 
         OfflinePasswordResult ShowOfflinePassword(string message, bool confirm);
+
+        string GetDropboxAccessToken(string apiKey);
     }
 }

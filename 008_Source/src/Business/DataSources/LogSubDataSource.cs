@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return default(ConnectionLogEntity[]);
         }
 
-        protected static Managers.SecurityProvider Provider => Managers.SecurityProviderManager.Provider;
+        protected static ISecurityProvider Provider => Managers.SecurityProviderManager.Provider;
 
         public virtual bool BackupLogs(DeleteConnectionLogFilter filter, string backupPath)
         {
@@ -152,6 +152,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         public void LogConnectionOpened(LogConnectionOpenedInfo info)
+        {
+            InsertLog(info);
+        }
+
+        public void LogAdministrationAudit(LogAdministrationAuditInfo info)
         {
             InsertLog(info);
         }
