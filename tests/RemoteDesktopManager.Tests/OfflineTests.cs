@@ -15,13 +15,18 @@ using Xunit;
 namespace RemoteDesktopManager.Tests
 {
     [Collection("ConnectionManager")]
-    public class OfflineTests
+    public class OfflineTests : IDisposable
     {
         public OfflineTests()
         {
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
             ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
+        }
+
+        public void Dispose()
+        {
+            OptionManager.Options.OfflineEngineType = default(OfflineEngineType);
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -34,36 +39,78 @@ namespace RemoteDesktopManager.Tests
             }
         }
 
-        // The SQLite data source's entries go to the offline cache of each engine, are read back with the file gone,
-        // an entry edited offline is applied when the file is back, and clearing the cache empties it.
-        [Theory]
-        [InlineData(OfflineEngineType.SQLite)]
-        [InlineData(OfflineEngineType.OpenMCDFv2)]
-        [InlineData(OfflineEngineType.OpenMCDF)]
-        public void EntriesAreCachedReadOfflineEditedAndSynced(OfflineEngineType engineType)
+        // A SQLite data source that may go offline, with the engine chosen by the options; the offline file may be
+        // prepared before the data source is first used.
+        private static SQLiteConnectionDataSource Create(OfflineEngineType engineType, out string file)
         {
             OptionManager.Options.OfflineEngineType = engineType;
             var folder = Path.Combine(Path.GetTempPath(), "rdm-offline-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            var file = Path.Combine(folder, "entries.db");
-            var ds = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = file, OfflineMode = OfflineMode.AllowAll };
+            file = Path.Combine(folder, "entries.db");
+            return new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = file, OfflineMode = OfflineMode.AllowAll };
+        }
+
+        // Selects the data source, online; its offline cache is read once before any entry is added, as reading it
+        // while entries are being merged in the background may drop them from the engine's memory.
+        private static void Select(SQLiteConnectionDataSource ds)
+        {
             OptionManager.Options.DataSourceList.Clear();
             OptionManager.Options.DataSourceList.Add(ds);
             ConnectionManager.DataSource = ds;
             Assert.True(DataSourceManager.UpgradeDatabase());
             Assert.True(ConnectionManager.RefreshConnections());
             ConnectionManager.DataSourceSettings.OfflineMode = OfflineMode.AllowAll;
+            Assert.Empty(ds.OfflineEngine.LoadConnectionsFromOfflineFile());
+        }
 
-            var rdp = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
-            rdp.Name = "Server";
-            rdp.Host = "10.0.0.1";
-            ConnectionManager.AddConnection(ds, rdp);
-            var ssh = ConnectionManager.CreateConnectionInstance(ConnectionType.SSH);
-            ssh.Name = "Router";
-            ConnectionManager.AddConnection(ds, ssh);
+        private static Connection Add(SQLiteConnectionDataSource ds, ConnectionType type, string name, string host)
+        {
+            var connection = ConnectionManager.CreateConnectionInstance(type);
+            connection.Name = name;
+            connection.Host = host;
+            ConnectionManager.AddConnection(ds, connection);
+            return connection;
+        }
+
+        // Refreshes the data source online, which saves its offline cache in the background, and waits until a copy of
+        // the offline file, opened by a new engine as at the next start (the data-model version is kept with the data
+        // source), gives back the entries.
+        private static void WaitUntilKept(SQLiteConnectionDataSource ds, params string[] names)
+        {
+            Assert.True(ConnectionManager.RefreshConnections());
+            var next = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), OfflineMode = OfflineMode.AllowAll, OfflineVersion = ds.OfflineVersion };
+            WaitFor(() =>
+            {
+                var engine = (BaseOfflineEngine)Activator.CreateInstance(ds.OfflineEngine.GetType(), next);
+                using (var source = new FileStream(ds.OfflineEngine.OfflineFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var target = File.Create(engine.OfflineFileName))
+                {
+                    source.CopyTo(target);
+                }
+
+                var read = engine.LoadConnectionsFromOfflineFile().Select(c => c.Name).OrderBy(n => n).ToArray();
+                engine.OfflineUnloaded();
+                return read.SequenceEqual(names);
+            });
+        }
+
+        // The entries of the data source go to the offline file of the engine the options name (OpenMCDF v2 by default),
+        // encrypted, and read back from it at the next start; with the data source unreachable they are read offline, an
+        // entry edited offline is kept as an edit and applied when back online, and clearing the cache empties it.
+        [Theory]
+        [InlineData(OfflineEngineType.SQLite, typeof(SqLiteOfflineEngine))]
+        [InlineData(default(OfflineEngineType), typeof(OpenMCDFv2OfflineEngine))]
+        [InlineData(OfflineEngineType.OpenMCDF, typeof(OpenMCDFOfflineEngine))]
+        public void EntriesAreCachedReadOfflineEditedAndSynced(OfflineEngineType engineType, Type engineClass)
+        {
+            var ds = Create(engineType, out var file);
+            Select(ds);
+            var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
+            Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
             var engine = ds.OfflineEngine;
+            Assert.IsType(engineClass, engine);
             WaitFor(() => engine.LoadConnectionsFromOfflineFile().Count() == 2);
-            Assert.Equal(engineType == OfflineEngineType.SQLite ? typeof(SqLiteOfflineEngine) : engineType == OfflineEngineType.OpenMCDF ? typeof(OpenMCDFOfflineEngine) : typeof(OpenMCDFv2OfflineEngine), engine.GetType());
+            WaitUntilKept(ds, "Router", "Server");
 
             byte[] raw;
             using (var stream = new FileStream(engine.OfflineFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -73,13 +120,12 @@ namespace RemoteDesktopManager.Tests
                 raw = memory.ToArray();
             }
 
-            Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw));
-            Assert.DoesNotContain("10.0.0.1", Encoding.Unicode.GetString(raw));
+            Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
 
             File.Move(file, file + ".away");
             OfflineManager.GoOffline(ds);
             Assert.True(OfflineManager.IsOffline);
-            Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Router", "Server" }, OfflineManager.PreloadConnections(ds).Select(c => c.Name).OrderBy(n => n));
 
             var server = ConnectionManager.FindConnection(rdp.ID);
             server.Host = "10.0.0.2";
@@ -95,6 +141,23 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(OfflineManager.ClearCache(ds));
             Assert.Empty(ds.OfflineEngine.LoadConnectionsFromOfflineFile());
+        }
+
+        // Without an offline file the data source can't go offline; a file that is not an offline file is replaced
+        // by a new one, which then keeps the entries.
+        [Theory]
+        [InlineData(OfflineEngineType.SQLite)]
+        [InlineData(default(OfflineEngineType))]
+        [InlineData(OfflineEngineType.OpenMCDF)]
+        public void MissingOrCorruptOfflineFile(OfflineEngineType engineType)
+        {
+            var ds = Create(engineType, out _);
+            Assert.False(OfflineManager.OfflineModeAvailable(ds));
+            File.WriteAllText(ds.OfflineEngine.OfflineFileName, "not an offline file");
+
+            Select(ds);
+            Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
+            WaitUntilKept(ds, "Server");
         }
     }
 }

@@ -88,14 +88,42 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             Data = null;
         }
 
+        /// <summary>
+        /// The entries the rows hold: a row holds one entry, or a list of them (the OpenMCDF v2 offline file keeps all
+        /// its entries in one); rows without data or whose data can't be read give none.
+        /// </summary>
         public static IEnumerable<Connection> DeserializeData(List<DatabaseConnectionInformation> list)
         {
+            var connections = new List<Connection>();
             foreach (var information in list)
             {
+                if (string.IsNullOrEmpty(information.Data))
+                {
+                    continue;
+                }
+
+                if (information.Data.Contains("<ArrayOfConnection"))
+                {
+                    try
+                    {
+                        connections.AddRange(SerializationManager.LoadObjectFromString<List<Connection>>(information.Data, false) ?? new List<Connection>());
+                    }
+                    catch (Exception e)
+                    {
+                        LogManager.LogError(e);
+                    }
+
+                    continue;
+                }
+
                 information.DeserializeData(true);
+                if (information.Connection != null)
+                {
+                    connections.Add(information.Connection);
+                }
             }
 
-            return list.Select(i => i.Connection).ToList();
+            return connections;
         }
     }
 }
