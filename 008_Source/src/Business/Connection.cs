@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public MetaInformationConnection MetaInformation { get; set; } = new MetaInformationConnection();
 
-        public EventsConnection Events { get; set; } = new EventsConnection();
+        public ConnectionEvents Events { get; set; } = new ConnectionEvents();
 
         public SecurityConnection Security { get; set; } = new SecurityConnection();
 
@@ -492,6 +492,54 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ShouldSerializeOfflineAction()
         {
             return OfflineAction != OfflineAction.None;
+        }
+
+        /// <summary>
+        /// The entry whose private key this entry uses.
+        /// </summary>
+        public string PrivateKeyConnectionID { get; set; }
+
+        public PingConnectionMode PingConnectionMode { get; set; }
+
+        /// <summary>
+        /// The descriptor of the entry's type.
+        /// </summary>
+        public ConnectionTypeDescriptor GetConnectionTypeDescriptor()
+        {
+            return Managers.ConnectionTypeManager.Find(ConnectionType, ConnectionSubType);
+        }
+
+        public void ApplyOverride(BaseConnectionOverride connectionOverride, bool applyCredentials)
+        {
+            if (!applyCredentials || !connectionOverride.OverrideCredential)
+            {
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(connectionOverride.CredentialConnectionID))
+            {
+                CredentialConnectionID = connectionOverride.CredentialConnectionID;
+            }
+
+            if (!string.IsNullOrEmpty(connectionOverride.UserName))
+            {
+                Credentials.UserName = connectionOverride.UserName;
+                Credentials.Domain = connectionOverride.Domain;
+                Credentials.Password = connectionOverride.Password;
+            }
+        }
+
+        public string StatusMessage { get; set; }
+
+        public string StatusLockedBy { get; set; }
+
+        /// <summary>
+        /// The credential entry this entry takes its credentials from, when it names one that is loaded.
+        /// </summary>
+        public Connection GetCredentialEntryConnection()
+        {
+            Guid id;
+            return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
         }
     }
 }

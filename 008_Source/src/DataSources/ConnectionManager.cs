@@ -313,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
             }
-            MRUService.AddMRU(connection.ID);
+            Kernel.MRUService.AddMRU(connection.ID);
 
             EventManager.ExecuteOnAfterConnect(connection);
 
@@ -716,7 +716,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!string.IsNullOrEmpty(maximalMacVersion))
             {
-                if (new Version(SystemService.AssemblyVersion) > new Version(maximalMacVersion))
+                if (new Version(Kernel.SystemService.AssemblyVersion) > new Version(maximalMacVersion))
                 {
                     //Show  warning messsage
                     if (string.IsNullOrEmpty(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage))

@@ -41,6 +41,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string ShowTextFieldSheetAlert(string title, string text, Func<string, bool> validate, string placeholder, bool isPassword);
 
+        TwoFactorLoginResult ShowGoogleAuthenticatorLogin(string title);
+
+        TwoFactorLoginResult ShowYubikeyLogin();
+
+        VaultLoginResult ShowLastPassLogin(string accountName);
+
+        SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials);
+
+        VaultLoginResult ShowPasswordBoxLogin(string accountName);
+
+        SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials);
+
         string ShowSelectFromStringList(string icon, string title, string[] items);
 
         bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);
@@ -49,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void LoadAllConnectionView(bool refresh);
 
-        void RefreshView(bool reload);
+        void RefreshView(bool reload = false);
 
         Business.Connection ShowSelectCredentialsFromList(string group, bool selectPersonal, bool isPrivateVault);
 
@@ -129,6 +141,35 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         OfflinePasswordResult ShowOfflinePassword(string message, bool confirm);
 
+        /// <summary>
+        /// The modal dialog being shown (zero when none).
+        /// </summary>
+        System.IntPtr ModalSession { get; }
+
+        DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, System.Exception exception, string message, bool allowOffline = false);
+
+        /// <summary>
+        /// Says that a program must be installed for the feature, and where it is looked for.
+        /// </summary>
+        void ShowRequiredInstall(string message, string path);
+
         string GetDropboxAccessToken(string apiKey);
+
+        /// <summary>
+        /// Waits the given seconds for the VPN to come up, showing the wait.
+        /// </summary>
+        void ShowWaitingForVPN(int seconds);
+
+        /// <summary>
+        /// Asks whether the VPN of the entry, open for its time limit, is closed: OK closes it, None asks again later,
+        /// Cancel keeps it open.
+        /// </summary>
+        DialogResult ShowVPNAutocloseConfirmation(Connection connection);
+
+        bool PromptBeforeConnectionMessage(Business.ConnectionEvents events);
+
+        System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
+
+        ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
     }
 }

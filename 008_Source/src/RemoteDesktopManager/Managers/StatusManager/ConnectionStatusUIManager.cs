@@ -1,7 +1,7 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 
-			if (!ConnectionStatusManager.IsDisabled(connection) && !ConnectionStatusManager.IsLocked(connection, SecurityManager.CurrentLoggedUserName) && !ConnectionStatusManager.IsWarning(connection) && ConnectionStatusManager.IsExpired(connection) && !ConnectionStatusManager.IsDefault(connection))
+			if (!ConnectionStatusManager.IsDisabled(connection) && !ConnectionStatusManager.IsLocked(connection, SecurityManager.CurrentLoggedUserName) && !ConnectionStatusManager.IsWarning(connection) && !ConnectionStatusManager.IsExpired(connection) && !ConnectionStatusManager.IsDefault(connection))
 			{
 				return true;
 			}
