@@ -741,7 +741,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         [XmlIgnore]
         public bool IsOfflineInitialized { get; set; }
 
-        [XmlIgnore]
+        /// <summary>
+        /// The data-model version of the offline file, kept with the data source (-1: unknown, read from the file).
+        /// </summary>
         public int OfflineVersion { get; set; } = -1;
 
         public virtual bool IsSecuritySupported => Security.IsUserSupported;
