@@ -274,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// A deep copy of the entry that keeps its ID and its children's (callers that need new ones reset them).
         /// </summary>
-        public Connection Copy(ConnectionCopyParameters parameters = null)
+        public Connection Copy(ConnectionCopyParameters parameters)
         {
             var copy = Clone(true, true);
             if (parameters != null && parameters.ResetGroupName)
