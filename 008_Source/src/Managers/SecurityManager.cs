@@ -107,6 +107,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return string.Empty;
         }
 
+        public static SecurityInfo GetOfflineSecurityInfo()
+        {
+            var user = GetCurrentLoggedInUser()?.UserSecurity;
+            return new SecurityInfo
+            {
+                IsAdministrator = IsAdministrator,
+                UserInfoID = UserInfoID,
+                CanAdd = IsAdministrator || user?.CanAdd == true,
+                CanEdit = IsAdministrator || user?.CanEdit == true,
+                CanDelete = IsAdministrator || user?.CanDelete == true,
+                UserOverrideString = CustomSecurity.UserOverrides,
+            };
+        }
+
+        public static void SetOfflineSecurityInfo(SecurityInfo info)
+        {
+            UserInfoID = info.UserInfoID;
+            CustomSecurity.UserOverrides = info.UserOverrideString;
+            CustomSecurity.Invalidated = false;
+        }
+
+        public static bool LoadOfflineSecurity()
+        {
+            return OfflineManager.LoadSecurity(ConnectionManager.DataSource);
+        }
+
         private static UserSecurityEntity CurrentUserSecurity => UserInfoID.HasValue
             ? UserManager.GetAllUsers().FirstOrDefault(u => u.UserSecurity != null && u.UserSecurity.ID == UserInfoID.Value)?.UserSecurity
             : null;
