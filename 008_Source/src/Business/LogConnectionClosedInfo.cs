@@ -1,8 +1,20 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class LogConnectionClosedInfo
+    public class LogConnectionClosedInfo : LogConnectionInfo
     {
-        public System.DateTime? EndDateTime { get; set; }
+        public LogConnectionClosedInfo()
+        {
+        }
+
+        public LogConnectionClosedInfo(string resultID, string dataSourceID, string repositoryID, Connection connection, string closePrompt, double? activeTime)
+            : base(connection, dataSourceID, null)
+        {
+            ResultID = resultID;
+            RepositoryID = repositoryID;
+            ClosePrompt = closePrompt;
+            ActiveTime = activeTime ?? 0;
+            EndDateTime = System.DateTime.Now;
+        }
 
         public string ClosePrompt { get; set; }
 
@@ -15,33 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public LogConnectionClosedMode CloseMode { get; set; }
 
-        public System.DateTime StartDateTime { get; set; }
-
-        public System.DateTime? EndDateTimeUtc { get; set; }
-
         public double ActiveTime { get; set; }
 
         public bool HandleException { get; set; } = true;
-
-        public LogConnectionClosedInfo()
-        {
-        }
-
-        public LogConnectionClosedInfo(string resultID, string dataSourceID, string repositoryID, Connection connection, string closePrompt, double activeTime)
-        {
-            ResultID = resultID;
-            DataSourceID = dataSourceID;
-            RepositoryID = repositoryID;
-            Connection = connection;
-            ClosePrompt = closePrompt;
-            ActiveTime = activeTime;
-            EndDateTime = System.DateTime.Now;
-        }
-
-        public string DataSourceID { get; set; }
-
-        public string RepositoryID { get; set; }
-
-        public Connection Connection { get; set; }
     }
 }

@@ -7,6 +7,8 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
 
+        bool RefreshConnections();
+
         Business.Connection[] Connections { get; }
 
         Business.Connection[] Groups { get; }
