@@ -234,6 +234,23 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(new[] { todo.ID }, ConnectionManager.DataSource.Todo.GetTodo(filter).Select(t => t.Todo.ID));
             Assert.True(ConnectionManager.DeleteConnection(ConnectionManager.DataSource, ConnectionManager.FindConnection(rdp.ID)));
             Assert.Empty(ConnectionManager.DataSource.Todo.GetTodo(new TodoFilter { TodoID = todo.ID }));
+    }
+
+        [Fact]
+        public void GroupInfosAreSavedListedAndCheckedForDuplicates()
+        {
+            Select(NewSchema());
+            var service = new GroupInfoService();
+            var table = service.CreateGroupInfoDataTable();
+            var row = table.Rows.Add(Guid.NewGuid(), "Admins", "The administrators");
+            var group = new GroupInfoRow { ID = (Guid)row["ID"], Name = "Admins", Description = "The administrators", DataRow = row };
+
+            Assert.Equal(SaveDataRowResult.Inserted, service.SaveGroupInfo(group));
+
+            var saved = service.GetAllGroupInfos().Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal("Admins", saved["Name"]);
+            Assert.True(service.DuplicateExists("admins", Guid.NewGuid().ToString(), null));
+            Assert.False(service.DuplicateExists("Admins", Convert.ToString(saved["ID"]), null));
         }
 }
 }
