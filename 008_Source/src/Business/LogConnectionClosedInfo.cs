@@ -29,26 +29,5 @@ namespace Daldevel.RemoteDesktopManager.Business
         public double ActiveTime { get; set; }
 
         public bool HandleException { get; set; } = true;
-
-        public LogConnectionClosedInfo()
-        {
-        }
-
-        public LogConnectionClosedInfo(string resultID, string dataSourceID, string repositoryID, Connection connection, string closePrompt, double activeTime)
-        {
-            ResultID = resultID;
-            DataSourceID = dataSourceID;
-            RepositoryID = repositoryID;
-            Connection = connection;
-            ClosePrompt = closePrompt;
-            ActiveTime = activeTime;
-            EndDateTime = System.DateTime.Now;
-        }
-
-        public string DataSourceID { get; set; }
-
-        public string RepositoryID { get; set; }
-
-        public Connection Connection { get; set; }
     }
 }
