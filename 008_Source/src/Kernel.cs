@@ -56,5 +56,7 @@ namespace Daldevel.RemoteDesktopManager
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
 
         public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
+
+        public static IConnectionOverrideService ConnectionOverrideService => ServiceContainer.Resolve<IConnectionOverrideService>();
     }
 }

@@ -36,6 +36,8 @@ namespace RemoteDesktopManager.Tests
 
             public bool IsInternetConnected => true;
 
+            public string RunningSinceText => "0 s";
+
             public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
 
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;

@@ -532,5 +532,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
         }
+
+        public bool HasImage => !string.IsNullOrEmpty(Image);
     }
 }

@@ -61,5 +61,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Software { get; set; } = string.Empty;
 
         public string SoftwareLanguage { get; set; } = string.Empty;
+
+        public SecureNoteType SecureNoteType { get; set; }
+
+        public string SecureNoteRtf { get; set; }
     }
 }

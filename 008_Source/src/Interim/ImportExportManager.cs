@@ -14,5 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             SerializationManager.SaveObjectToFile(fileName, connections);
         }
+
+        public static void ExportToRDMFile(string fileName, Connection[] connections, bool includeCredentials, bool logExport, bool inludeRelated, System.Security.SecureString masterKey = null, bool removeAllGroups = false)
+        {
+            ExportToRDMFile(fileName, connections);
+        }
     }
 }

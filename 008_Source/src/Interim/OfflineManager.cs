@@ -128,5 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void RemoveConnection(BaseConnectionDataSource dataSource, Connection connection)
         {
         }
+
+        public static OfflineEngineType OfflineEngineType => OptionManager.Options.OfflineEngineType;
     }
 }

@@ -206,5 +206,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
 
         public int ClearClipboardDelay { get; set; } = 10;
+
+        public bool AllowMultiInstance { get; set; }
+
+        public bool DisableDragAndDrop { get; set; }
     }
 }

@@ -19,5 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SerializationManager.SaveObjectToString(this);
         }
+
+        public bool AllowDragAndDrop { get; set; } = true;
     }
 }

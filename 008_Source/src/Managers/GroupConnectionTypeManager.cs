@@ -230,5 +230,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
             return desc != null && desc.SupportHost;
         }
+
+        /// <summary>
+        /// How many of the loaded folders are virtual.
+        /// </summary>
+        public static int VirtualGroupCount => System.Linq.Enumerable.Count(ConnectionManager.Connections, c => c.ConnectionType == ConnectionType.Group && c.GroupDetails.IsVirtual);
     }
 }

@@ -100,5 +100,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ResetCache();
             return deleted;
         }
+
+        /// <summary>
+        /// Whether the selected data source has more than the default repository.
+        /// </summary>
+        public static bool HasMultipleRepositories => Repositories.Length > 1;
     }
 }

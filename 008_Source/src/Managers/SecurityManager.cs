@@ -103,5 +103,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The data sources in the build keep no security groups: no name is found.
             return string.Empty;
         }
+
+        /// <summary>
+        /// Whether the user may move entries by dragging them.
+        /// </summary>
+        public static bool AllowDragAndDrop => CustomSecurity.AllowDragAndDrop;
     }
 }

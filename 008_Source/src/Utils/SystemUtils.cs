@@ -16,5 +16,34 @@ namespace Daldevel.Utils
         }
 
         public static string OSInfo => Environment.OSVersion.VersionString;
+
+        /// <summary>
+        /// Whether the system is Windows XP or a later Windows.
+        /// </summary>
+        public static bool IsWindowsXPOrBetter => Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= new Version(5, 1);
+
+        /// <summary>
+        /// Whether the process runs with the administrator's rights (root outside Windows).
+        /// </summary>
+        public static bool IsElevatedPrivilege
+        {
+            get
+            {
+                using (var identity = System.Security.Principal.WindowsIdentity.GetCurrent())
+                {
+                    return new System.Security.Principal.WindowsPrincipal(identity).IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the process runs in a remote desktop (terminal services) session.
+        /// </summary>
+        public static bool IsRunningInTerminalServices => (Environment.GetEnvironmentVariable("SESSIONNAME") ?? string.Empty).StartsWith("RDP-", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The id of the session the process runs in.
+        /// </summary>
+        public static int GetTerminalServicesSessionID => System.Diagnostics.Process.GetCurrentProcess().SessionId;
     }
 }

@@ -33,5 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 ModifiedUserName = DataSources.DataRowHelper.GetStringField(row, "ModifiedUserName")
             };
         }
+
+        public string IDString => ID.ToString();
     }
 }

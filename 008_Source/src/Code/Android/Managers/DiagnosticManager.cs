@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     return false;
                 }
-                const string URL = "http://www.microsoft.com";
+                string URL = Environment.GetEnvironmentVariable("RDM_INTERNET_CHECK_URL") ?? "http://127.0.0.1/generate_204";
                 StreamUtils.ReadFileContentFromWeb(URL, true);
 
             }
