@@ -57,5 +57,14 @@ namespace Daldevel.RemoteDesktopManager.Start
             ConnectionManager.DataSource.State.CheckIn(connection.ID);
             ConnectionStateManager.RefreshConnectionStates();
         }
+
+        /// <summary>
+        /// The console's entry editor (the UI service's) shows the entry and asks whether it is kept.
+        /// </summary>
+        public System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave)
+        {
+            var result = Kernel.UIService.ShowConnectionEditor(new ConnectionEditorParameters { Connection = connection, IsNew = isNew });
+            return result != null && result.Edited ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+        }
     }
 }

@@ -323,5 +323,28 @@ namespace RemoteDesktopManager.Tests
                 Assert.Equal("hi", ds.ExecuteRemoteCommand<string, string>("Echo", null, "hi"));
             }
         }
+
+        [Fact]
+        public void NotificationsListExpiredEntriesUntilIgnored()
+        {
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            var expired = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            expired.Name = "Old server";
+            expired.MetaInformation.Expiration = DateTime.UtcNow.AddDays(-1);
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, expired);
+            var current = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            current.Name = "New server";
+            current.MetaInformation.Expiration = DateTime.UtcNow.AddDays(30);
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, current);
+
+            NotificationManager.Refresh();
+            var notification = Assert.Single(NotificationManager.List, n => n.DescriptorID == "ExpiredConnection");
+            Assert.Equal(expired.ID, notification.ConnectionID);
+            Assert.StartsWith("The entry Old server expired on", notification.Message);
+
+            NotificationManager.IgnoreNotification(notification);
+            Assert.DoesNotContain(NotificationManager.List, n => n.DescriptorID == "ExpiredConnection");
+            OptionManager.OptionExtension.IgnoredNotificationList.Clear();
+        }
     }
 }

@@ -65,5 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public SecureNoteType SecureNoteType { get; set; }
 
         public string SecureNoteRtf { get; set; }
+
+        public System.DateTime? CreditCardExpirationDate { get; set; }
     }
 }

@@ -36,5 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public List<MRUItem> MRU { get; set; } = new List<MRUItem>();
 
         public string ConnectionLocalOverrides { get; set; }
+
+        public List<string> IgnoredNotificationList { get; set; } = new List<string>();
     }
 }

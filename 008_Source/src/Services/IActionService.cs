@@ -18,5 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Services
         void CheckOut(Connection connection);
 
         void CheckIn(Connection connection);
+
+        /// <summary>
+        /// Shows the entry's editor; OK when the entry was changed and kept.
+        /// </summary>
+        System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave);
     }
 }
