@@ -346,5 +346,26 @@ namespace RemoteDesktopManager.Tests
             Assert.DoesNotContain(NotificationManager.List, n => n.DescriptorID == "ExpiredConnection");
             OptionManager.OptionExtension.IgnoredNotificationList.Clear();
         }
+
+        [Fact]
+        public void InventoryReportShowsTheMachinesRecords()
+        {
+            var info = new InventorySystemInformation
+            {
+                System = new InventorySystem { Manufacturer = "QEMU", Model = "virt" },
+                OperatingSystem = new InventoryOperatingSystem { ComputerName = Environment.MachineName, Caption = "Debian <12>", TotalVisibleMemorySize = 2048 },
+                Processors = new[] { new InventoryProcessor { ComputerName = Environment.MachineName, Name = "cpu0", NumberOfCores = Environment.ProcessorCount, MaxClockSpeed = 2000 } },
+                NetworkAdapters = new[] { new InventoryNetworkAdapter { Name = "lo", IPAddress = "127.0.0.1" } },
+            };
+
+            string html = InventoryManager.GetSystemInformationHtml(info, "Inventory of <host>");
+
+            Assert.Contains("<title>Inventory of &lt;host&gt;</title>", html);
+            Assert.Contains("Debian &lt;12&gt;", html);
+            // memory in kilobytes shown as a size, clock speed with its unit
+            Assert.Contains(Daldevel.Utils.FileUtils.GetDisplayFileSize(2048 * 1000).TrimStart(' '), html);
+            Assert.Contains("2000 MHz", html);
+            Assert.Contains("127.0.0.1", html);
+        }
     }
 }

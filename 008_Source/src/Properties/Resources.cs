@@ -295,5 +295,33 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceDropBoxLarge => "DataSourceDropBoxLarge";
 
         public static string DataSourceDropBoxSmall => "DataSourceDropBoxSmall";
+
+        public static string RibbonKeyboardRedirectLarge => "RibbonKeyboardRedirectLarge";
+
+        public static string RibbonPrinterLarge => "RibbonPrinterLarge";
+
+        public static string RibbonShareLarge => "RibbonShareLarge";
+
+        public static string SectionDesktopSizeLarge => "SectionDesktopSizeLarge";
+
+        public static string SectionDriveLarge => "SectionDriveLarge";
+
+        public static string SectionHardwareLarge => "SectionHardwareLarge";
+
+        public static string SectionMemoryLarge => "SectionMemoryLarge";
+
+        public static string SectionNetworkLarge => "SectionNetworkLarge";
+
+        public static string SectionProcessorLarge => "SectionProcessorLarge";
+
+        public static string SectionSerialLarge => "SectionSerialLarge";
+
+        public static string SectionSoundLarge => "SectionSoundLarge";
+
+        public static string SectionStartUpLarge => "SectionStartUpLarge";
+
+        public static string SectionUserLarge => "SectionUserLarge";
+
+        public static string SectionVideoLarge => "SectionVideoLarge";
     }
 }
