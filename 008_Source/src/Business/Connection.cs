@@ -539,5 +539,36 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public bool HasImage => !string.IsNullOrEmpty(Image);
+
+        public string RemoteAppName { get; set; }
+
+        /// <summary>
+        /// Whether this opened entry runs the given remote application (any entry matches when none is named).
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool DisableUserSpecificSettings { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        /// <summary>
+        /// Where the entry came from when a synchronizer made it: the synchronizer entry's ID.
+        /// </summary>
+        public string CreationSource { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => (Name ?? string.Empty).ExpandVariables();
+
+        public void RemoveChild(Connection child)
+        {
+            Children = Children.Where(c => c != child).ToArray();
+            if (child.Parent == this)
+            {
+                child.Parent = null;
+            }
+        }
     }
 }

@@ -130,5 +130,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         public static OfflineEngineType OfflineEngineType => OptionManager.Options.OfflineEngineType;
+
+        public static void SetUserOverrides(string content)
+        {
+        }
     }
 }

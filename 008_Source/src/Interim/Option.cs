@@ -210,5 +210,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool AllowMultiInstance { get; set; }
 
         public bool DisableDragAndDrop { get; set; }
+
+        public bool SynchronizerEnableExecution { get; set; } = true;
+
+        public bool SynchronizerForceAutomaticRefresh { get; set; }
+
+        public int SynchronizerAutomaticRefreshTimer { get; set; } = 60;
     }
 }

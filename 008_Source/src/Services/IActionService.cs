@@ -23,5 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Shows the entry's editor; OK when the entry was changed and kept.
         /// </summary>
         System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave);
+
+        void UnParentSubConnections(Connection[] connections);
     }
 }
