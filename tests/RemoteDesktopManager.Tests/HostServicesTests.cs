@@ -367,5 +367,22 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("2000 MHz", html);
             Assert.Contains("127.0.0.1", html);
         }
+
+        [Fact]
+        public void DiagnosticReportDescribesTheDataSourceAndItsEntries()
+        {
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            entry.Name = "Server";
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, entry);
+            ServiceContainer.Register(typeof(IConnectionOverrideService), new ConnectionOverrideService());
+            ServiceContainer.Register(typeof(IDiagnosticService), new DiagnosticService());
+
+            string report = Kernel.DiagnosticService.CreateDiagnosticReport();
+
+            Assert.StartsWith("Remote Desktop Manager Diagnostic Report:", report);
+            Assert.Contains("Datasource Id: " + ConnectionManager.DataSource.ID, report);
+            Assert.Contains("Connection entries: 1 ", report);
+        }
     }
 }
