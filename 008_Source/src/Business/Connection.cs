@@ -549,6 +549,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
         }
 
+        public bool HasImage => !string.IsNullOrEmpty(Image);
+
         public string RemoteAppName { get; set; }
 
         /// <summary>

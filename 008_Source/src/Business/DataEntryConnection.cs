@@ -61,5 +61,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Software { get; set; } = string.Empty;
 
         public string SoftwareLanguage { get; set; } = string.Empty;
+
+        public SecureNoteType SecureNoteType { get; set; }
+
+        public string SecureNoteRtf { get; set; }
+
+        public System.DateTime? CreditCardExpirationDate { get; set; }
     }
 }

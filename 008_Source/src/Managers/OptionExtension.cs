@@ -44,5 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public HostValue SelectHostByOptionMac { get; set; }
 
         public string HttpBrowserLinkerApplicationKey { get; set; }
+
+        public List<string> IgnoredNotificationList { get; set; } = new List<string>();
     }
 }
