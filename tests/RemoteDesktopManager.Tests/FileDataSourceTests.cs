@@ -177,6 +177,24 @@ namespace RemoteDesktopManager.Tests
             }
         }
 
+        static WebDavConnectionDataSource WebDav(int port, string password)
+        {
+            return new WebDavConnectionDataSource { ID = Guid.NewGuid(), Name = "WebDAV", Host = "127.0.0.1", Port = port, Username = FileServers.User, Password = password, Directory = "dav", FileName = "vault.rdm" };
+        }
+
+        [Fact]
+        public void WebDavDataSourceKeepsEntriesOnTheServer()
+        {
+            using (var servers = new FileServers())
+            {
+                Answer("y");
+                RoundTrip(() => WebDav(servers.DavPort, FileServers.Password));
+                Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.DavRoot, "vault.rdm")));
+                Assert.False(WebDav(servers.DavPort, "wrong").Initialize());
+                Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
+            }
+        }
+
         static int ClosedPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -10,7 +10,7 @@ namespace RemoteDesktopManager.Tests
 {
     /// <summary>
     /// File servers on loopback ports, each in a folder of its own: pyftpdlib (FTP, and explicit FTPS with a
-    /// certificate made at start), tftpd-hpa's in.tftpd, and apache2 with mod_dav behind Basic authentication.
+    /// certificate made at start), tftpd-hpa's in.tftpd, and apache2 with mod_dav (the whole site) behind Basic authentication.
     /// </summary>
     public sealed class FileServers : IDisposable
     {
@@ -100,7 +100,7 @@ server.serve_forever()
                 "LoadModule dav_module " + modules + "mod_dav.so",
                 "LoadModule dav_fs_module " + modules + "mod_dav_fs.so",
                 "DocumentRoot " + Dir + "/www", "DavLockDB " + Dir + "/lock/davlock",
-                "<Location /dav>", "Dav On", "AuthType Basic", "AuthName dav", "AuthUserFile " + Dir + "/htpasswd",
+                "<Location />", "Dav On", "AuthType Basic", "AuthName dav", "AuthUserFile " + Dir + "/htpasswd",
                 "Require valid-user", "</Location>", ""));
             http = Start("/usr/sbin/apache2", "-f " + Dir + "/httpd.conf -DFOREGROUND", false);
             WaitUntil(() => Listens(DavPort), http);

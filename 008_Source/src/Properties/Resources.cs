@@ -213,5 +213,9 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string DataSourceDropBoxLarge => "DataSourceDropBoxLarge";
 
         public static string DataSourceDropBoxSmall => "DataSourceDropBoxSmall";
+
+        public static string SessionWebDavLarge => "SessionWebDavLarge";
+
+        public static string SessionWebDavSmall => "SessionWebDavSmall";
     }
 }

@@ -172,27 +172,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             _webDavHelper.DirectoryName = Directory;
             _webDavHelper.CompleteDirectories = FileName ?? string.Empty;
 
-            IxdaZo.SecretString passwordAsSecretString;
+            global::IxdaZo.SecretString passwordAsSecretString;
 
             if (AlwaysAskForPassword)
             {
                 var credentials = UIService.ShowRDMSLogin(this.Username, "", AlwaysAskForPassword, true);
                 Password = credentials.Password;
-                passwordAsSecretString = IxdaZo.Classes.SecretStringUtils.FromString(credentials.Password);
+                passwordAsSecretString = global::IxdaZo.Classes.SecretStringUtils.FromString(credentials.Password);
             }
             else
             {
-                passwordAsSecretString = IxdaZo.Classes.SecretStringUtils.FromString(Password);
+                passwordAsSecretString = global::IxdaZo.Classes.SecretStringUtils.FromString(Password);
             }
 
             var result = _webDavHelper.Connect(this.Host, this.Port, this.UseSsl, this.Username, passwordAsSecretString);
 
             switch (result)
             {
-                case IxdaZo.CompletionCode.Success:
-                case IxdaZo.CompletionCode.AdministratorLockout:
+                case global::IxdaZo.CompletionCode.SUCCESS:
+                case global::IxdaZo.CompletionCode.WEBDAV_FAIL_LOCKED:
                     return true;
-                case IxdaZo.CompletionCode.InvalidHost:
+                case global::IxdaZo.CompletionCode.FAIL_HOST_NOT_FOUND:
                     throw new NetworkErrorException("Invalid Host");
             }
 

@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             get => m_directoryName;
             set
             {
-                if (value.Substring(0, 1) == "/")
+                if (value?.StartsWith("/") == true)
                     m_directoryName = value;
                 else
                     m_directoryName = "/" + value;
@@ -93,9 +93,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (m_isConnected)
             {
                 if (!PingManager.HasActiveInternetConnection)
-                    return CompletionCode.ClientConnectionFailed;
+                    return CompletionCode.FAIL_NOT_CONNECTED;
 
-                return CompletionCode.Success;
+                return CompletionCode.SUCCESS;
             }
 
             m_webDavClient.Host = host;
@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             CompletionCode result = m_webDavClient.Connect();
 
-            if (result != CompletionCode.Success && result != CompletionCode.AlreadyConnected)
+            if (result != CompletionCode.SUCCESS && result != CompletionCode.FAIL_ALREADY_CONNECTED)
                 return result;
 
             _ = m_connectionWaitHandle.WaitOne(5000);
@@ -114,12 +114,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (!m_isConnected)
             {
                 if (!PingManager.IsNetworkAvailable)
-                    return CompletionCode.ClientConnectionFailed;
+                    return CompletionCode.FAIL_NOT_CONNECTED;
                 else
                     return m_webDavClient.DisconnectionReason;
             }
             else
-                return CompletionCode.Success;
+                return CompletionCode.SUCCESS;
         }
 
 
@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             transferId = m_webDavClient.Download(CompletePath, DownloadedItem);
                             result = GetTransferCompleted(transferId, 8000);
 
-                            if (!(result is { Result: CompletionCode.Success }))
+                            if (!(result is { Result: CompletionCode.SUCCESS }))
                                 return false;
 
                             FileModifiedDate = webdavItem.LastModified;
@@ -268,7 +268,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private bool ValidateResult(IIxdaZoResult result, bool showMessage = false)
         {
-            if (result == null || result.Result != CompletionCode.Success)
+            if (result == null || result.Result != CompletionCode.SUCCESS)
             {
                 if (!m_isConnected)
                 {
@@ -283,11 +283,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     string message = string.Empty;
                     if (result == null)
-                        message += CompletionCode.UnknownDisconnectReason;
+                        message += CompletionCode.FAIL;
                     else
                     {
                         message += result.Result;
-                        if (result.Result == CompletionCode.FileOrDirectoryNotFound)
+                        if (result.Result == CompletionCode.FAIL_PATH_DOES_NOT_EXIST)
                             message += Environment.NewLine + MsgResources.ErrorTryingToDownloadTheFilePleaseMakeSureThePathExistsAndIsCorrect;
                     }
 
