@@ -238,6 +238,97 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
         }
 
+        [Fact]
+        public void AddOnDataSourceKeepsEntriesInTheAddOn()
+        {
+            var addOn = new MemoryDataSourceAddOn();
+            DataSourceTypeManager.RegisterAddOn(addOn, true);
+            Answer("y");
+            RoundTrip(() => new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", AddOnID = addOn.AddOnID, Properties = "store" });
+            Assert.Equal(2, addOn.Stores["store"].Count);
+        }
+
+        /// <summary>
+        /// An add-on data source that keeps each store's entries (serialized) in memory, the store named by the data
+        /// source's properties.
+        /// </summary>
+        sealed class MemoryDataSourceAddOn : global::RemoteDesktopManager.AddOn.ISessionDataSourceAddOn
+        {
+            public readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<Guid, string>> Stores = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<Guid, string>>();
+
+            public Guid AddOnID { get; } = Guid.NewGuid();
+
+            public string Name => "Memory";
+
+            public Core.Graphics.IImage LargeImage => null;
+
+            public Core.Graphics.IImage SmallImage => null;
+
+            public global::RemoteDesktopManager.AddOn.ISessionDataSource CreateDataSource(Guid dataSourceID, string properties)
+            {
+                if (!Stores.ContainsKey(properties))
+                {
+                    Stores[properties] = new System.Collections.Generic.Dictionary<Guid, string>();
+                }
+
+                return new Store(Stores[properties]);
+            }
+
+            sealed class Store : global::RemoteDesktopManager.AddOn.ISessionDataSource
+            {
+                readonly System.Collections.Generic.Dictionary<Guid, string> entries;
+
+                public Store(System.Collections.Generic.Dictionary<Guid, string> entries)
+                {
+                    this.entries = entries;
+                }
+
+                public bool IsReadOnly => false;
+
+                public bool DeleteConnection(Guid connectionID) => entries.Remove(connectionID);
+
+                public string[] GetConnections() => entries.Values.ToArray();
+
+                public bool? SaveConnection(Guid connectionID, string connectionData)
+                {
+                    entries[connectionID] = connectionData;
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public void ExportedDataSourcesImportWithTheirSettings()
+        {
+            var sources = new BaseConnectionDataSource[]
+            {
+                Ftp(21, "ftp-pw"),
+                WebDav(80, "dav-pw"),
+                Sftp("sftp-pw"),
+                new DropBoxConnectionDataSource { ID = Guid.NewGuid(), Name = "Dropbox", FileName = "vault.rdm", UserToken = "token" },
+                GoogleDrive("refresh-token"),
+                new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", Properties = "store" },
+            };
+            var file = Path.Combine(Path.GetTempPath(), "rdm-export-" + Guid.NewGuid().ToString("N") + ".xml");
+            var exporter = new Client.Model.DataSourceExporter();
+            foreach (var source in sources)
+            {
+                exporter.DataSourceList.Add(source);
+            }
+
+            SerializationManager.SaveObjectToFile(file, exporter);
+            var imported = ((Client.Model.DataSourceExporter)SerializationManager.LoadObjectFromFile(file, typeof(Client.Model.DataSourceExporter))).DataSources;
+            File.Delete(file);
+
+            Assert.Equal(sources.Select(s => s.GetType()), imported.Select(s => s.GetType()));
+            Assert.Equal(sources.Select(s => s.ID), imported.Select(s => s.ID));
+            Assert.Equal("ftp-pw", ((FtpConnectionDataSource)imported[0]).FtpConnection.Password);
+            Assert.Equal("dav-pw", ((WebDavConnectionDataSource)imported[1]).Password);
+            Assert.Equal("token", ((DropBoxConnectionDataSource)imported[3]).UserToken);
+            Assert.Equal("refresh-token", ((GoogleDriveConnectionDataSource)imported[4]).GoogleDriveConnection.RefreshToken);
+            Assert.Equal("store", ((AddOnConnectionDataSource)imported[5]).Properties);
+        }
+
         /// <summary>
         /// moto's S3 server (Python package moto[server], installed by .ci/run) on a free loopback port, with one
         /// bucket "vault"; it keeps the objects in memory and takes any key pair.

@@ -217,5 +217,9 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string SessionWebDavLarge => "SessionWebDavLarge";
 
         public static string SessionWebDavSmall => "SessionWebDavSmall";
+
+        public static string GenericDatabaseLarge => "GenericDatabaseLarge";
+
+        public static string GenericDatabaseSmall => "GenericDatabaseSmall";
     }
 }

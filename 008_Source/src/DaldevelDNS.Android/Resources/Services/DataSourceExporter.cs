@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 namespace Client.Model
 {
     [Serializable]
-    [XmlSerializerAssembly("RemoteDesktopManager.Core.XmlSerializers")]
     public class DataSourceExporter
     {
         private readonly SortableBindingList<BaseConnectionDataSource> dataSourceList = new SortableBindingList<BaseConnectionDataSource>();
@@ -28,6 +27,7 @@ namespace Client.Model
         [XmlArrayItem(typeof(S3ConnectionDataSource))]
         [XmlArrayItem(typeof(FtpConnectionDataSource))]
         [XmlArrayItem(typeof(GoogleDriveConnectionDataSource))]
+        [XmlArrayItem(typeof(SFTPConnectionDataSource))]
         public BaseConnectionDataSource[] DataSources
         {
             get { return new List<BaseConnectionDataSource>(DataSourceList).ToArray(); }
