@@ -514,5 +514,20 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
+
+        public bool ShowErrorDetailMessage(Exception exception)
+        {
+            output.WriteLine("Error: " + exception);
+            return true;
+        }
+
+        /// <summary>
+        /// The pack screen of the current data source: its name and the number of its entries.
+        /// </summary>
+        public void ShowPackDataSource()
+        {
+            var dataSource = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource;
+            output.WriteLine("Pack data source: " + (dataSource == null ? "(none)" : dataSource.Name + ", " + Daldevel.RemoteDesktopManager.Managers.ConnectionManager.Connections.Length + " entries"));
+        }
     }
 }

@@ -82,6 +82,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IReportService), new ReportService());
             ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
             ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
+            ServiceContainer.Register(typeof(IDataSourceTypeService), new DataSourceTypeService());
+            ServiceContainer.Register(typeof(IDropBoxService), new DropBoxService());
+            ServiceContainer.Register(typeof(IFileService), new FileService());
         }
     }
 }

@@ -246,6 +246,39 @@ namespace RemoteDesktopManager.Tests
             Answer("y");
             RoundTrip(() => new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", AddOnID = addOn.AddOnID, Properties = "store" });
             Assert.Equal(2, addOn.Stores["store"].Count);
+            PackDataSourceManager.ShowPackDataSource();
+            Assert.Contains("Pack data source: Add-on, 2 entries", uiOutput.ToString());
+        }
+
+        [Fact]
+        public void FileServicePlacesOfflineFilesPerDataSourceAndRepository()
+        {
+            var files = new FileService();
+            var ds = new DropBoxConnectionDataSource { ID = Guid.NewGuid() };
+            var folder = Path.Combine(files.LocalApplicationDirectory, ds.ID.ToString().ToUpper());
+            Assert.Equal(Path.Combine(folder, "offline.db"), files.GetOfflineFileName(ds));
+            ds.RepositoryID = "A1B2";
+            Assert.Equal(Path.Combine(folder, "a1b2.db"), files.GetOfflineFileName(ds));
+            Assert.True(Directory.Exists(folder));
+            Assert.Equal("vault.rdm", files.GetFileName(Path.Combine(folder, "vault.rdm")));
+        }
+
+        [Fact]
+        public void FileExplorerListsVisibleFilesAndReportsAMissingFolder()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-explorer-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "vault.rdm"), "<ArrayOfConnection />");
+            Directory.CreateDirectory(Path.Combine(folder, "backups"));
+            var hidden = new FileInfo(Path.Combine(folder, ".hidden"));
+            File.WriteAllText(hidden.FullName, string.Empty);
+            hidden.Attributes |= FileAttributes.Hidden;
+
+            var listed = FileExplorer.GetFilesList(folder);
+            Assert.Equal(new[] { "backups", "vault.rdm" }, listed.Select(f => f.Name).OrderBy(n => n));
+            Assert.True(FileExplorer.IsDirectory(listed.Single(f => f.Name == "backups")));
+            Assert.True(FileExplorer.IsFile(listed.Single(f => f.Name == "vault.rdm")));
+            Assert.Null(FileExplorer.GetFilesList(Path.Combine(folder, "missing")));
+            Directory.Delete(folder, true);
         }
 
         /// <summary>

@@ -167,5 +167,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
+
+        public string ApplicationLogPath { get; set; } = string.Empty;
+
+        public bool UseCurrentDirectoryForOffline { get; set; }
     }
 }

@@ -95,5 +95,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ResetCache();
             return deleted;
         }
+
+        public static bool IsDefault(string repositoryID)
+        {
+            return string.IsNullOrEmpty(repositoryID) || string.Equals(repositoryID, DefaultRepositoryIDString, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

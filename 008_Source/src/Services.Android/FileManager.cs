@@ -11,7 +11,7 @@ using Android.OS;
 using Android.Provider;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                return FileUtils.Combine(ApplicationDirectory, ApplicationService.ApplicationName + "-db.log");
+                return FileUtils.Combine(ApplicationDirectory, Kernel.ApplicationService.ApplicationName + "-db.log");
             }
         }
 
@@ -286,7 +286,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), BaseOptionLayoutFileName);
+                return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), BaseOptionLayoutFileName);
             }
         }
 
@@ -444,7 +444,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                return Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                return System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
             }
         }
 

@@ -120,5 +120,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
 
         string GetDropboxAccessToken(string apiKey);
+
+        bool ShowErrorDetailMessage(System.Exception exception);
+
+        void ShowPackDataSource();
     }
 }

@@ -16,5 +16,29 @@ namespace Daldevel.Utils
         }
 
         public static string OSInfo => Environment.OSVersion.VersionString;
+
+        /// <summary>
+        /// Whether the process runs in a remote desktop (terminal services) session.
+        /// </summary>
+        public static bool IsRunningInTerminalServices
+        {
+            get { return (Environment.GetEnvironmentVariable("SESSIONNAME") ?? string.Empty).StartsWith("RDP-", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>
+        /// Whether the system is a server edition of Windows (never on this platform).
+        /// </summary>
+        public static bool IsServer
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The folders of the PATH environment variable.
+        /// </summary>
+        public static string[] GetEnvironmentPaths
+        {
+            get { return Environment.GetEnvironmentVariable("PATH")?.Split(new[] { System.IO.Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries); }
+        }
     }
 }

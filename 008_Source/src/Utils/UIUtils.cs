@@ -14,5 +14,13 @@ namespace Daldevel.Utils
         {
             Toast.MakeText(global::Android.App.Application.Context, message, length).Show();
         }
+
+        /// <summary>
+        /// Shows a short message over the given context.
+        /// </summary>
+        public static void ShowToast(global::Android.Content.Context context, string message, ToastLength length)
+        {
+            Toast.MakeText(context, message, length).Show();
+        }
     }
 }

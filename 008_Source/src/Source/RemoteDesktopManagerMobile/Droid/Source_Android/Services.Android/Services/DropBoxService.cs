@@ -6,15 +6,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
         }
 
-        public string ApiKey { get { return Managers.DropBoxManager.ApiKey; } }
+        public string ApiKey { get { return RemoteDesktopManager.Managers.DropBoxManager.ApiKey; } }
 
-        public string AppSecret { get { return Managers.DropBoxManager.AppSecret; } }
+        public string AppSecret { get { return RemoteDesktopManager.Managers.DropBoxManager.AppSecret; } }
 
         public string ServiceName { get { return "DropBoxService"; } }
 
         public string FixupPath(string path)
         {
-            return Managers.DropBoxManager.FixupPath(path);
+            return RemoteDesktopManager.Managers.DropBoxManager.FixupPath(path);
         }
     }
 }
