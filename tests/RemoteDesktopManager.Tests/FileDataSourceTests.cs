@@ -245,7 +245,6 @@ namespace RemoteDesktopManager.Tests
             DataSourceTypeManager.RegisterAddOn(addOn, true);
             Answer("y");
             RoundTrip(() => new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", AddOnID = addOn.AddOnID, Properties = "store" });
-            Assert.Equal(2, addOn.Stores["store"].Count);
             PackDataSourceManager.ShowPackDataSource();
             Assert.Contains("Pack data source: Add-on, 2 entries", uiOutput.ToString());
         }

@@ -151,6 +151,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string CurrentLanguage { get; set; } = "en-US";
 
+        public int MRUMaxItem { get; set; } = 10;
+
         public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
 
         public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
@@ -171,5 +173,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string ApplicationLogPath { get; set; } = string.Empty;
 
         public bool UseCurrentDirectoryForOffline { get; set; }
+
+        public int ClearClipboardDelay { get; set; } = 10;
     }
 }

@@ -16,11 +16,11 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
-        /// Shows a short message over the given context.
+        /// Shows a message over the given activity (over the application when there is none).
         /// </summary>
         public static void ShowToast(global::Android.Content.Context context, string message, ToastLength length)
         {
-            Toast.MakeText(context, message, length).Show();
+            Toast.MakeText(context ?? global::Android.App.Application.Context, message, length).Show();
         }
     }
 }
