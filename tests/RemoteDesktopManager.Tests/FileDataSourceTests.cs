@@ -220,6 +220,19 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("Router", File.ReadAllText(Path.Combine(root, "vaults", "vault.rdm")));
         }
 
+        [Fact]
+        public void DropBoxDataSourceAsksForAMissingTokenAndStopsWithoutOne()
+        {
+            TempFolder("RDM_DROPBOX_ROOT");
+            Answer(string.Empty);
+            Assert.Throws<UserCancelConnectionException>(() => new DropBoxConnectionDataSource { ID = Guid.NewGuid(), FileName = "vault.rdm" }.GetConnections());
+            Answer("new-token");
+            var ds = new DropBoxConnectionDataSource { ID = Guid.NewGuid(), FileName = "vault.rdm" };
+            Assert.Empty(ds.GetConnections());
+            Assert.Equal("new-token", ds.UserToken);
+            Assert.Contains("Dropbox access token", uiOutput.ToString());
+        }
+
         static GoogleDriveConnectionDataSource GoogleDrive(string refreshToken)
         {
             var ds = new GoogleDriveConnectionDataSource { ID = Guid.NewGuid(), Name = "Google Drive", FileName = "vault.rdm" };
