@@ -490,6 +490,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
 
+        public PingConnectionMode PingConnectionMode { get; set; }
+
+        /// <summary>
+        /// The descriptor of the entry's type.
+        /// </summary>
+        public ConnectionTypeDescriptor GetConnectionTypeDescriptor()
+        {
+            return Managers.ConnectionTypeManager.Find(ConnectionType, ConnectionSubType);
+        }
+
         public void ApplyOverride(BaseConnectionOverride connectionOverride, bool applyCredentials)
         {
             if (!applyCredentials || !connectionOverride.OverrideCredential)
