@@ -17,15 +17,17 @@ using Xunit;
 namespace RemoteDesktopManager.Tests
 {
     [Collection("ConnectionManager")]
-    public class FileDataSourceTests : IClassFixture<SshServer>
+    public class FileDataSourceTests : IClassFixture<SshServer>, IClassFixture<FileServers>
     {
         readonly SshServer sshServer;
+        readonly FileServers servers;
         StringWriter uiOutput;
 
-        public FileDataSourceTests(SshServer sshServer)
+        public FileDataSourceTests(SshServer sshServer, FileServers servers)
         {
             CoreServices.Initialize();
             this.sshServer = sshServer;
+            this.servers = servers;
             global::IxdaZo.IxdaZo.SshKnownHostsPath = null;
             Environment.SetEnvironmentVariable("RDM_INTERNET_CHECK_URL", InternetCheckUrl);
         }
@@ -158,23 +160,23 @@ namespace RemoteDesktopManager.Tests
         [Fact]
         public void FtpDataSourceKeepsEntriesOnTheServer()
         {
-            using (var servers = new FileServers())
-            {
-                Answer("y");
-                RoundTrip(() => Ftp(servers.FtpPort, FileServers.Password));
-                Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.FtpRoot, "vault.rdm")));
-            }
+            Answer("y");
+            RoundTrip(() => Ftp(servers.FtpPort, FileServers.Password));
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.FtpRoot, "vault.rdm")));
+            var ds = Ftp(servers.FtpPort, FileServers.Password);
+            Assert.True(ds.Initialize());
+            Assert.NotEmpty(ds.GetConnections());
+            Assert.False(ds.NeedsAutoRefresh);
+            File.SetLastWriteTimeUtc(Path.Combine(servers.FtpRoot, "vault.rdm"), DateTime.UtcNow.AddMinutes(5));
+            Assert.True(ds.NeedsAutoRefresh);
         }
 
         [Fact]
         public void FtpDataSourceRefusesAWrongPasswordOrAClosedPort()
         {
-            using (var servers = new FileServers())
-            {
-                Answer("y");
-                Assert.Throws<Android.Accounts.NetworkErrorException>(() => Ftp(servers.FtpPort, "wrong").Initialize());
-                Assert.False(Ftp(ClosedPort(), FileServers.Password).Initialize());
-            }
+            Answer("y");
+            Assert.Throws<Android.Accounts.NetworkErrorException>(() => Ftp(servers.FtpPort, "wrong").Initialize());
+            Assert.False(Ftp(ClosedPort(), FileServers.Password).Initialize());
         }
 
         static WebDavConnectionDataSource WebDav(int port, string password)
@@ -185,14 +187,11 @@ namespace RemoteDesktopManager.Tests
         [Fact]
         public void WebDavDataSourceKeepsEntriesOnTheServer()
         {
-            using (var servers = new FileServers())
-            {
-                Answer("y");
-                RoundTrip(() => WebDav(servers.DavPort, FileServers.Password));
-                Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.DavRoot, "vault.rdm")));
-                Assert.False(WebDav(servers.DavPort, "wrong").Initialize());
-                Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
-            }
+            Answer("y");
+            RoundTrip(() => WebDav(servers.DavPort, FileServers.Password));
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.DavRoot, "vault.rdm")));
+            Assert.False(WebDav(servers.DavPort, "wrong").Initialize());
+            Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
         }
 
         static int ClosedPort()
