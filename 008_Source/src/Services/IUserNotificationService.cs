@@ -1,10 +1,15 @@
+using Core.Graphics;
+
 namespace Daldevel.RemoteDesktopManager.Services
 {
-    /// <summary>
-    /// The notices shown to the user without stopping the work (status tool tips).
-    /// </summary>
     public interface IUserNotificationService : IService
     {
-        void ShowStatusToolTip(string title, string text, object icon);
+        void AddObserver(UserNotificationDelegate notificationDelegate);
+
+        void Post(Core.IUserNotification notification);
+
+        void RemoveObserver(UserNotificationDelegate notificationDelegate);
+
+        void ShowStatusToolTip(System.String title, System.String message, IImage image);
     }
 }
