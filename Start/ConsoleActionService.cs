@@ -57,5 +57,31 @@ namespace Daldevel.RemoteDesktopManager.Start
             ConnectionManager.DataSource.State.CheckIn(connection.ID);
             ConnectionStateManager.RefreshConnectionStates();
         }
+
+        /// <summary>
+        /// The console's entry editor (the UI service's) shows the entry and asks whether it is kept.
+        /// </summary>
+        public System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave)
+        {
+            var result = Kernel.UIService.ShowConnectionEditor(new ConnectionEditorParameters { Connection = connection, IsNew = isNew });
+            return result != null && result.Edited ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+        }
+
+        /// <summary>
+        /// Makes the sub-entries entries of their own, in their parent's folder.
+        /// </summary>
+        public void UnParentSubConnections(Connection[] connections)
+        {
+            foreach (var connection in connections)
+            {
+                var parent = connection.Parent;
+                if (parent != null)
+                {
+                    parent.RemoveChild(connection);
+                    connection.Group = parent.Group;
+                    ConnectionManager.SaveConnection(ConnectionManager.DataSource, connection);
+                }
+            }
+        }
     }
 }

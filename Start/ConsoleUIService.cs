@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Start
     {
         private readonly TextReader input;
         private readonly TextWriter output;
+        private bool exitRequested;
 
         public ConsoleUIService(TextReader input, TextWriter output)
         {
@@ -33,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Start
         public string Ask(string question)
         {
             output.WriteLine(question);
-            return input.ReadLine();
+            return exitRequested ? null : input.ReadLine();
         }
 
         public bool ShowErrorMessage(string message, bool showDetails = false)
@@ -557,6 +558,46 @@ namespace Daldevel.RemoteDesktopManager.Start
             return index <= 0 ? Android.App.Result.Canceled : index == 1 ? Android.App.Result.FirstUser : Android.App.Result.Ok;
         }
 
+        // No data-source list is drawn on the console.
+        public void RefreshDataSources()
+        {
+        }
+
+        /// <summary>
+        /// Lists the offline changes and applies them all when confirmed.
+        /// </summary>
+        public bool ShowSyncOfflineChanges(System.Collections.Generic.List<OfflineChange> offlineChanges, bool refreshConnections)
+        {
+            foreach (var change in offlineChanges)
+            {
+                output.WriteLine("Offline {0}: {1}", change.Offline.OfflineAction, change.Offline.Name);
+            }
+
+            if (!ShowConfirmationMessage("Apply the offline changes to the data source?", true))
+            {
+                return false;
+            }
+
+            offlineChanges.ForEach(change => change.Accept = true);
+            return true;
+        }
+
+        public void ShowDiagnoseSQLiteOfflineCache(BaseConnectionDataSource dataSource, bool showDetails)
+        {
+            dataSource.OfflineEngine.PerformCacheAnalysis(output.WriteLine);
+        }
+
+        public void ShowDiagnoseMCDFOfflineCache(BaseConnectionDataSource dataSource)
+        {
+            dataSource.OfflineEngine.PerformCacheAnalysis(output.WriteLine);
+        }
+
+        public OfflinePasswordResult ShowOfflinePassword(string message, bool confirm)
+        {
+            string password = Ask(string.IsNullOrEmpty(message) ? "Offline password:" : message);
+            return new OfflinePasswordResult { Canceled = password == null, Password = password };
+        }
+
         /// <summary>
         /// The console shows no modal dialog that stays open.
         /// </summary>
@@ -634,6 +675,53 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             string answer = Ask(string.Format("Status message of {0} [{1}]:", connection.Name, message));
             return new ConnectionStatusMessageResult { Canceled = answer == null, Message = string.IsNullOrEmpty(answer) ? message : answer };
+        }
+
+        public BaseConnectionOverride ShowGroupOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowCredentialOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowDataEntryOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        public BaseConnectionOverride ShowConnectionOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            return AskCredentialOverride(connection, connectionOverride, overrideMode);
+        }
+
+        /// <summary>
+        /// The override's credentials are the credential entry whose ID is answered; an empty answer removes the override,
+        /// the end of the input cancels.
+        /// </summary>
+        private BaseConnectionOverride AskCredentialOverride(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
+        {
+            string answer = Ask(string.Format("Credential entry ID overriding {0} ({1}):", connection.Name, overrideMode));
+            if (answer == null)
+            {
+                return null;
+            }
+
+            Guid id;
+            var result = connectionOverride ?? new BaseConnectionOverride();
+            result.OverrideCredential = Guid.TryParse(answer.Trim(), out id);
+            result.CredentialConnectionID = result.OverrideCredential ? id.ToString() : null;
+            return result;
+        }
+
+        /// <summary>
+        /// Ends the application: the console input is closed, so the start's command loop ends.
+        /// </summary>
+        public void ExitApplication()
+        {
+            exitRequested = true;
         }
     }
 }

@@ -148,7 +148,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public IntelligentCacheAction IntelligentCacheAction { get; set; }
 
-        [XmlIgnore]
         public OfflineAction OfflineAction { get; set; }
 
         [XmlIgnore]
@@ -272,14 +271,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             return clone;
         }
 
+        /// <summary>
+        /// A deep copy of the entry that keeps its ID and its children's (callers that need new ones reset them).
+        /// </summary>
         public Connection Copy(ConnectionCopyParameters parameters)
         {
-            var copy = Clone(true, false);
-            foreach (var child in copy.Children)
-            {
-                child.ID = Guid.NewGuid();
-            }
-
+            var copy = Clone(true, true);
             if (parameters != null && parameters.ResetGroupName)
             {
                 copy.Group = null;
@@ -490,6 +487,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
 
+        public string OfflineOriginalData { get; set; }
+
+        public bool ShouldSerializeOfflineAction()
+        {
+            return OfflineAction != OfflineAction.None;
+        }
+
         /// <summary>
         /// The entry whose private key this entry uses.
         /// </summary>
@@ -536,6 +540,39 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
+        }
+
+        public bool HasImage => !string.IsNullOrEmpty(Image);
+
+        public string RemoteAppName { get; set; }
+
+        /// <summary>
+        /// Whether this opened entry runs the given remote application (any entry matches when none is named).
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool DisableUserSpecificSettings { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        /// <summary>
+        /// Where the entry came from when a synchronizer made it: the synchronizer entry's ID.
+        /// </summary>
+        public string CreationSource { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => (Name ?? string.Empty).ExpandVariables();
+
+        public void RemoveChild(Connection child)
+        {
+            Children = Children.Where(c => c != child).ToArray();
+            if (child.Parent == this)
+            {
+                child.Parent = null;
+            }
         }
     }
 }

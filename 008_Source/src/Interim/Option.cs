@@ -151,6 +151,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string CurrentLanguage { get; set; } = "en-US";
 
+        public List<string> DeleteOnStartUp { get; set; } = new List<string>();
+
+        public bool DisableOfflineMultiThread { get; set; }
+
+        public bool EnableOfflineReadWriteLocks { get; set; }
+
+        public System.Security.SecureString OfflinePassword { get; set; }
+
+        public OfflineSecurity OfflineSecurity { get; set; }
+
+        public bool PromptForOfflineAccess { get; set; }
+
         public bool CheckForServerAvailability { get; set; } = true;
 
         public bool DisableAnalytics { get; set; }
@@ -210,5 +222,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool UseCurrentDirectoryForOffline { get; set; }
 
         public int ClearClipboardDelay { get; set; } = 10;
+
+        public bool AllowMultiInstance { get; set; }
+
+        public bool DisableDragAndDrop { get; set; }
+
+        public bool SynchronizerEnableExecution { get; set; } = true;
+
+        public bool SynchronizerForceAutomaticRefresh { get; set; }
+
+        public int SynchronizerAutomaticRefreshTimer { get; set; } = 60;
     }
 }

@@ -105,5 +105,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return string.IsNullOrEmpty(repositoryID) || string.Equals(repositoryID, DefaultRepositoryIDString, StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// Whether the selected data source has more than the default repository.
+        /// </summary>
+        public static bool HasMultipleRepositories => Repositories.Length > 1;
+
+        /// <summary>
+        /// Whether the data source and repository named are the ones in use.
+        /// </summary>
+        public static bool IsCurrentRepository(string dataSourceID, string repositoryID)
+        {
+            return string.Equals(dataSourceID, DataSourceManager.DataSourceID, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(repositoryID ?? string.Empty, RepositoryID ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

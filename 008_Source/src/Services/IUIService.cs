@@ -131,6 +131,16 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
 
+        void RefreshDataSources();
+
+        bool ShowSyncOfflineChanges(System.Collections.Generic.List<OfflineChange> offlineChanges, bool refreshConnections);
+
+        void ShowDiagnoseSQLiteOfflineCache(BaseConnectionDataSource dataSource, bool showDetails);
+
+        void ShowDiagnoseMCDFOfflineCache(BaseConnectionDataSource dataSource);
+
+        OfflinePasswordResult ShowOfflinePassword(string message, bool confirm);
+
         /// <summary>
         /// The modal dialog being shown (zero when none).
         /// </summary>
@@ -165,5 +175,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         System.Windows.Forms.DialogResult ShowOKCancelWarningMessage(string message);
 
         ConnectionStatusMessageResult ShowConnectionStatusMessage(Business.Connection connection, string message);
+
+        BaseConnectionOverride ShowGroupOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowCredentialOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowDataEntryOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        BaseConnectionOverride ShowConnectionOverrideView(Business.Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode);
+
+        void ExitApplication();
     }
 }
