@@ -17,15 +17,17 @@ using Xunit;
 namespace RemoteDesktopManager.Tests
 {
     [Collection("ConnectionManager")]
-    public class FileDataSourceTests : IClassFixture<SshServer>
+    public class FileDataSourceTests : IClassFixture<SshServer>, IClassFixture<FileServers>
     {
         readonly SshServer sshServer;
+        readonly FileServers servers;
         StringWriter uiOutput;
 
-        public FileDataSourceTests(SshServer sshServer)
+        public FileDataSourceTests(SshServer sshServer, FileServers servers)
         {
             CoreServices.Initialize();
             this.sshServer = sshServer;
+            this.servers = servers;
             global::IxdaZo.IxdaZo.SshKnownHostsPath = null;
             Environment.SetEnvironmentVariable("RDM_INTERNET_CHECK_URL", InternetCheckUrl);
         }
@@ -158,23 +160,38 @@ namespace RemoteDesktopManager.Tests
         [Fact]
         public void FtpDataSourceKeepsEntriesOnTheServer()
         {
-            using (var servers = new FileServers())
-            {
-                Answer("y");
-                RoundTrip(() => Ftp(servers.FtpPort, FileServers.Password));
-                Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.FtpRoot, "vault.rdm")));
-            }
+            Answer("y");
+            RoundTrip(() => Ftp(servers.FtpPort, FileServers.Password));
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.FtpRoot, "vault.rdm")));
+            var ds = Ftp(servers.FtpPort, FileServers.Password);
+            Assert.True(ds.Initialize());
+            Assert.NotEmpty(ds.GetConnections());
+            Assert.False(ds.NeedsAutoRefresh);
+            File.SetLastWriteTimeUtc(Path.Combine(servers.FtpRoot, "vault.rdm"), DateTime.UtcNow.AddMinutes(5));
+            Assert.True(ds.NeedsAutoRefresh);
         }
 
         [Fact]
         public void FtpDataSourceRefusesAWrongPasswordOrAClosedPort()
         {
-            using (var servers = new FileServers())
-            {
-                Answer("y");
-                Assert.Throws<Android.Accounts.NetworkErrorException>(() => Ftp(servers.FtpPort, "wrong").Initialize());
-                Assert.False(Ftp(ClosedPort(), FileServers.Password).Initialize());
-            }
+            Answer("y");
+            Assert.Throws<Android.Accounts.NetworkErrorException>(() => Ftp(servers.FtpPort, "wrong").Initialize());
+            Assert.False(Ftp(ClosedPort(), FileServers.Password).Initialize());
+        }
+
+        static WebDavConnectionDataSource WebDav(int port, string password)
+        {
+            return new WebDavConnectionDataSource { ID = Guid.NewGuid(), Name = "WebDAV", Host = "127.0.0.1", Port = port, Username = FileServers.User, Password = password, Directory = "dav", FileName = "vault.rdm" };
+        }
+
+        [Fact]
+        public void WebDavDataSourceKeepsEntriesOnTheServer()
+        {
+            Answer("y");
+            RoundTrip(() => WebDav(servers.DavPort, FileServers.Password));
+            Assert.Contains("Router", File.ReadAllText(Path.Combine(servers.DavRoot, "vault.rdm")));
+            Assert.False(WebDav(servers.DavPort, "wrong").Initialize());
+            Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
         }
 
         static int ClosedPort()
@@ -202,6 +219,19 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("Router", File.ReadAllText(Path.Combine(root, "vaults", "vault.rdm")));
         }
 
+        [Fact]
+        public void DropBoxDataSourceAsksForAMissingTokenAndStopsWithoutOne()
+        {
+            TempFolder("RDM_DROPBOX_ROOT");
+            Answer(string.Empty);
+            Assert.Throws<UserCancelConnectionException>(() => new DropBoxConnectionDataSource { ID = Guid.NewGuid(), FileName = "vault.rdm" }.GetConnections());
+            Answer("new-token");
+            var ds = new DropBoxConnectionDataSource { ID = Guid.NewGuid(), FileName = "vault.rdm" };
+            Assert.Empty(ds.GetConnections());
+            Assert.Equal("new-token", ds.UserToken);
+            Assert.Contains("Dropbox access token", uiOutput.ToString());
+        }
+
         static GoogleDriveConnectionDataSource GoogleDrive(string refreshToken)
         {
             var ds = new GoogleDriveConnectionDataSource { ID = Guid.NewGuid(), Name = "Google Drive", FileName = "vault.rdm" };
@@ -218,6 +248,129 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("Router", File.ReadAllText(Path.Combine(root, "vault.rdm")));
             Assert.False(GoogleDrive(string.Empty).Initialize());
             Assert.Contains(global::IxdaZo.CompletionCode.FAIL_PERMISSION_DENIED.ToString(), uiOutput.ToString());
+        }
+
+        [Fact]
+        public void AddOnDataSourceKeepsEntriesInTheAddOn()
+        {
+            var addOn = new MemoryDataSourceAddOn();
+            DataSourceTypeManager.RegisterAddOn(addOn, true);
+            Answer("y");
+            RoundTrip(() => new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", AddOnID = addOn.AddOnID, Properties = "store" });
+            PackDataSourceManager.ShowPackDataSource();
+            Assert.Contains("Pack data source: Add-on, 2 entries", uiOutput.ToString());
+        }
+
+        [Fact]
+        public void FileServicePlacesOfflineFilesPerDataSourceAndRepository()
+        {
+            var files = new FileService();
+            var ds = new DropBoxConnectionDataSource { ID = Guid.NewGuid() };
+            var folder = Path.Combine(files.LocalApplicationDirectory, ds.ID.ToString().ToUpper());
+            Assert.Equal(Path.Combine(folder, "offline.db"), files.GetOfflineFileName(ds));
+            ds.RepositoryID = "A1B2";
+            Assert.Equal(Path.Combine(folder, "a1b2.db"), files.GetOfflineFileName(ds));
+            Assert.True(Directory.Exists(folder));
+            Assert.Equal("vault.rdm", files.GetFileName(Path.Combine(folder, "vault.rdm")));
+        }
+
+        [Fact]
+        public void FileExplorerListsVisibleFilesAndReportsAMissingFolder()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rdm-explorer-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "vault.rdm"), "<ArrayOfConnection />");
+            Directory.CreateDirectory(Path.Combine(folder, "backups"));
+            var hidden = new FileInfo(Path.Combine(folder, ".hidden"));
+            File.WriteAllText(hidden.FullName, string.Empty);
+            hidden.Attributes |= FileAttributes.Hidden;
+
+            var listed = FileExplorer.GetFilesList(folder);
+            Assert.Equal(new[] { "backups", "vault.rdm" }, listed.Select(f => f.Name).OrderBy(n => n));
+            Assert.True(FileExplorer.IsDirectory(listed.Single(f => f.Name == "backups")));
+            Assert.True(FileExplorer.IsFile(listed.Single(f => f.Name == "vault.rdm")));
+            Assert.Null(FileExplorer.GetFilesList(Path.Combine(folder, "missing")));
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// An add-on data source that keeps each store's entries (serialized) in memory, the store named by the data
+        /// source's properties.
+        /// </summary>
+        sealed class MemoryDataSourceAddOn : global::RemoteDesktopManager.AddOn.ISessionDataSourceAddOn
+        {
+            public readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<Guid, string>> Stores = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<Guid, string>>();
+
+            public Guid AddOnID { get; } = Guid.NewGuid();
+
+            public string Name => "Memory";
+
+            public Core.Graphics.IImage LargeImage => null;
+
+            public Core.Graphics.IImage SmallImage => null;
+
+            public global::RemoteDesktopManager.AddOn.ISessionDataSource CreateDataSource(Guid dataSourceID, string properties)
+            {
+                if (!Stores.ContainsKey(properties))
+                {
+                    Stores[properties] = new System.Collections.Generic.Dictionary<Guid, string>();
+                }
+
+                return new Store(Stores[properties]);
+            }
+
+            sealed class Store : global::RemoteDesktopManager.AddOn.ISessionDataSource
+            {
+                readonly System.Collections.Generic.Dictionary<Guid, string> entries;
+
+                public Store(System.Collections.Generic.Dictionary<Guid, string> entries)
+                {
+                    this.entries = entries;
+                }
+
+                public bool IsReadOnly => false;
+
+                public bool DeleteConnection(Guid connectionID) => entries.Remove(connectionID);
+
+                public string[] GetConnections() => entries.Values.ToArray();
+
+                public bool? SaveConnection(Guid connectionID, string connectionData)
+                {
+                    entries[connectionID] = connectionData;
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public void ExportedDataSourcesImportWithTheirSettings()
+        {
+            var sources = new BaseConnectionDataSource[]
+            {
+                Ftp(21, "ftp-pw"),
+                WebDav(80, "dav-pw"),
+                Sftp("sftp-pw"),
+                new DropBoxConnectionDataSource { ID = Guid.NewGuid(), Name = "Dropbox", FileName = "vault.rdm", UserToken = "token" },
+                GoogleDrive("refresh-token"),
+                new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", Properties = "store" },
+            };
+            var file = Path.Combine(Path.GetTempPath(), "rdm-export-" + Guid.NewGuid().ToString("N") + ".xml");
+            var exporter = new Client.Model.DataSourceExporter();
+            foreach (var source in sources)
+            {
+                exporter.DataSourceList.Add(source);
+            }
+
+            SerializationManager.SaveObjectToFile(file, exporter);
+            var imported = ((Client.Model.DataSourceExporter)SerializationManager.LoadObjectFromFile(file, typeof(Client.Model.DataSourceExporter))).DataSources;
+            File.Delete(file);
+
+            Assert.Equal(sources.Select(s => s.GetType()), imported.Select(s => s.GetType()));
+            Assert.Equal(sources.Select(s => s.ID), imported.Select(s => s.ID));
+            Assert.Equal("ftp-pw", ((FtpConnectionDataSource)imported[0]).FtpConnection.Password);
+            Assert.Equal("dav-pw", ((WebDavConnectionDataSource)imported[1]).Password);
+            Assert.Equal("token", ((DropBoxConnectionDataSource)imported[3]).UserToken);
+            Assert.Equal("refresh-token", ((GoogleDriveConnectionDataSource)imported[4]).GoogleDriveConnection.RefreshToken);
+            Assert.Equal("store", ((AddOnConnectionDataSource)imported[5]).Properties);
         }
 
         /// <summary>

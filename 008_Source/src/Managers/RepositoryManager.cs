@@ -101,6 +101,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return deleted;
         }
 
+        public static bool IsDefault(string repositoryID)
+        {
+            return string.IsNullOrEmpty(repositoryID) || string.Equals(repositoryID, DefaultRepositoryIDString, StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>
         /// Whether the selected data source has more than the default repository.
         /// </summary>

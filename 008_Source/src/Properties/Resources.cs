@@ -296,6 +296,14 @@ namespace Daldevel.RemoteDesktopManager.Properties
 
         public static string DataSourceDropBoxSmall => "DataSourceDropBoxSmall";
 
+        public static string SessionWebDavLarge => "SessionWebDavLarge";
+
+        public static string SessionWebDavSmall => "SessionWebDavSmall";
+
+        public static string GenericDatabaseLarge => "GenericDatabaseLarge";
+
+        public static string GenericDatabaseSmall => "GenericDatabaseSmall";
+
         public static string RibbonKeyboardRedirectLarge => "RibbonKeyboardRedirectLarge";
 
         public static string RibbonPrinterLarge => "RibbonPrinterLarge";

@@ -155,6 +155,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string GetDropboxAccessToken(string apiKey);
 
+        bool ShowErrorDetailMessage(System.Exception exception);
+
+        void ShowPackDataSource();
+
         /// <summary>
         /// Waits the given seconds for the VPN to come up, showing the wait.
         /// </summary>

@@ -45,5 +45,21 @@ namespace Daldevel.Utils
         /// The id of the session the process runs in.
         /// </summary>
         public static int GetTerminalServicesSessionID => System.Diagnostics.Process.GetCurrentProcess().SessionId;
+
+        /// <summary>
+        /// Whether the system is a server edition of Windows (never on this platform).
+        /// </summary>
+        public static bool IsServer
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The folders of the PATH environment variable.
+        /// </summary>
+        public static string[] GetEnvironmentPaths
+        {
+            get { return Environment.GetEnvironmentVariable("PATH")?.Split(new[] { System.IO.Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries); }
+        }
     }
 }
