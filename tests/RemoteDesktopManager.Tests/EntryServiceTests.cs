@@ -192,6 +192,7 @@ namespace RemoteDesktopManager.Tests
 
             service.ConnectionUserOverridesSaverString = saved;
             Assert.Equal(ConnectionSettingOverrideMode.Local, service.GetOverrideMode(server));
+            Assert.True(service.HasCredentialsOverride(server));
             service.ApplyOverride(server, OverrideMode.LocalThenGlobal);
             Assert.Equal(admin.ID.ToString(), server.CredentialConnectionID);
         }
