@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             RepositoryID = repositoryID;
             ClosePrompt = closePrompt;
             ActiveTime = activeTime ?? 0;
+            EndDateTime = System.DateTime.Now;
         }
 
         public string ClosePrompt { get; set; }
