@@ -219,6 +219,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int ClearClipboardDelay { get; set; } = 10;
 
+        public bool AllowMultiInstance { get; set; }
+
+        public bool DisableDragAndDrop { get; set; }
+
         public bool SynchronizerEnableExecution { get; set; } = true;
 
         public bool SynchronizerForceAutomaticRefresh { get; set; }

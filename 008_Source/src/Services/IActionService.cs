@@ -19,6 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void CheckIn(Connection connection);
 
+        /// <summary>
+        /// Shows the entry's editor; OK when the entry was changed and kept.
+        /// </summary>
+        System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave);
+
         void UnParentSubConnections(Connection[] connections);
     }
 }
