@@ -14,5 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Kernel.UIService.ShowMessage(message);
         }
+
+        public static bool IsFreeEdition => RegistrationManager.IsFreeEdition;
     }
 }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public class OptionExtension
     {
+        [System.Xml.Serialization.XmlIgnore]
         public bool SaveStatesEnabled { get; private set; } = true;
 
         public void DisableSaveStates()
@@ -36,6 +37,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public List<MRUItem> MRU { get; set; } = new List<MRUItem>();
 
         public string ConnectionLocalOverrides { get; set; }
+
+        public List<string> OpenedNodeListByDataSource { get; set; } = new List<string>();
+
+        [System.Xml.Serialization.XmlIgnore]
+        public HostValue SelectHostByOptionMac { get; set; }
+
+        public string HttpBrowserLinkerApplicationKey { get; set; }
 
         public List<string> IgnoredNotificationList { get; set; } = new List<string>();
     }
