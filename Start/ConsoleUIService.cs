@@ -514,5 +514,51 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             return Ask("Dropbox access token for " + apiKey) ?? string.Empty;
         }
+
+        public DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText, string cancelText, string details)
+        {
+            return ShowYesNoCancelMessage(owner, message, yesText, noText);
+        }
+
+        public string GetAccessDeniedMessage(CanSaveResult result, bool add)
+        {
+            return string.Format("Access denied: you may not {0} entries in '{1}'.", add ? "add" : "edit", result?.Message);
+        }
+
+        /// <summary>
+        /// The answer's first letter: s skips, o overwrites, d duplicates (a second letter a applies it to all); cancel
+        /// for any other answer or at the end of the input.
+        /// </summary>
+        public DuplicateAction ShowDuplicateActionMessage(string message, bool multiple)
+        {
+            string answer = Ask(message + (multiple ? " [s/sa: skip (all), o/oa: overwrite (all), d/da: duplicate (all), other: cancel]" : " [s: skip, o: overwrite, d: duplicate, other: cancel]"))?.Trim().ToLowerInvariant();
+            bool all = multiple && answer != null && answer.Length > 1 && answer[1] == 'a';
+            switch (string.IsNullOrEmpty(answer) ? ' ' : answer[0])
+            {
+                case 's':
+                    return all ? DuplicateAction.SkipAll : DuplicateAction.Skip;
+                case 'o':
+                    return all ? DuplicateAction.OverwriteAll : DuplicateAction.Overwrite;
+                case 'd':
+                    return all ? DuplicateAction.DuplicateAll : DuplicateAction.Duplicate;
+                default:
+                    return DuplicateAction.Cancel;
+            }
+        }
+
+        /// <summary>
+        /// The master key is the answer; cancelled at the end of the input.
+        /// </summary>
+        public XmlMasterKeyLoginResult ShowXmlMasteyKeyLogin()
+        {
+            string key = Ask("Master key:");
+            return new XmlMasterKeyLoginResult { Canceled = key == null, MasterKey = key };
+        }
+
+        public void ShowWaitProgress(string message, int maximum, Action<IWaitProgress> action)
+        {
+            output.WriteLine(message);
+            action(new ConsoleWaitProgress(output, maximum));
+        }
     }
 }

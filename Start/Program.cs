@@ -79,6 +79,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IReportService), new ReportService());
             ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
             ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
+            ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
+            ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
+            ServiceContainer.Register(typeof(IImageUtilsService), new ConsoleImageUtilsService());
         }
     }
 }

@@ -67,5 +67,27 @@ namespace Daldevel.RemoteDesktopManager
                 ? null
                 : container.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
         }
+
+        /// <summary>
+        /// The address without the network interface of an IPv6 link-local address ("fe80::1%eth0" gives "fe80::1").
+        /// </summary>
+        public static string TrimNetworkInterface(string address)
+        {
+            if (string.IsNullOrEmpty(address))
+            {
+                return address;
+            }
+
+            int start = address.IndexOf('%');
+
+            if (start < 0)
+            {
+                return address;
+            }
+
+            int end = address.IndexOf(']', start);
+
+            return end < 0 ? address.Substring(0, start) : address.Remove(start, end - start);
+        }
     }
 }

@@ -54,5 +54,11 @@ namespace Daldevel.RemoteDesktopManager
         public static IReportService ReportService => ServiceContainer.Resolve<IReportService>();
 
         public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
+
+        public static IImportExportService ImportExportService => ServiceContainer.Resolve<IImportExportService>();
+
+        public static IHtmlExportService HtmlExportService => ServiceContainer.Resolve<IHtmlExportService>();
+
+        public static IImageUtilsService ImageUtilsService => ServiceContainer.Resolve<IImageUtilsService>();
     }
 }

@@ -3,6 +3,16 @@ namespace Daldevel.RemoteDesktopManager
     public enum ScreenSize
     {
         SIZE_800_600,
-        CUSTOM
+        CUSTOM,
+        OpenFullScreen,
+        VGA,
+        SVGA,
+        XGA,
+        XGAPlus,
+        WXGA_900,
+        UGA2K,
+        WSXGAPlus,
+        WUXGA,
+        CustomSize
     }
 }

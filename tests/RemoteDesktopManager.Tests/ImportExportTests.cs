@@ -1,6 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Start;
+using Daldevel.Utils;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
@@ -9,11 +16,110 @@ namespace RemoteDesktopManager.Tests
     [Collection("ConnectionManager")]
     public class ImportExportTests
     {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "rdm-imex-" + Guid.NewGuid().ToString("N"));
+
         public ImportExportTests()
         {
+            Assert.Equal(0, Program.Run(new StringReader(string.Empty), new StringWriter()));
             CoreServices.Initialize();
-            ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
-            ServiceContainer.Register(typeof(IReportService), new ReportService());
+            Directory.CreateDirectory(folder);
+        }
+
+        private XmlConnectionDataSource Select(string name, string answers = "")
+        {
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(answers), TextWriter.Null));
+            var ds = new XmlConnectionDataSource { ID = Guid.NewGuid(), Name = name, FileName = Path.Combine(folder, name + ".xml") };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(ConnectionManager.RefreshConnections());
+            return ds;
+        }
+
+        private static Connection Add(XmlConnectionDataSource ds, ConnectionType type, string name, string group, string host)
+        {
+            var entry = type == ConnectionType.Group ? ConnectionManager.CreateGroupConnection(name) : ConnectionManager.CreateConnectionInstance(type);
+            entry.Name = name;
+            entry.Group = group;
+            if (host != null)
+            {
+                entry.Host = host;
+                entry.HostUserName = "admin";
+            }
+            ConnectionManager.AddConnection(ds, entry);
+            return entry;
+        }
+
+        [Theory]
+        [InlineData(null, "")]
+        [InlineData("m4ster", "m4ster\nm4ster\n")]
+        public void EntriesExportedToAnRdmFileAreImportedIntoAnotherDataSource(string masterKey, string answers)
+        {
+            var source = Select("source");
+            var office = Add(source, ConnectionType.Group, "Office", "Office", null);
+            var server = Add(source, ConnectionType.RDPConfigured, "Server", "Office", "10.0.0.1");
+            string file = Path.Combine(folder, "export.rdm");
+            Kernel.ImportExportService.ExportToRDMFile(file, new[] { office, server }, true, true, false, masterKey?.ToSecureString());
+            Assert.Equal(masterKey == null, File.ReadAllText(file).Contains("10.0.0.1"));
+
+            var target = Select("target", answers);
+            var result = ImportExportManager.ImportFromRDMFile("Imported", file);
+
+            Assert.Equal(2, result.AddCount);
+            var reloaded = new XmlConnectionDataSource { FileName = target.FileName }.GetConnections();
+            var imported = reloaded.Single(c => c.ID == server.ID);
+            Assert.Equal(new[] { "Imported\\Office", "10.0.0.1", "admin" }, new[] { imported.Group, imported.Host, imported.HostUserName });
+
+            // a second import of the same entries skips them all
+            Assert.Equal(2, ImportExportManager.ImportFromRDMFile(null, file, new ImportParameter { DuplicationAction = DuplicateAction.SkipAll }).IgnoreCount);
+        }
+
+        [Fact]
+        public void RdpFileSettingsAreReadIntoTheEntry()
+        {
+            string file = Path.Combine(folder, "server.rdp");
+            File.WriteAllLines(file, new[]
+            {
+                "full address:s:fe80::1%eth0", "server port:i:3390", "username:s:bob", "domain:s:LAB", "desktopwidth:i:1024", "desktopheight:i:768",
+                "session bpp:i:16", "bitmapcachepersistenable:i:1", "redirectclipboard:i:0", "audiomode:i:2", "gatewayhostname:s:gw.lab"
+            });
+            var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+
+            Assert.True(ImportExportManager.ImportFromRDPFile(entry, file));
+            Assert.Equal(new[] { "server.rdp", "fe80::1", "bob", "LAB", "gw.lab" }, new[] { entry.Name, entry.Host, entry.HostUserName, entry.HostDomain, entry.RDP.GatewayHostname });
+            Assert.Equal(3390, entry.HostPort);
+            Assert.Equal(ScreenSize.XGA, entry.ScreenSize);
+            Assert.Equal(ScreenColor.C16Bits, entry.ScreenColor);
+            Assert.False(entry.DisableBitmapCache);
+            Assert.False(entry.UsesClipboard);
+            Assert.Equal(SoundHook.DoNotPlay, entry.SoundHook);
+        }
+
+        [Fact]
+        public void HtmlExportListsEveryEntryWithItsHostAndFolder()
+        {
+            var ds = Select("html");
+            var server = Add(ds, ConnectionType.RDPConfigured, "Server 1", "Office", "10.0.0.1");
+            var router = Add(ds, ConnectionType.SSHShell, "Router", "Lab\\Net", "10.0.0.2");
+
+            string html = Kernel.HtmlExportService.Export(new[] { server, router }.ToList(), "Inventory", new HtmlExportParameters { AllowUnencryptedPassword = true });
+
+            Assert.Contains("<title>Inventory</title>", html);
+            Assert.Contains(">Server 1<", html);
+            Assert.Contains(">10.0.0.1<", html);
+            Assert.Contains(">10.0.0.2<", html);
+            Assert.Contains(">Lab\\Net<", html);
+            Assert.Contains(ManifestManager.GetText("RemoteDesktopManager.css"), html);
+        }
+
+        [Fact]
+        public void DataSourceDefinitionIsExportedAndImported()
+        {
+            string file = Path.Combine(folder, "datasource.xml");
+            Kernel.ImportExportService.ExportDataSource(file, new XmlConnectionDataSource { Name = "Shared", FileName = "/srv/shared.xml" });
+
+            var imported = (XmlConnectionDataSource)Kernel.ImportExportService.ImportDataSource(file).Single();
+            Assert.Equal(new[] { "Shared", "/srv/shared.xml" }, new[] { imported.Name, imported.FileName });
         }
 
         [Fact]

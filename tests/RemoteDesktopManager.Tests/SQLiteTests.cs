@@ -39,6 +39,8 @@ namespace RemoteDesktopManager.Tests
             public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
 
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
+
+            public Core.Graphics.IImage ApplicationLarge => null;
         }
 
         private static string TempDatabase()

@@ -489,5 +489,72 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
         }
+
+        public AuthentificationLevel AuthentificationLevel { get; set; }
+
+        public bool AutoReconnection { get; set; } = true;
+
+        public bool Console { get; set; }
+
+        public bool DisableBitmapCache { get; set; }
+
+        public bool DisableCursorSetting { get; set; }
+
+        public bool DisableFullWindowDrag { get; set; }
+
+        public bool DisableMenuAnims { get; set; }
+
+        public bool DisableThemes { get; set; }
+
+        public bool DisableWallpaper { get; set; }
+
+        public bool FontSmoothing { get; set; }
+
+        public KeyboardHook KeyboardHook { get; set; }
+
+        public ScreenColor ScreenColor { get; set; }
+
+        public ScreenSize ScreenSize { get; set; }
+
+        public SoundHook SoundHook { get; set; }
+
+        public bool UsesClipboard { get; set; } = true;
+
+        public bool UsesDevices { get; set; }
+
+        public bool UsesHardDrives { get; set; }
+
+        public bool UsesPrinters { get; set; }
+
+        public bool UsesSmartDevices { get; set; }
+
+        public string ShellWorkingDirectory { get; set; }
+
+        public string RDPFileName { get; set; }
+
+        public string ImportSource { get; set; }
+
+        public RunAsConnection RunAsConnection { get; set; } = new RunAsConnection();
+
+        public void ClearPasswordHistory()
+        {
+            MetaInformation.PasswordHistory = new PasswordHistoryItem[0];
+        }
+
+        public DescriptionMode DescriptionMode { get; set; }
+
+        public string DescriptionUrlFormatted => string.IsNullOrEmpty(DescriptionUrl) || DescriptionUrl.Contains("://") ? DescriptionUrl : "http://" + DescriptionUrl;
+
+        public string ImageName { get; set; }
+
+        public bool HasImage => !string.IsNullOrEmpty(Image);
+
+        public string ImageMD5 => HasImage ? Managers.EncryptionManager.CalculateMD5(Image) : string.Empty;
+
+        public string ConnectionMasterSubType { get; set; }
+
+        public string NameExpanded => Managers.VariableManager.ExpandVariables(Name);
+
+        public bool IsExternalRepository => Guid.TryParse(RepositoryID, out var id) && id != Guid.Empty && id != Managers.ConnectionDefinitionManager.DefaultRepositoryID;
     }
 }

@@ -270,5 +270,32 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual void ApplySubTemplate(Connection connection, string templateSubModeID)
         {
         }
+
+        /// <summary>
+        /// The entry's host, user name and (protected) password as rows of an HTML export.
+        /// </summary>
+        public virtual string ExportToHtml(Connection connection, HtmlExportParameters parameters)
+        {
+            var rows = new System.Text.StringBuilder();
+            Managers.HtmlExportManager.WriteLabelRow("host", Properties.UIResources.lblHost, GetHost(connection), rows);
+            Managers.HtmlExportManager.WriteLabelRow("username", Properties.UIResources.lblUserName, GetHostUserName(connection), rows);
+
+            if (parameters.IncludeConnectionPassword)
+            {
+                Managers.HtmlExportManager.WriteLabelRow("password", Properties.UIResources.lblPassword, Managers.HtmlExportManager.GetProtectedBlock(GetHostPassword(connection), parameters), rows, false);
+            }
+
+            var div = new System.Text.StringBuilder();
+            Managers.HtmlExportManager.WriteItemContent(rows, "default", null, div);
+            return div.ToString();
+        }
+
+        /// <summary>
+        /// The style of this type's icon in an HTML export.
+        /// </summary>
+        public virtual string GetHtmlStyle(HtmlExportMode mode)
+        {
+            return Managers.HtmlExportManager.GetDefaultHtmlStyle(null, ConnectionType.ToString() + SubType, mode);
+        }
     }
 }

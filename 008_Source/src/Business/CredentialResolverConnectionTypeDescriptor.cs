@@ -29,5 +29,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return null;
         }
+
+        /// <summary>
+        /// The number of rows the credential entry takes in a CSV export.
+        /// </summary>
+        public virtual int GetCsvRowCount(Connection connection)
+        {
+            return 1;
+        }
     }
 }

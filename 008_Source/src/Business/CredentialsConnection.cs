@@ -60,5 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string OnePasswordMasterPassword { get; set; }
 
         public string OnePasswordEntry { get; set; }
+
+        public string ClearTextConnectionString { get; set; }
     }
 }

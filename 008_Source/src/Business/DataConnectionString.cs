@@ -6,5 +6,10 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class DataConnectionString
     {
         public string ConnectionString { get; set; }
+
+        public static implicit operator DataConnectionString(string connectionString)
+        {
+            return new DataConnectionString { ConnectionString = connectionString };
+        }
     }
 }

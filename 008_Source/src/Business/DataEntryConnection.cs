@@ -61,5 +61,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Software { get; set; } = string.Empty;
 
         public string SoftwareLanguage { get; set; } = string.Empty;
+
+        public string DownloadUrl { get; set; }
+
+        public string Employee { get; set; }
+
+        public string Host { get; set; }
     }
 }

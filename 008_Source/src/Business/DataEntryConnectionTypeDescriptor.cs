@@ -21,5 +21,31 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return new ConnectionCustomAction[0]; }
         }
+
+        /// <summary>
+        /// The information entry's address, user name and (protected) password as rows of an HTML export.
+        /// </summary>
+        public virtual string ExportToHtml(Connection connection, HtmlExportParameters parameters)
+        {
+            var rows = new System.Text.StringBuilder();
+            Managers.HtmlExportManager.WriteLabelRow("username", Properties.UIResources.lblUserName, connection.DataEntry.UserName, rows);
+
+            if (parameters.IncludeConnectionPassword)
+            {
+                Managers.HtmlExportManager.WriteLabelRow("password", Properties.UIResources.lblPassword, Managers.HtmlExportManager.GetProtectedBlock(connection.DataEntry.Password, parameters), rows, false);
+            }
+
+            var div = new System.Text.StringBuilder();
+            Managers.HtmlExportManager.WriteItemContent(rows, "default", null, div);
+            return div.ToString();
+        }
+
+        /// <summary>
+        /// The style of this type's icon in an HTML export.
+        /// </summary>
+        public virtual string GetHtmlStyle(HtmlExportMode mode)
+        {
+            return Managers.HtmlExportManager.GetDefaultHtmlStyle(null, ConnectionType.ToString() + SubType, mode);
+        }
     }
 }

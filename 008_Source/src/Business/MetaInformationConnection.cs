@@ -104,5 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsXenServer { get; set; }
 
         public bool IsVirtualMachine { get; set; }
+
+        public string Keywords { get; set; }
     }
 }

@@ -35,5 +35,49 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string GatewayPassword { get; set; }
 
         public string GatewayHostname { get; set; }
+
+        public string AlternateFullAddress { get; set; }
+
+        public bool AudioCaptureRedirectionMode { get; set; }
+
+        public int AzureInstanceID { get; set; }
+
+        public string AzureRoleName { get; set; }
+
+        public bool BandWidthAutoDetect { get; set; }
+
+        public bool BarPinned { get; set; } = true;
+
+        public bool Compression { get; set; } = true;
+
+        public RDPNetworkConnectionType ConnectionType { get; set; }
+
+        public DefaultBoolean EnableCredSSPSupport { get; set; }
+
+        public string GatewayAccessToken { get; set; }
+
+        public RDPGatewayCredentialsSource GatewayCredentialsSource { get; set; }
+
+        public string LoadBalanceInfo { get; set; }
+
+        public bool MultiMonitors { get; set; }
+
+        public bool NetworkAutoDetect { get; set; }
+
+        public bool PromptCredentialOnce { get; set; }
+
+        public RDPType RDPType { get; set; }
+
+        public bool RemoteApp { get; set; }
+
+        public string RemoteApplicationCmdLine { get; set; }
+
+        public string RemoteApplicationProgram { get; set; }
+
+        public RDPScreenSizingMode ScreenSizingMode { get; set; }
+
+        public bool UseRedirectionServerName { get; set; }
+
+        public string WorkspaceId { get; set; }
     }
 }

@@ -5,5 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public VNCEmbeddedType VNCEmbeddedType { get; set; }
 
         public VNCType VNCType { get; set; }
+
+        public string ConfigFileName { get; set; }
     }
 }

@@ -120,5 +120,42 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return path;
             }
         }
+
+        public static void WriteAllText(string fileName, string text)
+        {
+            File.WriteAllText(fileName, text);
+        }
+
+        public static bool IsPVMFile(string fileName)
+        {
+            return (Path.GetExtension(fileName.ToLower()) == Business.FileExtension.PVM.ToLower());
+        }
+
+        public static bool IsRDMFile(string fileName)
+        {
+            var ext = Path.GetExtension(fileName.ToLower());
+
+            if (ext == Business.FileExtension.RDM.ToLower())
+            {
+                var content = Daldevel.Utils.FileUtils.ReadAllText(fileName);
+                if (!Daldevel.Utils.SerializationUtils.IsXml(content))
+                {
+                    return true;
+                }
+                return content.Contains("<RDMExportData ");
+            }
+
+            return ext == Business.FileExtension.XML.ToLower();
+        }
+
+        public static bool IsRDPConfigurationFile(string fileName)
+        {
+            return (Path.GetExtension(fileName.ToLower()) == Business.FileExtension.RDPConfiguration.ToLower());
+        }
+
+        public static bool IsVNCConfigurationFile(string fileName)
+        {
+            return (Path.GetExtension(fileName.ToLower()) == Business.FileExtension.VNCConfiguration.ToLower());
+        }
     }
 }

@@ -19,5 +19,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void LoadConnectionImagesAddHoc(Connection[] connections)
         {
         }
+
+        /// <summary>
+        /// The entry's own large image, by its image name (a name without the "Large" suffix gets it).
+        /// </summary>
+        public static Core.Graphics.IImage GetLargeImage(Connection connection)
+        {
+            if (connection == null || string.IsNullOrWhiteSpace(connection.ImageName))
+            {
+                return null;
+            }
+
+            return Core.Graphics.Image.ImageNamed(connection.ImageName.EndsWith("Large") ? connection.ImageName : connection.ImageName + "Large");
+        }
     }
 }

@@ -230,5 +230,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             GroupConnectionTypeDescriptor desc = Find(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
             return desc != null && desc.SupportHost;
         }
+
+        /// <summary>
+        /// True when the entry is a folder and the data source already holds a folder at the same path under another ID
+        /// (under the same ID when matchID is set).
+        /// </summary>
+        public static bool IsDuplicate(Connection connection, bool matchID, bool ignoreCase)
+        {
+            if (connection == null || connection.ConnectionType != ConnectionType.Group)
+            {
+                return false;
+            }
+
+            var comparison = ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal;
+
+            return System.Linq.Enumerable.Any(ConnectionManager.Connections, c => c.ConnectionType == ConnectionType.Group && (c.ID == connection.ID) == matchID
+                && string.Equals(c.PathName, connection.PathName, comparison));
+        }
     }
 }

@@ -239,5 +239,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             LogInfo(string.Concat(messages));
         }
+
+        public static void LogConnectionExported(Connection connection, LogConnectionExportedFormat format = LogConnectionExportedFormat.RDM)
+        {
+            LogConnection(connection, "Exported (" + format + ")");
+        }
     }
 }

@@ -54,5 +54,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return (security?.GetRepositories() ?? new RepositoryEntity[0]).Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase) && !string.Equals(r.ID.ToString(), repositoryID, StringComparison.OrdinalIgnoreCase));
         }
+
+        public static string GetRepositoryName(Guid repositoryID)
+        {
+            foreach (var repository in Repositories)
+            {
+                if (repository.ID == repositoryID)
+                {
+                    return repository.Name;
+                }
+            }
+
+            return string.Empty;
+        }
     }
 }

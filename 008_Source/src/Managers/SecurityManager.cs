@@ -103,5 +103,46 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The data sources in the build keep no security groups: no name is found.
             return string.Empty;
         }
+
+        /// <summary>
+        /// Exporting is a right of the administrator (every user of a data source without user security).
+        /// </summary>
+        public static bool CanExport => IsAdministrator;
+
+        /// <summary>
+        /// Whether the user may add entries to a folder: always without user security, else if the folder's security group is one of the user's.
+        /// </summary>
+        public static CanSaveResult CanAddInGroup(string group)
+        {
+            if (IsAdministrator || SecurityDataSource == null || !SecurityDataSource.IsSecurityGroupSupported)
+            {
+                return new CanSaveResult(true);
+            }
+
+            var folder = System.Linq.Enumerable.FirstOrDefault(ConnectionManager.Connections, c => c.ConnectionType == ConnectionType.Group && string.Equals(c.PathName, group, StringComparison.OrdinalIgnoreCase));
+
+            if (folder == null || HasAccess(folder.SecurityGroup, GetUserGroupInfos(UserInfoID.Value, true)))
+            {
+                return new CanSaveResult(true);
+            }
+
+            return new CanSaveResult(false, group);
+        }
+
+        /// <summary>
+        /// The security groups of the data source.
+        /// </summary>
+        public static GroupInfoEntity[] GetAllSecurityGroups()
+        {
+            var table = SecurityDataSource?.GetGroupInfos();
+
+            if (table == null || !table.Columns.Contains("ID"))
+            {
+                return new GroupInfoEntity[0];
+            }
+
+            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(table.Rows),
+                row => new GroupInfoEntity { ID = (Guid)row["ID"], Name = table.Columns.Contains("Name") ? row["Name"] as string : null }));
+        }
     }
 }

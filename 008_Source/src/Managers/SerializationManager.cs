@@ -80,5 +80,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return string.IsNullOrEmpty(value) ? value : value.TrimStart('\uFEFF');
         }
+
+        /// <summary>
+        /// True when the file holds no XML element (empty, blank or only a declaration).
+        /// </summary>
+        public static bool IsEmptyXmlFile(string fileName)
+        {
+            var document = new System.Xml.XmlDocument();
+
+            try
+            {
+                document.Load(fileName);
+            }
+            catch (System.Xml.XmlException)
+            {
+                string content = System.IO.File.ReadAllText(fileName);
+                int declarationEnd = content.StartsWith("<?xml") ? content.IndexOf("?>", StringComparison.Ordinal) : -1;
+                return content.IndexOf('<', declarationEnd < 0 ? 0 : declarationEnd + 2) < 0;
+            }
+
+            return document.DocumentElement == null;
+        }
     }
 }

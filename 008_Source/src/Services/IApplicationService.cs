@@ -18,5 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         ApplicationSource ClientApplication { get; }
 
         ApplicationPlatform ClientPlatform { get; }
+
+        Core.Graphics.IImage ApplicationLarge { get; }
     }
 }

@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     public interface IConnectionService : IService
     {
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
+
+        void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
     }
 }

@@ -120,5 +120,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         global::Android.App.Result ShowGenericModalMessageDialog(string title, string message, DialogType dialogType, string[] buttons);
 
         string GetDropboxAccessToken(string apiKey);
+
+        DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText, string cancelText, string details);
+
+        string GetAccessDeniedMessage(CanSaveResult result, bool add);
+
+        DuplicateAction ShowDuplicateActionMessage(string message, bool multiple);
+
+        XmlMasterKeyLoginResult ShowXmlMasteyKeyLogin();
+
+        void ShowWaitProgress(string message, int maximum, Action<IWaitProgress> action);
     }
 }

@@ -5,7 +5,7 @@ using System.IO;
 using Core;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Microsoft.Win32;
 using AuthentificationLevel = Daldevel.RemoteDesktopManager.AuthentificationLevel;

@@ -9,7 +9,7 @@ using Core;
 using Core.Graphics;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Properties;
 
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void WriteGenericPlugin(Connection connection, StringBuilder div, List<ConnectionTypeDescriptor> usedConnectionTypeDescriptors, HtmlExportParameters parameters)
         {
-            ConnectionTypeDescriptor descriptor = ConnectionTypeUtils.GetDescriptor(connection.ConnectionType, connection.ConnectionSubType);
+            ConnectionTypeDescriptor descriptor = ConnectionTypeManager.Find(connection.ConnectionType, connection.ConnectionSubType);
             if (descriptor == null)
             {
                 return;
@@ -430,7 +430,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             WriteLowerInformation(connection, div, parameters, writeDiv);
             div.AppendFormat("<tr><td><img class=\"{0}\" /></td>", GetCssClassName(connection));
             div.AppendFormat("<td><div class=\"{0}\">{1}</div>", "title", connection.NameExpanded);
-            div.AppendFormat("<div class=\"{0}\">{1}</div></td></tr>", "subtitle", ConnectionTypeUtils.GetLocalizedDescription(connection));
+            div.AppendFormat("<div class=\"{0}\">{1}</div></td></tr>", "subtitle", ConnectionTypeManager.GetTypeName(connection));
             WriteClosingDivDataEntry(div);
         }
         #endregion

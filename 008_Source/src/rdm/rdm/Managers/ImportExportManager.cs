@@ -8,14 +8,14 @@ using System.Windows.Forms;
 using System.Xml;
 using Daldevel.Utils;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public static class ImportExportManager
+    public static partial class ImportExportManager
     {
         #region CSV
 
@@ -48,7 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (connection.ConnectionType == ConnectionType.Credential)
             {
-                CredentialResolverConnectionTypeDescriptor descriptor = CredentialResolverManager.GetDescriptor(connection);
+                CredentialResolverConnectionTypeDescriptor descriptor = CredentialTypeManager.Find(connection);
 
                 if (descriptor == null)
                     return 0;
@@ -392,11 +392,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var securityGroups = SecurityManager.GetAllSecurityGroups();
 
-            foreach (var connection in connections.Where(c => c.SecurityGroup != Guid.Empty).ToArray())
+            foreach (var connection in connections.Where(c => c.SecurityGroup.ToGuid() != Guid.Empty).ToArray())
             {
-                if (securityGroups.All(g => g.ID != connection.SecurityGroup))
+                if (securityGroups.All(g => g.ID != connection.SecurityGroup.ToGuid()))
                 {
-                    connection.SecurityGroup = Guid.Empty;
+                    connection.SecurityGroup = null;
                 }
             }
 
@@ -599,7 +599,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                             else if (line.StartsWith("full address:s:"))
                             {
-                                connection.Url = BusinessHelper.TrimNetworkInterface(line.Substring(15));
+                                connection.Host = BusinessHelper.TrimNetworkInterface(line.Substring(15));
                             }
                             else if (line.StartsWith("gatewayhostname:s:"))
                             {
@@ -631,11 +631,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                             else if (line.StartsWith("username:s:"))
                             {
-                                connection.UserName = line.Substring(11);
+                                connection.HostUserName = line.Substring(11);
                             }
                             else if (line.StartsWith("domain:s:"))
                             {
-                                connection.Domain = line.Substring(9);
+                                connection.HostDomain = line.Substring(9);
                             }
                             else if (line.Equals("connect to console:i:1"))
                             {
@@ -695,11 +695,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                             else if (line.Equals("bitmapcachepersistenable:i:0"))
                             {
-                                connection.DisableBitmapCache = false;
+                                connection.DisableBitmapCache = true;
                             }
                             else if (line.Equals("bitmapcachepersistenable:i:1"))
                             {
-                                connection.DisableBitmapCache = true;
+                                connection.DisableBitmapCache = false;
                             }
                             else if (line.Equals("prompt for credentials:i:1"))
                             {
@@ -1271,7 +1271,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
 
             dataSource.VersionStamp = string.Empty;
-            dataSource.Yubikey = string.Empty;
+            dataSource.Yubikey = false;
 
             Client.Model.DataSourceExporter exporter = new Client.Model.DataSourceExporter()
             {

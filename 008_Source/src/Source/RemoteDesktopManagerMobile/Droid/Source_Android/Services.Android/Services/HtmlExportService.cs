@@ -1,12 +1,11 @@
 using Business = Daldevel.RemoteDesktopManager.Business;
-using Managers = Daldevel.RemoteDesktopManager.Managers;
+using HtmlExportManager = Daldevel.RemoteDesktopManager.Managers.HtmlExportManager;
 using System.Collections.Generic;
 using Utils = Daldevel.Utils;
 
 using System;
 using System.Text;
 using Core.Graphics;
-using Treeview = Core.Data.Treeview;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -20,67 +19,67 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string Export(List<Business.Connection> connections, string title, Business.HtmlExportParameters parameters)
         {
-            return Managers.HtmlExportManager.Export(connections, title, parameters);
+            return HtmlExportManager.Export(connections, title, parameters);
         }
 
         public string GetDefaultHtmlStyle(IImage largeImage, string htmlStyleName, HtmlExportMode mode)
         {
-            return Managers.HtmlExportManager.GetDefaultHtmlStyle(largeImage, htmlStyleName, mode);
+            return HtmlExportManager.GetDefaultHtmlStyle(largeImage, htmlStyleName, mode);
         }
 
         public string GetDivLabelValueMemo(string className, string labelValue, string value)
         {
-            return Managers.HtmlExportManager.GetDivLabelValueMemo(className, labelValue, value);
+            return HtmlExportManager.GetDivLabelValueMemo(className, labelValue, value);
         }
 
         public string GetImageStyleName(Business.Connection connection, string defaultStyleName)
         {
-            return Managers.HtmlExportManager.GetImageStyleName(connection, defaultStyleName);
+            return HtmlExportManager.GetImageStyleName(connection, defaultStyleName);
         }
 
         public string GetLabelValueRow(string className, string labelValue, string value, bool htmlEncode = true)
         {
-            return Managers.HtmlExportManager.GetLabelValueRow(className, labelValue, value, htmlEncode);
+            return HtmlExportManager.GetLabelValueRow(className, labelValue, value, htmlEncode);
         }
 
         public string GetProtectedBlock(string data, Business.HtmlExportParameters parameters)
         {
-            return Managers.HtmlExportManager.GetProtectedBlock(data, parameters);
+            return HtmlExportManager.GetProtectedBlock(data, parameters);
         }
 
         public string GetValueColumn(string className, string value)
         {
-            return Managers.HtmlExportManager.GetValueColumn(className, value);
+            return HtmlExportManager.GetValueColumn(className, value);
         }
 
         public string ToDateString(DateTime? dateTime)
         {
-            return Managers.HtmlExportManager.ToDateString(dateTime);
+            return HtmlExportManager.ToDateString(dateTime);
         }
 
         public void WriteItemContent(StringBuilder section, string htmlStyleName, string imageStyleName, StringBuilder div)
         {
-            Managers.HtmlExportManager.WriteItemContent(section, htmlStyleName, imageStyleName, div);
+            HtmlExportManager.WriteItemContent(section, htmlStyleName, imageStyleName, div);
         }
 
         public void WriteItemContentEnd(bool table, StringBuilder div)
         {
-            Managers.HtmlExportManager.WriteItemContentEnd(table, div);
+            HtmlExportManager.WriteItemContentEnd(table, div);
         }
 
         public void WriteItemContentStart(string htmlStyleName, string imageStyleName, bool table, StringBuilder div)
         {
-            Managers.HtmlExportManager.WriteItemContentStart(htmlStyleName, imageStyleName, table, div);
+            HtmlExportManager.WriteItemContentStart(htmlStyleName, imageStyleName, table, div);
         }
 
         public void WriteLabelRow(string className, string label, string value, StringBuilder body, bool htmlEncode = true)
         {
-            Managers.HtmlExportManager.WriteLabelRow(className, label, value, body, htmlEncode);
+            HtmlExportManager.WriteLabelRow(className, label, value, body, htmlEncode);
         }
 
         public void WriteLabelRowWithReturns(string className, string labelValue, string value, StringBuilder div)
         {
-            Managers.HtmlExportManager.WriteLabelRowWithReturns(className, labelValue, value, div);
+            HtmlExportManager.WriteLabelRowWithReturns(className, labelValue, value, div);
         }
     }
 }

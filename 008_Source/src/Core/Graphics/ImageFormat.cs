@@ -1,0 +1,9 @@
+namespace Core.Graphics
+{
+    public enum ImageFormat
+    {
+        Png,
+        Jpeg,
+        Bmp
+    }
+}

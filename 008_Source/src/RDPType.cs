@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// The kind of host of a remote desktop entry.
+    /// </summary>
+    public enum RDPType
+    {
+        Normal,
+        Azure
+    }
+}

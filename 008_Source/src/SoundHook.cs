@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Where the sound of a remote desktop plays.
+    /// </summary>
+    public enum SoundHook
+    {
+        BringToThisComputer,
+        DoNotPlay,
+        LeaveAtRemoteComputer
+    }
+}
