@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager
         Embedded,
         Popup,
         EmbeddedIntegrated,
-        None
+        None,
+        Undocked
     }
 }

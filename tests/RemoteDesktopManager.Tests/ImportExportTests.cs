@@ -123,6 +123,34 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void AttachmentsAreAddedReadAndDeletedOnTheDataSource()
+        {
+            var ds = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = Path.Combine(folder, "entries.db") };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(DataSourceManager.UpgradeDatabase());
+            Assert.True(ConnectionManager.RefreshConnections());
+            var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            entry.Name = "Server";
+            ConnectionManager.AddConnection(ds, entry);
+            string file = Path.Combine(folder, "rack.pdf");
+            File.WriteAllText(file, "rack 4");
+
+            var added = AttachmentManager.AddAttachment(entry, file);
+            Assert.Equal(DocumentConnectionType.PDF, added.Document.DocumentType);
+
+            var listed = AttachmentManager.GetAttachments(entry).Single();
+            Assert.Equal("rack.pdf", listed.Title);
+            string copy = Path.Combine(folder, "copy.pdf");
+            AttachmentManager.SaveToFile(listed, copy, false);
+            Assert.Equal("rack 4", File.ReadAllText(copy));
+
+            ds.Attachment.DeleteAttachment(listed);
+            Assert.Empty(AttachmentManager.GetAttachments(entry));
+        }
+
+        [Fact]
         public void RtfDescriptionBecomesTextAndHtml()
         {
             const string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\pard Hello \b World\b0\par Caf\'e9 \i 5 \u8364?\i0  <x>\par}";

@@ -556,5 +556,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string NameExpanded => Managers.VariableManager.ExpandVariables(Name);
 
         public bool IsExternalRepository => Guid.TryParse(RepositoryID, out var id) && id != Guid.Empty && id != Managers.ConnectionDefinitionManager.DefaultRepositoryID;
+
+        public bool Undocked { get; set; }
     }
 }

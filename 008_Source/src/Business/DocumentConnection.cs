@@ -14,5 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Filename { get; set; }
 
         public byte[] Data { get; set; }
+
+        public DocumentConnection Clone()
+        {
+            return (DocumentConnection)MemberwiseClone();
+        }
     }
 }

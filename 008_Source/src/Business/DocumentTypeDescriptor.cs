@@ -41,5 +41,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             string extension = System.IO.Path.GetExtension(fileName ?? string.Empty);
             return Extensions.Any(e => string.Equals(e, extension, StringComparison.OrdinalIgnoreCase));
         }
+
+        public bool IsDocumentFile(string fileName)
+        {
+            return IsOfExtension(fileName);
+        }
     }
 }

@@ -167,5 +167,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
+
+        public string DefaultSaveAsDocumentPath { get; set; } = string.Empty;
     }
 }

@@ -141,5 +141,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return document.DocumentDataMode == DocumentDataMode.UseLocalFile || document.DocumentDataMode == DocumentDataMode.ConnectionDocumentIsLocalFile;
         }
+
+        /// <summary>
+        /// The document type of a file, by its extension (Undefined when no type has it).
+        /// </summary>
+        public static DocumentTypeDescriptor GetDocumentType(string fileName)
+        {
+            return _descriptors.Find(d => d.IsOfExtension(fileName)) ?? new DocumentTypeDescriptor(DocumentConnectionType.Undefined, "Undefined", false);
+        }
     }
 }

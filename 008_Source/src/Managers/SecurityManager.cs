@@ -144,5 +144,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(table.Rows),
                 row => new GroupInfoEntity { ID = (Guid)row["ID"], Name = table.Columns.Contains("Name") ? row["Name"] as string : null }));
         }
+
+        public static CanSaveResult CanEdit(Connection connection)
+        {
+            return new CanSaveResult(EnableEdit(connection));
+        }
     }
 }

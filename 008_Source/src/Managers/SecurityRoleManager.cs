@@ -28,5 +28,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SecurityManager.IsAdministrator;
         }
+
+        /// <summary>
+        /// Security roles apply where the data source has its own users.
+        /// </summary>
+        public static bool IsSupported => SecurityManager.SecurityDataSource != null && SecurityManager.SecurityDataSource.IsUserSupported;
+
+        /// <summary>
+        /// Whether the user has a right on the entry: the administrator has every right, another user those of the entry's security group.
+        /// </summary>
+        public static bool HasAccess(Connection connection, SecurityRoleRight right, bool inherited)
+        {
+            return SecurityManager.IsAdministrator || SecurityManager.HasAccess(connection.SecurityGroup, SecurityManager.GetUserGroupInfos(SecurityManager.UserInfoID.Value, inherited));
+        }
     }
 }

@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
 
         void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
+
+        bool IsReady { get; }
     }
 }

@@ -35,5 +35,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public long Size { get; set; }
 
         public string Title { get; set; }
+
+        public DocumentConnection Document { get; set; } = new DocumentConnection();
+
+        public ConnectionDisplayMode DisplayMode { get; set; }
     }
 }

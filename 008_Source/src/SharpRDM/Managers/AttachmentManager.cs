@@ -4,8 +4,8 @@ using System.Text;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using System.IO;
-using Android.Webkit;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             } 
             else
             {
-                string extension = Java.Net.URLConnection.GuessContentTypeFromName(item.Filename);
+                string extension = Path.GetExtension(item.Filename).ToLowerInvariant();
 
                 switch (extension)
                 {

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The rights a security role gives on an entry.
+    /// </summary>
+    public enum SecurityRoleRight
+    {
+        AttachmentView,
+        AttachmentAddEditDelete
+    }
+}
