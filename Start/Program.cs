@@ -85,6 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
             ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
             ServiceContainer.Register(typeof(IImageUtilsService), new ConsoleImageUtilsService());
+            ServiceContainer.Register(typeof(IAddOnService), new AddOnService());
         }
     }
 }

@@ -60,5 +60,9 @@ namespace Daldevel.RemoteDesktopManager
         public static IHtmlExportService HtmlExportService => ServiceContainer.Resolve<IHtmlExportService>();
 
         public static IImageUtilsService ImageUtilsService => ServiceContainer.Resolve<IImageUtilsService>();
+
+        public static ISendKeyService SendKeyService => ServiceContainer.Resolve<ISendKeyService>();
+
+        public static IAddOnService AddOnService => ServiceContainer.Resolve<IAddOnService>();
     }
 }

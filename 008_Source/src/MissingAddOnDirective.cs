@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum MissingAddOnDirective
     {
-        DONT_SAVE
+        DONT_SAVE,
+        DoNotTryToInstall
     }
 }

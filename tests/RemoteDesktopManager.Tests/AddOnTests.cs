@@ -6,7 +6,11 @@ using Core.ConnectionTypeDescriptors.AddOns;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Start;
+using global::RemoteDesktopManager.AddOn;
+using global::RemoteDesktopManager.AddOn.OfficeAddOn;
+using global::RemoteDesktopManager.AddOn.SecureCRTAddOn;
 using Xunit;
 
 namespace RemoteDesktopManager.Tests
@@ -19,6 +23,42 @@ namespace RemoteDesktopManager.Tests
         {
             Assert.Equal(0, Program.Run(new StringReader(string.Empty), new StringWriter()));
             CoreServices.Initialize();
+        }
+
+        [Fact]
+        public void BuiltInAddOnsAreCataloguedAndTheirEntryTypesRegistered()
+        {
+            var names = Kernel.ConnectionTypeService.Descriptors.OfType<AddOnConnectionTypeDescriptor>().Select(d => d.Name).ToArray();
+            Assert.Subset(new System.Collections.Generic.HashSet<string>(names), new System.Collections.Generic.HashSet<string> { "Office Viewer", "PDF Viewer", "Visio Viewer", "SecureCRT", "Text/Note", "Windows Explorer", "Azure Storage" });
+
+            Assert.Equal("Office Viewer", Kernel.AddOnService.AddOnName(new Guid(OfficeAddOn.ADDON_ID).ToString()));
+            Assert.Equal("SecureCRT", Kernel.AddOnService.AddOnName(SecureCRTAddOn.ADDON_ID));
+            Assert.Equal(AddOnInfo.AddOnType.DataEntryAddOn, AddOnManager.GetAddOnInfo(SerialDataEntryAddOn.ADDON_ID).Type);
+        }
+
+        [Fact]
+        public void AnAddOnRegisteredTwiceIsRefused()
+        {
+            var output = new StringWriter();
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), output));
+            int count = Kernel.ConnectionTypeService.Descriptors.Length;
+
+            AddOnManager.RegisterIntegrated(new OfficeAddOn());
+
+            Assert.Equal(count, Kernel.ConnectionTypeService.Descriptors.Length);
+            Assert.Contains("Office Viewer", output.ToString());
+        }
+
+        [Fact]
+        public void AddOnKeepsItsSettingsAndEncryptsItsData()
+        {
+            var id = new Guid(SecureCRTAddOn.ADDON_ID);
+            Assert.True(AddOnServices.Instance.SaveGlobalAddOnSettings(id, "<Sessions>/srv/crt</Sessions>"));
+            Assert.Equal("<Sessions>/srv/crt</Sessions>", AddOnServices.Instance.GetGlobalAddOnSettings(id));
+
+            string secret = Kernel.AddOnService.Encrypt("p@ss", SecureCRTAddOn.ADDON_ID);
+            Assert.NotEqual(secret, Kernel.AddOnService.Encrypt("p@ss", OfficeAddOn.ADDON_ID));
+            Assert.Equal("p@ss", Kernel.AddOnService.Decrypt(secret, SecureCRTAddOn.ADDON_ID));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace RemoteDesktopManager.Tests
             string first = Start();
             Assert.Contains("Remote Desktop Manager 5.0 started", first);
             Assert.Contains("30 day(s) left", first);
-            Assert.Contains("Entry types: 80", first);
+            Assert.Contains("Entry types: 87", first);
             Assert.Contains("Remote Desktop Manager shut down", first);
             Assert.False(Daldevel.RemoteDesktopManager.Services.Application.HasClient);
             Assert.True(File.Exists(RegistrationManager.StateFile));

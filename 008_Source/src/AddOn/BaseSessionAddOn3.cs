@@ -63,5 +63,36 @@ namespace RemoteDesktopManager.AddOn
         {
             return parameters;
         }
+
+        /// <summary>
+        /// The words the entry type is found by.
+        /// </summary>
+        public virtual string[] Keywords
+        {
+            get { return new string[0]; }
+        }
+
+        public virtual bool SupportEmbedded
+        {
+            get { return false; }
+        }
+
+        public virtual bool SupportExternal
+        {
+            get { return true; }
+        }
+
+        public virtual bool SupportPreConnect
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The processes of the add-on's program that are running.
+        /// </summary>
+        public virtual System.Diagnostics.Process[] GetOpenedConnections()
+        {
+            return new System.Diagnostics.Process[0];
+        }
     }
 }

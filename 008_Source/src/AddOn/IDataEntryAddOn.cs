@@ -1,14 +1,9 @@
-using System;
-
 namespace RemoteDesktopManager.AddOn
 {
     /// <summary>
     /// An add-on that adds a kind of data entry.
     /// </summary>
-    public interface IDataEntryAddOn
+    public interface IDataEntryAddOn : IAddOn
     {
-        Guid AddOnID { get; }
-
-        string Name { get; }
     }
 }

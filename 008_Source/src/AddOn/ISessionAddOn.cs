@@ -1,14 +1,12 @@
-using System;
-
 namespace RemoteDesktopManager.AddOn
 {
     /// <summary>
-    /// An add-on that adds an entry type.
+    /// An add-on that adds an entry type, opened inside the application (embedded) or in its own program (external).
     /// </summary>
-    public interface ISessionAddOn
+    public interface ISessionAddOn : IAddOn
     {
-        Guid AddOnID { get; }
+        bool SupportEmbedded { get; }
 
-        string Name { get; }
+        bool SupportExternal { get; }
     }
 }

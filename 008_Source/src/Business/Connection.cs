@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class Connection
+    public class Connection : global::RemoteDesktopManager.AddOn.ISessionDataEntry
     {
         public Guid ID { get; set; } = Guid.NewGuid();
 
@@ -558,5 +558,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsExternalRepository => Guid.TryParse(RepositoryID, out var id) && id != Guid.Empty && id != Managers.ConnectionDefinitionManager.DefaultRepositoryID;
 
         public bool Undocked { get; set; }
+
+        /// <summary>
+        /// Adds a kind of information to the data entry.
+        /// </summary>
+        public void AddDataEntryKind(DataEntryConnectionType kind)
+        {
+            DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = kind });
+        }
     }
 }

@@ -297,5 +297,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Managers.HtmlExportManager.GetDefaultHtmlStyle(null, ConnectionType.ToString() + SubType, mode);
         }
+
+        /// <summary>
+        /// The add-ons the entry needs that are not installed; an installed type needs none.
+        /// </summary>
+        public virtual string[] GetMissingAddOnID(Connection connection)
+        {
+            return new string[0];
+        }
     }
 }

@@ -6,5 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class RunAsConnection
     {
         public string CredentialConnectionID { get; set; }
+
+        public CredentialResolverConnectionType CredentialSource { get; set; }
     }
 }

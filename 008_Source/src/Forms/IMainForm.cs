@@ -12,5 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Forms
         void ApplyFilter();
 
         void SelectConnections(Connection[] connections);
+
+        string CurrentGroup { get; }
     }
 }

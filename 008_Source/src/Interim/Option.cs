@@ -169,5 +169,45 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<global::Services.Android.CertificateItem> InstalledCertificates { get; set; } = new List<global::Services.Android.CertificateItem>();
 
         public string DefaultSaveAsDocumentPath { get; set; } = string.Empty;
+
+        public MissingAddOnDirective MissingAddOnDirective { get; set; } = MissingAddOnDirective.DONT_SAVE;
+
+        public List<OptionGlobalAddOnSettings> AddOnGlobalSettingsList { get; set; } = new List<OptionGlobalAddOnSettings>();
+
+        public OptionGlobalAddOnSettings FindGlobalAddOnSettings(Guid addOnId)
+        {
+            return AddOnGlobalSettingsList.FirstOrDefault(settings => settings.AddOnId == addOnId);
+        }
+
+        public string GetGlobalAddOnSettings(Guid addOnId)
+        {
+            return FindGlobalAddOnSettings(addOnId)?.Data;
+        }
+
+        public bool SaveGlobalAddOnSettings(Guid addOnId, string data)
+        {
+            OptionGlobalAddOnSettings settings = FindGlobalAddOnSettings(addOnId);
+
+            if (settings == null)
+            {
+                AddOnGlobalSettingsList.Add(new OptionGlobalAddOnSettings(addOnId, data));
+            }
+            else
+            {
+                settings.Data = data;
+            }
+
+            return true;
+        }
+
+        public object GetProperty(string containerName, string propertyName)
+        {
+            return BusinessHelper.GetProperty(this, containerName, propertyName);
+        }
+
+        public bool SetProperty(string path, string propertyName, object value)
+        {
+            return BusinessHelper.SetProperty(this, path, propertyName, value);
+        }
     }
 }

@@ -31,5 +31,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return Descriptors.OfType<VPNTypeDescriptor>().FirstOrDefault(d => d.IsOfType(application, subType));
         }
+
+        private static readonly List<global::RemoteDesktopManager.AddOn.IVPNAddOn> vpnAddOns = new List<global::RemoteDesktopManager.AddOn.IVPNAddOn>();
+
+        public static global::RemoteDesktopManager.AddOn.IVPNAddOn[] AddOns => vpnAddOns.ToArray();
+
+        public static void RegisterAddOn(global::RemoteDesktopManager.AddOn.IVPNAddOn vpnAddOn, bool isAddOn)
+        {
+            if (vpnAddOn == null || vpnAddOn.AddOnID == Guid.Empty)
+                return;
+
+            vpnAddOns.Add(vpnAddOn);
+        }
+
+        public static void ShowWaitVPN(int waitTime)
+        {
+            Kernel.UIService.Sleep(waitTime);
+        }
     }
 }

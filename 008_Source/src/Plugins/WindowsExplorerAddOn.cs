@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Core;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using RemoteDesktopManager.AddOn;
 using Image = Core.Graphics.Image;
 

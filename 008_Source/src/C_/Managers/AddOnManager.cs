@@ -3,18 +3,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Configurations.Application;
-using Daldevel.RemoteDesktopManager.Services.Infrastructure.Configurations.Application;
 using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;
 using SystemExtension = Daldevel.Utils.SystemExtension;
 using System.IO;
-using RemoteDesktopManager.AddOn.SessionService;
+using ConnectionKind = Daldevel.RemoteDesktopManager.ConnectionType;
+using DataEntryConnectionKind = Daldevel.RemoteDesktopManager.DataEntryConnectionType;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -218,6 +216,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             AddOnServices.Init(new AddOnServiceProvider());
             RegisterIntegrated(new global::RemoteDesktopManager.AddOn.AzureStorageExplorerAddOn.AzureStorageExplorerAddOn());
             RegisterIntegrated(new global::RemoteDesktopManager.AddOn.AmmyyAdminAddOn.AmmyyAdminAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.OfficeAddOn.OfficeAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.PDFAddOn.PDFAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.VisioAddOn.VisioAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.SecureCRTAddOn.SecureCRTAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.VmrcAddon.VMwareVmrcAddOn());
+            RegisterIntegrated(new TextAddOn());
+            RegisterIntegrated(new WindowsExplorerAddOn());
+            RegisterIntegrated(new global::RemoteDesktopManager.AddOn.TheGreenBowVPNAddOn.TheGreenBowVPNAddOn());
         }
 
         public static void Register(string addOnFileName, ISessionAddOn sessionAddOn, bool isAddOn)
@@ -534,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var connection = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
 
                 connection.Name = name;
-                connection.Kind = kind;
+                connection.ConnectionType = kind;
                 connection.HostWithPort = host;
 
                 return connection;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
 using Microsoft.Win32;
-using Daldevel.VPN;
 using Daldevel.RemoteDesktopManager;
 
 namespace RemoteDesktopManager.AddOn.TheGreenBowVPNAddOn
