@@ -151,6 +151,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string CurrentLanguage { get; set; } = "en-US";
 
+        public int MRUMaxItem { get; set; } = 10;
+
         public List<CustomInstallationPath> CustomInstallationPathList { get; set; } = new List<CustomInstallationPath>();
 
         public CustomInstallationPath[] CustomInstallationPathArray => CustomInstallationPathList.ToArray();
@@ -209,5 +211,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         {
             return BusinessHelper.SetProperty(this, path, propertyName, value);
         }
+
+        public int ClearClipboardDelay { get; set; } = 10;
     }
 }

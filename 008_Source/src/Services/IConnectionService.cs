@@ -10,5 +10,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
 
         bool IsReady { get; }
+
+        Business.Connection[] Connections { get; }
+
+        Business.Connection[] Groups { get; }
+
+
+        Business.Connectors.Results.ConnectionResult OpenConnection(Business.Connection connection, OpenConnectionMode mode);
     }
 }
