@@ -58,7 +58,7 @@ namespace RemoteDesktopManager.Tests
         {
             Start();
             var addOns = Kernel.ConnectionTypeService.Descriptors.OfType<AddOnConnectionTypeDescriptor>().ToArray();
-            Assert.Equal(2, addOns.Length);
+            Assert.Equal(9, addOns.Length);
             foreach (var addOn in addOns)
             {
                 Assert.Same(addOn, Kernel.ConnectionTypeService.Find(ConnectionType.AddOn, addOn.SessionAddOn.AddOnID.ToString().ToUpperInvariant()));
