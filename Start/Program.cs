@@ -92,6 +92,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
             ServiceContainer.Register(typeof(IImageUtilsService), new ConsoleImageUtilsService());
             ServiceContainer.Register(typeof(IAddOnService), new AddOnService());
+            ServiceContainer.Register(typeof(IImageService), new ImageService());
+            ServiceContainer.Register(typeof(Core.Graphics.IBitmapWrapperFactory), new ConsoleBitmapWrapperFactory());
         }
     }
 }

@@ -66,5 +66,7 @@ namespace Daldevel.RemoteDesktopManager
         public static ISendKeyService SendKeyService => ServiceContainer.Resolve<ISendKeyService>();
 
         public static IAddOnService AddOnService => ServiceContainer.Resolve<IAddOnService>();
+
+        public static IImageService ImageService => ServiceContainer.Resolve<IImageService>();
     }
 }

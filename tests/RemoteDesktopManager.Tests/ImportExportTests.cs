@@ -150,6 +150,30 @@ namespace RemoteDesktopManager.Tests
             Assert.Empty(AttachmentManager.GetAttachments(entry));
         }
 
+        private static byte[] Png(int size)
+        {
+            var header = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, (byte)size, 0, 0, 0, (byte)size, 8, 6, 0, 0, 0 };
+            return header;
+        }
+
+        [Fact]
+        public void BuiltInCustomAndEmbeddedImagesAreListedAndLoaded()
+        {
+            Assert.Equal("RDPLarge", Kernel.ImageService.GetDefaultLargeImage(ConnectionType.RDPConfigured, null).Name);
+
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
+            var samples = global::Services.Android.Managers.CustomImageManager.GetCustomLargesImages();
+            Assert.Equal("SampleServerLarge", samples.Single(set => set.ImageName == "SampleServer").LargeImage.Name);
+            Assert.Equal("SampleServerSmall", global::Services.Android.Managers.CustomImageManager.LoadCustomSmallImage("SampleServer").Name);
+            Assert.Equal("RDPLarge", global::Services.Android.Managers.CustomImageManager.LoadCustomLargeImage("SYS_RDP").Name);
+
+            var entries = new[] { 16, 32 }.Select(size => new Connection { ID = Guid.NewGuid(), Name = "Icon" + size, Image = Png(size) }).ToArray();
+            int before = Kernel.ImageService.SmallImageList.Images.Count;
+            ImageManager.LoadConnectionImagesAddHoc(entries);
+            Assert.Equal(before + 2, Kernel.ImageService.SmallImageList.Images.Count);
+            Assert.Equal(32, ((Core.Graphics.IBitmapWrapper)Kernel.ImageService.GetLargeImage(entries[1])).Width);
+        }
+
         [Fact]
         public void RtfDescriptionBecomesTextAndHtml()
         {

@@ -19,5 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public override string SubType => SessionAddOn.AddOnID.ToString();
 
         public override string Name => SessionAddOn.Name;
+
+        public override Core.Graphics.IImage DefaultSmallImage => SessionAddOn.SmallImage ?? base.DefaultSmallImage;
     }
 }

@@ -54,5 +54,24 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return infos.ToArray();
             }
         }
+
+        /// <summary>
+        /// The name of the type's images, without the "Large"/"Small" suffix.
+        /// </summary>
+        public virtual string ImageName => TypeID;
+
+        public virtual Core.Graphics.IImage DefaultLargeImage => Core.Graphics.Image.ImageNamed(ImageName + "Large");
+
+        public virtual Core.Graphics.IImage DefaultSmallImage => Core.Graphics.Image.ImageNamed(ImageName + "Small");
+
+        public virtual Core.Graphics.IImage GetLargeImage(string connectionSubType)
+        {
+            return DefaultLargeImage;
+        }
+
+        public virtual Core.Graphics.IImage GetSmallImage(string connectionSubType)
+        {
+            return DefaultSmallImage;
+        }
     }
 }

@@ -460,7 +460,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string DescriptionUrl { get; set; }
 
-        public string Image { get; set; }
+        public byte[] Image { get; set; }
 
         public Connection Clone()
         {
@@ -547,7 +547,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ImageName { get; set; }
 
-        public bool HasImage => !string.IsNullOrEmpty(Image);
+        public bool HasImage => Image != null && Image.Length > 0;
 
         public string ImageMD5 => HasImage ? Managers.EncryptionManager.CalculateMD5(Image) : string.Empty;
 

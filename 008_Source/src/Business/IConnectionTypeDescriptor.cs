@@ -18,5 +18,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool IsSupported { get; }
 
         InstallationPathInfo[] InstallationPathInfos { get; }
+
+        Core.Graphics.IImage DefaultLargeImage { get; }
+
+        Core.Graphics.IImage DefaultSmallImage { get; }
+
+        Core.Graphics.IImage GetLargeImage(string connectionSubType);
+
+        Core.Graphics.IImage GetSmallImage(string connectionSubType);
     }
 }

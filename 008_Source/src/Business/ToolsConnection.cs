@@ -29,5 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CredentialDynamicValue { get; set; }
 
         public string CredentialConnectionGroup { get; set; }
+
+        public ApplicationToolConnectionType ApplicationToolConnectionType { get; set; }
     }
 }

@@ -17,5 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public abstract void SetDomain(Connection connection, string domain);
 
         public abstract void SetPassword(Connection connection, string password);
+
+        public Core.Graphics.IImage LargeImage => DefaultLargeImage;
+
+        public Core.Graphics.IImage SmallImage => DefaultSmallImage;
     }
 }

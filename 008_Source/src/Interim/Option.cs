@@ -213,5 +213,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         public int ClearClipboardDelay { get; set; } = 10;
+
+        public bool DisableCustomImages { get; set; }
     }
 }

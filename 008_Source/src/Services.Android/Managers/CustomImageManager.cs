@@ -42,7 +42,7 @@ namespace Services.Android.Managers
 				AddDescriptorIfMissing(SystemPrefix + desc.TypeID, desc);
 			}
 
-			foreach (ConnectionTypeDescriptor desc in ConnectionTypeDescriptorManager.GetConnectionTypeDescriptors())
+			foreach (ConnectionTypeDescriptor desc in ConnectionTypeManager.Descriptors)
 			{
 				AddDescriptorIfMissing(SystemPrefix + desc.TypeID, desc);
 			}

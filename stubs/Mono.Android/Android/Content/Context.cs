@@ -12,6 +12,8 @@ namespace Android.Content
     {
         public virtual Context ApplicationContext => Android.App.Application.Context;
 
+        public virtual Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
+
         public virtual Java.IO.File FilesDir => new Java.IO.File(Folder("files"));
 
         public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));

@@ -5,7 +5,6 @@ using System.Net;
 using System.Xml.XPath;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -192,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static IImage GetDefaultLargeImage(CredentialResolverConnectionType connectionType, string connectionSubType)
 		{
-            CredentialResolverConnectionTypeDescriptor descriptor = CredentialResolverTypeManager.Find(connectionType, connectionSubType);
+            CredentialResolverConnectionTypeDescriptor descriptor = CredentialTypeManager.Find(connectionType, connectionSubType);
 			if (descriptor == null)
 				return Image.ImageNamed(Properties.Resources.CredentialDefaultLarge);
 
@@ -310,7 +309,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static IImage GetDefaultSmallImage(CredentialResolverConnectionType connectionType, string connectionSubType)
 		{
-            CredentialResolverConnectionTypeDescriptor descriptor = CredentialResolverTypeManager.Find(connectionType, connectionSubType);
+            CredentialResolverConnectionTypeDescriptor descriptor = CredentialTypeManager.Find(connectionType, connectionSubType);
 			if (descriptor == null)
 				return Image.ImageNamed(Properties.Resources.CredentialDefaultSmall);
 
@@ -585,11 +584,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 
 			var factory = ServiceContainer.Resolve<IBitmapWrapperFactory>();
-			var image = factory.Create(new MemoryStream(connection.Image));
-            if (image.Width != 16 || image.Height != 16)
+			var image2 = factory.Create(new MemoryStream(connection.Image));
+            if (image2.Width != 16 || image2.Height != 16)
                 return factory.Create(new MemoryStream(connection.Image));
 		    
-		    return image;
+		    return image2;
 	    }
 
 		public static int GetSmallImageIndex(ImageCollection imageList, int id)
@@ -626,7 +625,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				var largeImage = descriptorItem.GetLargeImage(connectionSubType);
                 if (largeImage != null)
                 {
-                    if (largeImage.ImageName == imageNameEx)
+                    if (largeImage.Name == imageNameEx)
                         return true;
                 }
 			}
@@ -669,7 +668,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				AddSubConnectionImages(imageName, connectionTypeImpl, connectionTypeImpl.ConnectionSubTypeValues);
 			}
 
-			foreach (CredentialResolverConnectionTypeDescriptor connectionTypeImpl in CredentialResolverTypeManager.Descriptors)
+			foreach (CredentialResolverConnectionTypeDescriptor connectionTypeImpl in CredentialTypeManager.Descriptors)
 			{
 				string imageName = CREDENTIALRESOLVER + connectionTypeImpl.ConnectionType;
 				Add(connectionTypeImpl.GetSmallImage(null), connectionTypeImpl.GetLargeImage(null), imageName);
@@ -762,7 +761,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					{
 						var iconBitmapWrapper = RemoteDesktopManager.ServiceContainer.Resolve<IBitmapWrapperFactory>().Create(new MemoryStream(item.Image));
 						AddIfNotExist(iconBitmapWrapper, iconBitmapWrapper, item.ImageMD5);
-						return;
+						continue;
 					}
 
 					if (!String.IsNullOrEmpty(item.ImageName))
@@ -812,7 +811,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		private static IImage GetImageInternal(string fileName, int defaultWidth)
 		{
-			fileName = RemoteDesktopManager.Kernel.VariableService.ExpandVariables(fileName);
+			fileName = VariableManager.ExpandVariables(fileName);
 
 			if (!File.Exists(fileName))
 				return null;

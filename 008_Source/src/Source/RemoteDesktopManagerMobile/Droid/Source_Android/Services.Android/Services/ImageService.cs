@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return Manager.ImageManager.GetDefaultLargeImage(connectionType, connectionSubType);
         }
 
-        public IImage GetDefaultLargeImage(VPNApplication connectionType, string connectionSubType)
+        public IImage GetDefaultLargeImage(Business.VPNApplication connectionType, string connectionSubType)
         {
             return Manager.ImageManager.GetDefaultLargeImage(connectionType, connectionSubType);
         }
@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return Manager.ImageManager.GetDefaultSmallImage(connectionType, connectionSubType);
         }
 
-        public IImage GetDefaultSmallImage(VPNApplication connectionType, string connectionSubType)
+        public IImage GetDefaultSmallImage(Business.VPNApplication connectionType, string connectionSubType)
         {
             return Manager.ImageManager.GetDefaultSmallImage(connectionType, connectionSubType);
         }
