@@ -152,6 +152,56 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// Asks for the authenticator's code; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowGoogleAuthenticatorLogin(string title)
+        {
+            string code = Ask(title + " code:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        /// <summary>
+        /// Asks for the Yubikey's one-time password; canceled at the end of the input.
+        /// </summary>
+        public TwoFactorLoginResult ShowYubikeyLogin()
+        {
+            string code = Ask("Yubikey:");
+            return new TwoFactorLoginResult { Key = code, Canceled = code == null };
+        }
+
+        public VaultLoginResult ShowLastPassLogin(string accountName)
+        {
+            return AskVaultPassword("LastPass", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("LastPass");
+        }
+
+        public VaultLoginResult ShowPasswordBoxLogin(string accountName)
+        {
+            return AskVaultPassword("PasswordBox", accountName);
+        }
+
+        public SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("PasswordBox");
+        }
+
+        private VaultLoginResult AskVaultPassword(string vault, string accountName)
+        {
+            string password = Ask(string.Format("{0} password for {1}:", vault, accountName));
+            return new VaultLoginResult { Passphrase = password, Canceled = password == null };
+        }
+
+        private SelectVaultEntryResult AskVaultEntry(string vault)
+        {
+            string id = Ask(vault + " entry ID:");
+            return new SelectVaultEntryResult { UuId = id, Canceled = string.IsNullOrEmpty(id) };
+        }
+
+        /// <summary>
         /// Lists the items numbered from 1 and returns the one whose number is answered, or null.
         /// </summary>
         public string ShowSelectFromStringList(string icon, string title, string[] items)
@@ -508,6 +558,24 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// The console shows no modal dialog that stays open.
+        /// </summary>
+        public IntPtr ModalSession => IntPtr.Zero;
+
+        /// <summary>
+        /// The message given, else the exception's.
+        /// </summary>
+        public DialogResult ShowUnableToConnectToDataSource(BaseConnectionDataSource dataSource, Exception exception, string message, bool allowOffline = false)
+        {
+            return ShowUnableToConnectToDataSource(dataSource, message ?? exception?.Message, allowOffline);
+        }
+
+        public void ShowRequiredInstall(string message, string path)
+        {
+            output.WriteLine("{0} ({1})", message, path);
+        }
+
+        /// <summary>
         /// The Dropbox access token is the answer; empty at the end of the input.
         /// </summary>
         public string GetDropboxAccessToken(string apiKey)
@@ -522,7 +590,7 @@ namespace Daldevel.RemoteDesktopManager.Start
 
         public string GetAccessDeniedMessage(CanSaveResult result, bool add)
         {
-            return string.Format("Access denied: you may not {0} entries in '{1}'.", add ? "add" : "edit", result?.Message);
+            return string.Format("Access denied: you may not {0} entries here.", add ? "add" : "edit");
         }
 
         /// <summary>
@@ -559,6 +627,21 @@ namespace Daldevel.RemoteDesktopManager.Start
         {
             output.WriteLine(message);
             action(new ConsoleWaitProgress(output, maximum));
+        }
+
+        public void ShowWaitingForVPN(int seconds)
+        {
+            output.WriteLine("Waiting {0} s for the VPN", seconds);
+            Thread.Sleep(seconds * 1000);
+        }
+
+        /// <summary>
+        /// "y" closes the VPN, "l" asks again later, anything else keeps it open.
+        /// </summary>
+        public DialogResult ShowVPNAutocloseConfirmation(Connection connection)
+        {
+            string answer = Ask(string.Format("Close the VPN of {0} (y), ask later (l) or keep it:", connection.Name))?.Trim();
+            return answer == "y" ? DialogResult.OK : answer == "l" ? DialogResult.None : DialogResult.Cancel;
         }
 
         public bool PromptBeforeConnectionMessage(ConnectionEvents events)

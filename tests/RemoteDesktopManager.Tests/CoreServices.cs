@@ -40,7 +40,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
                 ServiceContainer.Register(typeof(IPingService), new PingService());
                 ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
-                ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Start.ConsoleUserNotificationService(TextWriter.Null));
+                ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
                 initialized = true;
             }
 

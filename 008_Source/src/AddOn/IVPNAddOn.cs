@@ -1,7 +1,9 @@
+using System;
+
 namespace RemoteDesktopManager.AddOn
 {
     /// <summary>
-    /// An add-on that opens a VPN before an entry connects.
+    /// An add-on that adds a VPN type.
     /// </summary>
     public interface IVPNAddOn : IAddOn
     {

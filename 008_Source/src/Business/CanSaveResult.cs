@@ -1,18 +1,24 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// Whether the user may save an entry at a place, and why not.
+    /// Whether the user may save (add, edit or delete) entries in a place: Allowed or Denied, its Result true when allowed.
     /// </summary>
-    public class CanSaveResult
+    public sealed class CanSaveResult
     {
-        public CanSaveResult(bool result, string message = null)
+        public static readonly CanSaveResult Allowed = new CanSaveResult(true);
+
+        public static readonly CanSaveResult Denied = new CanSaveResult(false);
+
+        private CanSaveResult(bool result)
         {
             Result = result;
-            Message = message;
         }
 
         public bool Result { get; private set; }
 
-        public string Message { get; private set; }
+        public override string ToString()
+        {
+            return Result ? nameof(Allowed) : nameof(Denied);
+        }
     }
 }

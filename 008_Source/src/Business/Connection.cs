@@ -567,6 +567,21 @@ namespace Daldevel.RemoteDesktopManager.Business
             DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = kind });
         }
 
+        /// <summary>
+        /// The entry whose private key this entry uses.
+        /// </summary>
+        public string PrivateKeyConnectionID { get; set; }
+
+        public PingConnectionMode PingConnectionMode { get; set; }
+
+        /// <summary>
+        /// The descriptor of the entry's type.
+        /// </summary>
+        public ConnectionTypeDescriptor GetConnectionTypeDescriptor()
+        {
+            return Managers.ConnectionTypeManager.Find(ConnectionType, ConnectionSubType);
+        }
+
         public void ApplyOverride(BaseConnectionOverride connectionOverride, bool applyCredentials)
         {
             if (!applyCredentials || !connectionOverride.OverrideCredential)

@@ -11,5 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         string[] GetPaths(InstallationPathInfo installationPathInfo, bool fullPath, bool withDefault);
 
         string GetPath(string name, bool fullPath, bool withDefault, bool select);
+
+        string GetFullPathForApplication(string name);
     }
 }
