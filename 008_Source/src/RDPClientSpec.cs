@@ -2,6 +2,8 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum RDPClientSpec
     {
-        IE11
+        IE11,
+        UseMstsc,
+        UseMstscSpan
     }
 }

@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// The colour depth of a remote desktop.
+    /// The colour depth of a remote desktop; the Bit_ names are the remote desktop client's.
     /// </summary>
     public enum ScreenColor
     {
@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager
         C15Bits,
         C16Bits,
         C24Bits,
-        C32Bits
+        C32Bits,
+        Bit_8 = C256,
+        Bit_15 = C15Bits,
+        Bit_16 = C16Bits,
+        Bit_24 = C24Bits,
+        Bit_32 = C32Bits
     }
 }

@@ -76,6 +76,7 @@ namespace RemoteDesktopManager.Tests
 
             File.WriteAllText(Path.Combine(folder, mstsc.CheckFileNames[0]), string.Empty);
             Assert.True(Kernel.InstallationPathService.EnsureConfigured(mstsc.Name, false));
+            Assert.Equal(Path.Combine(folder, mstsc.CheckFileNames[0]), ClientDefinition.DefaultClientLocation);
         }
 
         [Fact]

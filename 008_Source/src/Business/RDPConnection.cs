@@ -79,5 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool UseRedirectionServerName { get; set; }
 
         public string WorkspaceId { get; set; }
+
+        public string Winposstr { get; set; }
     }
 }

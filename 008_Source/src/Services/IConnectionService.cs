@@ -17,5 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 
         Business.Connectors.Results.ConnectionResult OpenConnection(Business.Connection connection, OpenConnectionMode mode);
+
+        Business.Connection Prepare(Business.Connection connection, bool applyCredentials, bool applyAlternate, bool applyVPN, bool copy = true, bool applyOverrideCredentials = true, CredentialResolveMode credentialResolveMode = CredentialResolveMode.ALL);
     }
 }

@@ -15,9 +15,9 @@ using DefaultBoolean = Daldevel.RemoteDesktopManager.DefaultBoolean;
 using KeyboardHook = Daldevel.RemoteDesktopManager.KeyboardHook;
 using RDPNetworkConnectionType = Daldevel.RemoteDesktopManager.RDPNetworkConnectionType;
 using RDPGatewayCredentialsSource = Daldevel.RemoteDesktopManager.RDPGatewayCredentialsSource;
-using RDPGatewayUsageMethod = Daldevel.RemoteDesktopManager.RDPGatewayUsageMethod;
-using RDPVideoPlaybackMode = Daldevel.RemoteDesktopManager.RDPVideoPlaybackMode;
-using RDPGatewayProfileUsageMethod = Daldevel.RemoteDesktopManager.RDPGatewayProfileUsageMethod;
+using RDPGatewayUsageMethod = Daldevel.RemoteDesktopManager.Business.RDPGatewayUsageMethod;
+using RDPVideoPlaybackMode = Daldevel.RemoteDesktopManager.Business.RDPVideoPlaybackMode;
+using RDPGatewayProfileUsageMethod = Daldevel.RemoteDesktopManager.Business.RDPGatewayProfileUsageMethod;
 using ScreenColor = Daldevel.RemoteDesktopManager.ScreenColor;
 using SoundHook = Daldevel.RemoteDesktopManager.SoundHook;
 
