@@ -163,6 +163,7 @@ namespace RemoteDesktopManager.Tests
 
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
             var samples = global::Services.Android.Managers.CustomImageManager.GetCustomLargesImages();
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(null);
             Assert.Equal("SampleServerLarge", samples.Single(set => set.ImageName == "SampleServer").LargeImage.Name);
             Assert.Equal("SampleServerSmall", global::Services.Android.Managers.CustomImageManager.LoadCustomSmallImage("SampleServer").Name);
             Assert.Equal("RDPLarge", global::Services.Android.Managers.CustomImageManager.LoadCustomLargeImage("SYS_RDP").Name);
