@@ -553,8 +553,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ConnectionMasterSubType { get; set; }
 
-        public string NameExpanded => Managers.VariableManager.ExpandVariables(Name);
-
         public bool IsExternalRepository => Guid.TryParse(RepositoryID, out var id) && id != Guid.Empty && id != Managers.ConnectionDefinitionManager.DefaultRepositoryID;
 
         public bool Undocked { get; set; }
@@ -613,6 +611,37 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
+        }
+
+        public string RemoteAppName { get; set; }
+
+        /// <summary>
+        /// Whether this opened entry runs the given remote application (any entry matches when none is named).
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.IsNullOrEmpty(remoteAppName) || string.Equals(RemoteAppName, remoteAppName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool DisableUserSpecificSettings { get; set; }
+
+        public SyncConnection Sync { get; set; } = new SyncConnection();
+
+        /// <summary>
+        /// Where the entry came from when a synchronizer made it: the synchronizer entry's ID.
+        /// </summary>
+        public string CreationSource { get; set; }
+
+        [XmlIgnore]
+        public string NameExpanded => (Name ?? string.Empty).ExpandVariables();
+
+        public void RemoveChild(Connection child)
+        {
+            Children = Children.Where(c => c != child).ToArray();
+            if (child.Parent == this)
+            {
+                child.Parent = null;
+            }
         }
     }
 }

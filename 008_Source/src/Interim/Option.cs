@@ -250,5 +250,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int ClearClipboardDelay { get; set; } = 10;
 
         public bool DisableCustomImages { get; set; }
+
+        public bool SynchronizerEnableExecution { get; set; } = true;
+
+        public bool SynchronizerForceAutomaticRefresh { get; set; }
+
+        public int SynchronizerAutomaticRefreshTimer { get; set; } = 60;
     }
 }

@@ -27,13 +27,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LogConnection(connection, string.Format("Checked out until {0}: {1}", expirationDate, comment));
         }
 
-        public static void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo, bool viaAgent)
+        public static void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo, bool viaAgent = false)
         {
             LocalLogManager.InsertLog(LocalLogType.Information, "Connection closed");
             ConnectionManager.DataSource?.Log.LogConnectionClosed(logConnectionClosedInfo);
         }
 
-        public static void LogConnectionInformation(Connection connection, string message, bool viaAgent)
+        public static void LogConnectionInformation(Connection connection, string message, bool viaAgent = false)
         {
             LogConnection(connection, message);
         }

@@ -378,5 +378,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 .Select(row => new GroupInfoEntity { ID = (Guid)row["ID"], Name = table.Columns.Contains("Name") ? row["Name"] as string : null })
                 .ToArray();
         }
+
+        /// <summary>
+        /// What the current user runs: the edition of the application.
+        /// </summary>
+        public static InfoManager CurrentUser => InfoManager.Instance;
     }
 }

@@ -16,7 +16,7 @@ using DataEntryConnectionKind = Daldevel.RemoteDesktopManager.DataEntryConnectio
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public static class AddOnManager
+    public static partial class AddOnManager
     {
         public class AddOnDescriptor
         {
