@@ -41,6 +41,8 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IPingService), new PingService());
                 ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
                 ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
+                // the entry-type catalogues, as the start registers them (the icon cache reads them once)
+                Application.Initialise();
                 initialized = true;
             }
 
