@@ -81,7 +81,8 @@ namespace RemoteDesktopManager.Tests
             File.WriteAllLines(file, new[]
             {
                 "full address:s:fe80::1%eth0", "server port:i:3390", "username:s:bob", "domain:s:LAB", "desktopwidth:i:1024", "desktopheight:i:768",
-                "session bpp:i:16", "bitmapcachepersistenable:i:1", "redirectclipboard:i:0", "audiomode:i:2", "gatewayhostname:s:gw.lab"
+                "session bpp:i:16", "bitmapcachepersistenable:i:1", "redirectclipboard:i:0", "audiomode:i:2", "gatewayhostname:s:gw.lab",
+                "keyboardhook:i:1", "authentication level:i:2"
             });
             var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
 
@@ -93,6 +94,10 @@ namespace RemoteDesktopManager.Tests
             Assert.False(entry.DisableBitmapCache);
             Assert.False(entry.UsesClipboard);
             Assert.Equal(SoundHook.DoNotPlay, entry.SoundHook);
+
+            // the remote desktop client writes the settings back with the values the file had
+            Assert.Equal(new[] { 2, 1, 16 }, new[] { Client.ClientDefinition.ConvertEnum(entry.SoundHook), Client.ClientDefinition.ConvertEnum(entry.KeyboardHook), Client.ClientDefinition.ConvertScreenColor(entry.ScreenColor) });
+            Assert.Equal(2u, Client.ClientDefinition.ConvertAuthenticationLevelToValue(entry.AuthentificationLevel));
         }
 
         [Fact]
