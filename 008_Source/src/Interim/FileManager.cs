@@ -157,5 +157,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return (Path.GetExtension(fileName.ToLower()) == Business.FileExtension.VNCConfiguration.ToLower());
         }
+
+        public static string OfflineDataDirectory
+        {
+            get { return Path.Combine(LocalApplicationDirectory, ConnectionManager.DataSource.ID.ToString().ToUpper()); }
+        }
+
+        public static string RepositoriesFileName
+        {
+            get { return Path.Combine(OfflineDataDirectory, "repositories.json"); }
+        }
+
+        public static string[] GetOfflineDataFileNames()
+        {
+            var directory = OfflineDataDirectory;
+            return Directory.Exists(directory) ? Directory.GetFiles(directory, "*.dat") : new string[0];
+        }
+
+        public static string GetOfflineUserInfoFileName(BaseConnectionDataSource connectionDataSource)
+        {
+            return connectionDataSource.ID + "-UserInfo.xml";
+        }
     }
 }

@@ -101,5 +101,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return document.DocumentElement == null;
         }
+
+        // The offline file keeps the data source settings under this name (a compound-file stream name: 31 characters at most).
+        public const string ConnectionDataSourceDictionaryItems = "DataSourceSettings";
     }
 }

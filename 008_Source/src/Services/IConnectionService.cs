@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         bool IsReady { get; }
 
+        bool RefreshConnections();
+
         Business.Connection[] Connections { get; }
 
         Business.Connection[] Groups { get; }
