@@ -8,7 +8,7 @@ namespace Client.Model
 {
     /// <summary>
     /// The data-source export file (DaldevelDNS.Android/Resources/Services/DataSourceExporter.cs), with the data-source
-    /// types that are in the build.
+    /// types that are in the build (all but WebDAV and add-on data sources).
     /// </summary>
     [Serializable]
     public class DataSourceExporter
@@ -21,10 +21,14 @@ namespace Client.Model
         [XmlArrayItem(typeof(SQLServerConnectionDataSource))]
         [XmlArrayItem(typeof(XmlConnectionDataSource))]
         [XmlArrayItem(typeof(RDMOConnectionDataSource))]
+        [XmlArrayItem(typeof(DaldevelOnlineDriveConnectionDataSource))]
         [XmlArrayItem(typeof(MySQLConnectionDataSource))]
         [XmlArrayItem(typeof(RDMSConnectionDataSource))]
+        [XmlArrayItem(typeof(DropBoxConnectionDataSource))]
         [XmlArrayItem(typeof(MariaDBConnectionDataSource))]
         [XmlArrayItem(typeof(S3ConnectionDataSource))]
+        [XmlArrayItem(typeof(FtpConnectionDataSource))]
+        [XmlArrayItem(typeof(GoogleDriveConnectionDataSource))]
         [XmlArrayItem(typeof(SQLiteConnectionDataSource))]
         public BaseConnectionDataSource[] DataSources
         {
