@@ -59,6 +59,15 @@ namespace Daldevel.RemoteDesktopManager.Start
         }
 
         /// <summary>
+        /// The console's entry editor (the UI service's) shows the entry and asks whether it is kept.
+        /// </summary>
+        public System.Windows.Forms.DialogResult EditConnection(Connection connection, bool isNew, bool allowSave)
+        {
+            var result = Kernel.UIService.ShowConnectionEditor(new ConnectionEditorParameters { Connection = connection, IsNew = isNew });
+            return result != null && result.Edited ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+        }
+
+        /// <summary>
         /// Makes the sub-entries entries of their own, in their parent's folder.
         /// </summary>
         public void UnParentSubConnections(Connection[] connections)

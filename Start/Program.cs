@@ -111,7 +111,6 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IInstallationPathService), new InstallationPathService());
             ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
             ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
-            ServiceContainer.Register(typeof(IImageUtilsService), new ConsoleImageUtilsService());
             ServiceContainer.Register(typeof(IAddOnService), new AddOnService());
             ServiceContainer.Register(typeof(IImageService), new ImageService());
             ServiceContainer.Register(typeof(Core.Graphics.IBitmapWrapperFactory), new ConsoleBitmapWrapperFactory());

@@ -79,12 +79,13 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IHtmlExportService HtmlExportService => ServiceContainer.Resolve<IHtmlExportService>();
 
-        public static IImageUtilsService ImageUtilsService => ServiceContainer.Resolve<IImageUtilsService>();
 
         public static ISendKeyService SendKeyService => ServiceContainer.Resolve<ISendKeyService>();
 
         public static IAddOnService AddOnService => ServiceContainer.Resolve<IAddOnService>();
 
         public static IImageService ImageService => ServiceContainer.Resolve<IImageService>();
+
+        public static IConnectionOverrideService ConnectionOverrideService => ServiceContainer.Resolve<IConnectionOverrideService>();
     }
 }

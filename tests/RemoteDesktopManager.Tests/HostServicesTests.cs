@@ -323,5 +323,66 @@ namespace RemoteDesktopManager.Tests
                 Assert.Equal("hi", ds.ExecuteRemoteCommand<string, string>("Echo", null, "hi"));
             }
         }
+
+        [Fact]
+        public void NotificationsListExpiredEntriesUntilIgnored()
+        {
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            var expired = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            expired.Name = "Old server";
+            expired.MetaInformation.Expiration = DateTime.UtcNow.AddDays(-1);
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, expired);
+            var current = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            current.Name = "New server";
+            current.MetaInformation.Expiration = DateTime.UtcNow.AddDays(30);
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, current);
+
+            NotificationManager.Refresh();
+            var notification = Assert.Single(NotificationManager.List, n => n.DescriptorID == "ExpiredConnection");
+            Assert.Equal(expired.ID, notification.ConnectionID);
+            Assert.StartsWith("The entry Old server expired on", notification.Message);
+
+            NotificationManager.IgnoreNotification(notification);
+            Assert.DoesNotContain(NotificationManager.List, n => n.DescriptorID == "ExpiredConnection");
+            OptionManager.OptionExtension.IgnoredNotificationList.Clear();
+        }
+
+        [Fact]
+        public void InventoryReportShowsTheMachinesRecords()
+        {
+            var info = new InventorySystemInformation
+            {
+                System = new InventorySystem { Manufacturer = "QEMU", Model = "virt" },
+                OperatingSystem = new InventoryOperatingSystem { ComputerName = Environment.MachineName, Caption = "Debian <12>", TotalVisibleMemorySize = 2048 },
+                Processors = new[] { new InventoryProcessor { ComputerName = Environment.MachineName, Name = "cpu0", NumberOfCores = Environment.ProcessorCount, MaxClockSpeed = 2000 } },
+                NetworkAdapters = new[] { new InventoryNetworkAdapter { Name = "lo", IPAddress = "127.0.0.1" } },
+            };
+
+            string html = InventoryManager.GetSystemInformationHtml(info, "Inventory of <host>");
+
+            Assert.Contains("<title>Inventory of &lt;host&gt;</title>", html);
+            Assert.Contains("Debian &lt;12&gt;", html);
+            // memory in kilobytes shown as a size, clock speed with its unit
+            Assert.Contains(Daldevel.Utils.FileUtils.GetDisplayFileSize(2048 * 1000).TrimStart(' '), html);
+            Assert.Contains("2000 MHz", html);
+            Assert.Contains("127.0.0.1", html);
+        }
+
+        [Fact]
+        public void DiagnosticReportDescribesTheDataSourceAndItsEntries()
+        {
+            OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
+            entry.Name = "Server";
+            ConnectionManager.AddConnection(ConnectionManager.DataSource, entry);
+            ServiceContainer.Register(typeof(IConnectionOverrideService), new ConnectionOverrideService());
+            ServiceContainer.Register(typeof(IDiagnosticService), new DiagnosticService());
+
+            string report = Kernel.DiagnosticService.CreateDiagnosticReport();
+
+            Assert.StartsWith("Remote Desktop Manager Diagnostic Report:", report);
+            Assert.Contains("Datasource Id: " + ConnectionManager.DataSource.ID, report);
+            Assert.Contains("Connection entries: 1 ", report);
+        }
     }
 }

@@ -67,5 +67,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Employee { get; set; }
 
         public string Host { get; set; }
+
+        public SecureNoteType SecureNoteType { get; set; }
+
+        public string SecureNoteRtf { get; set; }
+
+        public System.DateTime? CreditCardExpirationDate { get; set; }
     }
 }

@@ -106,5 +106,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsVirtualMachine { get; set; }
 
         public string Keywords { get; set; }
+
+        public DateTime? WarrantyExpirationDate { get; set; }
     }
 }

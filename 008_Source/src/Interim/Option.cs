@@ -263,6 +263,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool DisableCustomImages { get; set; }
 
+        public bool AllowMultiInstance { get; set; }
+
+        public bool DisableDragAndDrop { get; set; }
+
         public bool SynchronizerEnableExecution { get; set; } = true;
 
         public bool SynchronizerForceAutomaticRefresh { get; set; }

@@ -247,5 +247,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return System.Linq.Enumerable.Any(ConnectionManager.Connections, c => c.ConnectionType == ConnectionType.Group && (c.ID == connection.ID) == matchID
                 && string.Equals(c.PathName, connection.PathName, comparison));
         }
+
+        /// How many of the loaded folders are virtual.
+        /// </summary>
+        public static int VirtualGroupCount => System.Linq.Enumerable.Count(ConnectionManager.Connections, c => c.ConnectionType == ConnectionType.Group && c.GroupDetails.IsVirtual);
     }
 }

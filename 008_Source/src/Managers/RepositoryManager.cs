@@ -115,6 +115,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Whether the selected data source has more than the default repository.
+        /// </summary>
+        public static bool HasMultipleRepositories => Repositories.Length > 1;
+
+        /// <summary>
         /// Whether the data source and repository named are the ones in use.
         /// </summary>
         public static bool IsCurrentRepository(string dataSourceID, string repositoryID)

@@ -20,5 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         ApplicationPlatform ClientPlatform { get; }
 
         Core.Graphics.IImage ApplicationLarge { get; }
+
+        string RunningSinceText { get; }
     }
 }
