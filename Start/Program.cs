@@ -94,6 +94,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(IQuickConnectService), new QuickConnectService());
             ServiceContainer.Register(typeof(IFavoriteService), new FavoriteService());
+            ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
+            ServiceContainer.Register(typeof(IPasswordComplexityService), new PasswordComplexityService());
+            ServiceContainer.Register(typeof(IPasswordTemplateService), new PasswordTemplateService());
             ServiceContainer.Register(typeof(IConnectionOverrideService), new ConnectionOverrideService());
             ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
             ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
@@ -103,6 +106,8 @@ namespace Daldevel.RemoteDesktopManager.Start
             var notifications = new UserNotificationService();
             notifications.AddObserver(n => output.WriteLine(string.IsNullOrEmpty(n.Title) ? n.Message : n.Title + ": " + n.Message));
             ServiceContainer.Register(typeof(IUserNotificationService), notifications);
+            ServiceContainer.Register(typeof(IOptionService), new OptionService());
+            ServiceContainer.Register(typeof(ISystemService), new SystemService());
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(IRDMSService), new RDMSService());
             ServiceContainer.Register(typeof(IRepositoryService), new RepositoryService());

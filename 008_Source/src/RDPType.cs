@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// The kind of host of a remote desktop entry.
+    /// The kind of remote desktop host an RDP entry connects to.
     /// </summary>
     public enum RDPType
     {

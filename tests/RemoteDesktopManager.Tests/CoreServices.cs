@@ -27,6 +27,7 @@ namespace RemoteDesktopManager.Tests
                 }
                 var home = Path.Combine(Path.GetTempPath(), "rdm-core-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("RDM_ANDROID_HOME", home);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(home, ".config")).FullName);
                 Environment.SetEnvironmentVariable("RDM_WAKEONLAN_BROADCAST", "127.0.0.1");
                 ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
                 ServiceContainer.Register(typeof(ICountryService), new CountryService());
@@ -44,6 +45,7 @@ namespace RemoteDesktopManager.Tests
                 ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
                 // the entry-type catalogues, as the start registers them (the icon cache reads them once)
                 Application.Initialise();
+                ServiceContainer.Register(typeof(ISystemService), new SystemService());
                 initialized = true;
             }
 

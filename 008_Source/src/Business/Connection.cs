@@ -120,6 +120,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public RDPConnection RDP { get; set; } = new RDPConnection();
 
+        public ILOConnection ILO { get; set; } = new ILOConnection();
+
         public VNCConnection VNC { get; set; } = new VNCConnection();
 
         public FtpConnection Ftp { get; set; } = new FtpConnection();
@@ -560,6 +562,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void AddDataEntryKind(DataEntryConnectionType kind)
         {
             DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = kind });
+        }
+
+        public CredentialInfo ResolveCredential(string credentialConnectionID, CredentialRepositoryDestination destination, CredentialResolveMode resolveMode)
+        {
+            return CredentialTypeManager.GetCredentialResolved(this, credentialConnectionID, destination, resolveMode);
         }
 
         public string OfflineOriginalData { get; set; }

@@ -63,6 +63,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ClearTextConnectionString { get; set; }
 
+        public LastPassModeType LastPassMode { get; set; }
+
         public string LastPassAccountName { get; set; }
 
         public string LastPassPassword { get; set; }

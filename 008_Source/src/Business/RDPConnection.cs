@@ -81,5 +81,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string WorkspaceId { get; set; }
 
         public string Winposstr { get; set; }
+
     }
 }
