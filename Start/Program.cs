@@ -117,6 +117,11 @@ namespace Daldevel.RemoteDesktopManager.Start
             ServiceContainer.Register(typeof(IDataSourceTypeService), new DataSourceTypeService());
             ServiceContainer.Register(typeof(IDropBoxService), new DropBoxService());
             ServiceContainer.Register(typeof(IFileService), new FileService());
+            ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
+            ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
+            ServiceContainer.Register(typeof(IAddOnService), new AddOnService());
+            ServiceContainer.Register(typeof(IImageService), new ImageService());
+            ServiceContainer.Register(typeof(Core.Graphics.IBitmapWrapperFactory), new ConsoleBitmapWrapperFactory());
         }
     }
 }

@@ -69,6 +69,28 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// The address without the network interface of an IPv6 link-local address ("fe80::1%eth0" gives "fe80::1").
+        /// </summary>
+        public static string TrimNetworkInterface(string address)
+        {
+            if (string.IsNullOrEmpty(address))
+            {
+                return address;
+            }
+
+            int start = address.IndexOf('%');
+
+            if (start < 0)
+            {
+                return address;
+            }
+
+            int end = address.IndexOf(']', start);
+
+            return end < 0 ? address.Substring(0, start) : address.Remove(start, end - start);
+        }
+
+        /// <summary>
         /// The host with the port that follows it ("host:port", "[v6]:port") left out.
         /// </summary>
         public static string TrimPort(string host)

@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager
         Popup,
         EmbeddedIntegrated,
         None,
+        Undocked,
         External
     }
 }

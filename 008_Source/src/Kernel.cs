@@ -75,6 +75,17 @@ namespace Daldevel.RemoteDesktopManager
 
         public static IInstallationPathService InstallationPathService => ServiceContainer.Resolve<IInstallationPathService>();
 
+        public static IImportExportService ImportExportService => ServiceContainer.Resolve<IImportExportService>();
+
+        public static IHtmlExportService HtmlExportService => ServiceContainer.Resolve<IHtmlExportService>();
+
+
+        public static ISendKeyService SendKeyService => ServiceContainer.Resolve<ISendKeyService>();
+
+        public static IAddOnService AddOnService => ServiceContainer.Resolve<IAddOnService>();
+
+        public static IImageService ImageService => ServiceContainer.Resolve<IImageService>();
+
         public static IConnectionOverrideService ConnectionOverrideService => ServiceContainer.Resolve<IConnectionOverrideService>();
     }
 }

@@ -41,6 +41,8 @@ namespace RemoteDesktopManager.Tests
             public ApplicationSource ClientApplication => ApplicationSource.RemoteDesktopManager;
 
             public ApplicationPlatform ClientPlatform => ApplicationPlatform.Android;
+
+            public Core.Graphics.IImage ApplicationLarge => null;
         }
 
         internal static string TempDatabase()

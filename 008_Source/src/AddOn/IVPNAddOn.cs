@@ -5,10 +5,7 @@ namespace RemoteDesktopManager.AddOn
     /// <summary>
     /// An add-on that adds a VPN type.
     /// </summary>
-    public interface IVPNAddOn
+    public interface IVPNAddOn : IAddOn
     {
-        Guid AddOnID { get; }
-
-        string Name { get; }
     }
 }

@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    public class Connection
+    public class Connection : global::RemoteDesktopManager.AddOn.ISessionDataEntry
     {
         public Guid ID { get; set; } = Guid.NewGuid();
 
@@ -459,7 +459,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string DescriptionUrl { get; set; }
 
-        public string Image { get; set; }
+        public byte[] Image { get; set; }
 
         public Connection Clone()
         {
@@ -487,6 +487,81 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void ClearFavoriteStatus()
         {
             Managers.OptionManager.OptionExtension.UserFavorites.Remove(ID);
+        }
+
+        public AuthentificationLevel AuthentificationLevel { get; set; }
+
+        public bool AutoReconnection { get; set; } = true;
+
+        public bool Console { get; set; }
+
+        public bool DisableBitmapCache { get; set; }
+
+        public bool DisableCursorSetting { get; set; }
+
+        public bool DisableFullWindowDrag { get; set; }
+
+        public bool DisableMenuAnims { get; set; }
+
+        public bool DisableThemes { get; set; }
+
+        public bool DisableWallpaper { get; set; }
+
+        public bool FontSmoothing { get; set; }
+
+        public KeyboardHook KeyboardHook { get; set; }
+
+        public ScreenColor ScreenColor { get; set; }
+
+        public ScreenSize ScreenSize { get; set; }
+
+        public SoundHook SoundHook { get; set; }
+
+        public bool UsesClipboard { get; set; } = true;
+
+        public bool UsesDevices { get; set; }
+
+        public bool UsesHardDrives { get; set; }
+
+        public bool UsesPrinters { get; set; }
+
+        public bool UsesSmartDevices { get; set; }
+
+        public string ShellWorkingDirectory { get; set; }
+
+        public string RDPFileName { get; set; }
+
+        public string ImportSource { get; set; }
+
+        public RunAsConnection RunAsConnection { get; set; } = new RunAsConnection();
+
+        public void ClearPasswordHistory()
+        {
+            MetaInformation.PasswordHistory = new PasswordHistoryItem[0];
+        }
+
+        public DescriptionMode DescriptionMode { get; set; }
+
+        public string DescriptionUrlFormatted => string.IsNullOrEmpty(DescriptionUrl) || DescriptionUrl.Contains("://") ? DescriptionUrl : "http://" + DescriptionUrl;
+
+        public string ImageName { get; set; }
+
+        public bool HasImage => Image != null && Image.Length > 0;
+
+        public string ImageMD5 => HasImage ? Managers.EncryptionManager.CalculateMD5(Image) : string.Empty;
+
+        public string ConnectionMasterSubType { get; set; }
+
+        public bool IsExternalRepository => Guid.TryParse(RepositoryID, out var id) && id != Guid.Empty && id != Managers.ConnectionDefinitionManager.DefaultRepositoryID;
+
+        public bool Undocked { get; set; }
+
+        /// <summary>
+        /// Adds a kind of information to the data entry.
+        /// </summary>
+        public void AddDataEntryKind(DataEntryConnectionType kind)
+        {
+            DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo { DataEntryConnectionType = kind });
         }
 
         public CredentialInfo ResolveCredential(string credentialConnectionID, CredentialRepositoryDestination destination, CredentialResolveMode resolveMode)
@@ -548,8 +623,6 @@ namespace Daldevel.RemoteDesktopManager.Business
             Guid id;
             return Guid.TryParse(CredentialConnectionID, out id) ? ConnectionManager.FindConnection(id) : null;
         }
-
-        public bool HasImage => !string.IsNullOrEmpty(Image);
 
         public string RemoteAppName { get; set; }
 

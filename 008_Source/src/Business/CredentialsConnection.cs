@@ -61,6 +61,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string OnePasswordEntry { get; set; }
 
+        public string ClearTextConnectionString { get; set; }
+
         public LastPassModeType LastPassMode { get; set; }
 
         public string LastPassAccountName { get; set; }

@@ -62,6 +62,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string SoftwareLanguage { get; set; } = string.Empty;
 
+        public string DownloadUrl { get; set; }
+
+        public string Employee { get; set; }
+
+        public string Host { get; set; }
+
         public SecureNoteType SecureNoteType { get; set; }
 
         public string SecureNoteRtf { get; set; }

@@ -105,6 +105,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool IsVirtualMachine { get; set; }
 
+        public string Keywords { get; set; }
+
         public DateTime? WarrantyExpirationDate { get; set; }
     }
 }

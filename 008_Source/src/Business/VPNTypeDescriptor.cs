@@ -18,6 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public abstract void SetPassword(Connection connection, string password);
 
+        public Core.Graphics.IImage LargeImage => DefaultLargeImage;
+
+        public Core.Graphics.IImage SmallImage => DefaultSmallImage;
+
         public virtual string ApplicationSubType => SubType;
 
         public virtual bool SupportCredentials => false;

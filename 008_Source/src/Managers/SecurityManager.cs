@@ -389,6 +389,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The security groups of the data source.
+        /// </summary>
+        public static GroupInfoEntity[] GetAllSecurityGroups()
+        {
+            var table = SecurityDataSource?.GetGroupInfos();
+
+            if (table == null || !table.Columns.Contains("ID"))
+            {
+                return new GroupInfoEntity[0];
+            }
+
+            return table.Rows.Cast<System.Data.DataRow>()
+                .Select(row => new GroupInfoEntity { ID = (Guid)row["ID"], Name = table.Columns.Contains("Name") ? row["Name"] as string : null })
+                .ToArray();
+        }
+
+        /// <summary>
         /// What the current user runs: the edition of the application.
         /// </summary>
         public static InfoManager CurrentUser => InfoManager.Instance;

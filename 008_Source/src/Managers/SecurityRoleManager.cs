@@ -113,5 +113,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return user?.RoleGroups != null && user.RoleGroups.Any(g => names.Contains(g, System.StringComparer.OrdinalIgnoreCase)
                 || RoleManager.GetRoleNames(new[] { g }).Any(n => names.Contains(n, System.StringComparer.OrdinalIgnoreCase)));
         }
+
+        /// <summary>
+        /// Security roles apply where the data source has its own users.
+        /// </summary>
+        public static bool IsSupported => SecurityManager.SecurityDataSource != null && SecurityManager.SecurityDataSource.IsUserSupported;
     }
 }

@@ -19,6 +19,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         ApplicationPlatform ClientPlatform { get; }
 
+        Core.Graphics.IImage ApplicationLarge { get; }
+
         string RunningSinceText { get; }
     }
 }

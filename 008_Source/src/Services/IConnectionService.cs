@@ -7,14 +7,19 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         Business.DataSources.BaseConnectionDataSource DataSource { get; }
 
+        void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
+
+        bool IsReady { get; }
+
         bool RefreshConnections();
 
         Business.Connection[] Connections { get; }
 
         Business.Connection[] Groups { get; }
 
-        void SaveConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Business.Connection connection, Business.Connection original = null, Business.ConnectionDataSourceDestination destination = Business.ConnectionDataSourceDestination.Datasource, bool refreshTreeWhenOffline = true);
 
         Business.Connectors.Results.ConnectionResult OpenConnection(Business.Connection connection, OpenConnectionMode mode);
+
+        Business.Connection Prepare(Business.Connection connection, bool applyCredentials, bool applyAlternate, bool applyVPN, bool copy = true, bool applyOverrideCredentials = true, CredentialResolveMode credentialResolveMode = CredentialResolveMode.ALL);
     }
 }

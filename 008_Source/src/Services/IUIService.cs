@@ -158,6 +158,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ShowErrorDetailMessage(System.Exception exception);
 
         void ShowPackDataSource();
+        DialogResult ShowYesNoCancelMessage(object owner, string message, string yesText, string noText, string cancelText, string details);
+
+        string GetAccessDeniedMessage(CanSaveResult result, bool add);
+
+        DuplicateAction ShowDuplicateActionMessage(string message, bool multiple);
+
+        XmlMasterKeyLoginResult ShowXmlMasteyKeyLogin();
+
+        void ShowWaitProgress(string message, int maximum, Action<IWaitProgress> action);
 
         /// <summary>
         /// Waits the given seconds for the VPN to come up, showing the wait.
