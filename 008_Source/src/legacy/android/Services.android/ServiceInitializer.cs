@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Services.AddOn;
-
 namespace Daldevel.RemoteDesktopManager.Services
 {
     public static class ServiceInitializer
