@@ -249,6 +249,8 @@ namespace RemoteDesktopManager.Tests
                     context.Response.Close();
                 }
             });
+            var previousActivity = Daldevel.Utils.Android.ApplicationUtils.CurrentActivity;
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
             try
             {
                 var sync = Add(ConnectionType.Sync, "Cloud");
@@ -267,6 +269,7 @@ namespace RemoteDesktopManager.Tests
             finally
             {
                 listener.Stop();
+                Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previousActivity);
             }
         }
 
