@@ -17,6 +17,8 @@ namespace Daldevel.RemoteDesktopManager.Start
         public static int Run(TextReader input, TextWriter output)
         {
             var client = new ConsoleClient();
+            // The host's screen, to whose UI thread the app hands work from its background threads.
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
             Application.PushClient(client);
             RegisterServices(input, output);
             Application.Initialise();

@@ -17,8 +17,12 @@ namespace RemoteDesktopManager.Tests
     [Collection("ConnectionManager")]
     public class OfflineTests : IDisposable
     {
+        private readonly Android.Support.V4.App.FragmentActivity previousActivity = Daldevel.Utils.Android.ApplicationUtils.CurrentActivity;
+
+        // The app's screen is up, as on the phone: the offline saves hand their work to its UI thread.
         public OfflineTests()
         {
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
             ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
@@ -26,6 +30,7 @@ namespace RemoteDesktopManager.Tests
 
         public void Dispose()
         {
+            Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previousActivity);
             OptionManager.Options.OfflineEngineType = default(OfflineEngineType);
         }
 

@@ -361,6 +361,7 @@ namespace RemoteDesktopManager.Tests
 
             Assert.NotNull(ApplicationUtils.GetApplicationContext());
             int runs = 0;
+            ApplicationUtils.SetCurrentActivity(null);
             RunOnNewThread(() => Assert.False(ApplicationUtils.RunOnUIThreadNoActivity(() => runs++)));
             ApplicationUtils.SetCurrentActivity(new FragmentActivity());
             RunOnNewThread(() => Assert.True(ApplicationUtils.RunOnUIThread(activity => runs++)));
