@@ -192,6 +192,16 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void InformationPageNamesTheHostAndSchema()
+        {
+            var schema = NewSchema();
+            var page = Select(schema).Information.GetInformation();
+
+            Assert.Contains("127.0.0.1:" + server.Port, page);
+            Assert.Contains(schema, page);
+        }
+
+        [Fact]
         public void AttachmentsAreKeptWithTheirEntry()
         {
             var schema = NewSchema();
