@@ -46,13 +46,30 @@ namespace RemoteDesktopManager.Tests
 
         // A SQLite data source that may go offline, with the engine chosen by the options; the offline file may be
         // prepared before the data source is first used.
-        private static SQLiteConnectionDataSource Create(OfflineEngineType engineType, out string file)
+        private static SQLiteConnectionDataSource Create(OfflineEngineType engineType, out string file, bool settingsAllowOffline = false)
         {
             OptionManager.Options.OfflineEngineType = engineType;
             var folder = Path.Combine(Path.GetTempPath(), "rdm-offline-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             file = Path.Combine(folder, "entries.db");
-            return new SQLiteConnectionDataSource { ID = Guid.NewGuid(), Name = "Local", DatabasePath = file, OfflineMode = OfflineMode.AllowAll };
+            var ds = settingsAllowOffline ? new RemoteDataSource() : new SQLiteConnectionDataSource();
+            ds.ID = Guid.NewGuid();
+            ds.Name = "Local";
+            ds.DatabasePath = file;
+            ds.OfflineMode = OfflineMode.AllowAll;
+            return ds;
+        }
+
+        // A database whose saved settings allow offline mode, as a server's data-source settings do (the generic
+        // database data source keeps none): no refresh finds offline mode off and clears the offline file meanwhile.
+        private class RemoteDataSource : SQLiteConnectionDataSource
+        {
+            public override DataSourceSettings GetDataSourceSettings()
+            {
+                var settings = base.GetDataSourceSettings();
+                settings.OfflineMode = OfflineMode.AllowAll;
+                return settings;
+            }
         }
 
         // Selects the data source, online; its offline cache is read once before any entry is added, as reading it
@@ -108,7 +125,7 @@ namespace RemoteDesktopManager.Tests
         [InlineData(OfflineEngineType.OpenMCDF, typeof(OpenMCDFOfflineEngine))]
         public void EntriesAreCachedReadOfflineEditedAndSynced(OfflineEngineType engineType, Type engineClass)
         {
-            var ds = Create(engineType, out var file);
+            var ds = Create(engineType, out var file, true);
             Select(ds);
             var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
             Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
