@@ -5,8 +5,9 @@ using Daldevel.RemoteDesktopManager.Services;
 
 namespace RemoteDesktopManager.Tests
 {
-    // Registers the services of the core as ServiceInitializer does, with the app's folders under a temporary home,
-    // and keeps a client pushed (as the phone does while its app runs) for the tests that go on after Start shut down.
+    // Registers the app's services through ServiceInitializer, as the start does, with the app's folders under a
+    // temporary home, and keeps a client pushed (as the phone does while its app runs) for the tests that go on after
+    // Start shut down.
     public static class CoreServices
     {
         private static readonly object locker = new object();
@@ -29,23 +30,11 @@ namespace RemoteDesktopManager.Tests
                 Environment.SetEnvironmentVariable("RDM_ANDROID_HOME", home);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(home, ".config")).FullName);
                 Environment.SetEnvironmentVariable("RDM_WAKEONLAN_BROADCAST", "127.0.0.1");
-                ServiceContainer.Register(typeof(IConnectionStringService), new ConnectionStringService());
-                ServiceContainer.Register(typeof(ICountryService), new CountryService());
-                ServiceContainer.Register(typeof(ILogService), new LogService());
-                ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
-                ServiceContainer.Register(typeof(IEncryptionService), new EncryptionService());
-                ServiceContainer.Register(typeof(IPasswordStrengthService), new PasswordStrengthService());
-                ServiceContainer.Register(typeof(IOfflineService), new OfflineService());
-                ServiceContainer.Register(typeof(IConnectionService), new ConnectionService());
-                ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
+                ServiceInitializer.Initialize();
                 ServiceContainer.Register(typeof(IProfileService), new ProfileService());
-                ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
-                ServiceContainer.Register(typeof(IPingService), new PingService());
                 ServiceContainer.Register(typeof(IActionService), new Daldevel.RemoteDesktopManager.Start.ConsoleActionService());
-                ServiceContainer.Register(typeof(IUserNotificationService), new UserNotificationService());
                 // the entry-type catalogues, as the start registers them (the icon cache reads them once)
                 Application.Initialise();
-                ServiceContainer.Register(typeof(ISystemService), new SystemService());
                 initialized = true;
             }
 
