@@ -10,12 +10,17 @@ namespace TeamServer
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: TeamServer.exe <port> [user] [password] [--legacy]");
+                Console.Error.WriteLine("usage: TeamServer.exe <port> [user] [password] [--legacy] [--smtp-port <port>]");
                 Environment.Exit(2);
             }
 
             var server = new TeamServer(int.Parse(args[0]), args.Length > 1 ? args[1] : "admin", args.Length > 2 ? args[2] : "admin");
             server.PublishPublicKey = Array.IndexOf(args, "--legacy") < 0;
+            var smtpPort = Array.IndexOf(args, "--smtp-port");
+            if (smtpPort > 0 && smtpPort + 1 < args.Length)
+            {
+                server.SmtpPort = int.Parse(args[smtpPort + 1]);
+            }
             server.Start();
             Console.WriteLine($"Team server API on http://127.0.0.1:{args[0]}/");
             Thread.Sleep(Timeout.Infinite);
