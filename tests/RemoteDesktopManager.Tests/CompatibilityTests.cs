@@ -43,7 +43,7 @@ namespace RemoteDesktopManager.Tests
             var report = CompatibilityUtils.GetCompatibilityReport(ConnectionManager.FindConnection(rdp.ID));
 
             Assert.Equal(CompatibilityLevel.Error, report.LowestCompatibilityLevel);
-            Assert.Contains("Last pass credentials redirection", CompatibilityUtils.GenerateErrorMessage(report));
+            Assert.Contains("LastPass credentials redirection", CompatibilityUtils.GenerateErrorMessage(report));
         }
 
         [Theory]

@@ -117,12 +117,13 @@ namespace RemoteDesktopManager.Tests
         [Fact]
         public void SftpDataSourceRefusesAWrongPasswordOrHostKey()
         {
-            Answer("But yes");
+            Answer("Yes");
             Assert.False(Sftp("wrong").Initialize());
-            Answer("But no");
+            Answer("No");
             var rejected = Sftp(SshServer.Password);
             rejected.Initialize();
             Assert.Throws<Android.Accounts.NetworkErrorException>(() => rejected.GetConnections());
+            Assert.Matches(@"SHA256:[A-Za-z0-9+/]{43}.* \[Cancel/No/Yes\]", uiOutput.ToString());
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace RemoteDesktopManager.Tests
                 Assert.Equal("noSuchKey", localization.Source.GetTranslation("noSuchKey"));
                 Assert.Equal("Agent", localization.GetEnumText(ApplicationType.Agent));
                 Assert.Equal("Save_as", localization.Source.GetTranslation("iOSPositive Save__DoubleUnderscore__as"));
-                Assert.Equal("1,50 Kb", Kernel.FormatService.FormatFileSize(1536));
+                Assert.Equal("1,50 KB", Kernel.FormatService.FormatFileSize(1536));
             }
             finally
             {
@@ -69,11 +69,11 @@ namespace RemoteDesktopManager.Tests
             IFormatService format = Kernel.FormatService;
             Assert.Equal("0 Byte", format.FormatFileSize(0));
             Assert.Equal("512 Bytes", format.FormatFileSize(512));
-            Assert.Equal("1 Day lowercase 2 Hours lowercase 1 Min lowercase", format.FormatTimeSpan(new TimeSpan(1, 2, 1, 0)));
-            Assert.Equal("1 Min lowercase 30 Secs lowercase", format.GetDurationText(new DateTime(2026, 1, 1), new DateTime(2026, 1, 1, 0, 1, 30)));
+            Assert.Equal("1 day 2 hours 1 min", format.FormatTimeSpan(new TimeSpan(1, 2, 1, 0)));
+            Assert.Equal("1 min 30 secs", format.GetDurationText(new DateTime(2026, 1, 1), new DateTime(2026, 1, 1, 0, 1, 30)));
             Assert.Equal(string.Empty, format.GetDurationText(null, DateTime.Now));
             Assert.Equal("Overdue", format.GetRemaining(DateTime.Now.AddDays(-1)));
-            Assert.Equal("3 Days lowercase remaining", format.GetRemaining(DateTime.Now.AddDays(3)));
+            Assert.Equal("3 days remaining", format.GetRemaining(DateTime.Now.AddDays(3)));
         }
     }
 }
