@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -89,6 +91,20 @@ namespace RemoteDesktopManager.Tests
             int step398 = script.IndexOf("-- Version 398", StringComparison.Ordinal);
             Assert.Contains("ADD [OriginalRepositoryID]", script.Substring(step397, step398 - step397));
             Assert.EndsWith("SET Version = 414" + Environment.NewLine + "GO" + Environment.NewLine, script);
+        }
+
+        [Fact]
+        public void CreateScriptIsOneBatchThatCreatesEachCalledProcedureAndViewInItsOwnExec()
+        {
+            // RDMSManager.CreateDatabase sends the create script as one command: no GO line, and each CREATE PROCEDURE,
+            // VIEW or TRIGGER (which must open its batch) goes through its own EXEC.
+            string script = DataSource("127.0.0.1", SqlServerLoginMode.standard).DBScriptInit;
+
+            Assert.DoesNotMatch(@"(?im)^\s*GO\s*$", script);
+            var creates = Regex.Matches(script, @"(EXEC\(N')?CREATE (PROCEDURE|VIEW|TRIGGER) \[(\w+)\]").Cast<Match>().ToList();
+            Assert.All(creates, m => Assert.True(m.Groups[1].Success, m.Groups[3].Value));
+            var called = new HashSet<string> { "SP_AttachmentInsert", "ConnectionHistoryData", "DeleteOrphanConnectionHistory", "PR_USER_GET_INFO_V4", "vUSER", "vUSER_PASSWORD" };
+            Assert.Subset(new HashSet<string>(creates.Select(m => m.Groups[3].Value)), called);
         }
 
         [Theory]
