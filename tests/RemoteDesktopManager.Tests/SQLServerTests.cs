@@ -132,6 +132,13 @@ namespace RemoteDesktopManager.Tests
             ds.PrepareDbCommand(command);
 
             Assert.Equal("SELECT * FROM ConnectionLog WHERE ConnectionID = @ConnectionID AND Username = @Username", command.CommandText);
+            Assert.Equal(System.Data.CommandType.Text, command.CommandType);
+
+            // a procedure of the create script, called by its bare name, gets the command's parameters
+            var procedure = new SqlCommand("SP_AttachmentGetAll");
+            procedure.Parameters.Add(ds.CreateParameter("@connectionID", Guid.Empty));
+            ds.PrepareDbCommand(procedure);
+            Assert.Equal(System.Data.CommandType.StoredProcedure, procedure.CommandType);
         }
 
         [Fact]

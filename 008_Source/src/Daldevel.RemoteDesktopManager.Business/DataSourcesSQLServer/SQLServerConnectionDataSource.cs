@@ -1492,6 +1492,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             dbCommand.CommandText = sql;
+            // a bare name is one of the script's procedures, called with the command's parameters
+            if (sql.Trim().IndexOfAny(new[] { ' ', '\r', '\n', '\t' }) < 0)
+                dbCommand.CommandType = CommandType.StoredProcedure;
 
             if (CommandTimeout > 0)
                 if (CommandTimeout > dbCommand.CommandTimeout)

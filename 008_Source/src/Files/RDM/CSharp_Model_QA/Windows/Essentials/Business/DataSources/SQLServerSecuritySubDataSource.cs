@@ -2282,7 +2282,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                         if (user.UserSecurity.IsAdministrator)
                         {
-                            query = string.Format("EXEC dbo.sp_addrolemember N'{1}', N'{0}'", user.UserSecurity.IsAdministrator ? "PR_DB_ADMIN" : "PR_DB_USER", StringUtils.NullToEmpty(userOrLogin).Replace(@"'", @"''"));
+                            query = string.Format("EXEC dbo.sp_addrolemember N'{0}', N'{1}'", user.UserSecurity.IsAdministrator ? "PR_DB_ADMIN" : "PR_DB_USER", StringUtils.NullToEmpty(userOrLogin).Replace(@"'", @"''"));
                             var retValue = this.DataSource.ExecuteNonQuery(query, connection, null);
                         }
                         return;
