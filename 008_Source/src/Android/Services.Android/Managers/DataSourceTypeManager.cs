@@ -33,6 +33,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             RegisterDataSource(new SFTPConnectionDataSource());
             RegisterDataSource(new MySQLConnectionDataSource());
             RegisterDataSource(new MariaDBConnectionDataSource());
+            RegisterDataSource(new SQLiteConnectionDataSource());
+            RegisterDataSource(new GoogleDriveConnectionDataSource());
         }
 
         public static ISessionDataSourceAddOn FindAddOn(Guid addOnId)

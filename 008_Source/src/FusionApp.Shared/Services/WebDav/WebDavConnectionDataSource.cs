@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
-    [XmlSerializerAssembly("Services.XmlSerializers")]
     public class WebDavConnectionDataSource : BaseXmlConnectionDataSource
     {
         

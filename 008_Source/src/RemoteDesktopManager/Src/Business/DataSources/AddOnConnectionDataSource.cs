@@ -10,7 +10,6 @@ using RDMRes = Daldevel.RemoteDesktopManager.Properties.Resources;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     [Serializable()]
-    [XmlSerializerAssembly("RemoteDesktopManager.Core.XmlSerializers")]
     public class AddOnConnectionDataSource : BaseConnectionDataSource
     {
         private ISessionDataSourceAddOn addOn = null;
