@@ -192,6 +192,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 TwoFactorAuthenticationManager.IsYubikeyEnabled = Options.DataSources[0].Yubikey;
                 TwoFactorAuthenticationManager.IsGoogleAuthenticatorEnabled = Options.DataSources[0].GoogleAuthenticator;
                 TwoFactorAuthenticationManager.IsDuoEnabled = Options.DataSources[0].Duo;
+                ProtocolManager.VersionStamp = Options.DataSources[0].VersionStamp;
+                ProtocolManager.Yubikey = Options.DataSources[0].Yubikey;
+                ProtocolManager.GoogleAuthenticator = Options.DataSources[0].GoogleAuthenticator;
             }
 
             try
