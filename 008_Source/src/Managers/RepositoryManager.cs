@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static event EventHandler RepositoryChanged;
 
-        public static RepositoryEntity[] Repositories => repositories ?? (repositories = ConnectionManager.DataSource?.Security?.GetRepositories(true) ?? new RepositoryEntity[0]);
+        public static RepositoryEntity[] Repositories => repositories ?? (repositories = (IsSupported ? ConnectionManager.DataSource.Security.GetRepositories(true) : null) ?? new RepositoryEntity[0]);
 
         public static bool HasAccessToRepository(string repositoryID)
         {
@@ -38,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void Refresh(bool force)
         {
-            repositories = ConnectionManager.DataSource?.Security.GetRepositories() ?? new RepositoryEntity[0];
+            repositories = (IsSupported ? ConnectionManager.DataSource.Security.GetRepositories() : null) ?? new RepositoryEntity[0];
         }
 
         public static string DefaultRepositoryIDString => ConnectionDefinitionManager.DefaultRepositoryID.ToString();

@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static long GetDataSourceSize()
         {
             const string TEMP_NAME = "test.rdm";
-            var tempFileName = FileManager.TempDirectory + TEMP_NAME;
+            var tempFileName = Path.Combine(FileManager.TempDirectory, TEMP_NAME);
             ImportExportManager.ExportToRDMFile(tempFileName, ConnectionManager.Connections, false, false, false, null, false);
             var size = FileUtils.GetFileSize(tempFileName);
             File.Delete(tempFileName);
