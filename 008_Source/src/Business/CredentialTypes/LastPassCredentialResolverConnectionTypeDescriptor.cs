@@ -11,5 +11,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return "LastPass"; }
         }
+
+        public override CredentialResolver CreateResolver(CredentialsConnection credentials)
+        {
+            return new LastPassCredentialResolver(credentials);
+        }
     }
 }

@@ -11,5 +11,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return "PasswordBox"; }
         }
+
+        public override CredentialResolver CreateResolver(CredentialsConnection credentials)
+        {
+            return new PasswordBoxCredentialResolver(credentials);
+        }
     }
 }

@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public static bool IsRemoteDesktopManager
         {
-            get { return Descriptor.ApplicationType == ApplicationType.Default; }
+            get { return Descriptor.ApplicationType == ApplicationType.RemoteDesktopManager; }
         }
 
         public static bool IsVault
