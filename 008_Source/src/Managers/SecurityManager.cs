@@ -24,13 +24,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Guid? UserInfoID { get; set; }
 
-        public static bool IsAdministrator => !UserInfoID.HasValue;
+        /// <summary>
+        /// The user that the data source's security logged in (null where the data source keeps no users).
+        /// </summary>
+        private static UserEntity loggedInUser;
 
+        public static bool IsAdministrator => !UserInfoID.HasValue || loggedInUser?.UserSecurity?.IsAdministrator == true;
+
+        /// <summary>
+        /// Logs the current user in through the data source's security: a data source that keeps users knows the
+        /// user or has the user administer it; a data source without users leaves the user administrator.
+        /// </summary>
         public static bool LoadSecurity(BaseConnectionDataSource dataSource)
         {
             CustomSecurity.Invalidated = false;
             CustomSecurity.OfflineMode = dataSource.OfflineMode;
-            return true;
+            var security = dataSource.Security;
+            loggedInUser = security != null && security.IsSupported ? security.GetUser() : null;
+            UserInfoID = loggedInUser?.UserSecurity?.ID;
+            return security == null || !security.IsSupported || loggedInUser != null || security.IsSystemAdministrator;
         }
 
         public static void ApplyDataSourceSettings()
@@ -41,17 +53,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void ResetUserSecurityContextAndCaches()
         {
             UserInfoID = null;
+            loggedInUser = null;
             CustomSecurity.Invalidated = true;
         }
 
         public static UserEntity GetCurrentLoggedInUser()
         {
-            return new UserEntity();
+            return loggedInUser;
         }
 
+        /// <summary>
+        /// Whether the user may use this application (or the password vault) on the data source; where the security
+        /// checks no such access, or there is no user, the user has access.
+        /// </summary>
         public static bool UserHasAccess(UserEntity user, UserHasAccessMode mode)
         {
-            return user != null;
+            if (user?.UserSecurity == null || SecurityDataSource == null || !SecurityDataSource.IsHasAccessSupported)
+            {
+                return true;
+            }
+
+            return user.UserSecurity.IsEnabled && (mode == UserHasAccessMode.Vault ? user.UserSecurity.HasAccessPVM : user.UserSecurity.HasAccessRDM);
         }
 
         public static Guid[] GetUserGroupInfos(Guid userInfoID, bool includeInherited)

@@ -69,7 +69,8 @@ CREATE TABLE `ConnectionSyncLog` (`Category` INT, `MessageType` INT, `UserName` 
 CREATE TABLE `UserInfo` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `Name` VARCHAR(255) NOT NULL, `Type` INT NOT NULL DEFAULT 0, `FullName` VARCHAR(512), `IsAdministrator` TINYINT(1) NOT NULL DEFAULT 0,
     `CanAdd` TINYINT(1) NOT NULL DEFAULT 0, `CanDelete` TINYINT(1) NOT NULL DEFAULT 0, `CanEdit` TINYINT(1) NOT NULL DEFAULT 0, `CustomSecurity` LONGTEXT, `IsEnabled` TINYINT(1) NOT NULL DEFAULT 1,
     `IntegratedAuthentication` TINYINT(1) NOT NULL DEFAULT 0, `Email` VARCHAR(512), `UpdatedDateTime` DATETIME(3), `UpdatedByWindowsUserName` VARCHAR(256), `UpdatedByLoggedUserName` VARCHAR(256),
-    `CreatedDateTime` DATETIME(3), `CreatedByWindowsUserName` VARCHAR(256), `CreatedByLoggedUserName` VARCHAR(256), `TopParentID` CHAR(36), `ConnectionOverridesXml` LONGTEXT);
+    `CreatedDateTime` DATETIME(3), `CreatedByWindowsUserName` VARCHAR(256), `CreatedByLoggedUserName` VARCHAR(256), `TopParentID` CHAR(36), `ConnectionOverridesXml` LONGTEXT,
+    `PrivateConnectionsXml` LONGTEXT, `PrivateConnectionCacheID` VARCHAR(36));
 CREATE TABLE `UserInfoProperties` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `TopParentID` CHAR(36), `GroupID` CHAR(36), `PropName` VARCHAR(255), `PropValue` LONGTEXT);
 CREATE TABLE `UserInfoGroups` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `TopParentID` CHAR(36), `Name` VARCHAR(255));
 CREATE TABLE `UserInfo_UserGroups` (`ID` CHAR(36) NOT NULL PRIMARY KEY, `UserInfoID` CHAR(36), `UserGroupID` CHAR(36));

@@ -15,7 +15,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
         }
 
-        public virtual bool IsPrivateVaultSupported => false;
+        /// <summary>
+        /// Whether each user has a private vault: where the data source keeps it in its database.
+        /// </summary>
+        public virtual bool IsPrivateVaultSupported => IsPrivateVaultDatabaseSupported;
 
         public virtual bool IsTwoFactorServerSideSupported => false;
 

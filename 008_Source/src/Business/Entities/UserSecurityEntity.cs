@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public int UserType { get; set; }
 
-        public bool IsEnabled { get; set; }
+        public bool IsEnabled { get; set; } = true;
 
         public bool CanAdd { get; set; }
 
@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool CanEdit { get; set; }
 
-        public bool HasAccessRDM { get; set; }
+        public bool HasAccessRDM { get; set; } = true;
 
         public bool HasAccessPVM { get; set; }
 

@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             try
             {
-                string query = "SELECT {0}.PrivateConnectionCacheID FROM {0} WHERE {0}.UserIDInfoID=@UserID";
+                string query = "SELECT {0}.PrivateConnectionCacheID FROM {0} WHERE {0}.ID=@UserID";
                 query = string.Format(query, IsUserAccountSupported ? "[UserAccount]" : "[UserInfo]");
                 var param = DataSource.CreateParameter("UserID", SecurityManager.UserInfoID.HasValue ? (object)SecurityManager.UserInfoID.ToString() : null);
                 return DataSource.ExecuteScalar<string>(query, param);
@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             try
             {
-                var query = "SELECT {0}.PrivateConnectionsXml FROM {0} WHERE {0}.UserIDInfoID=@UserID";
+                var query = "SELECT {0}.PrivateConnectionsXml FROM {0} WHERE {0}.ID=@UserID";
                 query = string.Format(query, IsUserAccountSupported ? "[UserAccount]" : "[UserInfo]");
                 var param = DataSource.CreateParameter("UserID", SecurityManager.UserInfoID.HasValue ? (object)SecurityManager.UserInfoID.ToString() : null);
 
