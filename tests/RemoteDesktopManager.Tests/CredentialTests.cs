@@ -68,6 +68,44 @@ namespace RemoteDesktopManager.Tests
             Assert.Null(credentialTypes.ResolveCredentials(own.Credentials, own, CredentialRepositoryDestination.Host));
         }
 
+        [Theory]
+        [InlineData("lastpass")]
+        [InlineData("passwordbox")]
+        public void AnEntryLinkedToAVaultCredentialEntryGetsTheSelectedVaultAccount(string vendor)
+        {
+            Start();
+            Environment.SetEnvironmentVariable("RDM_VAULT_STORE", VaultServiceTests.Home);
+            VaultServiceTests.Store(vendor, "101", "102");
+            var vault = new Connection { ID = Guid.NewGuid(), Name = "vault", ConnectionType = ConnectionType.Credential };
+            if (vendor == "lastpass")
+            {
+                vault.Credentials.CredentialType = CredentialResolverConnectionType.LastPassCredentialResolver;
+                vault.Credentials.LastPassAccountName = "ann";
+                vault.Credentials.LastPassPassword = "pw";
+            }
+            else
+            {
+                vault.Credentials.CredentialType = CredentialResolverConnectionType.PasswordBoxCredentialResolver;
+                vault.Credentials.PasswordBoxAccountName = "ann";
+                vault.Credentials.PasswordBoxPassword = "pw";
+            }
+
+            var ssh = new Connection { ID = Guid.NewGuid(), Name = "box", ConnectionType = ConnectionType.SSHShell, CredentialConnectionID = vault.ID.ToString() };
+            var dataSource = new XmlConnectionDataSource();
+            OptionManager.Options.DataSourceList.Add(dataSource);
+            ConnectionManager.DataSource = dataSource;
+            ConnectionManager.BindConnections(dataSource, new[] { vault, ssh });
+            var credentialTypes = ServiceContainer.Resolve<ICredentialTypeService>();
+
+            // the vault account is picked by its id; one that is not in the vault resolves nothing
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader("101\n103\n"), TextWriter.Null));
+            CredentialInfo info = credentialTypes.GetCredentialResolved(ssh, ssh.CredentialConnectionID, CredentialRepositoryDestination.Host);
+            Assert.Equal(new[] { "admin", "r0uter" }, new[] { info.UserName, info.Password });
+            Assert.Null(credentialTypes.GetCredentialResolved(ssh, ssh.CredentialConnectionID, CredentialRepositoryDestination.Host));
+            LastPassManager.ClearAll();
+            PasswordBoxManager.ClearAll();
+        }
+
         [Fact]
         public void DataEntryCatalogueReadsAnEntrysHostAndCredentialsAndMakesEntriesFromTemplates()
         {

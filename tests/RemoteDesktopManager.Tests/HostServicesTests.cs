@@ -368,10 +368,17 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("127.0.0.1", html);
         }
 
-        [Fact]
-        public void DiagnosticReportDescribesTheDataSourceAndItsEntries()
+        [Theory]
+        [InlineData("XML")]
+        [InlineData("SQLite")]
+        public void DiagnosticReportDescribesTheDataSourceAndItsEntries(string kind)
         {
             OpenTests.UseXmlDataSource(new StringReader(string.Empty), new StringWriter());
+            if (kind == "SQLite")
+            {
+                SQLiteTests.Select(SQLiteTests.TempDatabase());
+            }
+
             var entry = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
             entry.Name = "Server";
             ConnectionManager.AddConnection(ConnectionManager.DataSource, entry);
@@ -383,6 +390,9 @@ namespace RemoteDesktopManager.Tests
             Assert.StartsWith("Remote Desktop Manager Diagnostic Report:", report);
             Assert.Contains("Datasource Id: " + ConnectionManager.DataSource.ID, report);
             Assert.Contains("Connection entries: 1 ", report);
+            Assert.Contains("Datasource type: " + kind, report);
+            // the size of the entries exported to a file
+            Assert.DoesNotContain("Datasource size: -1", report);
         }
     }
 }

@@ -178,6 +178,52 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("Access denied", MySQLHelper.TestSchemaConnection(server.ConnectionString(schema, name, "Pw-3")));
         }
 
+        private MariaDBConnectionDataSource SelectAs(string schema, string user, string password)
+        {
+            // a start: a new data source object, as the options give it back, logs its user in
+            var ds = new MariaDBConnectionDataSource
+            {
+                ID = Guid.NewGuid(), Name = "Team", Host = "127.0.0.1:" + server.Port, Database = schema, User = user, Password = password,
+                PrivateVaultConnectionType = PrivateVaultConnectionType.SharedOnServer,
+            };
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.DataSource = ds;
+            Assert.True(ConnectionManager.RefreshConnections());
+            return ds;
+        }
+
+        [Fact]
+        public void AUsersPrivateVaultIsReadBackByThatUserOnlyAfterARestart()
+        {
+            var schema = NewSchema();
+            var admin = Select(schema);
+            var name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var user = UserEntity.Create();
+            user.UserSecurity.Name = name;
+            Assert.Equal(SaveDataRowResult.Inserted, admin.Security.SaveUser(user, false, "Pw-1", new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+
+            SelectAs(schema, name, "Pw-1");
+            Assert.Equal(user.UserSecurity.ID, SecurityManager.UserInfoID);
+            Assert.False(SecurityManager.IsAdministrator);
+            var key = new Connection { ID = Guid.NewGuid(), Name = "My key", ConnectionType = ConnectionType.Credential };
+            Assert.NotNull(PrivateConnectionManager.PrivateDataSource.SaveConnection(key));
+
+            SelectAs(schema, name, "Pw-1");
+            Assert.Equal(new[] { "My key" }, PrivateConnectionManager.Connections.Select(c => c.Name));
+
+            // the administrator of the schema, not in its users, logs in as administrator with a vault of its own
+            SelectAs(schema, MariaDbServer.User, MariaDbServer.Password);
+            Assert.Null(SecurityManager.UserInfoID);
+            Assert.True(SecurityManager.IsAdministrator);
+            Assert.Empty(PrivateConnectionManager.Connections);
+
+            // a disabled user is not logged in
+            user.UserSecurity.IsEnabled = false;
+            Assert.Equal(SaveDataRowResult.Updated, admin.Security.SaveUser(user, true, null, new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
+            Assert.Throws<UserSecurityConnectionException>(() => SelectAs(schema, name, "Pw-1"));
+        }
+
         [Fact]
         public void RolesAreSavedListedAndDeleted()
         {

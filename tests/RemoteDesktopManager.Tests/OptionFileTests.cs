@@ -36,6 +36,8 @@ namespace RemoteDesktopManager.Tests
             options.DataSourceList.Add(new FtpConnectionDataSource { Name = "Ftp", Path = "/rdm/entries.xml" });
             options.DataSourceList.Add(new DropBoxConnectionDataSource { Name = "Box" });
             options.DataSourceList.Add(new MySQLConnectionDataSource { Name = "Office", Host = "127.0.0.1", Database = "rdm" });
+            options.DataSourceList.Add(new SQLiteConnectionDataSource { Name = "Lite", DatabasePath = "/tmp/entries.db" });
+            options.DataSourceList.Add(new WebDavConnectionDataSource { Name = "Dav", Host = "127.0.0.1" });
             options.ClearClipboardDelay = 25;
             service.EncryptionInfo = "master key info";
             service.SaveOptions();
@@ -48,10 +50,33 @@ namespace RemoteDesktopManager.Tests
             var loaded = OptionManager.Options;
             Assert.Equal(25, loaded.ClearClipboardDelay);
             Assert.Equal("master key info", service.EncryptionInfo);
-            Assert.Equal(new[] { "Box:DropBoxConnectionDataSource", "Ftp:FtpConnectionDataSource", "Local:XmlConnectionDataSource", "Office:MySQLConnectionDataSource" },
+            Assert.Equal(new[] { "Box:DropBoxConnectionDataSource", "Dav:WebDavConnectionDataSource", "Ftp:FtpConnectionDataSource", "Lite:SQLiteConnectionDataSource", "Local:XmlConnectionDataSource", "Office:MySQLConnectionDataSource" },
                 loaded.DataSources.Select(d => d.Name + ":" + d.GetType().Name));
             Assert.Equal("/rdm/entries.xml", loaded.DataSources.OfType<FtpConnectionDataSource>().Single().Path);
             Assert.Equal("rdm", loaded.DataSources.OfType<MySQLConnectionDataSource>().Single().Database);
+            Assert.Equal("/tmp/entries.db", loaded.DataSources.OfType<SQLiteConnectionDataSource>().Single().DatabasePath);
+        }
+
+        [Fact]
+        public void TheApplicationLockSetInOneRunLocksTheNext()
+        {
+            OptionManager.Options.DataSourceList.Add(new XmlConnectionDataSource { Name = "Local" });
+            Kernel.LockService.SaveApplicationLogon("app pw");
+
+            // each start begins with nothing in memory but the options file; the first save of the second run keeps the lock
+            ProtocolManager.VersionStamp = null;
+            service.LoadOptions();
+            service.SaveOptions();
+            ProtocolManager.VersionStamp = null;
+            service.LoadOptions();
+
+            Assert.True(Kernel.LockService.CanLockApplication);
+            Kernel.LockService.Lock(false);
+            Assert.True(Kernel.LockService.IsLocked);
+            Assert.False(Kernel.LockService.EnsureApplicationUnlocked("wrong"));
+            Assert.True(Kernel.LockService.EnsureApplicationUnlocked("app pw"));
+            Assert.False(Kernel.LockService.IsLocked);
+            Kernel.LockService.ClearApplicationLogon();
         }
 
         [Fact]

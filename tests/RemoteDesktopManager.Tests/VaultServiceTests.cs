@@ -15,7 +15,7 @@ namespace RemoteDesktopManager.Tests
     // refused), listing the vault's accounts and reading one.
     public class VaultServiceTests
     {
-        private static readonly string Home = Path.Combine(Path.GetTempPath(), "rdm-vaults-" + Guid.NewGuid().ToString("N"));
+        internal static readonly string Home = Path.Combine(Path.GetTempPath(), "rdm-vaults-" + Guid.NewGuid().ToString("N"));
 
         public VaultServiceTests()
         {
@@ -39,7 +39,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         /// <summary>Writes the vendor's store of user "ann" (password "pw") with two accounts.</summary>
-        private static void Store(string vendor, JToken firstId, JToken secondId, string extra = null, string value = null)
+        internal static void Store(string vendor, JToken firstId, JToken secondId, string extra = null, string value = null)
         {
             var store = new JObject
             {
