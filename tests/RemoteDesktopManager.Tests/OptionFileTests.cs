@@ -38,6 +38,7 @@ namespace RemoteDesktopManager.Tests
             options.DataSourceList.Add(new MySQLConnectionDataSource { Name = "Office", Host = "127.0.0.1", Database = "rdm" });
             options.DataSourceList.Add(new SQLiteConnectionDataSource { Name = "Lite", DatabasePath = "/tmp/entries.db" });
             options.DataSourceList.Add(new WebDavConnectionDataSource { Name = "Dav", Host = "127.0.0.1" });
+            options.DataSourceList.Add(new GoogleDriveConnectionDataSource { Name = "Drive" });
             options.ClearClipboardDelay = 25;
             service.EncryptionInfo = "master key info";
             service.SaveOptions();
@@ -50,7 +51,7 @@ namespace RemoteDesktopManager.Tests
             var loaded = OptionManager.Options;
             Assert.Equal(25, loaded.ClearClipboardDelay);
             Assert.Equal("master key info", service.EncryptionInfo);
-            Assert.Equal(new[] { "Box:DropBoxConnectionDataSource", "Dav:WebDavConnectionDataSource", "Ftp:FtpConnectionDataSource", "Lite:SQLiteConnectionDataSource", "Local:XmlConnectionDataSource", "Office:MySQLConnectionDataSource" },
+            Assert.Equal(new[] { "Box:DropBoxConnectionDataSource", "Dav:WebDavConnectionDataSource", "Drive:GoogleDriveConnectionDataSource", "Ftp:FtpConnectionDataSource", "Lite:SQLiteConnectionDataSource", "Local:XmlConnectionDataSource", "Office:MySQLConnectionDataSource" },
                 loaded.DataSources.Select(d => d.Name + ":" + d.GetType().Name));
             Assert.Equal("/rdm/entries.xml", loaded.DataSources.OfType<FtpConnectionDataSource>().Single().Path);
             Assert.Equal("rdm", loaded.DataSources.OfType<MySQLConnectionDataSource>().Single().Database);
