@@ -222,9 +222,14 @@ namespace Daldevel.RemoteDesktopManager.Start
             return ShowConfirmationMessage(string.Format("{0} is already opened by {1} on {2} since {3}. Open it anyway?", connection.Name, openByUserName, machineName, openDate), false);
         }
 
+        /// <summary>
+        /// Names the entry, then opens its session on the console as the phone's session screens do (for the kinds
+        /// whose session library is in the build).
+        /// </summary>
         public void ExecuteEntry(Connection connection, OpenConnectionMode mode)
         {
             output.WriteLine("Open {0} ({1}) {2}", connection.Name, connection.ConnectionType, connection.Host);
+            new ConsoleSessionScreen(this, input, output).Open(connection);
         }
 
         public void LoadAllConnectionView(bool refresh)

@@ -4,8 +4,9 @@
  * engine, renderer or network code here. It keeps the objects the managed side
  * creates (each with its own handle), the settings, keyboard, input, i18n, Den and
  * certificate-exception state set on them, and calls back the callbacks registered
- * under the names it knows. A connection attempt always fails (state 8), and work
- * that needs a peer (access requests, remote commands) is reported as failed.
+ * under the names it knows. A connection attempt always fails (state 8, reported
+ * through OnTerminated), and work that needs a peer (access requests, remote
+ * commands) is reported as failed.
  */
 #include <ctype.h>
 #include <stdint.h>
@@ -371,12 +372,16 @@ EXPORT uint32_t NowSharee_GetEventHandles(void* sharee, void** handles)
     return 1;
 }
 
+/* Handles the sharee's event: an attempt that ended failed is reported through OnTerminated. */
 EXPORT int NowSharee_CheckEventHandles(void* sharee)
 {
     Obj* sh = get(sharee, K_SHAREE);
     Obj* e = sh ? sh->child[9] : NULL;
+    Callback* cb = sh ? callback(sh, "OnTerminated") : NULL;
     if (!e)
         return -1;
+    if (e->num[1] && sh->num[0] == STATE_FAILED && cb)
+        ((int (*)(void*, void*))cb->fn)(cb->param, sh);
     e->num[1] = 0;
     return 1;
 }

@@ -1,19 +1,23 @@
 using System;
 using System.IO;
 using System.Linq;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using IxdaZo;
 using Xunit;
 using static RemoteDesktopManager.Tests.IxdaZoTests;
 
 namespace RemoteDesktopManager.Tests
 {
-    public class IxdaZoFileTests : IClassFixture<FileServers>
+    public class IxdaZoFileTests : IClassFixture<FileServers>, IClassFixture<SshServer>
     {
         readonly FileServers servers;
+        readonly SshServer ssh;
 
-        public IxdaZoFileTests(FileServers servers)
+        public IxdaZoFileTests(FileServers servers, SshServer ssh)
         {
             this.servers = servers;
+            this.ssh = ssh;
         }
 
         static byte[] Bytes(int count, int seed)
@@ -29,6 +33,35 @@ namespace RemoteDesktopManager.Tests
         WebDavClient NewWebDav(string password)
         {
             return new WebDavClient { Host = "127.0.0.1", Port = servers.DavPort, ResourcePath = "/dav", User = FileServers.User, Password = Secret(password) };
+        }
+
+        // Opening a file-transfer entry from the console start: the session is made from the entry (through the
+        // builders where they exist), connected (the SSH key question answered) and its folder listed.
+        [Theory]
+        [InlineData(ConnectionType.SFTP)]
+        [InlineData(ConnectionType.Scp)]
+        [InlineData(ConnectionType.FtpNative)]
+        public void OpeningAFileTransferEntryListsItsFolder(ConnectionType type)
+        {
+            bool ftp = type == ConnectionType.FtpNative;
+            string folder = ftp ? "/" : ssh.RemoteDir;
+            File.WriteAllText(Path.Combine(ftp ? servers.FtpRoot : ssh.RemoteDir, "listed.txt"), "12345");
+            var entry = new Connection
+            {
+                Name = "Files",
+                ConnectionType = type,
+                Host = "127.0.0.1",
+                HostPort = ftp ? servers.FtpPort : ssh.Port,
+                HostUserName = ftp ? FileServers.User : SshServer.User,
+                HostPassword = ftp ? FileServers.Password : SshServer.Password,
+                Ftp = new FtpConnection { Directory = folder },
+            };
+
+            var lines = StartTests.Open(entry, "y\n").Split('\n').Select(l => l.TrimEnd()).ToList();
+
+            Assert.Contains("Connected to 127.0.0.1:" + entry.HostPort + ", folder " + folder, lines);
+            Assert.Contains("List: SUCCESS", lines);
+            Assert.Contains("  listed.txt  5", lines);
         }
 
         [Theory]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -9,6 +10,7 @@ using System.Threading;
 using Android.Content;
 using Android.OS;
 using Android.Views;
+using Daldevel.RemoteDesktopManager;
 using IxdaZo;
 using Xunit;
 
@@ -354,6 +356,23 @@ namespace RemoteDesktopManager.Tests
 
             Assert.Equal(CompletionCode.FAIL_PERMISSION_DENIED, ssh.DisconnectionReason);
             Assert.Equal(CompletionCode.FAIL_CONNECTION_REFUSED, telnet.DisconnectionReason);
+        }
+
+        // Opening a terminal entry from the console start: the input's lines (after the answer to the SSH key
+        // question) are typed into the terminal, whose screen lines are written to the console.
+        [Theory]
+        [InlineData(ConnectionType.SSHShell, "y\n")]
+        [InlineData(ConnectionType.Telnet, "")]
+        public void OpeningATerminalEntryRunsTheInputInItsTerminal(ConnectionType type, string answers)
+        {
+            var entry = new Daldevel.RemoteDesktopManager.Business.Connection { Name = "Shell", ConnectionType = type, Host = "127.0.0.1", HostPort = type == ConnectionType.Telnet ? telnet.Port : ssh.Port, HostUserName = SshServer.User, HostPassword = SshServer.Password };
+
+            var lines = StartTests.Open(entry, answers + "echo open-$((6*7))\n").Split('\n').Select(l => l.TrimEnd()).ToList();
+
+            int typed = lines.FindIndex(l => l.EndsWith("$ echo open-$((6*7))"));
+            Assert.True(typed >= 0, string.Join("\n", lines));
+            Assert.Equal("open-42", lines[typed + 1]);
+            Assert.StartsWith("Closed: ", lines.Last(l => l.Length > 0));
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -8,6 +11,8 @@ using Com.Valsalin.Valsalincore.Application;
 using Com.Valsalin.Valsalincore.Domain;
 using Com.Valsalin.Valsalincore.Presentation;
 using Com.Valsalin.Valsalincore.Utils;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Net.Daldevel.Ard.Presentation;
 using Xunit;
 
@@ -103,7 +108,10 @@ namespace RemoteDesktopManager.Tests
         public void SessionConnectReportsToListenerUntilDetached(string password, bool refuseCertificate, string[] expected)
         {
             GlobalSettings.AcceptAllCertificates = !refuseCertificate;
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
             var b = NewBookmark();
+            b.Port = ((IPEndPoint)server.LocalEndpoint).Port;
             b.Password = password;
             var session = new SessionState(1, b);
             var seen = new List<string>();
@@ -114,8 +122,34 @@ namespace RemoteDesktopManager.Tests
             session.GraphicsResize += (s, e) => seen.Add(e.P0 == 1280 ? "resize" : "bad size");
             session.GraphicsUpdate += (s, e) => seen.Add("update");
             session.Connect();
+            server.Stop();
             Assert.Equal(expected, seen);
             Assert.Same(b, session.Bookmark);
+        }
+
+        // Opening an RDP entry from the console start: the session reports its events when the port takes the
+        // connection; a closed port is refused by the availability check, or, for an entry that skips the check,
+        // reported by the session itself.
+        [Fact]
+        public void OpeningAnEntryStartsItsSessionThatReportsToTheConsole()
+        {
+            GlobalSettings.AcceptAllCertificates = false;
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            int port = ((IPEndPoint)server.LocalEndpoint).Port;
+            Func<PingConnectionMode, Connection> entry = check => new Connection { Name = "Desktop", ConnectionType = ConnectionType.RDPConfigured, Host = "127.0.0.1", HostPort = port, HostUserName = "alice", HostPassword = "pw", PingConnectionMode = check };
+            string opened = StartTests.Open(entry(PingConnectionMode.ONLY_SELECTED_CONNECTION), "y\n");
+            server.Stop();
+            string refused = StartTests.Open(entry(PingConnectionMode.ONLY_SELECTED_CONNECTION), "");
+            string failed = StartTests.Open(entry(PingConnectionMode.Disabled), "");
+
+            Func<string, string[]> events = output => output.Split('\n').Select(l => l.TrimEnd()).Where(l => l.StartsWith("RDP ")).ToArray();
+            Assert.Equal(new[] { "RDP settings: 1024x768, 16 bits", "RDP desktop: 1024x768, 16 bits", "RDP update: 0,0 1024x768" }, events(opened));
+            Assert.Contains("Accept the certificate CN=127.0.0.1 (", opened);
+            Assert.Contains("Error: ", refused);
+            Assert.DoesNotContain("Open Desktop", refused);
+            Assert.Empty(events(refused));
+            Assert.Collection(events(failed), e => Assert.Equal("RDP settings: 1024x768, 16 bits", e), e => Assert.StartsWith("RDP connection failed: ", e));
         }
 
         [Fact]

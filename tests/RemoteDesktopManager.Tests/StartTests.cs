@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Start;
 using Xunit;
@@ -15,6 +16,17 @@ namespace RemoteDesktopManager.Tests
         {
             var output = new StringWriter();
             Assert.Equal(0, Program.Run(new StringReader(string.Empty), output));
+            return output.ToString();
+        }
+
+        // Opens an entry as from the console start, with the default options (the availability check on), and returns
+        // what the console wrote; the input answers the host's questions and is typed into a terminal.
+        internal static string Open(Connection entry, string input)
+        {
+            var output = new StringWriter();
+            OpenTests.UseXmlDataSource(new StringReader(input), output);
+            OptionManager.Options.CheckForServerAvailability = true;
+            ConnectionManager.OpenConnection(entry, OpenConnectionMode.Default);
             return output.ToString();
         }
 

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using WaykSharee;
 using WaykView;
 using Xunit;
@@ -107,6 +109,16 @@ namespace RemoteDesktopManager.Tests
             var session = (IntPtr)Get(Viewer.Session, "NowPointer");
             Assert.Equal(host == "bad host" ? 0 : 2, viewer.GetStatus(session));
             viewer.Release();
+        }
+
+        // Opening a Wayk entry from the console start: the host's Wayk screen connects the viewer and writes the
+        // status the failed attempt ends with.
+        [Fact]
+        public void OpeningAnEntryReportsTheConnectionStatus()
+        {
+            string output = StartTests.Open(new Connection { Name = "Remote", ConnectionType = ConnectionType.Wayk, Host = "127.0.0.1" }, "");
+
+            Assert.Contains("Wayk 127.0.0.1: Connection failed", output);
         }
 
         [Theory]

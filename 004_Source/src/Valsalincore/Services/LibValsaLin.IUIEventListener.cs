@@ -12,6 +12,9 @@ namespace Com.Valsalin.Valsalincore.Services
             [Register("OnAuthenticate", "(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;)Z", "")]
             bool OnAuthenticate(string p0, string p1, string p2);
 
+            [Register("OnConnectionFailure", "(Ljava/lang/String;)V", "")]
+            void OnConnectionFailure(string p0);
+
             [Register("OnGatewayAuthenticate", "(Ljava/lang/String;Ljava/lang/String;Ljava/lang/String;)Z", "")]
             bool OnGatewayAuthenticate(string p0, string p1, string p2);
 

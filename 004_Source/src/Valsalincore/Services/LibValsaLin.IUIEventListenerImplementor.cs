@@ -12,6 +12,7 @@ namespace Com.Valsalin.Valsalincore.Services
             readonly object sender;
 
             public EventHandler<AuthenticateEventArgs> OnAuthenticateHandler;
+            public EventHandler<ConnectionFailureEventArgs> OnConnectionFailureHandler;
             public EventHandler<GatewayAuthenticateEventArgs> OnGatewayAuthenticateHandler;
             public EventHandler<GraphicsResizeEventArgs> OnGraphicsResizeHandler;
             public EventHandler<GraphicsUpdateEventArgs> OnGraphicsUpdateHandler;
@@ -35,6 +36,15 @@ namespace Com.Valsalin.Valsalincore.Services
                 var __e = new AuthenticateEventArgs(true, p0, p1, p2);
                 __h(sender, __e);
                 return __e.Handled;
+            }
+
+            public void OnConnectionFailure(string p0)
+            {
+                var __h = OnConnectionFailureHandler;
+                if (__h == null)
+                    return;
+                var __e = new ConnectionFailureEventArgs(p0);
+                __h(sender, __e);
             }
 
             public bool OnGatewayAuthenticate(string p0, string p1, string p2)
@@ -105,7 +115,7 @@ namespace Com.Valsalin.Valsalincore.Services
 
             internal static bool __IsEmpty(IUIEventListenerImplementor value)
             {
-                return value.OnAuthenticateHandler == null && value.OnGatewayAuthenticateHandler == null && value.OnGraphicsResizeHandler == null && value.OnGraphicsUpdateHandler == null && value.OnRemoteClipboardChangedHandler == null && value.OnSettingsChangedHandler == null && value.OnVerifiyCertificateHandler == null && value.OnVerifyX509CertificateHandler == null;
+                return value.OnAuthenticateHandler == null && value.OnConnectionFailureHandler == null && value.OnGatewayAuthenticateHandler == null && value.OnGraphicsResizeHandler == null && value.OnGraphicsUpdateHandler == null && value.OnRemoteClipboardChangedHandler == null && value.OnSettingsChangedHandler == null && value.OnVerifiyCertificateHandler == null && value.OnVerifyX509CertificateHandler == null;
             }
         }
     }
