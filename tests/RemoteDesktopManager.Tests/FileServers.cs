@@ -146,8 +146,8 @@ server.serve_forever()
                 RedirectStandardOutput = readOutput,
                 RedirectStandardError = true,
             });
-            p.ErrorDataReceived += (s, e) => { };
-            p.BeginErrorReadLine();
+            // drained on a thread of its own, not the thread pool's, which the app's availability check needs
+            new Thread(() => p.StandardError.ReadToEnd()) { IsBackground = true }.Start();
             return p;
         }
 

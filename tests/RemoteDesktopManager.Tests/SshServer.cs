@@ -51,8 +51,8 @@ namespace RemoteDesktopManager.Tests
                 UseShellExecute = false,
                 RedirectStandardError = true,
             });
-            sshd.ErrorDataReceived += (s, e) => { };
-            sshd.BeginErrorReadLine();
+            // drained on a thread of its own, not the thread pool's, which the app's availability check needs
+            new Thread(() => sshd.StandardError.ReadToEnd()) { IsBackground = true }.Start();
 
             for (int i = 0; ; i++)
             {

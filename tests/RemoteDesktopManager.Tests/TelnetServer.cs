@@ -27,8 +27,8 @@ namespace RemoteDesktopManager.Tests
                 UseShellExecute = false,
                 RedirectStandardError = true,
             });
-            activator.ErrorDataReceived += (s, e) => { };
-            activator.BeginErrorReadLine();
+            // drained on a thread of its own, not the thread pool's, which the app's availability check needs
+            new Thread(() => activator.StandardError.ReadToEnd()) { IsBackground = true }.Start();
             for (int i = 0; i < 100; i++)
             {
                 var probe = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
