@@ -35,6 +35,9 @@ namespace Daldevel.RemoteDesktopManager.Start
             this.output = output;
         }
 
+        /// <summary>
+        /// Opens the session of the prepared entry when its kind has a session library here; other kinds get none.
+        /// </summary>
         public void Open(Connection connection)
         {
             var types = Kernel.ConnectionTypeService;
