@@ -625,10 +625,16 @@ namespace OnlineServer
             return Convert.ToBase64String(BitConverter.GetBytes((long)ds["Version"]));
         }
 
+        // The cache ids are GUIDs that change with the data source's version (made of its id and version).
         private static JObject AddCache(JObject target, JObject ds)
         {
-            target["ConnectionCacheID"] = "cache-" + (long)ds["Version"];
-            target["IntelligentCacheID"] = "cache-" + (long)ds["Version"];
+            using (var md5 = MD5.Create())
+            {
+                var cacheID = new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes((string)ds["ID"] + "/" + (long)ds["Version"]))).ToString();
+                target["ConnectionCacheID"] = cacheID;
+                target["IntelligentCacheID"] = cacheID;
+            }
+
             target["Version"] = Version(ds);
             return target;
         }

@@ -10,11 +10,12 @@ namespace TeamServer
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: TeamServer.exe <port> [user] [password] [--legacy] [--smtp-port <port>]");
+                Console.Error.WriteLine("usage: TeamServer.exe <port> [user] [password] [--legacy] [--smtp-port <port>] [--storage <folder>]");
                 Environment.Exit(2);
             }
 
-            var server = new TeamServer(int.Parse(args[0]), args.Length > 1 ? args[1] : "admin", args.Length > 2 ? args[2] : "admin");
+            var storage = Array.IndexOf(args, "--storage");
+            var server = new TeamServer(int.Parse(args[0]), args.Length > 1 ? args[1] : "admin", args.Length > 2 ? args[2] : "admin", storage > 0 && storage + 1 < args.Length ? args[storage + 1] : null);
             server.PublishPublicKey = Array.IndexOf(args, "--legacy") < 0;
             var smtpPort = Array.IndexOf(args, "--smtp-port");
             if (smtpPort > 0 && smtpPort + 1 < args.Length)

@@ -1,6 +1,7 @@
 // Stands in for the team server ("RDMS" web API): login (RSA-wrapped AES session key, or the legacy 3DES
 // password), repositories, entries with history, locks and check-out, attachments, logs, handbook pages, to-dos,
-// users and groups, 2FA data, remote commands and browser credentials, all kept in memory.
+// users and groups, 2FA data, remote commands, browser credentials and the data-source settings, kept in memory and,
+// given a storage folder, in its state.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,8 +48,10 @@ namespace TeamServer
         private readonly Dictionary<string, JObject> _roamingSettings = new Dictionary<string, JObject>();
         private readonly Dictionary<Guid, JObject> _groups = new Dictionary<Guid, JObject>();
         private readonly Dictionary<Guid, JObject> _subscriptions = new Dictionary<Guid, JObject>();
+        private readonly JObject _settings = new JObject();
+        private readonly string _stateFile;
 
-        public TeamServer(int port, string userName, string password)
+        public TeamServer(int port, string userName, string password, string storageFolder = null)
         {
             Port = port;
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -56,6 +59,21 @@ namespace TeamServer
             var id = new Guid(DefaultRepositoryID);
             _repositories[id] = new JObject { ["ID"] = id, ["Name"] = "Default" };
             MapRoutes();
+            if (storageFolder != null)
+            {
+                Directory.CreateDirectory(storageFolder);
+                _stateFile = Path.Combine(storageFolder, "state.json");
+                if (File.Exists(_stateFile))
+                {
+                    var state = JObject.Parse(File.ReadAllText(_stateFile));
+                    _version = (long)state["Version"];
+                    _settings.Merge(state["Settings"]);
+                    foreach (var kept in Kept())
+                    {
+                        JsonConvert.PopulateObject(state[kept.Key].ToString(), kept.Value);
+                    }
+                }
+            }
         }
 
         public int Port { get; }
@@ -125,6 +143,16 @@ namespace TeamServer
                 lock (_lock)
                 {
                     answer = Dispatch(request.HttpMethod, path, body, request.Headers["TokenId"]);
+                    if (_stateFile != null && request.HttpMethod != "GET")
+                    {
+                        var state = new JObject { ["Version"] = _version, ["Settings"] = _settings };
+                        foreach (var kept in Kept())
+                        {
+                            state[kept.Key] = JToken.FromObject(kept.Value);
+                        }
+
+                        File.WriteAllText(_stateFile, state.ToString());
+                    }
                 }
 
                 var bytes = answer as byte[] ?? Encoding.UTF8.GetBytes(answer is XDocument xml ? xml.Declaration + xml.ToString() : JsonConvert.SerializeObject(answer));
@@ -186,6 +214,9 @@ namespace TeamServer
 
         private void MapRoutes()
         {
+            // the server's address answers, as a data source's ping asks
+            Map("GET", "", c => Info(Version), true);
+
             // session
             Map("GET", "RDMService.svc/GetConfig", c => new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("WebServerInfo",
                 new XElement("DatabaseVersion", DatabaseVersion), new XElement("TwoFactorUsageType", "NA"), new XElement("WindowsAuthenticationEnabled", false), new XElement("ProxyEnabled", true))), true);
@@ -217,6 +248,11 @@ namespace TeamServer
             Map("DELETE", "connection/{0}", DeleteEntry);
             Map("POST", "datasource/@loaddata", LoadData);
             Map("POST", "datasource/configuration", LoadData);
+            Map("GET", "datasource/connectioncacheidandversion/{0}?RepositoryId={1}", c => Info(AddCache(new JObject())));
+
+            // the data-source settings, as the client saves them
+            Map("PUT", "datasource/@loaddata", SaveSettings);
+            Map("PUT", "datasource/configuration/@save", SaveSettings);
             Map("GET", "connection/{0}/history", c => Multi(_history.Where(h => (string)h["ConnectionID"] == c.Args[0]).Select(Public)));
             Map("GET", "connection/{0}/history/{1}", c => Info((string)(_history.FirstOrDefault(h => (string)h["ConnectionID"] == c.Args[0] && (string)h["ID"] == c.Args[1]) ?? throw NotFound())["Data"]));
             Map("GET", "datasource/historydeleted", c => Multi(_history.Where(h => (bool)h["Deleted"]).Select(Public)));
@@ -502,7 +538,51 @@ namespace TeamServer
             }
 
             var entries = _entries.Values.Where(e => string.Equals((string)e["RepositoryID"], c.Session.RepositoryID, StringComparison.OrdinalIgnoreCase));
-            return Info(new JObject { ["Connections"] = new JArray(entries), ["RepositoryID"] = c.Session.RepositoryID });
+            var data = (JObject)_settings.DeepClone();
+            data["Connections"] = new JArray(entries);
+            data["RepositoryID"] = c.Session.RepositoryID;
+            return Info(AddCache(data));
+        }
+
+        private object SaveSettings(Call c)
+        {
+            var denied = Admin(c);
+            if (denied != null)
+            {
+                return denied;
+            }
+
+            _settings.RemoveAll();
+            _settings.Merge(c.Body);
+            _settings.Remove("Connections");
+            return Ok();
+        }
+
+        // The cache ids are GUIDs that change with the version, which moves with every entry saved or deleted.
+        private JObject AddCache(JObject target)
+        {
+            using (var md5 = MD5.Create())
+            {
+                var cacheID = new Guid(md5.ComputeHash(BitConverter.GetBytes(_version))).ToString();
+                target["ConnectionCacheID"] = cacheID;
+                target["IntelligentCacheID"] = cacheID;
+            }
+
+            target["Version"] = BitConverter.GetBytes(_version);
+            return target;
+        }
+
+        // What the server keeps in its storage folder (the sessions are not kept: clients sign in again).
+        private Dictionary<string, object> Kept()
+        {
+            return new Dictionary<string, object>
+            {
+                ["Passwords"] = _passwords, ["Users"] = _users, ["TwoFactor"] = _twoFactor, ["Repositories"] = _repositories,
+                ["Entries"] = _entries, ["History"] = _history, ["Locks"] = _locks, ["CheckOuts"] = _checkOuts,
+                ["Attachments"] = _attachments, ["Documents"] = _documents, ["Logs"] = _logs, ["Pages"] = _pages,
+                ["PageHistory"] = _pageHistory, ["Todos"] = _todos, ["RoamingSettings"] = _roamingSettings, ["Groups"] = _groups,
+                ["Subscriptions"] = _subscriptions,
+            };
         }
 
         private object Take(Dictionary<Guid, JObject> states, Call c, JObject state)
