@@ -651,6 +651,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var encoded = this.meta.WriteToSecuredBytes(serializedConnections);
             
             stream.SetData(encoded);
+            // the key the connections are encrypted with is kept in the metas
+            this.SaveMeta();
         }
         private void SaveMeta(CompoundFile compoundFile = null)
         {

@@ -484,7 +484,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
       {
         BaseOfflineEngine offlineEngine;
 
-        var key = dataSource.ID + "AAA" + dataSource.RepositoryID;
+        // one engine per offline file: the default repository (also named by an empty id) has the data source's own file
+        var key = dataSource.ID + "AAA" + (RepositoryManager.IsDefault(dataSource.RepositoryID) ? string.Empty : dataSource.RepositoryID);
         if (_offlineEngines.ContainsKey(key))
         {
           offlineEngine = _offlineEngines[key];
@@ -1364,9 +1365,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
       offlineChanges.Where(change => change.Accept == true).ToList().ForEach(offlineChange =>
       {
         var connection = offlineChange.Offline;
+        var offlineAction = connection.OfflineAction;
         try
         {
-          switch (connection.OfflineAction)
+          // applied online, the entry is no longer an offline change (it stays one if applying it fails)
+          connection.OfflineAction = OfflineAction.None;
+          switch (offlineAction)
           {
             case OfflineAction.Delete:
               bool res = ConnectionManager.DeleteConnection(currentOfflineEngine.DataSource, connection);
@@ -1378,6 +1382,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             case OfflineAction.Edit:
               ConnectionManager.SaveConnection(currentOfflineEngine.DataSource, connection);
+              currentOfflineEngine.Add(new List<Connection> { connection });
               break;
 
             default:
@@ -1386,6 +1391,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
         catch (Exception ex)
         {
+          connection.OfflineAction = offlineAction;
           failures++;
           LogManager.LogInfo($"ID {connection.ID} OfflineAction {connection.OfflineAction} Connection {connection}");
           LogManager.LogSilentError(ex);

@@ -433,8 +433,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connections;
         }
 
+        // The entries edited offline, read before the data source was loaded again online, are synced to it.
         private static void ApplyOfflineChangesToDataSourceEntries(List<OfflineChange> changes)
         {
+            if (changes != null && changes.Count > 0)
+            {
+                OfflineManager.SaveOfflineChangesToOffline(changes, true);
+            }
         }
 
         private static void RefreshTemplateCache()

@@ -18,7 +18,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         static readonly UIConnectionList _loadedEntries = new UIConnectionList();
 
-        static readonly DataSourceSettings _dataSourceSettingsBase = new DataSourceSettings();
+        // Before any settings are loaded (from the server or the offline file), the data source's own offline mode decides.
+        static readonly DataSourceSettings _dataSourceSettingsBase = new DataSourceSettings { OfflineMode = OfflineMode.AllowAll };
         static DataSourceSettings _dataSourceSettings;
 
         static readonly Dictionary<string, WeakReference> _possessingSessionList = new Dictionary<string, WeakReference>();

@@ -309,6 +309,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (loadConnections)
                 {
+                    // offline, the settings and entries come from the offline file
+                    if (OfflineManager.IsOffline)
+                    {
+                        SetDataSourceConfigToOfflineFile(dataSource);
+                        LoadConnectionTree(dataSource, OfflineManager.PreloadConnections(dataSource).ToArray());
+                        IsReady = true;
+                        return;
+                    }
+
                     using (DebugStopwatchManager.Create(StringDecryptor.Get(13333), true, ProfilerLevel.Normal))
                     {
                         ConnectDataSource(dataSource);
