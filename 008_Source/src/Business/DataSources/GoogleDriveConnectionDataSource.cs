@@ -139,10 +139,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             client.Connected += (sender, e) =>
             {
                 isConnected = true;
+                Services.Application.ShutdownRequested += Close;
                 connectionEvent.Set();
             };
             client.Disconnected += (sender, e) =>
             {
+                Services.Application.ShutdownRequested -= Close;
                 isConnected = false;
                 connectionEvent.Set();
             };
@@ -160,6 +162,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             return isConnected ? CompletionCode.SUCCESS : client.DisconnectionReason;
+        }
+
+        // The connection, and the native threads that serve it, end when the application shuts down.
+        private bool Close()
+        {
+            client.Disconnect();
+            return true;
         }
 
         /// <summary>

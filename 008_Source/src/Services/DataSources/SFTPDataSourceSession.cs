@@ -136,6 +136,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return CompletionCode.SUCCESS;
         }
 
+        // The connection, and the native threads that serve it, end when the application shuts down.
+        private bool Close()
+        {
+            _sftpConnection.Disconnect();
+            return true;
+        }
+
         public bool GetConnections()
         {
             try
@@ -270,12 +277,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private void SFTPConnection_Connected(object nullObject, EventArgs arg2)
         {
             _isConnected = true;
+            Services.Application.ShutdownRequested += Close;
             _sftpHomePath = _sftpConnection.HomeDir;
             _waitHandle.Set();
         }
 
         private void SFTPConnection_Disconnected(object nullObject, EventArgs arg2 = null)
         {
+            Services.Application.ShutdownRequested -= Close;
             _isConnected = false;
             FileModifiedDate = null;
             _waitHandle.Set();

@@ -259,13 +259,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
         private void HandleConnected(object sender, EventArgs e)
         {
             _isConnectionAlive = true;
+            Services.Application.ShutdownRequested += Close;
 
             _homeDir = _protocolClient.HomeDir;
             ConnectionWitAutoResetEvent.Set();
         }
 
+        // The connection, and the native threads that serve it, end when the application shuts down.
+        private bool Close()
+        {
+            _protocolClient.Disconnect();
+            return true;
+        }
+
         private void HandleDisconnected(object sender, EventArgs e)
         {
+            Services.Application.ShutdownRequested -= Close;
             _isConnectionAlive = false;
             FileModifiedDate = null;
             

@@ -257,11 +257,20 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private void m_webDavClient_Connected(object sender, EventArgs e)
         {
             m_isConnected = true;
+            Services.Application.ShutdownRequested += Close;
             _ = m_connectionWaitHandle.Set();
+        }
+
+        // The connection, and the native threads that serve it, end when the application shuts down.
+        private bool Close()
+        {
+            m_webDavClient.Disconnect();
+            return true;
         }
 
         private void m_webDavClient_Disconnected(object sender, EventArgs e)
         {
+            Services.Application.ShutdownRequested -= Close;
             m_isConnected = false;
             FileModifiedDate = null;
         }
