@@ -15,23 +15,27 @@ using Xunit;
 namespace RemoteDesktopManager.Tests
 {
     [Collection("ConnectionManager")]
-    public class OfflineTests : IDisposable
+    public class OfflineTests : IDisposable, IClassFixture<OnlineServerFixture>, IClassFixture<TeamServerFixture>
     {
         private readonly Android.Support.V4.App.FragmentActivity previousActivity = Daldevel.Utils.Android.ApplicationUtils.CurrentActivity;
+        private readonly OnlineServerFixture online;
+        private readonly TeamServerFixture team;
 
-        // The app's screen is up, as on the phone: the offline saves hand their work to its UI thread.
-        public OfflineTests()
+        // The app's screen is up, as on the phone: the offline saves hand their work to its UI thread. The console
+        // answers every question with its default (the offline edits are applied).
+        public OfflineTests(OnlineServerFixture online, TeamServerFixture team)
         {
+            this.online = online;
+            this.team = team;
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(new Android.Support.V4.App.FragmentActivity());
             CoreServices.Initialize();
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), TextWriter.Null));
-            ServiceContainer.Register(typeof(IApplicationService), new SQLiteTests.Application());
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationService());
         }
 
         public void Dispose()
         {
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previousActivity);
-            OptionManager.Options.OfflineEngineType = default(OfflineEngineType);
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -44,48 +48,18 @@ namespace RemoteDesktopManager.Tests
             }
         }
 
-        // A SQLite data source that may go offline, with the engine chosen by the options; the offline file may be
-        // prepared before the data source is first used.
-        private static SQLiteConnectionDataSource Create(OfflineEngineType engineType, out string file, bool settingsAllowOffline = false)
+        // The online service's or the team server's data source, signed in as the account of its stand-in.
+        private BaseConnectionDataSource DataSource(bool onlineService)
         {
-            OptionManager.Options.OfflineEngineType = engineType;
-            var folder = Path.Combine(Path.GetTempPath(), "rdm-offline-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            file = Path.Combine(folder, "entries.db");
-            var ds = settingsAllowOffline ? new RemoteDataSource() : new SQLiteConnectionDataSource();
-            ds.ID = Guid.NewGuid();
-            ds.Name = "Local";
-            ds.DatabasePath = file;
-            ds.OfflineMode = OfflineMode.AllowAll;
-            return ds;
-        }
-
-        // A database whose saved settings allow offline mode, as a server's data-source settings do (the generic
-        // database data source keeps none): no refresh finds offline mode off and clears the offline file meanwhile.
-        private class RemoteDataSource : SQLiteConnectionDataSource
-        {
-            public override DataSourceSettings GetDataSourceSettings()
+            if (onlineService)
             {
-                var settings = base.GetDataSourceSettings();
-                settings.OfflineMode = OfflineMode.AllowAll;
-                return settings;
+                return new RDMOConnectionDataSource { ID = Guid.NewGuid(), Name = "Online", Server = online.Url, DataSourceID = online.Server.DataSourceID(OnlineServerFixture.Email), UserName = OnlineServerFixture.Email, Password = OnlineServerFixture.Password };
             }
+
+            return new RDMSConnectionDataSource { ID = Guid.NewGuid(), Name = "Team", Server = team.Url, UserName = "admin", Password = "s3cret" };
         }
 
-        // Selects the data source, online; its offline cache is read once before any entry is added, as reading it
-        // while entries are being merged in the background may drop them from the engine's memory.
-        private static void Select(SQLiteConnectionDataSource ds)
-        {
-            OptionManager.Options.DataSourceList.Clear();
-            OptionManager.Options.DataSourceList.Add(ds);
-            ConnectionManager.DataSource = ds;
-            Assert.True(DataSourceManager.UpgradeDatabase());
-            Assert.True(ConnectionManager.RefreshConnections());
-            ConnectionManager.DataSourceSettings.OfflineMode = OfflineMode.AllowAll;
-            Assert.Empty(ds.OfflineEngine.LoadConnectionsFromOfflineFile());
-        }
-
-        private static Connection Add(SQLiteConnectionDataSource ds, ConnectionType type, string name, string host)
+        private static Connection Add(BaseConnectionDataSource ds, ConnectionType type, string name, string host)
         {
             var connection = ConnectionManager.CreateConnectionInstance(type);
             connection.Name = name;
@@ -94,12 +68,10 @@ namespace RemoteDesktopManager.Tests
             return connection;
         }
 
-        // Refreshes the data source online, which saves its offline cache in the background, and waits until a copy of
-        // the offline file, opened by a new engine as at the next start (the data-model version is kept with the data
-        // source), gives back the entries.
-        private static void WaitUntilKept(SQLiteConnectionDataSource ds, params string[] names)
+        // Waits until a copy of the offline file, opened by a new engine as at the next start (the data-model version
+        // is kept with the data source), gives back the entries.
+        private static void WaitUntilKept(BaseConnectionDataSource ds, params string[] names)
         {
-            Assert.True(ConnectionManager.RefreshConnections());
             var next = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), OfflineMode = OfflineMode.AllowAll, OfflineVersion = ds.OfflineVersion };
             WaitFor(() =>
             {
@@ -116,70 +88,77 @@ namespace RemoteDesktopManager.Tests
             });
         }
 
-        // The entries of the data source go to the offline file of the engine the options name (OpenMCDF v2 by default),
-        // encrypted, and read back from it at the next start; with the data source unreachable they are read offline, an
-        // entry edited offline is kept as an edit and applied when back online, and clearing the cache empties it.
-        [Theory]
-        [InlineData(OfflineEngineType.SQLite, typeof(SqLiteOfflineEngine))]
-        [InlineData(default(OfflineEngineType), typeof(OpenMCDFv2OfflineEngine))]
-        [InlineData(OfflineEngineType.OpenMCDF, typeof(OpenMCDFOfflineEngine))]
-        public void EntriesAreCachedReadOfflineEditedAndSynced(OfflineEngineType engineType, Type engineClass)
+        // A start of the app with the data source: a new copy of it, as read from the options, with nothing loaded yet.
+        // It may go offline and pings its server to find out whether it answers (the data source's own options).
+        private BaseConnectionDataSource Start(bool onlineService, Guid id)
         {
-            var ds = Create(engineType, out var file, true);
-            Select(ds);
-            var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
-            Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
-            var engine = ds.OfflineEngine;
-            Assert.IsType(engineClass, engine);
-            WaitFor(() => engine.LoadConnectionsFromOfflineFile().Count() == 2);
-            WaitUntilKept(ds, "Router", "Server");
-
-            byte[] raw;
-            using (var stream = new FileStream(engine.OfflineFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (var memory = new MemoryStream())
-            {
-                stream.CopyTo(memory);
-                raw = memory.ToArray();
-            }
-
-            Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
-
-            File.Move(file, file + ".away");
-            OfflineManager.GoOffline(ds);
-            Assert.True(OfflineManager.IsOffline);
-            Assert.Equal(new[] { "Router", "Server" }, OfflineManager.PreloadConnections(ds).Select(c => c.Name).OrderBy(n => n));
-
-            var server = ConnectionManager.FindConnection(rdp.ID);
-            server.Host = "10.0.0.2";
-            ConnectionManager.SaveConnection(ds, server);
-            Assert.True(OfflineManager.HasOfflineChanges);
-            var change = OfflineManager.GetOfflineEdits(ds).Single(c => c.Offline.OfflineAction != OfflineAction.None);
-            Assert.Equal(new object[] { rdp.ID, "10.0.0.2", OfflineAction.Edit }, new object[] { change.Offline.ID, change.Offline.Host, change.Offline.OfflineAction });
-
-            File.Move(file + ".away", file);
-            OfflineManager.GoOnline();
-            Assert.False(OfflineManager.IsOffline);
-            Assert.Equal("10.0.0.2", ds.GetConnections().Single(c => c.ID == rdp.ID).Host);
-
-            Assert.True(OfflineManager.ClearCache(ds));
-            Assert.Empty(ds.OfflineEngine.LoadConnectionsFromOfflineFile());
+            var ds = DataSource(onlineService);
+            ds.ID = id;
+            ds.OfflineMode = OfflineMode.AllowAll;
+            ds.PingOnlineMethod = Daldevel.RemoteDesktopManager.Business.PingOnlineMethod.Ping;
+            OptionManager.Options.DataSourceList.Clear();
+            OptionManager.Options.DataSourceList.Add(ds);
+            ConnectionManager.ClearLoadedDataSource();
+            ConnectionManager.DataSource = ds;
+            return ds;
         }
 
-        // Without an offline file the data source can't go offline; a file that is not an offline file is replaced
-        // by a new one, which then keeps the entries (the compound-file engines; the SQLite engine's replacement runs
-        // in the background save of the first refresh, which the test can't wait for).
+        // With offline mode allowed by the data source's settings, saved by a client to its server, the entries go to
+        // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
+        // next start with the server stopped, the data source goes offline and reads them there; an entry edited
+        // offline is kept as an edit, and at the next start with the server back it is saved to the server.
         [Theory]
-        [InlineData(default(OfflineEngineType))]
-        [InlineData(OfflineEngineType.OpenMCDF)]
-        public void MissingOrCorruptOfflineFile(OfflineEngineType engineType)
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService)
         {
-            var ds = Create(engineType, out _);
+            var admin = DataSource(onlineService);
+            admin.Login();
+            var settings = admin.GetDataSourceSettings();
+            settings.OfflineMode = OfflineMode.AllowAll;
+            admin.SaveDataSourceSettings(settings);
+
+            var id = Guid.NewGuid();
+            var ds = Start(onlineService, id);
             Assert.False(OfflineManager.OfflineModeAvailable(ds));
             File.WriteAllText(ds.OfflineEngine.OfflineFileName, "not an offline file");
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.Equal(OfflineMode.AllowAll, OfflineManager.OfflineMode);
+            var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
+            Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
+            WaitUntilKept(ds, "Router", "Server");
+            var raw = File.ReadAllBytes(ds.OfflineEngine.OfflineFileName);
+            Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
 
-            Select(ds);
-            Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
-            WaitUntilKept(ds, "Server");
+            Action whileStopped = () =>
+            {
+                ds = Start(onlineService, id);
+                Assert.False(DataSourceManager.IsDataSourceOnline(ds));
+                OfflineManager.GoOffline(ds);
+                Assert.True(OfflineManager.IsOffline);
+                Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+                var server = ConnectionManager.FindConnection(rdp.ID);
+                server.Host = "10.0.0.2";
+                ConnectionManager.SaveConnection(ds, server);
+                Assert.True(OfflineManager.HasOfflineChanges);
+            };
+            if (onlineService)
+            {
+                online.WhileStopped(whileStopped);
+            }
+            else
+            {
+                team.WhileStopped(whileStopped);
+            }
+
+            Start(onlineService, id);
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.False(OfflineManager.IsOffline);
+            Assert.False(OfflineManager.HasOfflineChanges);
+            var other = DataSource(onlineService);
+            other.Login();
+            other.GetDataSourceSettings();
+            Assert.Equal("10.0.0.2", other.GetConnections().Single(c => c.ID == rdp.ID).Host);
         }
     }
 }

@@ -21,9 +21,24 @@ namespace RemoteDesktopManager.Tests
             Server.Start();
         }
 
-        public OnlineServer.OnlineServer Server { get; }
+        public OnlineServer.OnlineServer Server { get; private set; }
 
         public string Url => $"http://127.0.0.1:{Server.Port}/";
+
+        // Stops the server while the action runs, then starts it again on its port with what it keeps.
+        public void WhileStopped(Action action)
+        {
+            Server.Dispose();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Server = new OnlineServer.OnlineServer(Server.Port, Server.StorageFolder, Email, Password);
+                Server.Start();
+            }
+        }
 
         public void Dispose()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
@@ -6,22 +7,41 @@ namespace RemoteDesktopManager.Tests
 {
     public sealed class TeamServerFixture : IDisposable
     {
+        private readonly string storage = Path.Combine(Path.GetTempPath(), "rdm-team-" + Guid.NewGuid().ToString("N"));
+
         public TeamServerFixture()
         {
-            Server = Start(true);
+            Server = Start(true, storage);
         }
 
-        public TeamServer.TeamServer Server { get; }
+        public TeamServer.TeamServer Server { get; private set; }
 
-        public static TeamServer.TeamServer Start(bool publishPublicKey)
+        public string Url => $"http://127.0.0.1:{Server.Port}/";
+
+        public static TeamServer.TeamServer Start(bool publishPublicKey, string storage = null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var server = new TeamServer.TeamServer(port, "admin", "s3cret") { PublishPublicKey = publishPublicKey };
+            var server = new TeamServer.TeamServer(port, "admin", "s3cret", storage) { PublishPublicKey = publishPublicKey };
             server.Start();
             return server;
+        }
+
+        // Stops the server while the action runs, then starts it again on its port with what it keeps.
+        public void WhileStopped(Action action)
+        {
+            Server.Dispose();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Server = new TeamServer.TeamServer(Server.Port, "admin", "s3cret", storage);
+                Server.Start();
+            }
         }
 
         public void Dispose()
