@@ -479,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager.Start
                 return DialogResult.Retry;
             }
 
-            return allowOffline && answer == "o" ? DialogResult.Ignore : DialogResult.Cancel;
+            return allowOffline && answer == "o" ? DialogResult.None : DialogResult.Cancel;
         }
 
         /// <summary>
