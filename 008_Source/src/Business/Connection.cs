@@ -289,7 +289,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public IsOnlineParameter ToIsOnlineParameter()
         {
-            return new IsOnlineParameter { Host = Host };
+            var port = ConnectionTypeManager.GetHostPort(this);
+            return new IsOnlineParameter
+            {
+                Host = ConnectionTypeManager.GetHost(this),
+                Port = port,
+                Method = port > 0 ? PingConnectionMethod.ScanPort : PingConnectionMethod.Ping,
+                PacketCount = 1
+            };
         }
 
         public CredentialsConnection GetOverrideCredential(OverrideMode mode)
