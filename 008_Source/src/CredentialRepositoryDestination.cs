@@ -2,22 +2,23 @@ namespace Daldevel.RemoteDesktopManager
 {
     public enum CredentialRepositoryDestination
     {
-        Default,
+        Host,
         All,
         ApplicationSendKey,
         Connection,
         DataEntry,
-        DataEntrySendKey,
         Entry,
         Gateway,
-        Host,
         Jump,
         Putty,
-        PuttyProxy,
-        RDPGateway,
         UserDepot,
         UserName,
         VPN,
-        Vpn
+        // the names some callers give the destinations above
+        Default = Host,
+        DataEntrySendKey = ApplicationSendKey,
+        PuttyProxy = Putty,
+        RDPGateway = Gateway,
+        Vpn = VPN
     }
 }

@@ -1,10 +1,10 @@
-using System;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// Applies the credentials of a credential entry to the entry that links to it.
+    /// Applies the credentials that an entry names (a credential entry, the folder's, its own, my personal
+    /// credentials...) to the entry, as the credential resolution works them out.
     /// </summary>
     public static class CredentialManager
     {
@@ -12,21 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ApplyCredential(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination, string privateVaultSearchString, CredentialResolveMode resolveMode)
         {
-            Guid id;
-            if (string.IsNullOrEmpty(credentialConnectionID) || !Guid.TryParse(credentialConnectionID, out id))
-            {
-                return;
-            }
-
-            var credential = ConnectionManager.FindConnection(id);
-            if (credential == null || credential == connection)
-            {
-                return;
-            }
-
-            connection.HostUserName = credential.HostUserName;
-            connection.HostPassword = credential.HostPassword;
-            connection.HostDomain = credential.HostDomain;
+            CredentialTypeManager.ApplyCredentials(connection, credentialConnectionID, destination, privateVaultSearchString, resolveMode);
         }
     }
 }
