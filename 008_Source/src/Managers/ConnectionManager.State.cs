@@ -406,12 +406,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool IsCloudDataSource(BaseConnectionDataSource dataSource)
         {
-            return dataSource.DataSourceType == DataSourceType.DaldevelOnlineDrive || dataSource.DataSourceType == DataSourceType.RDMOnline;
+            switch (dataSource.DataSourceType)
+            {
+                case DataSourceType.DaldevelOnlineDrive:
+                case DataSourceType.RDMOnline:
+                case DataSourceType.Ftp:
+                case DataSourceType.SFTP:
+                case DataSourceType.WebDavFile:
+                case DataSourceType.DropBox:
+                case DataSourceType.S3:
+                case DataSourceType.GoogleDrive:
+                    return true;
+            }
+
+            return dataSource.DataSourceCategory == DataSourceCategory.Cloud;
         }
 
         private static bool IsLocalFileDataSource(BaseConnectionDataSource dataSource)
         {
-            return dataSource.DataSourceType == DataSourceType.Xml || dataSource.DataSourceType == DataSourceType.SQLite;
+            return dataSource.DataSourceType == DataSourceType.Xml || dataSource.DataSourceType == DataSourceType.File || dataSource.DataSourceType == DataSourceType.SQLite;
         }
 
         private static string GetAssemblyVersion()
