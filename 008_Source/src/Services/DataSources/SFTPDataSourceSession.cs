@@ -315,7 +315,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             var dialogResult =
                 UIService.ShowGenericModalMessageDialog(UIResources.gbNewFingerprint,
-                    string.Format(MsgResources.SSHCheckFingerPrintWarning, (_sftpConnection as SftpClient).ProxyHost,
+                    string.Format(MsgResources.SSHCheckFingerPrintWarning, (_sftpConnection as SftpClient).Host,
                         fingerprint), DialogType.YesNoCancel,
                     new[] { UIResources.butCancel, UIResources.butNo, UIResources.butYes });
 
