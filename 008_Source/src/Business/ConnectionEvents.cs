@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public int BeforeConnectionWOLRetryCount { get; set; }
 
-        public int BeforeConnectionWOLPortScanTimeout { get; set; } = 1000;
+        public int BeforeConnectionWOLPortScanTimeout { get; set; } = 1;
 
         public bool AfterConnectionTypingMacroEnabled { get; set; }
 

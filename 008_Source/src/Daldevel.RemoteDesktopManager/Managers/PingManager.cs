@@ -715,7 +715,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!success)
             {
-                broadcastIPAddress = IPAddress.Broadcast;
+                broadcastIPAddress = null; // WakeOnLANManager's broadcast address
             }
 
             var port = connection.WakeOnLANPort > 0
