@@ -311,10 +311,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void ApplyOverrideCredential(OverrideMode mode, bool apply)
         {
-            if (apply)
-            {
-                CredentialManager.ApplyCredential(this, GetOverrideCredential(mode).CredentialConnectionID, CredentialRepositoryDestination.Default, null, CredentialResolveMode.Standard);
-            }
+            OverrideManager.ApplyConnectionOverride(this, OverrideMode.LocalThenGlobal, apply);
         }
 
         public void ApplyCredential(string credentialConnectionID, CredentialRepositoryDestination destination, string privateVaultSearchString, CredentialResolveMode resolveMode)
@@ -609,12 +606,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 CredentialConnectionID = connectionOverride.CredentialConnectionID;
             }
-
-            if (!string.IsNullOrEmpty(connectionOverride.UserName))
+            else if (!string.IsNullOrEmpty(connectionOverride.UserName))
             {
-                Credentials.UserName = connectionOverride.UserName;
-                Credentials.Domain = connectionOverride.Domain;
-                Credentials.Password = connectionOverride.Password;
+                CredentialConnectionID = string.Empty;
+                HostUserName = connectionOverride.UserName;
+                HostDomain = connectionOverride.Domain;
+                HostPassword = connectionOverride.Password;
             }
         }
 

@@ -396,12 +396,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        private static void BeginLoadConnectionCache(bool clear)
+        private static void BeginLoadConnectionCache(bool logEvent)
         {
-            if (clear)
-            {
-                Clear(false);
-            }
+            Clear(logEvent);
         }
 
         private static bool IsCloudDataSource(BaseConnectionDataSource dataSource)
@@ -443,7 +440,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Connection[] FilterByRepositoryPermission(Connection[] connections)
         {
-            return connections;
+            if (connections == null || !RepositoryManager.IsSupported)
+            {
+                return connections;
+            }
+
+            return connections.Where(c => RepositoryManager.HasAccessToRepository(c.RepositoryID)).ToArray();
         }
 
         private static void ApplyOfflineChangesToDataSourceEntries(List<OfflineChange> changes)
@@ -452,10 +454,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void RefreshTemplateCache()
         {
+            TemplateManager.SharedTemplates.Clear();
+            foreach (var template in c62273871ea77f8b16084f29ff92180a6.GetConnections().Where(c => c.SharedTemplate))
+            {
+                TemplateManager.AddSharedTemplate(template, false);
+            }
         }
 
         private static void UpdateDataSourceStatus(BaseConnectionDataSource dataSource, bool isOffline)
         {
+            // the desktop's status bar; the phone's screens read IsReady and OfflineManager.IsOffline when they draw
         }
 
         private static void RunStartupTasks()
@@ -464,7 +472,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool CanLoadDataSource()
         {
-            return true;
+            return !DataSourceManager.IsLocked;
         }
 
         private static void ConnectDataSource(BaseConnectionDataSource dataSource)
@@ -477,7 +485,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool ValidateDataSource(BaseConnectionDataSource dataSource)
         {
-            return dataSource != null;
+            return dataSource != null && CheckDataSourceAllowedToConnect(dataSource);
         }
 
         private static bool CheckSQLiteDatabase(BaseConnectionDataSource dataSource)
@@ -528,6 +536,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Connection[] RebuildTree(Connection[] connections, bool isOffline)
         {
+            // the desktop's tree view; the phone makes its folders from the entries' groups when it shows them (FindConnectionGroup)
             return connections;
         }
 
@@ -548,6 +557,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Connection[] DispatchGroups(Connection[] connections)
         {
+            // the desktop's tree view; MergeTemplate puts an entry of several folders in each of them
             return connections;
         }
 
@@ -633,15 +643,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool PrepareGatewayAndAlternateAddress(Connection connection)
         {
-            return true;
+            PingGateway(connection);
+            return CheckForAlternateHosts(connection);
         }
 
         private static void ApplyPuttyCredentialModePassword(Connection connection)
         {
+            // PuTTY's password mode is the desktop's external PuTTY; the phone opens SSH itself
         }
 
         private static void ApplyVPNHostSubstitution(Connection connection)
         {
+            // nothing before the VPN opens: VPNManager.OpenVPN puts the VPN's dynamic port in the entry
         }
 
         private static void ApplyEnvironmentVariables(Connection connection)
@@ -651,15 +664,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void ApplyMacroSubstitution(Connection connection)
         {
+            connection.Host = VariableManager.ReplaceVariables(connection.Host, false, false, connection);
+            connection.HostUserName = VariableManager.ReplaceVariables(connection.HostUserName, false, false, connection);
+            connection.HostDomain = VariableManager.ReplaceVariables(connection.HostDomain, false, false, connection);
         }
 
         private static void ApplyConnectionOverride(Connection connection)
         {
+            // the override's credentials are applied to the opened copy only (Prepare)
+            OverrideManager.ApplyConnectionOverride(connection, OverrideMode.LocalThenGlobal, false);
         }
 
         private static Connection SelectConnection(Connection connection, bool prompt, bool resolve)
         {
-            return connection;
+            return Prepare(connection, true, false, false, true, true, resolve ? CredentialResolveMode.FullResolve : CredentialResolveMode.NoPromptNoResolveVariables);
         }
 
         private static bool TryOpenIPSecVPN(Connection connection, ref VpnResult vpnResult)
