@@ -124,7 +124,8 @@ namespace RemoteDesktopManager.Tests
             OpenTests.UseXmlDataSource(new StringReader(answer), output);
             var mark = Path.Combine(Path.GetTempPath(), "rdm-event-" + Guid.NewGuid().ToString("N"));
             var entry = Add(ConnectionType.SSHShell, "Router");
-            entry.Host = "router";
+            entry.Host = "127.0.0.1";
+            entry.HostPort = OpenTests.AnsweringPort;
             entry.Events.BeforeConnectionPromptMessage = "Change window?";
             entry.Events.BeforeConnectEvent = new ConnectionEventInfo { EventType = ConnectionEventType.CommandLine, CommandLine = "echo $0 > " + mark, WaitForExit = true, Timeout = 10 };
             entry.Events.AfterConnectEvent = new ConnectionEventInfo { EventType = ConnectionEventType.Prompt, PromptMessage = "Logged in" };
@@ -132,7 +133,7 @@ namespace RemoteDesktopManager.Tests
             ConnectionManager.OpenConnection(entry, OpenConnectionMode.Default);
 
             Assert.Equal(opened, File.Exists(mark));
-            Assert.Equal(opened, output.ToString().Contains("Open Router (SSHShell) router"));
+            Assert.Equal(opened, output.ToString().Contains("Open Router (SSHShell) 127.0.0.1"));
             Assert.Equal(opened, output.ToString().Contains("Logged in"));
         }
 
@@ -147,7 +148,8 @@ namespace RemoteDesktopManager.Tests
         {
             OpenTests.UseXmlDataSource(new StringReader(answer), output);
             var entry = Add(ConnectionType.SSHShell, "Router");
-            entry.Host = "router";
+            entry.Host = "127.0.0.1";
+            entry.HostPort = OpenTests.AnsweringPort;
             entry.Status = status;
             entry.StatusLockedBy = "someone else";
 
@@ -161,7 +163,7 @@ namespace RemoteDesktopManager.Tests
         {
             var server = Add(ConnectionType.SSHShell, "Server");
             server.Host = "server";
-            var console = new Connection { ConnectionType = ConnectionType.SSHShell, Name = "Console", Host = "server-console" };
+            var console = new Connection { ConnectionType = ConnectionType.SSHShell, Name = "Console", Host = "127.0.0.1", HostPort = OpenTests.AnsweringPort };
             server.AddChild(console);
 
             ConnectionManager.OpenConnection(console, OpenConnectionMode.Default);

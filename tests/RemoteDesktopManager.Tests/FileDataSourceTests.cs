@@ -100,6 +100,7 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ConnectionManager.DeleteConnection(ds, note));
 
             Select(create());
+            Assert.True(ConnectionManager.RefreshConnections());
             Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
             Assert.Equal("10.0.0.3", ConnectionManager.FindConnection(rdp.ID).Host);
         }
@@ -112,6 +113,14 @@ namespace RemoteDesktopManager.Tests
             ds.FtpConnection.UserName = SshServer.User;
             ds.FtpConnection.Password = password;
             return ds;
+        }
+
+        [Fact]
+        public void SftpDataSourceKeepsEntriesOnTheServer()
+        {
+            Answer("But yes");
+            RoundTrip(() => Sftp(SshServer.Password));
+            Assert.Contains("Router", File.ReadAllText(sshServer.RemoteDir + "/vault.rdm"));
         }
 
         [Fact]

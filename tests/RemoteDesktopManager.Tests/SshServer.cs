@@ -90,6 +90,8 @@ namespace RemoteDesktopManager.Tests
         {
             if (!sshd.HasExited)
             {
+                // the sessions still open (a data source keeps its SFTP session) hold the server's output open
+                Run("pkill", "-P " + sshd.Id);
                 sshd.Kill();
                 sshd.WaitForExit();
             }
