@@ -177,7 +177,7 @@ namespace Daldevel.RemoteDesktopManager.Start
 
         public SelectVaultEntryResult ShowSelectLastPassEntry(CredentialsConnection credentials)
         {
-            return AskVaultEntry("LastPass");
+            return AskVaultEntry("LastPass", credentials?.LastPassName);
         }
 
         public VaultLoginResult ShowPasswordBoxLogin(string accountName)
@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager.Start
 
         public SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials)
         {
-            return AskVaultEntry("PasswordBox");
+            return AskVaultEntry("PasswordBox", credentials?.PasswordBoxName);
         }
 
         private VaultLoginResult AskVaultPassword(string vault, string accountName)
@@ -196,9 +196,10 @@ namespace Daldevel.RemoteDesktopManager.Start
             return new VaultLoginResult { Passphrase = password, Canceled = password == null };
         }
 
-        private SelectVaultEntryResult AskVaultEntry(string vault)
+        // The account that the credential entry names, else the one whose ID is typed.
+        private SelectVaultEntryResult AskVaultEntry(string vault, string chosen)
         {
-            string id = Ask(vault + " entry ID:");
+            string id = string.IsNullOrEmpty(chosen) ? Ask(vault + " entry ID:") : chosen;
             return new SelectVaultEntryResult { UuId = id, Canceled = string.IsNullOrEmpty(id) };
         }
 

@@ -118,7 +118,7 @@ namespace RemoteDesktopManager.Tests
         [Fact]
         public void SftpDataSourceKeepsEntriesOnTheServer()
         {
-            Answer("But yes");
+            Answer("Yes");
             RoundTrip(() => Sftp(SshServer.Password));
             Assert.Contains("Router", File.ReadAllText(sshServer.RemoteDir + "/vault.rdm"));
         }
