@@ -99,6 +99,7 @@ namespace RemoteDesktopManager.Tests
             OptionManager.Options.DataSourceList.Clear();
             OptionManager.Options.DataSourceList.Add(ds);
             ConnectionManager.ClearLoadedDataSource();
+            SecurityManager.ResetUserSecurityContextAndCaches();
             ConnectionManager.DataSource = ds;
             return ds;
         }

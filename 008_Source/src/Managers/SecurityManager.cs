@@ -146,6 +146,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void SetOfflineSecurityInfo(SecurityInfo info)
         {
             UserInfoID = info.UserInfoID;
+            // offline, the user has the rights kept with the offline file
+            loggedInUser = info.UserInfoID.HasValue
+                ? new UserEntity { UserSecurity = new UserSecurityEntity { ID = info.UserInfoID.Value, IsAdministrator = info.IsAdministrator, CanAdd = info.CanAdd, CanEdit = info.CanEdit, CanDelete = info.CanDelete } }
+                : null;
             CustomSecurity.UserOverrides = info.UserOverrideString;
             CustomSecurity.Invalidated = false;
         }
