@@ -46,6 +46,7 @@ namespace TeamServer
         private readonly List<JObject> _pageHistory = new List<JObject>();
         private readonly Dictionary<Guid, JObject> _todos = new Dictionary<Guid, JObject>();
         private readonly Dictionary<string, JObject> _roamingSettings = new Dictionary<string, JObject>();
+        private readonly Dictionary<string, JObject> _privateVaults = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<Guid, JObject> _groups = new Dictionary<Guid, JObject>();
         private readonly Dictionary<Guid, JObject> _subscriptions = new Dictionary<Guid, JObject>();
         private readonly JObject _settings = new JObject();
@@ -237,6 +238,10 @@ namespace TeamServer
             // the user's roaming settings, one per user and cache id
             Map("PUT", "roamingsetting", c => { _roamingSettings[c.Session.UserName + "/" + (string)c.Body["CacheID"]] = c.Body; return Ok(); });
             Map("POST", "roamingsetting/@get", c => Info(_roamingSettings.TryGetValue(c.Session.UserName + "/" + (string)c.Body["CacheID"], out var setting) ? setting : null));
+            // each user's private vault: its entries as the client sends them, and a cache id that moves with each save
+            Map("GET", "datasource/personnalconnectioncacheid", c => Info(_privateVaults.TryGetValue(c.Session.UserName, out var vault) ? vault["CacheID"] : null));
+            Map("GET", "datasource/personnalconnections", c => Info(_privateVaults.TryGetValue(c.Session.UserName, out var vault) ? vault["Content"] : null));
+            Map("PUT", "datasource/personnalconnections", c => { _privateVaults[c.Session.UserName] = new JObject { ["CacheID"] = Guid.NewGuid().ToString(), ["Content"] = c.BodyToken }; return Ok(); });
             Map("GET", "repository/{0}", c => Info(Find(_repositories, c.Args[0])));
             Map("GET", "repository/{0}/name", c => Info((string)Find(_repositories, c.Args[0])["Name"]));
             Map("GET", "repository/{0}/isempty", c => Info(!_entries.Values.Any(e => (string)e["RepositoryID"] == c.Args[0])));
@@ -580,7 +585,7 @@ namespace TeamServer
                 ["Passwords"] = _passwords, ["Users"] = _users, ["TwoFactor"] = _twoFactor, ["Repositories"] = _repositories,
                 ["Entries"] = _entries, ["History"] = _history, ["Locks"] = _locks, ["CheckOuts"] = _checkOuts,
                 ["Attachments"] = _attachments, ["Documents"] = _documents, ["Logs"] = _logs, ["Pages"] = _pages,
-                ["PageHistory"] = _pageHistory, ["Todos"] = _todos, ["RoamingSettings"] = _roamingSettings, ["Groups"] = _groups,
+                ["PageHistory"] = _pageHistory, ["Todos"] = _todos, ["RoamingSettings"] = _roamingSettings, ["PrivateVaults"] = _privateVaults, ["Groups"] = _groups,
                 ["Subscriptions"] = _subscriptions,
             };
         }
