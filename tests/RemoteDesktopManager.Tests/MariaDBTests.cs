@@ -218,10 +218,14 @@ namespace RemoteDesktopManager.Tests
             Assert.True(SecurityManager.IsAdministrator);
             Assert.Empty(PrivateConnectionManager.Connections);
 
-            // a disabled user is not logged in
+            // a disabled user is not logged in: the application's error path tells why
             user.UserSecurity.IsEnabled = false;
             Assert.Equal(SaveDataRowResult.Updated, admin.Security.SaveUser(user, true, null, new SecuritySubDataSource.SaveUserInfoCustomData(), new Guid[0]));
-            Assert.Throws<UserSecurityConnectionException>(() => SelectAs(schema, name, "Pw-1"));
+            var output = new StringWriter();
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(string.Empty), output));
+            SelectAs(schema, name, "Pw-1");
+            Assert.False(ConnectionManager.IsReady);
+            Assert.Contains(Daldevel.RemoteDesktopManager.Properties.MsgResources.InvalidUserNameOrPasswordPleaseVerifyYourCredentials, output.ToString());
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace RemoteDesktopManager.Tests
         private readonly Android.Support.V4.App.FragmentActivity previousActivity = Daldevel.Utils.Android.ApplicationUtils.CurrentActivity;
         private readonly OnlineServerFixture online;
         private readonly TeamServerFixture team;
+        private readonly StringWriter output = new StringWriter();
 
         // The app's screen is up, as on the phone: the offline saves hand their work to its UI thread. The console
         // answers every question with its default (the offline edits are applied).
@@ -69,7 +70,7 @@ namespace RemoteDesktopManager.Tests
         }
 
         // Waits until a copy of the offline file, opened by a new engine as at the next start (the data-model version
-        // is kept with the data source), gives back the entries.
+        // is kept with the data source), gives back the entries (the stand-in's entries of other tests beside them).
         private static void WaitUntilKept(BaseConnectionDataSource ds, params string[] names)
         {
             var next = new SQLiteConnectionDataSource { ID = Guid.NewGuid(), OfflineMode = OfflineMode.AllowAll, OfflineVersion = ds.OfflineVersion };
@@ -84,18 +85,18 @@ namespace RemoteDesktopManager.Tests
 
                 var read = engine.LoadConnectionsFromOfflineFile().Select(c => c.Name).OrderBy(n => n).ToArray();
                 engine.OfflineUnloaded();
-                return read.SequenceEqual(names);
+                return names.All(read.Contains);
             });
         }
 
         // A start of the app with the data source: a new copy of it, as read from the options, with nothing loaded yet.
-        // It may go offline and pings its server to find out whether it answers (the data source's own options).
-        private BaseConnectionDataSource Start(bool onlineService, Guid id)
+        // It may go offline (the data source's own option); the console answers the app's questions with the input.
+        private BaseConnectionDataSource Start(bool onlineService, Guid id, string input = "")
         {
+            ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(input), output));
             var ds = DataSource(onlineService);
             ds.ID = id;
             ds.OfflineMode = OfflineMode.AllowAll;
-            ds.PingOnlineMethod = Daldevel.RemoteDesktopManager.Business.PingOnlineMethod.Ping;
             OptionManager.Options.DataSourceList.Clear();
             OptionManager.Options.DataSourceList.Add(ds);
             ConnectionManager.ClearLoadedDataSource();
@@ -104,21 +105,27 @@ namespace RemoteDesktopManager.Tests
             return ds;
         }
 
-        // With offline mode allowed by the data source's settings, saved by a client to its server, the entries go to
-        // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
-        // next start with the server stopped, the data source goes offline and reads them there; an entry edited
-        // offline is kept as an edit, and at the next start with the server back it is saved to the server.
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService)
+        // An administrator allows offline mode in the data source's settings on its server.
+        private void AllowOffline(bool onlineService)
         {
             var admin = DataSource(onlineService);
             admin.Login();
             var settings = admin.GetDataSourceSettings();
             settings.OfflineMode = OfflineMode.AllowAll;
             admin.SaveDataSourceSettings(settings);
+        }
 
+        // With offline mode allowed by the data source's settings, saved by a client to its server, the entries go to
+        // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
+        // next start with the server stopped, a refresh ends in the app's question: cancel leaves the data source not
+        // loaded, offline reads the entries from the offline file; an entry edited offline is kept as an edit, and at
+        // the next start with the server back it is saved to the server and listed.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService)
+        {
+            AllowOffline(onlineService);
             var id = Guid.NewGuid();
             var ds = Start(onlineService, id);
             Assert.False(OfflineManager.OfflineModeAvailable(ds));
@@ -133,12 +140,15 @@ namespace RemoteDesktopManager.Tests
 
             Action whileStopped = () =>
             {
-                ds = Start(onlineService, id);
-                Assert.False(DataSourceManager.IsDataSourceOnline(ds));
-                OfflineManager.GoOffline(ds);
+                Start(onlineService, id, "c\n");
+                ConnectionManager.RefreshConnections();
+                Assert.Contains("Unable to connect to ", output.ToString());
+                Assert.False(OfflineManager.IsOffline);
+                ds = Start(onlineService, id, "o\n");
+                ConnectionManager.RefreshConnections();
                 Assert.True(OfflineManager.IsOffline);
-                Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
                 var server = ConnectionManager.FindConnection(rdp.ID);
+                Assert.NotNull(server);
                 server.Host = "10.0.0.2";
                 ConnectionManager.SaveConnection(ds, server);
                 Assert.True(OfflineManager.HasOfflineChanges);
@@ -156,10 +166,62 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ConnectionManager.RefreshConnections());
             Assert.False(OfflineManager.IsOffline);
             Assert.False(OfflineManager.HasOfflineChanges);
+            Assert.Equal("10.0.0.2", ConnectionManager.FindConnection(rdp.ID).Host);
             var other = DataSource(onlineService);
             other.Login();
             other.GetDataSourceSettings();
             Assert.Equal("10.0.0.2", other.GetConnections().Single(c => c.ID == rdp.ID).Host);
+        }
+
+        // The team server stops during a session: a save (whose failure the screen hands to the app's error service) and
+        // a refresh each end in the app's question, and offline gives the cached entries.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ASaveOrARefreshAfterTheTeamServerStoppedAsksToGoOffline(bool save)
+        {
+            AllowOffline(false);
+            var ds = Start(false, Guid.NewGuid(), "o\n");
+            Assert.True(ConnectionManager.RefreshConnections());
+            var server = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
+            WaitUntilKept(ds, "Server");
+
+            team.WhileStopped(() =>
+            {
+                if (save)
+                {
+                    server.Host = "10.0.0.2";
+                    var error = Record.Exception(() => ConnectionManager.SaveConnection(ds, server));
+                    Assert.True(ServiceContainer.Resolve<IErrorService>().HandleError(error));
+                }
+                else
+                {
+                    ConnectionManager.RefreshConnections();
+                }
+
+                Assert.Contains("Unable to connect to Team", output.ToString());
+                Assert.True(OfflineManager.IsOffline);
+                Assert.NotNull(ConnectionManager.FindConnection(server.ID));
+            });
+        }
+
+        // An entry another client edits on the team server is listed with its edit at this client's next refresh.
+        [Fact]
+        public void AnEntryEditedByAnotherClientIsListedAtTheNextRefresh()
+        {
+            var ds = Start(false, Guid.NewGuid());
+            Assert.True(ConnectionManager.RefreshConnections());
+            var id = Add(ds, ConnectionType.SSH, "Router", "10.0.0.9").ID;
+
+            var other = DataSource(false);
+            other.Login();
+            other.GetDataSourceSettings();
+            var router = other.GetConnections().Single(c => c.ID == id);
+            router.Host = "10.0.0.99";
+            other.SaveConnection(router);
+
+            Assert.True(ConnectionManager.RefreshConnections());
+            Assert.Equal("10.0.0.99", ConnectionManager.FindConnection(id).Host);
         }
     }
 }

@@ -192,7 +192,9 @@ namespace RemoteDesktopManager.Tests
             OptionManager.Options.DataSourceList.Add(ds);
             ConnectionManager.DataSource = ds;
 
-            Assert.ThrowsAny<System.Data.Common.DbException>(() => ConnectionManager.RefreshConnections());
+            // the load error goes to the application's error path; the data source is not loaded
+            ConnectionManager.RefreshConnections();
+            Assert.False(ConnectionManager.IsReady);
             Assert.Equal(text, File.ReadAllText(file));
         }
 

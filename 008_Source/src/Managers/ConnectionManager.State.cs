@@ -310,9 +310,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             RegisterSessionEvent(cache, name, connection);
         }
 
+        // The data source loaded last, or none loaded yet: its offline cache is not reset at the first load after a start
         private static bool SameDataSource(BaseConnectionDataSource dataSource)
         {
-            return IsSameDataSource(dataSource);
+            return string.IsNullOrEmpty(cc3d35228bfedc7fff78b1bbe7211c464) || IsSameDataSource(dataSource);
         }
 
         private static bool IsRootConnection(Connection connection)
@@ -482,10 +483,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void ConnectDataSource(BaseConnectionDataSource dataSource)
         {
-            if (DataSourceSettings == null || !IsSameDataSource(dataSource))
-            {
-                SetDataSourceConfigToFile(dataSource);
-            }
+            CheckDataSource(dataSource);
+            SetDataSourceConfigToFile(dataSource);
         }
 
         private static bool ValidateDataSource(BaseConnectionDataSource dataSource)

@@ -230,6 +230,8 @@ namespace TeamServer
             Map("GET", "authentication/logout", c => { _sessions.Remove(c.Token); return Info(null); });
             Map("GET", "authentication/keepalive", c => Info(c.Session.UserName));
             Map("POST", "currentuser", c => Info(_users[c.Session.UserName]));
+            // asked before the log-in: this server does not require the client's public address
+            Map("GET", "datasource/forcepublicipvalidation", c => Info(false), true);
 
             // repositories
             Map("GET", "repository", c => Multi(_repositories.Values));

@@ -438,11 +438,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
-        /// Whether a load error is handled here (true) or goes to the caller.
+        /// Whether a load error is handled by the application's error service (true) or goes to the caller.
         /// </summary>
         public virtual bool HandleLoadError(Exception exception)
         {
-            return false;
+            return ServiceContainer.Resolve<Services.IErrorService>().HandleError(exception);
         }
 
         [XmlIgnore]

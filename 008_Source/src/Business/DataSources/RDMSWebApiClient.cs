@@ -20,8 +20,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private bool cf77b944a4186f67ff927828ba26a5749 => _useLastStoredToken;
 
+        // between the start of a log-in and its end
+        private bool _loggingIn;
+
         public void PrepareLogin()
         {
+            _loggingIn = true;
             if (_webClient == null)
             {
                 _webClient = new RDMSWebClient(DataSource.Server.TrimEnd('/') + WEB_API_PATH) { UserCanceled = _lastUserCanceled };
@@ -33,6 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private void CompleteLogin()
         {
             _firstLoginAttempt = false;
+            _loggingIn = false;
         }
 
         public void ResetWebClient()
@@ -61,6 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             info.SessionKey = webClient.TokenId;
             _useLastStoredToken = true;
+            _loggingIn = false;
             var user = webClient.GetCurrentUser(new RDMOLoginParameters { Password = parameters.Password, SafePassword = parameters.SafePassword, RepositoryID = parameters.RepositoryID });
             info.User = user == null ? null : user.Data;
             info.ServerVersion = webClient.GetServerInformation()?.Data?.Version;
@@ -268,11 +274,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
-        /// A request on the web client as it stands (the data source's log-in asks the server's policies through it
-        /// before the session exists); without one, the log-in comes first.
+        /// A request on the web client. During a log-in (which asks the server's policies before the session exists) it
+        /// goes straight to the client, so that a failure goes back to the log-in instead of to a retry that logs in
+        /// again; otherwise through the retry, on the client as it stands or, without one, after the log-in.
         /// </summary>
         private T DoRequest<T>(Func<RDMSWebClient, T> request, ExecuteActionLogMode logMode = ExecuteActionLogMode.Event) where T : BaseResultEntity
         {
+            if (_loggingIn && _webClient != null)
+            {
+                return request(_webClient);
+            }
+
             return RetrieveValue(() => request(_webClient ?? WebClient), logMode);
         }
 

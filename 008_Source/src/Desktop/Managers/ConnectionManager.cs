@@ -181,7 +181,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             var isCloudDataSource = IsCloudDataSource(dataSource);
 
-                            var mustCheckProvider = isCloudDataSource || IsLocalFileDataSource(dataSource) || c62273871ea77f8b16084f29ff92180a6.Count == 0;
+                            var mustCheckProvider = isCloudDataSource || IsLocalFileDataSource(dataSource) || c62273871ea77f8b16084f29ff92180a6.Count == 0 || HasSessionChanged(dataSource);
 
                             LogManager.LogDebug($"Refresh connection session null {needRefreshConnectionList}, cloud {isCloudDataSource == true}, mustCheckProvider {mustCheckProvider}", DebugLevel.Information, false);
 
