@@ -190,6 +190,16 @@ namespace Daldevel.RemoteDesktopManager.Start
             return AskVaultEntry("PasswordBox", credentials?.PasswordBoxName);
         }
 
+        public SelectVaultEntryResult ShowSelectZohoVaultEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("Zoho Vault", credentials?.ZohoVaultName);
+        }
+
+        public SelectVaultEntryResult ShowSelectStickyPasswordEntry(CredentialsConnection credentials)
+        {
+            return AskVaultEntry("Sticky Password", credentials?.StickyPasswordName);
+        }
+
         private VaultLoginResult AskVaultPassword(string vault, string accountName)
         {
             string password = Ask(string.Format("{0} password for {1}:", vault, accountName));

@@ -11,6 +11,7 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using IxdaZo;
 using Xunit;
 
@@ -373,6 +374,32 @@ namespace RemoteDesktopManager.Tests
             Assert.True(typed >= 0, string.Join("\n", lines));
             Assert.Equal("open-42", lines[typed + 1]);
             Assert.StartsWith("Closed: ", lines.Last(l => l.Length > 0));
+        }
+
+        // An entry linked to a Zoho Vault or Sticky Password credential entry logs in with the vault account that the
+        // credential entry names; with a wrong vault password the vault refuses and no account is used.
+        [Theory]
+        [InlineData(ConnectionType.SSHShell, "zohovault", "y\n")]
+        [InlineData(ConnectionType.Telnet, "stickypassword", "")]
+        public void AnEntryLinkedToAVaultCredentialEntryLogsInWithTheVaultAccount(ConnectionType type, string vendor, string answers)
+        {
+            System.Environment.SetEnvironmentVariable("RDM_VAULT_STORE", VaultServiceTests.Home);
+            VaultServiceTests.Store(vendor, 1, 2, "passphrase", "open sesame", SshServer.User, SshServer.Password);
+            var vault = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
+            var credentials = vault.Credentials;
+            credentials.CredentialType = vendor == "zohovault" ? CredentialResolverConnectionType.ZohoVaultCredentialResolver : CredentialResolverConnectionType.StickyPasswordCredentialResolver;
+            credentials.ZohoVaultAccountName = credentials.StickyPasswordAccountName = "ann";
+            credentials.ZohoVaultPassword = credentials.StickyPasswordPassword = "pw";
+            credentials.ZohoVaultPassphrase = "open sesame";
+            credentials.ZohoVaultName = credentials.StickyPasswordName = "2";
+            var entry = new Daldevel.RemoteDesktopManager.Business.Connection { Name = "Shell", ConnectionType = type, Host = "127.0.0.1", HostPort = type == ConnectionType.Telnet ? telnet.Port : ssh.Port, CredentialConnectionID = vault.ID.ToString() };
+
+            Assert.Contains("open-42", StartTests.Open(entry, answers + "echo open-$((6*7))\n", vault));
+
+            credentials.ZohoVaultPassword = credentials.StickyPasswordPassword = "wrong";
+            string refused = StartTests.Open(entry, string.Empty, vault);
+            Assert.Contains("user name or password.", refused);
+            Assert.DoesNotContain(SshServer.User, refused);
         }
 
         [Fact]

@@ -20,11 +20,17 @@ namespace RemoteDesktopManager.Tests
         }
 
         // Opens an entry as from the console start, with the default options (the availability check on), and returns
-        // what the console wrote; the input answers the host's questions and is typed into a terminal.
-        internal static string Open(Connection entry, string input)
+        // what the console wrote; the input answers the host's questions and is typed into a terminal. The credential
+        // entry it is linked to, if any, is in the data source.
+        internal static string Open(Connection entry, string input, Connection credentials = null)
         {
             var output = new StringWriter();
             OpenTests.UseXmlDataSource(new StringReader(input), output);
+            if (credentials != null)
+            {
+                ConnectionManager.AddConnection(ConnectionManager.DataSource, credentials);
+            }
+
             OptionManager.Options.CheckForServerAvailability = true;
             ConnectionManager.OpenConnection(entry, OpenConnectionMode.Default);
             return output.ToString();

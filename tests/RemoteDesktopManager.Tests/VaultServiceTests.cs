@@ -39,14 +39,14 @@ namespace RemoteDesktopManager.Tests
         }
 
         /// <summary>Writes the vendor's store of user "ann" (password "pw") with two accounts.</summary>
-        internal static void Store(string vendor, JToken firstId, JToken secondId, string extra = null, string value = null)
+        internal static void Store(string vendor, JToken firstId, JToken secondId, string extra = null, string value = null, string user = "ann", string password = "m4il")
         {
             var store = new JObject
             {
                 ["password"] = Hash("pw"),
                 ["accounts"] = new JArray(
                     new JObject { ["id"] = firstId, ["name"] = "Router", ["username"] = "admin", ["password"] = "r0uter", ["url"] = "http://10.0.0.1" },
-                    new JObject { ["id"] = secondId, ["name"] = "Mail", ["username"] = "ann", ["password"] = "m4il" })
+                    new JObject { ["id"] = secondId, ["name"] = "Mail", ["username"] = user, ["password"] = password })
             };
             if (extra != null)
             {

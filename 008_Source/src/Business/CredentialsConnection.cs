@@ -82,5 +82,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PasswordBoxName { get; set; }
 
         public bool PasswordBoxAlwaysPromptForPassword { get; set; }
+
+        public string ZohoVaultAccountName { get; set; }
+
+        public string ZohoVaultPassword { get; set; }
+
+        public string ZohoVaultPassphrase { get; set; }
+
+        public string ZohoVaultName { get; set; }
+
+        public string StickyPasswordAccountName { get; set; }
+
+        public string StickyPasswordPassword { get; set; }
+
+        public string StickyPasswordName { get; set; }
     }
 }

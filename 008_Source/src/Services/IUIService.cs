@@ -53,6 +53,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         SelectVaultEntryResult ShowSelectPasswordBoxEntry(CredentialsConnection credentials);
 
+        SelectVaultEntryResult ShowSelectZohoVaultEntry(CredentialsConnection credentials);
+
+        SelectVaultEntryResult ShowSelectStickyPasswordEntry(CredentialsConnection credentials);
+
         string ShowSelectFromStringList(string icon, string title, string[] items);
 
         bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string openByUserName, string connectionUserName, string machineName, string openDate, string prompt, string promptHandler);

@@ -11,5 +11,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return "Sticky Password"; }
         }
+
+        public override CredentialResolver CreateResolver(CredentialsConnection credentials)
+        {
+            return new StickyPasswordCredentialResolver(credentials);
+        }
     }
 }

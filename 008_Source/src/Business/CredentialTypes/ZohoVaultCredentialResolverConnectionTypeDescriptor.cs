@@ -11,5 +11,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get { return "Zoho Vault"; }
         }
+
+        public override CredentialResolver CreateResolver(CredentialsConnection credentials)
+        {
+            return new ZohoVaultCredentialResolver(credentials);
+        }
     }
 }
