@@ -36,6 +36,7 @@ namespace RemoteDesktopManager.Tests
         public void Dispose()
         {
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previousActivity);
+            OptionManager.Options.OfflineEngineType = OfflineEngineType.DALDEVEL;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -107,12 +108,15 @@ namespace RemoteDesktopManager.Tests
         // With offline mode allowed by the data source's settings, saved by a client to its server, the entries go to
         // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
         // next start with the server stopped, the data source goes offline and reads them there; an entry edited
-        // offline is kept as an edit, and at the next start with the server back it is saved to the server.
+        // offline is kept as an edit, and at the next start with the server back it is saved to the server. The
+        // cached entries are not offline edits (also with the OpenMCDF v1 engine chosen in the options).
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService)
+        [InlineData(false, OfflineEngineType.OpenMCDF)]
+        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService, OfflineEngineType engine = OfflineEngineType.DALDEVEL)
         {
+            OptionManager.Options.OfflineEngineType = engine;
             var admin = DataSource(onlineService);
             admin.Login();
             var settings = admin.GetDataSourceSettings();
@@ -128,6 +132,7 @@ namespace RemoteDesktopManager.Tests
             var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
             Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
             WaitUntilKept(ds, "Router", "Server");
+            Assert.False(OfflineManager.HasOfflineChanges);
             var raw = File.ReadAllBytes(ds.OfflineEngine.OfflineFileName);
             Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
 
