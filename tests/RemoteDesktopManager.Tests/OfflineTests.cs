@@ -37,6 +37,7 @@ namespace RemoteDesktopManager.Tests
         public void Dispose()
         {
             Daldevel.Utils.Android.ApplicationUtils.SetCurrentActivity(previousActivity);
+            OptionManager.Options.OfflineEngineType = OfflineEngineType.DALDEVEL;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -119,12 +120,15 @@ namespace RemoteDesktopManager.Tests
         // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
         // next start with the server stopped, a refresh ends in the app's question: cancel leaves the data source not
         // loaded, offline reads the entries from the offline file; an entry edited offline is kept as an edit, and at
-        // the next start with the server back it is saved to the server and listed.
+        // the next start with the server back it is saved to the server and listed. The cached entries are not offline
+        // edits (also with the OpenMCDF v1 engine chosen in the options).
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService)
+        [InlineData(false, OfflineEngineType.OpenMCDF)]
+        public void EntriesAreCachedReadOfflineEditedAndSynced(bool onlineService, OfflineEngineType engine = OfflineEngineType.DALDEVEL)
         {
+            OptionManager.Options.OfflineEngineType = engine;
             AllowOffline(onlineService);
             var id = Guid.NewGuid();
             var ds = Start(onlineService, id);
@@ -135,6 +139,7 @@ namespace RemoteDesktopManager.Tests
             var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
             Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
             WaitUntilKept(ds, "Router", "Server");
+            Assert.False(OfflineManager.HasOfflineChanges);
             var raw = File.ReadAllBytes(ds.OfflineEngine.OfflineFileName);
             Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
 
