@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Daldevel.RemoteDesktopManager;
@@ -90,19 +91,29 @@ namespace RemoteDesktopManager.Tests
             });
         }
 
-        // A start of the app with the data source: a new copy of it, as read from the options, with nothing loaded yet.
-        // It may go offline (the data source's own option); the console answers the app's questions with the input.
+        // A start of the app with the data source: the options, with the data source as the last start left it, are
+        // saved to their file and read back, with nothing loaded yet. The data source may go offline (its own option);
+        // the console answers the app's questions with the input.
         private BaseConnectionDataSource Start(bool onlineService, Guid id, string input = "")
         {
             ServiceContainer.Register(typeof(IUIService), new ConsoleUIService(new StringReader(input), output));
-            var ds = DataSource(onlineService);
-            ds.ID = id;
-            ds.OfflineMode = OfflineMode.AllowAll;
-            OptionManager.Options.DataSourceList.Clear();
-            OptionManager.Options.DataSourceList.Add(ds);
+            if (!OptionManager.Options.DataSourceList.Any(d => d.ID == id))
+            {
+                var first = DataSource(onlineService);
+                first.ID = id;
+                first.OfflineMode = OfflineMode.AllowAll;
+                OptionManager.Options.DataSourceList.Clear();
+                OptionManager.Options.DataSourceList.Add(first);
+            }
+
+            OptionManager.SaveOptions();
+            OptionManager.LoadOptions();
+            var ds = OptionManager.Options.DataSourceList.Single(d => d.ID == id);
             ConnectionManager.ClearLoadedDataSource();
             SecurityManager.ResetUserSecurityContextAndCaches();
-            ConnectionManager.DataSource = ds;
+            // nothing selected yet: the app takes the data source from the options
+            typeof(ConnectionManager).GetField("c684b64fed12191844efbce9842bc1320", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.Same(ds, ConnectionManager.DataSource);
             return ds;
         }
 
@@ -119,9 +130,9 @@ namespace RemoteDesktopManager.Tests
         // With offline mode allowed by the data source's settings, saved by a client to its server, the entries go to
         // the offline file (OpenMCDF v2 by default, encrypted; a file that is not an offline file is replaced). At the
         // next start with the server stopped, a refresh ends in the app's question: cancel leaves the data source not
-        // loaded, offline reads the entries from the offline file; an entry edited offline is kept as an edit, and at
-        // the next start with the server back it is saved to the server and listed. The cached entries are not offline
-        // edits (also with the OpenMCDF v1 engine chosen in the options).
+        // loaded (and the next start still asks), offline reads the entries from the offline file; an entry edited and
+        // one added offline are kept, and at the next start with the server back both are offered, saved to the server
+        // and listed. The cached entries are not offline edits (also with the OpenMCDF v1 engine chosen in the options).
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -139,6 +150,7 @@ namespace RemoteDesktopManager.Tests
             var rdp = Add(ds, ConnectionType.RDPConfigured, "Server", "10.0.0.1");
             Add(ds, ConnectionType.SSH, "Router", "10.0.0.9");
             WaitUntilKept(ds, "Router", "Server");
+            Connection added = null;
             Assert.False(OfflineManager.HasOfflineChanges);
             var raw = File.ReadAllBytes(ds.OfflineEngine.OfflineFileName);
             Assert.DoesNotContain("10.0.0.1", Encoding.UTF8.GetString(raw) + Encoding.Unicode.GetString(raw));
@@ -156,6 +168,7 @@ namespace RemoteDesktopManager.Tests
                 Assert.NotNull(server);
                 server.Host = "10.0.0.2";
                 ConnectionManager.SaveConnection(ds, server);
+                added = Add(ds, ConnectionType.SSH, "Switch", "10.0.0.7");
                 Assert.True(OfflineManager.HasOfflineChanges);
             };
             if (onlineService)
@@ -171,11 +184,14 @@ namespace RemoteDesktopManager.Tests
             Assert.True(ConnectionManager.RefreshConnections());
             Assert.False(OfflineManager.IsOffline);
             Assert.False(OfflineManager.HasOfflineChanges);
+            Assert.Contains("Offline Add: Switch", output.ToString());
             Assert.Equal("10.0.0.2", ConnectionManager.FindConnection(rdp.ID).Host);
+            Assert.NotNull(ConnectionManager.FindConnection(added.ID));
             var other = DataSource(onlineService);
             other.Login();
             other.GetDataSourceSettings();
             Assert.Equal("10.0.0.2", other.GetConnections().Single(c => c.ID == rdp.ID).Host);
+            Assert.Contains(other.GetConnections(), c => c.ID == added.ID);
         }
 
         // The team server stops during a session: a save (whose failure the screen hands to the app's error service) and

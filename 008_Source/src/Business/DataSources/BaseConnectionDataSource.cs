@@ -390,14 +390,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool NeedsAutoRefresh => false;
 
+        [XmlIgnore]
         public virtual bool UserCancelled { get; set; }
 
         public bool AutoGoOffline { get; set; }
 
         public bool PromptForOfflineMode { get; set; }
 
+        [XmlIgnore]
         public bool HasVerifiedPromptForOfflineMode { get; set; }
 
+        [XmlIgnore]
         public bool IsGoingOnline { get; set; }
 
         public virtual bool IsTwoFactorLocked => false;
