@@ -227,7 +227,8 @@ namespace Daldevel.Server.ApiWrapper {
 
         public InfoDataEntity<string> GetServerTime(Guid check) {
             var info = GetInfoDataRequest<string>(String.Format(WebMethods.GetServerTime, check));
-            info.Data = Convert.ToBase64String(SessionDecrypt(Convert.FromBase64String(info.Data)));
+            if (info.Data != null)
+                info.Data = Convert.ToBase64String(SessionDecrypt(Convert.FromBase64String(info.Data)));
             return info;
         }
 
@@ -760,7 +761,8 @@ namespace Daldevel.Server.ApiWrapper {
             InfoDataEntity<DuoSettingsEntity> info;
             if (supportsEncryption) {
                 info = GetInfoDataRequest<DuoSettingsEntity>(WebMethods.DuoSettingsEncrypted);
-                EncryptDuoSettings(info.Data);
+                if (info.Data != null)
+                    EncryptDuoSettings(info.Data);
             }
             else {
                 info = GetInfoDataRequest<DuoSettingsEntity>(WebMethods.DuoSettings);
