@@ -14,6 +14,7 @@ namespace Daldevel.Utils
 
         #region Attached internal vactors
 
+        [ThreadStatic]
         private static MD5 _md5 = null;
 
         private static MD5 md5
@@ -25,6 +26,7 @@ namespace Daldevel.Utils
                 return _md5;
             }
         }
+        [ThreadStatic]
         private static MD5CryptoServiceProvider _md5CryptoServiceProvider = null;
         private static MD5CryptoServiceProvider md5CryptoServiceProvider
         {
@@ -47,6 +49,7 @@ namespace Daldevel.Utils
             }
         }
 
+        [ThreadStatic]
         private static SHA1CryptoServiceProvider sha1 = null;
 
         private static SHA1CryptoServiceProvider sha1CryptoServiceProvider
@@ -59,6 +62,7 @@ namespace Daldevel.Utils
             }
         }
 
+        [ThreadStatic]
         private static SHA512CryptoServiceProvider sha512 = null;
 
         private static SHA512CryptoServiceProvider sha512CryptoServiceProvider
@@ -92,7 +96,8 @@ namespace Daldevel.Utils
 			if (ArrayUtils.IsNullOrEmpty(bytes))
 				return null;
 			
-			return GetEncryptorTransform(key).TransformFinalBlock(bytes, 0, bytes.Length);
+			lock (CipherLock)
+				return GetEncryptorTransform(key).TransformFinalBlock(bytes, 0, bytes.Length);
 		}
 
 		#endregion
