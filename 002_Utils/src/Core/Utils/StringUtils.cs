@@ -227,7 +227,17 @@ namespace Daldevel.Utils
                 memoryStream.Position = 0;
                 using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
-                    int bytesRead = gZipStream.Read(buffer, 0, buffer.Length);
+                    int bytesRead = 0;
+                    while (bytesRead < buffer.Length)
+                    {
+                        int read = gZipStream.Read(buffer, bytesRead, buffer.Length - bytesRead);
+                        if (read == 0)
+                        {
+                            break;
+                        }
+
+                        bytesRead += read;
+                    }
                 }
 
                 return Encoding.UTF8.GetString(buffer);
@@ -568,7 +578,7 @@ namespace Daldevel.Utils
         {
             unsafe
             {
-                fixed (char* str = s.ToCharArray())
+                fixed (char* str = s)
                 {
                     char* chPtr = str;
                     int num1 = 0x15051505;
@@ -811,7 +821,7 @@ namespace Daldevel.Utils
 
         public static string QuoteDBString(string str)
         {
-            return QuoteString(str, "'");
+            return QuoteString(str == null ? str : str.Replace("'", "''"), "'");
         }
 
         public static string QuoteString(string str, string quote)
