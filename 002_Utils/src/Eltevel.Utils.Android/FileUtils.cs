@@ -15,7 +15,7 @@ namespace Daldevel.Utils
 
         public static string ApplicationDirectory
         {
-            get { return Assembly.GetExecutingAssembly().Location; }
+            get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
         } 
 
         #endregion
@@ -82,7 +82,10 @@ namespace Daldevel.Utils
 
                 foreach (string entry in entries)
                 {
-                    CopyFiles(entry, destinationFileOrDirectoryPath + "/" + Path.GetFileName(entry));
+                    if (!CopyFiles(entry, destinationFileOrDirectoryPath + "/" + Path.GetFileName(entry)))
+                    {
+                        return false;
+                    }
                 }
             }
 
@@ -155,12 +158,11 @@ namespace Daldevel.Utils
             {
                 try
                 {
-                    if (excludingFiles == null || includingFiles == null || excludingFiles.Length == 0 || includingFiles.Length == 0 || (Array.IndexOf(excludingFiles, Path.GetFileName(file)) < 0 || Array.IndexOf(includingFiles, Path.GetFileName(file)) > -1))
+                    if (excludingFiles == null || excludingFiles.Length == 0 || Array.IndexOf(excludingFiles, Path.GetFileName(file)) < 0 || (includingFiles != null && Array.IndexOf(includingFiles, Path.GetFileName(file)) > -1))
                     {
                         File.SetAttributes(file, FileAttributes.Normal);
+                        File.Delete(file);
                     }
-
-                    File.Delete(file);
                 }
                 catch (Exception)
                 {
@@ -303,7 +305,7 @@ namespace Daldevel.Utils
                 return sizeInKB.ToString("##0.# KB");
             }
 
-            return bytes.ToString(" B");
+            return bytes.ToString("0 B");
         }
 
 
@@ -562,8 +564,8 @@ namespace Daldevel.Utils
             Java.Nio.Channels.FileLock loc = null;
             try
             {
-                loc = file.Channel.Lock();
-                return (false);
+                loc = file.Channel.TryLock();
+                return (loc == null);
             }
             catch (Java.Nio.Channels.OverlappingFileLockException)
             {
@@ -575,6 +577,7 @@ namespace Daldevel.Utils
                 {
                     loc.Release();
                 }
+                file.Close();
             }
 
         }
@@ -740,8 +743,8 @@ namespace Daldevel.Utils
                 int indexOf = line.IndexOf(".exe");
                 if (indexOf > 0)
                 {
-                    string executable = line.Substring(0, indexOf).Trim();
-                    string param = line.Substring(indexOf).Trim();
+                    string executable = line.Substring(0, indexOf + 4).Trim();
+                    string param = line.Substring(indexOf + 4).Trim();
 
                     return new[] { executable, param };
                 }

@@ -15,5 +15,10 @@ namespace Java.IO
         }
 
         public Java.Nio.Channels.FileChannel Channel { get; }
+
+        /// <summary>Holds no handle of its own: the channel's lock holds the file.</summary>
+        public void Close()
+        {
+        }
     }
 }

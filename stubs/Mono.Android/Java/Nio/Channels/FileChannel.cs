@@ -24,5 +24,18 @@ namespace Java.Nio.Channels
                 throw new OverlappingFileLockException();
             }
         }
+
+        /// <summary>As Lock, but answers null while another holds the file.</summary>
+        public FileLock TryLock()
+        {
+            try
+            {
+                return Lock();
+            }
+            catch (OverlappingFileLockException)
+            {
+                return null;
+            }
+        }
     }
 }
