@@ -164,7 +164,7 @@ namespace Daldevel.Utils
 				if (dataColumn == null)
 				{
 					// Only works with same column provider
-					break;
+					continue;
 				}
 
 				object val = propertyInfo.GetValue(obj, null);
