@@ -250,12 +250,17 @@ namespace IxdaZo
         // Returns connection if valid, null if invalid
         public static GoogleDriveClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                int length = instances.Count;
+                snapshot = instances.ToArray();
+            }
+
+            {
+                int length = snapshot.Length;
                 for (int index = 0; index < length; index++)
                 {
-                    GoogleDriveClient item = (GoogleDriveClient)instances[index];
+                    GoogleDriveClient item = (GoogleDriveClient)snapshot[index];
 
                     if (item == null)
                     {
@@ -1579,7 +1584,10 @@ namespace IxdaZo
                 else if (SshServerAuthentication != null)
                 {
                     SshServerAuthenticationResponse response = SshServerAuthentication(this, (SshServerAuthenticationCode)code, fingerPrint);
-                    sshFingerPrint = fingerPrint;
+                    if (response != SshServerAuthenticationResponse.SSH_SERVER_FINGERPRINT_UNKNOWN)
+                    {
+                        sshFingerPrint = fingerPrint;
+                    }
                     return (short)response;
                 }
             }
