@@ -39,6 +39,7 @@ namespace IxdaZo
 
 			private SavedState(Android.OS.Parcel parcel) : base(parcel)
 			{
+				InstanceHandle = -1;
 				Host = parcel.ReadString();
 
 				InternetProtocol = (NetworkFamilyHint)parcel.ReadInt();
@@ -64,6 +65,8 @@ namespace IxdaZo
 
 			public override void WriteToParcel(Parcel dest, ParcelableWriteFlags flags)
 			{
+				base.WriteToParcel(dest, flags);
+
 				dest.WriteString(Host);
 
 				dest.WriteInt((int)InternetProtocol);
@@ -551,9 +554,8 @@ namespace IxdaZo
 					if (terminal != null && terminal.sshContext == sshContext)
 					{
 						terminal.Disconnect();
+						break;
 					}
-
-					activeTerminals[i] = null;
 				}
 			}
 		}
@@ -624,6 +626,13 @@ namespace IxdaZo
 						SshNativeAPI.Disconnect(sshContext);
 						SshNativeAPI.Release(sshContext);
 
+						var stopSshService = new Intent(Context, typeof(Service));
+						stopSshService.SetAction(Service.ACTION_STOP);
+						stopSshService.PutExtra(Service.SSH_CONTEXT, (long)sshContext);
+						Context.StartService(stopSshService);
+
+						sshContext = IntPtr.Zero;
+
 						return false;
 					}
 
@@ -637,6 +646,11 @@ namespace IxdaZo
 						DisconnectionReason = (CompletionCode)connectResult;
 
 						SshNativeAPI.Release(sshContext);
+
+						var stopSshService = new Intent(Context, typeof(Service));
+						stopSshService.SetAction(Service.ACTION_STOP);
+						stopSshService.PutExtra(Service.SSH_CONTEXT, (long)sshContext);
+						Context.StartService(stopSshService);
 
 						sshContext = IntPtr.Zero;
 
