@@ -1017,7 +1017,10 @@ namespace IxdaZo
                 else if (this.SshServerAuthentication != null)
                 {
                     var action = this.SshServerAuthentication(this, (SshServerAuthenticationCode)code, fingerPrint);
-                    this.sshFingerPrint = fingerPrint;
+                    if ((short)action != 4)
+                    {
+                        this.sshFingerPrint = fingerPrint;
+                    }
                     return (short)action;
                 }
             }
