@@ -727,7 +727,7 @@ namespace IxdaZo
             lock (this)
             {
                 IntPtr idTransfer;
-                if (this.idTransferMap.TryGetValue(transferId, out idTransfer))
+                if (this.context != IntPtr.Zero && this.idTransferMap.TryGetValue(transferId, out idTransfer))
                 {
                     idTransfer = ScpNativeAPI.Resume(this.context, idTransfer, 0);
                     transferId = this.AddProgressTransfer(idTransfer);
