@@ -362,22 +362,26 @@ namespace IxdaZo
                     case Keycode.Numpad8:
                     case Keycode.Numpad9:
                         var b = (Byte)((int)keyCode - (int)Keycode.Numpad0 + (int)'0');
-                        var s = Marshal.UnsafeAddrOfPinnedArrayElement(new byte[] { b }, 0);
+                        var s = IxdaZoHelper.NativeUtf8FromString(new string((char)b, 1));
                         var cntt = TerminalNativeAPI.Send(terminalContext, s, 1, 1, (byte)controlOn, TerminalNativeAPI.TerminalKeyType.None);
+                        IxdaZoHelper.FreeNativeUtf8(s);
                         break;
 
                     case Keycode.NumpadSubtract:
-                        var sSub = Marshal.UnsafeAddrOfPinnedArrayElement(new byte[] { (byte)'-' }, 0);
+                        var sSub = IxdaZoHelper.NativeUtf8FromString("-");
                         var cntSub = TerminalNativeAPI.Send(terminalContext, sSub, 1, 1, (byte)controlOn, TerminalNativeAPI.TerminalKeyType.None);
+                        IxdaZoHelper.FreeNativeUtf8(sSub);
                         break;
 
                     case Keycode.NumpadDot:
-                        var sDot = Marshal.UnsafeAddrOfPinnedArrayElement(new byte[] { (byte)'.' }, 0);
+                        var sDot = IxdaZoHelper.NativeUtf8FromString(".");
                         var cntDot = TerminalNativeAPI.Send(terminalContext, sDot, 1, 1, (byte)controlOn, TerminalNativeAPI.TerminalKeyType.None);
+                        IxdaZoHelper.FreeNativeUtf8(sDot);
                         break;
                     case Keycode.NumpadAdd:
-                        var sAdd = Marshal.UnsafeAddrOfPinnedArrayElement(new byte[] { (byte)'+' }, 0);
+                        var sAdd = IxdaZoHelper.NativeUtf8FromString("+");
                         var cntAdd = TerminalNativeAPI.Send(terminalContext, sAdd, 1, 1, (byte)controlOn, TerminalNativeAPI.TerminalKeyType.None);
+                        IxdaZoHelper.FreeNativeUtf8(sAdd);
                         break;
                     default:
                         string str;
@@ -737,8 +741,11 @@ namespace IxdaZo
                             cursorStart = (uint)cursorOffset;
                             cursorOffsetLength = 0;
                         }
-                        s.SetSpan(cursorBackSpan, cursorOffset, cursorOffset + 1, SpanTypes.ExclusiveExclusive);
-                        s.SetSpan(cursorForeSpan, cursorOffset, cursorOffset + 1, SpanTypes.ExclusiveExclusive);
+                        if (cursorStart < s.Length())
+                        {
+                            s.SetSpan(cursorBackSpan, (int)cursorStart, (int)cursorStart + 1, SpanTypes.ExclusiveExclusive);
+                            s.SetSpan(cursorForeSpan, (int)cursorStart, (int)cursorStart + 1, SpanTypes.ExclusiveExclusive);
+                        }
                     }
                 }
                 EndBatchEdit();
@@ -811,7 +818,7 @@ namespace IxdaZo
                         }
                         parent.Post(new Action(() => { parent.eventSink.AltUsed(); }));
                     }
-                    if (text.CharAt(0) == '\n')
+                    if (text.Length() > 0 && text.CharAt(0) == '\n')
                     {
                         if (parent.terminalContext != IntPtr.Zero)
                         {
@@ -944,7 +951,13 @@ namespace IxdaZo
                         case Keycode.DpadRight:
                             break;
                         default:
-                            var cnt = TerminalNativeAPI.Send(parent.terminalContext, IntPtr.Zero, 0, 0, 0, TerminalNativeAPI.TerminalKeyType.KeyESC);
+                            lock (parent.mutex)
+                            {
+                                if (parent.terminalContext != IntPtr.Zero)
+                                {
+                                    var cnt = TerminalNativeAPI.Send(parent.terminalContext, IntPtr.Zero, 0, 0, 0, TerminalNativeAPI.TerminalKeyType.KeyESC);
+                                }
+                            }
                             break;
                     }
                     parent.Post(new Action(() => { parent.eventSink.AltUsed(); }));
