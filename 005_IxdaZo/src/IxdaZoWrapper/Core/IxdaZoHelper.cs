@@ -64,7 +64,7 @@ namespace IxdaZo
 		{
 			var sslChain = (CallbackArgsSslChainVerify)Marshal.PtrToStructure(pStack, typeof(CallbackArgsSslChainVerify));
 			SslChainVerifyResponse returnCode = SslChainVerifyResponse.Fail;
-			KeyStore keyStore = KeyStore.GetInstance(KeyStore.DefaultType);
+			KeyStore keyStore = KeyStore.GetInstance("AndroidCAStore");
 			keyStore.Load((KeyStore.ILoadStoreParameter)null);
 			//Initilise a new CertPathValidator
 			CertPathValidator certPathValidator = CertPathValidator.GetInstance(CertPathValidator.DefaultType);
