@@ -21,8 +21,7 @@ namespace IxdaZo
         /// <param name="path"> This should end with /lib </param>
         /// 
         public static void Absolute(string path) {
-            LoadLibrary(Path.Combine(path, IxdaZo));
-            IsLoaded = true;
+            IsLoaded = LoadLibrary(Path.Combine(path, IxdaZo)) != System.IntPtr.Zero;
         }
 
 
@@ -34,12 +33,13 @@ namespace IxdaZo
             if (IsLoaded)
                 return;
 
+            System.IntPtr handle;
             if (System.Environment.Is64BitProcess)
-                LoadLibrary(Path.Combine( DaldevelPath.InstallationPath_arm64_v8a,IxdaZo));
+                handle = LoadLibrary(Path.Combine( DaldevelPath.InstallationPath_arm64_v8a,IxdaZo));
             else
-                LoadLibrary(Path.Combine(DaldevelPath.InstallationPath_armeabi, IxdaZo));
+                handle = LoadLibrary(Path.Combine(DaldevelPath.InstallationPath_armeabi, IxdaZo));
 
-            IsLoaded = true;
+            IsLoaded = handle != System.IntPtr.Zero;
         }
     }
 }
