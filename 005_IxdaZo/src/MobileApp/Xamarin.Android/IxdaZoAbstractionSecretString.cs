@@ -56,6 +56,7 @@ namespace IxdaZo
             var size = SecretString.Size( this.context );
             var cstr = Marshal.AllocHGlobal( size );
             SecretString.Decrypt( this.context, cstr );
+            GC.KeepAlive( this );
             return cstr;
         }
 
