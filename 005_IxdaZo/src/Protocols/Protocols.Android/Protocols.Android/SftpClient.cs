@@ -232,6 +232,11 @@ namespace IxdaZo
 				for (int i = 0; i < count; i++)
 				{
 					var client = (SftpClient) instances[i];
+					if (client == null)
+					{
+						continue;
+					}
+
 					lock (client)
 					{
 						if (client.context == context)
@@ -1192,7 +1197,10 @@ namespace IxdaZo
 				if (SshServerAuthentication != null)
 				{
 					var response = SshServerAuthentication(this, (SshServerAuthenticationCode) code, fingerPrint);
-					sshFingerPrint = fingerPrint;
+					if ((short) response != 4)
+					{
+						sshFingerPrint = fingerPrint;
+					}
 					return (short) response;
 				}
 			}
