@@ -133,6 +133,7 @@ namespace IxdaZo
 			private SavedState(Parcel parcel)
 			    : base(parcel)
 			{
+				InstanceHandle = -1;
 				Host = parcel.ReadString();
 				InternetProtocol = (NetworkFamilyHint)parcel.ReadInt();
 				Password = ReadIntoSecureString(parcel);
@@ -157,6 +158,7 @@ namespace IxdaZo
 
 			public override void WriteToParcel(Parcel dest, ParcelableWriteFlags flags)
 			{
+				base.WriteToParcel(dest, flags);
 				dest.WriteString(Host);
 
 				dest.WriteInt((int)InternetProtocol);
@@ -235,10 +237,9 @@ namespace IxdaZo
 					if (terminal != null) {
 						if (terminal.telnetContext == telnetContext) {
 							terminal.Disconnect();
+							break;
 						}
 					}
-
-					activeTerminals[i] = null;
 				}
 			}
 		}
@@ -261,6 +262,10 @@ namespace IxdaZo
 
 					lock(activeTerminals) {
 						telnet = activeTerminals[handle];
+					}
+
+					if (telnet == null) {
+						return 0;
 					}
 				}
 			}
@@ -319,6 +324,14 @@ namespace IxdaZo
 		private static void ReleaseContext(object info)
 		{
 			TelnetNativeAPI.Release((System.IntPtr)info);
+		}
+
+		private void UnregisterFromService(System.IntPtr context)
+		{
+			Intent intent = new Intent(Context, typeof(Service));
+			intent.SetAction(Service.ACTION_STOP_FOREGROUND);
+			intent.PutExtra(Service.TELNET_CONTEXT, (long)context);
+			Context.StartService(intent);
 		}
 
 		private void OnConnected()
@@ -502,8 +515,15 @@ namespace IxdaZo
 					}
 
 					ClipboardManager manager = (ClipboardManager)parent.Context.GetSystemService(Context.ClipboardService);
-					ClipData.Item clip = manager.PrimaryClip.GetItemAt(0);
+					ClipData clipData = manager.PrimaryClip;
+					if (clipData == null || clipData.ItemCount == 0) {
+						return false;
+					}
+					ClipData.Item clip = clipData.GetItemAt(0);
 					string text = clip.Text;
+					if (text == null) {
+						return false;
+					}
 					System.IntPtr rawText = IxdaZoHelper.NativeUtf8FromString(text);
 
 					byte result = TerminalNativeAPI.Send(parent.terminalContext, rawText, -1, 0, 0, 0);
@@ -583,6 +603,8 @@ namespace IxdaZo
 						DisconnectionReason = CompletionCode.FAIL_OUT_OF_MEMORY;
 						TelnetNativeAPI.Disconnect(telnetContext);
 						TelnetNativeAPI.Release(telnetContext);
+						UnregisterFromService(telnetContext);
+						telnetContext = System.IntPtr.Zero;
 						return false;
 					}
 
@@ -594,6 +616,7 @@ namespace IxdaZo
 					if (result < 0) {
 						DisconnectionReason = (CompletionCode)result;
 						TelnetNativeAPI.Release(telnetContext);
+						UnregisterFromService(telnetContext);
 						telnetContext = System.IntPtr.Zero;
 						return false;
 					}
