@@ -1185,11 +1185,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static string GetUIToolTip(string name)
 		{
-			string text = GetUIText(name + ".TipText");
+			string text = GetUIText(name + ".TipText", true);
 
 			if (string.IsNullOrEmpty(text))
 			{
-				text = GetUIText("MRUTip" + name.Substring(3));
+				text = name.Length > 3 ? GetUIText("MRUTip" + name.Substring(3), true) : null;
 
 				if (string.IsNullOrEmpty(text))
 				{
