@@ -431,7 +431,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (dialog.Edited)
                 {
-                    SaveDefaultTypeTemplate(defaultTemplateTypeId, defaultTypeConnection);
+                    ImportExportManager.ExportToRDMFile(GetDefaultTypeTemplatePath(defaultTemplateTypeId, subTemplateId), new[] { defaultTypeConnection });
                     return true;
                 }
             }
