@@ -200,6 +200,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (isLogin)
             {
                 rdmoLoginInfo = client.Login(UserName, Password, null);
+                if (rdmoLoginInfo == null)
+                {
+                    return null;
+                }
             }
 
             switch (rdmoLoginInfo.Result)
