@@ -807,10 +807,10 @@ Order by StartDateTime desc";
             }
             else if (filter.FromDate != null)
             {
-                predicateEntries.Add("DateTime <= ?");
+                predicateEntries.Add("DateTime >= ?");
 
                 IDbDataParameter fromDateParameter = DataSource.CreateParameter("DateTimeFrom", SqlDbType.DateTime);
-                fromDateParameter.Value = filter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                fromDateParameter.Value = filter.FromDate.Value;
                 parameters.Add(fromDateParameter);
             }
             else if (filter.ToDate != null)
