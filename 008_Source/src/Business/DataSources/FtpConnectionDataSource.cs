@@ -189,6 +189,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool DeleteConnection(Connection connection)
         {
             connections = this.GetConnections();
+            if (connections == null)
+            {
+                return (false);
+            }
 
             var connectionsToWrite = connections.ToList();
             var position = connectionsToWrite.RemoveAll(c => c.ID == connection.ID);
@@ -276,6 +280,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool? SaveConnection(Connection connection)
         {
             connections = this.GetConnections();
+            if (connections == null)
+            {
+                return (false);
+            }
 
             var connectionsToWrite = connections.ToList();
             if (connection != null)
@@ -311,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 foreach (var itemConnection in connections)
                 {
-                    if (itemConnection.ConnectionType == ConnectionType.Group)
+                    if (itemConnection.ConnectionType == ConnectionType.Group && itemConnection.ID == connection.ID)
                     {
                         templatePosition = connections.IndexOf(itemConnection);
                     }
