@@ -149,6 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 connectionEvent.Set();
             };
 
+            connectionEvent.Reset();
             var result = client.Connect();
             if (result != CompletionCode.SUCCESS)
             {
