@@ -146,7 +146,7 @@ CREATE TABLE `vwConnectionsHandbookHistory` (`ID` INT NOT NULL AUTO_INCREMENT PR
                 builder.Database = Database ?? string.Empty;
                 builder.UserID = ConnectionUserName ?? string.Empty;
                 builder.Password = AlwaysAskForPassword && ConnectionPassword != null ? ConnectionPassword.FromSecureString() : Password ?? string.Empty;
-                builder.SslMode = MySqlSslMode.None;
+                builder.SslMode = MySqlSslMode.Preferred;
                 builder.CharacterSet = "utf8mb4";
                 return builder.ToString();
             }
