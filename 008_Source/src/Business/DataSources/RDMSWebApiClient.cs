@@ -84,7 +84,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public bool TouchProxy()
         {
+            var loggingIn = _loggingIn;
             PrepareLogin();
+            _loggingIn = loggingIn;
             return webClient.ServerPublicKey != null || webClient.GetServerInformation() != null;
         }
 
