@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         AD = ActiveDirectory,
         WindowsLogin = Windows,
         SQLLogin = SqlServer,
-        IdentityManagement,
+        IdentityManagement = ActiveDirectory + 1,
         Password,
         Basic,
     }
