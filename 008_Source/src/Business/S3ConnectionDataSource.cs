@@ -82,6 +82,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
         public override bool DeleteConnection(Connection connection)
         {
+            if (InitAws() == null)
+                return false;
+
             var connections = new List<Daldevel.RemoteDesktopManager.Business.Connection>();
             var connnectionsArray = this.GetConnections();
             if (!Daldevel.Utils.ArrayUtils.IsNullOrEmpty(connnectionsArray)) connections.AddRange(connnectionsArray);
@@ -109,6 +112,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
         public override bool? SaveConnection(Connection connection)
         {
+            if (InitAws() == null)
+                return false;
+
             var connections = new List<Daldevel.RemoteDesktopManager.Business.Connection>();
             var connnectionsArray = this.GetConnections();
             if (!Daldevel.Utils.ArrayUtils.IsNullOrEmpty(connnectionsArray)) connections.AddRange(connnectionsArray);
@@ -187,6 +193,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private string PerformGetFromS3Async()
         {
             amazonS3Client = InitAws();
+            if (amazonS3Client == null)
+                return string.Empty;
 
             try
             {
