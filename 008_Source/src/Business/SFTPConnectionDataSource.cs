@@ -97,6 +97,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool DeleteConnection(Connection connection)
         {
             connections = GetConnections();
+            if (connections == null)
+            {
+                return (false);
+            }
+
             var connList = connections.ToList();
             connList.RemoveAll(c => c.ID == connection.ID);
 
@@ -141,7 +146,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             switch (code)
             {
                 case CompletionCode.SUCCESS:
-                case CompletionCode.FAIL_CERTIFICATE_UNTRUSTED:
                     return true;
 
                 case CompletionCode.FAIL_CONNECTION_REFUSED:
@@ -158,6 +162,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool? SaveConnection(Connection connection)
         {
             connections = GetConnections();
+            if (connections == null)
+            {
+                return (false);
+            }
+
             var connList = connections.ToList();
             if (connection != null)
                 AddConnection(connList, connection);
@@ -183,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 foreach (var con in connections)
                 {
-                    if (con.ConnectionType == ConnectionType.Group)
+                    if (con.ConnectionType == ConnectionType.Group && con.ID == connection.ID)
                     {
                         folderIndex = connections.IndexOf(con);
                     }
