@@ -589,7 +589,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            switch (DataSource.ClearTextPasswordMode)
+            switch (connectionDataSource.ClearTextPasswordMode)
             {
                 #region case: ClearTextPasswordMode.Empty
 
@@ -723,6 +723,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool LaunchConnectionAsPlugIn(Connection connection)
         {
+            var originalVpnMode = connection.VPN.Mode;
             try
             {
                 VpnResult vpnResult = null;
@@ -732,7 +733,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             finally
             {
-                connection.VPN.Mode = VPNMode.Default;
+                connection.VPN.Mode = originalVpnMode;
             }
         }
 
