@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             if (installationPathInfo.DefaultPaths == null)
                                 return new string[] { string.Empty };
 
-                            var existingDefaultPath = installationPathInfo.DefaultPaths.FirstOrDefault(p => Directory.Exists(p));
+                            var existingDefaultPath = installationPathInfo.DefaultPaths.Select(VariableManager.ExpandVariables).FirstOrDefault(p => Directory.Exists(p));
                             if (!string.IsNullOrEmpty(existingDefaultPath))
                             {
                                 return new string[] { existingDefaultPath };
@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (installationPathInfo.DefaultPaths == null)
                         return new string[] { string.Empty };
 
-                    var existingDefaultPath = installationPathInfo.DefaultPaths.FirstOrDefault(p => Directory.Exists(p));
+                    var existingDefaultPath = installationPathInfo.DefaultPaths.Select(VariableManager.ExpandVariables).FirstOrDefault(p => Directory.Exists(p));
                     if (!string.IsNullOrEmpty(existingDefaultPath))
                     {
                         return new string[] { existingDefaultPath };
