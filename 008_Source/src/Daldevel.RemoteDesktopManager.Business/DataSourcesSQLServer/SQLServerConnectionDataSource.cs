@@ -532,7 +532,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             if (!ret.Cancel)
             {
-                if (TestConnection(Domain, LoginUser, LoginPassword, out string err))
+                var err = string.Empty;
+                if (IsCustomLogin ? AuthenticateCustom(ret.UserName, StringUtils.ToSecureString(ret.Password)) : TestConnection(ret.Domain, ret.UserName, ret.Password, out err))
                 {
                     IsLocked = false;
                     return true;
