@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             else
             {
-                cmdWhere = "TOP 10000";
+                cmdWhere = "DELETE TOP (10000) FROM";
             }
 
             
