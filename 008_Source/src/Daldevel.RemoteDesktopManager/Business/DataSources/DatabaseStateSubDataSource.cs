@@ -296,10 +296,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             IDbDataParameter[] parameters = new[]
             {
                 Database.CreateParameter("@ConnectionID", connectionID),
-                Database.CreateParameter("@State", ConnectionStateType.CheckOut)
+                Database.CreateParameter("@State", ConnectionStateType.CheckOut),
+                Database.CreateParameter("@CurrentDate", DateTime.UtcNow)
             };
 
-            return Database.ExecuteScalar("SELECT COUNT(*) FROM ConnectionState WHERE ConnectionID = @ConnectionID AND (State = @State)", parameters) > 0;
+            return Database.ExecuteScalar("SELECT COUNT(*) FROM ConnectionState WHERE ConnectionID = @ConnectionID AND (State = @State) AND ((ExpirationDate IS NULL) OR (ExpirationDate > @CurrentDate))", parameters) > 0;
         }
 
         private bool InternalState(Guid connectionID, ConnectionStateType state)
