@@ -331,7 +331,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (keyword.Enabled)
                 {
-                    tags.AppendFormat("<span class=\"tag\">{0}</span>", keyword.Value);
+                    tags.AppendFormat("<span class=\"tag\">{0}</span>", Daldevel.Utils.HtmlUtils.HtmlEncode(keyword.Value));
                 }
             }
 
@@ -429,7 +429,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             WriteLowerInformation(connection, div, parameters, writeDiv);
             div.AppendFormat("<tr><td><img class=\"{0}\" /></td>", GetCssClassName(connection));
-            div.AppendFormat("<td><div class=\"{0}\">{1}</div>", "title", connection.NameExpanded);
+            div.AppendFormat("<td><div class=\"{0}\">{1}</div>", "title", Daldevel.Utils.HtmlUtils.HtmlEncode(connection.NameExpanded));
             div.AppendFormat("<div class=\"{0}\">{1}</div></td></tr>", "subtitle", ConnectionTypeManager.GetTypeName(connection));
             WriteClosingDivDataEntry(div);
         }
@@ -460,7 +460,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     className,
                                     labelValue,
                                     Daldevel.Utils.HtmlUtils.HtmlEncode(value),
-                                    href ? String.Format("<a href=\"{0}\" class=\"{1}\" target=\"_blank\">", value, className) : string.Empty,
+                                    href ? String.Format("<a href=\"{0}\" class=\"{1}\" target=\"_blank\">", Daldevel.Utils.HtmlUtils.HtmlEncode(value), className) : string.Empty,
                                     href ? "</a>" : string.Empty,
                                     pre ? "<pre>" : string.Empty,
                                     pre ? "</pre>" : string.Empty);
