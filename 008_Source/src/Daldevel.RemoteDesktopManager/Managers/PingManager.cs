@@ -331,6 +331,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         connection.SetRequestProperty("User-Agent", "Test");
                         connection.SetRequestProperty("Connection", "close");
                         connection.ConnectTimeout = 2000;
+                        connection.ReadTimeout = 2000;
                         connection.Connect();
                         return connection.ResponseCode == 200 || connection.ResponseCode == 204;
                     }
@@ -634,12 +635,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var req = (HttpWebRequest)WebRequest.Create(url);
                 req.Timeout = 2000;
 
-                var x = (HttpWebResponse)req.GetResponse();
-                if ((int)x.StatusCode == 200)
+                using (var x = (HttpWebResponse)req.GetResponse())
                 {
-                    return true;
+                    if ((int)x.StatusCode == 200)
+                    {
+                        return true;
+                    }
+                    return false;
                 }
-                return false;
             }
             catch (Exception)
             {

@@ -50,6 +50,11 @@ namespace Java.Net
                 request.Timeout = ConnectTimeout;
             }
 
+            if (ReadTimeout > 0)
+            {
+                request.ReadWriteTimeout = ReadTimeout;
+            }
+
             try
             {
                 using (var response = (HttpWebResponse)request.GetResponse())

@@ -5,6 +5,8 @@ namespace Java.Net
     {
         public int ConnectTimeout { get; set; }
 
+        public int ReadTimeout { get; set; }
+
         public abstract void SetRequestProperty(string key, string value);
 
         public abstract void Connect();
