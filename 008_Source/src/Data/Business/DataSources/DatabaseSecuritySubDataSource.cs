@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 return null;
             }
-            return DataSource.GetData("SELECT * FROM [GroupInfo] WHERE [GroupInfo].[ID] = (SELECT [User_GroupInfo].[GroupInfoID] FROM [User_GroupInfo] WHERE [User_GroupInfo].[UserIDInfoID] = @UserID)", DataSource.CreateParameter("UserID", userInfoId));
+            return DataSource.GetData("SELECT * FROM [GroupInfo] WHERE [GroupInfo].[ID] IN (SELECT [User_GroupInfo].[GroupInfoID] FROM [User_GroupInfo] WHERE [User_GroupInfo].[UserIDInfoID] = @UserID)", DataSource.CreateParameter("UserID", userInfoId));
         }
 
         public override string GetPrivateConnectionCacheID()
@@ -295,6 +295,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     return;
                 }
+                SecurityManager.LoadSecurity(DataSource);
             }
 
             SaveUserSettingsToDb();
@@ -994,10 +995,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         protected virtual bool UserSecurityExists(UserEntity user, IDbTransaction dbTransaction)
         {
-            var parameters = new[] { DataSource.CreateParameter("Name", user.UserSecurity.Name) };
+            var parameters = new[] { DataSource.CreateParameter("ID", user.UserSecurity.ID) };
 
             return DataSource.ExecuteScalar<bool>(@"SELECT
-                                                    CASE WHEN EXISTS (SELECT NULL FROM [UserSecurity] WHERE [UserSecurity].[Name] = @Name ) THEN 1 ELSE 0 END AS FOUND", dbTransaction, parameters);
+                                                    CASE WHEN EXISTS (SELECT NULL FROM [UserSecurity] WHERE [UserSecurity].[ID] = @ID ) THEN 1 ELSE 0 END AS FOUND", dbTransaction, parameters);
         }
 
         private RepositoryEntity[] GetRepositories(string id)
