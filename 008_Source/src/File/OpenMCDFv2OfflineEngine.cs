@@ -595,7 +595,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             try
             {
                 var ext = Path.GetExtension(sourcePath);
-                var newFile = Path.ChangeExtension(sourcePath, string.Format("_{0}_old{1}", DateTime.Now, ext));
+                var newFile = Path.ChangeExtension(sourcePath, string.Format("_{0}_old{1}", DateTime.Now.ToString("yyyyMMdd_HHmmss"), ext));
                 return FileUtils.CopyFiles(sourcePath, newFile);
             }
             catch
