@@ -2176,6 +2176,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             bool returnResult = this.SaveUserInfoGroups(user, userGroupInfos, dbTransaction);
 
+            if (inserted && user.UserSecurity.ServerUserType == ServerUserType.Undefined)
+            {
+                this.SavePassword(user, password, dbTransaction);
+            }
+
             dbTransaction.Commit();
 
             this.SetUserPassword(user);
