@@ -234,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 foreach (var con in cons)
                 {
-                    if (con.ConnectionType == ConnectionType.ConnectionGroup)
+                    if (con.ConnectionType == ConnectionType.ConnectionGroup && con.ID == connection.ID)
                     {
                         groupIndex = cons.IndexOf(con);
                     }
