@@ -605,10 +605,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static Connection FindPrimitiveJumpConnection(Connection connection)
         {
             var jump = connection;
+            var visited = new HashSet<Connection> { connection };
             while (jump != null && jump.IsJump)
             {
                 var next = FindConnection(jump.Jump.ConnectionID);
-                if (next == null || next == jump)
+                if (next == null || next == jump || !visited.Add(next))
                 {
                     break;
                 }
