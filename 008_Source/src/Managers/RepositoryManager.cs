@@ -38,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void Refresh(bool force)
         {
-            repositories = (IsSupported ? ConnectionManager.DataSource.Security.GetRepositories() : null) ?? new RepositoryEntity[0];
+            repositories = (IsSupported ? ConnectionManager.DataSource.Security.GetRepositories(true) : null) ?? new RepositoryEntity[0];
         }
 
         public static string DefaultRepositoryIDString => ConnectionDefinitionManager.DefaultRepositoryID.ToString();
