@@ -89,12 +89,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             Guid group;
-            return Guid.TryParse(securityGroup, out group) && Array.IndexOf(userGroups, group) >= 0;
+            return securityGroup.Split(';').Any(g => Guid.TryParse(g.Trim(), out group) && Array.IndexOf(userGroups, group) >= 0);
         }
 
         public static bool EnableEdit(Connection connection)
         {
-            return IsAdministrator || HasAccess(connection.SecurityGroup, UserInfoID.HasValue ? GetUserGroupInfos(UserInfoID.Value, true) : new Guid[0]);
+            return AllowEdit && HasAccess(connection.SecurityGroup, UserInfoID.HasValue ? GetUserGroupInfos(UserInfoID.Value, true) : new Guid[0]);
         }
 
         public static string GetConnectionPassword(Connection connection, bool decrypt)
