@@ -35,6 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             Func<string, string> text = v => xmlEncode ? System.Security.SecurityElement.Escape(v ?? string.Empty) : v ?? string.Empty;
             value = value.Replace("$HOST$", text(connection.Host))
+                .Replace(HostWithoutDomainVariable, text(GetHostWithoutDomain(connection.Host)))
                 .Replace("$NAME$", text(connection.Name))
                 .Replace("$USERNAME$", text(connection.HostUserName))
                 .Replace("$DOMAIN$", text(connection.HostDomain))
