@@ -221,7 +221,7 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
                         new XElement("name", x.Name),
                         new XElement("type", x.Type),
                         new XElement("dataType", x.DataType),
-                        new XElement("code", new XCData(x.Code))))),
+                        new XElement("code", new XCData(x.Code ?? string.Empty))))),
                 new XElement("views", views.OrderBy(x => x.Name).Select(x => new XElement("view",
                         new XElement("name", x.Name),
                         new XElement("code", new XCData(x.Code))))))
