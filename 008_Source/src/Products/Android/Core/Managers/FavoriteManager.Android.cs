@@ -167,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            bool filterShared = !ConnectionManager.DataSourceSettings.DisableSharedFavorites && (favoriteUI == FavoriteView.Shared);
+            bool filterShared = !ConnectionManager.DataSourceSettings.DisableSharedFavorites && (favoriteUI == FavoriteView.Shared || favoriteUI == FavoriteView.Both);
             bool filterLocal = !ConnectionManager.DataSourceSettings.DisableLocalFavorites && (favoriteUI == FavoriteView.Local || favoriteUI == FavoriteView.Both);
             bool filterLegacy = !ConnectionManager.DataSourceSettings.DisableLocalFavorites && (favoriteUI == FavoriteView.Legacy);
 
