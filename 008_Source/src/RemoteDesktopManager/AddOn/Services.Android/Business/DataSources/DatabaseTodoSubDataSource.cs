@@ -134,7 +134,7 @@ UPDATE TodoUsers
                 {
                     lstParams.Add(DataSource.CreateParameter("@Todo_UserInfoID" + i.ToString(CultureInfo.InvariantCulture), DataSource.GetGuidValue(x)));
                     ++i;
-                    paramNames = paramNames == null ? "@Todo_UserInfoID" + i : paramNames + "," + "@Todo_UserInfoID" + i;
+                    paramNames = paramNames == null ? "@Todo_UserInfoID" + (i - 1) : paramNames + "," + "@Todo_UserInfoID" + (i - 1);
                 });
 
                 if (todoFilter.UserInfoID.Length == 1)
@@ -155,7 +155,7 @@ UPDATE TodoUsers
                 {
                     lstParams.Add(DataSource.CreateParameter("@TodoUsersStatus" + i.ToString(CultureInfo.InvariantCulture), x));
                     ++i;
-                    paramNames = paramNames == null ? "@TodoUsersStatus" + i : paramNames + "," + "@TodoUsersStatus" + i;
+                    paramNames = paramNames == null ? "@TodoUsersStatus" + (i - 1) : paramNames + "," + "@TodoUsersStatus" + (i - 1);
                 });
 
                 if (todoFilter.Status.Length == 1)
