@@ -483,7 +483,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             get
             {
                 return File.Exists(FileManager.CurrentOptionFileName) &&
-                       FileUtils.ReadAllText(FileManager.CurrentOptionFileName).IndexOf("<AllowMultiInstance>true</AllowMultiInstance>") > 0;
+                       (EncryptionManager.DecryptBasic(FileUtils.ReadAllText(FileManager.CurrentOptionFileName), GetOptionEncryptionKey()) ?? string.Empty).IndexOf("AllowMultiInstance=\"true\"") > 0;
             }
         }
 
@@ -497,7 +497,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             get
             {
                 return File.Exists(FileManager.CurrentOptionFileName) &&
-                       File.ReadAllText(FileManager.CurrentOptionFileName).IndexOf(STRING_IsDpiAwareEnabled) > 0;
+                       (EncryptionManager.DecryptBasic(File.ReadAllText(FileManager.CurrentOptionFileName), GetOptionEncryptionKey()) ?? string.Empty).IndexOf(STRING_IsDpiAwareEnabled) > 0;
             }
         }
 
