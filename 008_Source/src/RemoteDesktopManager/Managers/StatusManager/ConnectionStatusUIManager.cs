@@ -254,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             foreach (var connection in connections)
             {
-                if (connection.ConnectionType != ConnectionType.VaultRdpEntry)
+                if (connection.ConnectionType != ConnectionType.VaultRdpEntry && SecurityManager.EnableEdit(connection))
                 {
                     if (connectionStatusDescriptor.ID == Const.Default)
                     {
