@@ -30,7 +30,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 IsPrivate = item.IsPrivate,
                 Size = item.FileSize,
                 Title = item.Title,
-                SafePassword = item.SafePassword
+                SafePassword = item.SafePassword,
+                PrivateSubType = item.PrivateSubType
             };
         }
 
