@@ -717,11 +717,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 else
                 {
-                    predicates.Add(@"[Date] = @FromDate ");
+                    predicates.Add(@"[Date] >= @FromDate and [Date] <= @ToDate ");
 
                     IDbDataParameter dateparameter = DataSource.CreateParameter("FromDate", MySql.Data.MySqlClient.MySqlDbType.DateTime);
-                    dateparameter.Value = filter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                    dateparameter.Value = filter.FromDate.Value;
                     parameters.Add(dateparameter);
+
+                    IDbDataParameter toDateparameter = DataSource.CreateParameter("ToDate", MySql.Data.MySqlClient.MySqlDbType.DateTime);
+                    toDateparameter.Value = filter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                    parameters.Add(toDateparameter);
                 }
             }
             else if (filter.ToDate != null)
