@@ -514,7 +514,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static string UpdateConnectionStringToNewValue(string connectionString, string paramName, string newValue)
         {
-            if (string.IsNullOrEmpty(connectionString))
+            if (string.IsNullOrEmpty(connectionString) && string.IsNullOrEmpty(newValue))
             {
                 return string.Empty;
             }
