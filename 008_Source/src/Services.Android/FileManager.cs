@@ -663,14 +663,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string[] GetOfflineDataFileNames()
         {
-            var directory = ConnectionManager.DataSource.ID.ToString();
+            var directory = FileManager.OfflineDataDirectory;
 
             if (!Directory.Exists(directory))
             {
                 return new string[0];
             }
 
-            return Directory.GetFiles(directory).Where(filename => Path.GetExtension(filename) != FileManager.OFFLINE_DB_EXTENSION && 
+            return Directory.GetFiles(directory, "*.dat").Where(filename => Path.GetExtension(filename) != FileManager.OFFLINE_DB_EXTENSION && 
                                                                    !filename.Contains(FileManager.OFFLINE_DB)).ToArray();
         }
 
