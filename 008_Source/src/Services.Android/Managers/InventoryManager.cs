@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bodyHtml.AppendLine("<style><!--");
             bodyHtml.AppendLine(".header span.HeaderTitle {font-size:24px;text-align:right; padding-top:5px; padding-right:23px; display:block; float: right;}");
             bodyHtml.AppendLine("<table class='Grid'>");
-            bodyHtml.AppendLine(string.Format("--><p class='header'><span class='HeaderTitle'>{0}</span><span class='HeaderTime'>{1}</span></p>", WebUtility.HtmlEncode(title), DateTime.Now.ToString("g")));
+            bodyHtml.AppendLine(string.Format("--></style><p class='header'><span class='HeaderTitle'>{0}</span><span class='HeaderTime'>{1}</span></p>", WebUtility.HtmlEncode(title), DateTime.Now.ToString("g")));
             bodyHtml.AppendLine("</section>");
 
             if (remoteSystemInformation.OperatingSystem != null ||
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             rawHTML.AppendLine(@"<!DOCTYPE html SYSTEM ""about:legacy-compat""><html>");
             rawHTML.AppendLine("<head>");
             rawHTML.AppendLine("<meta http-equiv='Content-Type' content='text/html; charset=UTF-8'>");
-            rawHTML.AppendLine("<meta http-equiv='Content-Security-Policy' content=\"default-src 'none';\">");
+            rawHTML.AppendLine("<meta http-equiv='Content-Security-Policy' content=\"default-src 'none'; style-src 'unsafe-inline'; img-src data:;\">");
             rawHTML.AppendFormat("<title>{0}</title>", WebUtility.HtmlEncode(title));
             rawHTML.AppendLine();
             rawHTML.AppendLine("<style>");
@@ -223,6 +223,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     html.Append(AppendTableLine(osProperty.Name, propertyName, propertyValue));
                 }
             }
+
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
         }
 
         private static void AddGridSystemCategories(InventorySystemInformation sysInfo, StringBuilder html)
@@ -546,7 +552,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 htmlTableCondensed = AppendCondensedProductProperty(htmlTableCondensed, UIResources.lblInformationAbout, product.URLInfoAbout);
                 htmlTableCondensed = AppendCondensedProductProperty(htmlTableCondensed, UIResources.lblUpdateInformation, product.URLUpdateInfo);
 
-                html.Append(AppendTable("Row", product.Vendor, htmlTableCondensed));
+                html.Append(AppendTable("Row", product.Vendor, null));
                 html.Append(AppendTable("ComputerName", product.Name, htmlTableCondensed));
                 html.Append(AppendTable("Row", product.Version, null));
                 if (product.InstallDate != DateTime.MinValue)
