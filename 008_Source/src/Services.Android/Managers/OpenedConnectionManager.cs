@@ -100,8 +100,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             LastOpenConnection = con.Clone();
             ConvertOpenedConnectionInformation[connectionWatcher.ConnectionResult.ID.ToString()] = SessionID.FromConnection(con);
-            OpenedConnectionWatchers.Add(connectionWatcher);
-            _timerWatcherConnections.Enabled = true; //If timer is stopped restart it
+            lock (OpenedConnectionLocker)
+            {
+                OpenedConnectionWatchers.Add(connectionWatcher);
+                _timerWatcherConnections.Enabled = true; //If timer is stopped restart it
+            }
 
             global::Services.Android.Helpers.BroadcastManagerUtils.SendBroadcast(BroadcastCategoryConnectionOperation, BroadcastActionConnectionOpened);
         }
@@ -412,6 +415,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             _timerWatcherConnections.Enabled = false;
 
+            var vpnWatchersToClose = new List<ConnectionWatcher>();
             try
             {
                 lock (OpenedConnectionLocker)
@@ -472,18 +476,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                             LogManager.LogDebug("Watcher: Stacktrace= " + new StackTrace(), DebugLevel.Middle);
                                         }
 
-                                        var confirm = true;
-
-                                        //If the close mode for the VPN is set to ask confirmation we do it
-                                        if (connectionWatcher.VpnResult.CloseMode == VPNCloseMode.AskConfirmation)
-                                        {
-                                            confirm = UIService.ShowConfirmationMessage(string.Format(MsgResources.ConfirmCloseVPN, connectionWatcher.VpnResult.Name), false);
-                                        }
-
-                                        if (confirm)
-                                        {
-                                            VPNManager.CloseVPN(connectionWatcher.VpnResult);
-                                        }
+                                        vpnWatchersToClose.Add(connectionWatcher);
                                     }
                                 }
                             }
@@ -492,10 +485,29 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                     }
                 }
+
+                foreach (var connectionWatcher in vpnWatchersToClose)
+                {
+                    var confirm = true;
+
+                    //If the close mode for the VPN is set to ask confirmation we do it
+                    if (connectionWatcher.VpnResult.CloseMode == VPNCloseMode.AskConfirmation)
+                    {
+                        confirm = UIService.ShowConfirmationMessage(string.Format(MsgResources.ConfirmCloseVPN, connectionWatcher.VpnResult.Name), false);
+                    }
+
+                    if (confirm)
+                    {
+                        VPNManager.CloseVPN(connectionWatcher.VpnResult);
+                    }
+                }
             }
             finally
             {
-                _timerWatcherConnections.Enabled = OpenedConnectionWatchers.Count > 0;
+                lock (OpenedConnectionLocker)
+                {
+                    _timerWatcherConnections.Enabled = OpenedConnectionWatchers.Count > 0;
+                }
             }
         }
 
