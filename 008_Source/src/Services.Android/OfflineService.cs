@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public bool AllowOffline(OfflineMode mode = OfflineMode.AllowReadWrite)
 		{
-			return OfflineManager.AllowOffline(OfflineMode.AllowReadWrite);
+			return OfflineManager.AllowOffline(mode);
 		}
 
 		public void ChangeOfflineSecurity(OfflineSecurity offlineSecurity, string offlinePassword, bool promptForPassword)
