@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
             {
                 FileName = "xar",
-                Arguments = string.Format("-x -f \"{0}\" \"{1}\"", EscapeArgument(xarFilename), EscapeArgument(internalFilename)),
+                Arguments = string.Format("-x -f \"{0}\" \"{1}\"", EscapeArgument(xarFilename), EscapeArgument(outputFileName)),
                 UseShellExecute = false,
                 WorkingDirectory = tempDirectory
             });
@@ -52,14 +52,24 @@ namespace Daldevel.RemoteDesktopManager.Business
             System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
             {
                 FileName = "xar",
-                Arguments = string.Format("-t -f \"{0}\" | grep -i \"^{1}$\" | head -n 1", EscapeArgument(xarFilename), EscapeArgument(internalFilename)),
+                Arguments = string.Format("-t -f \"{0}\"", EscapeArgument(xarFilename)),
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
 
+            string result = null;
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null)
+            {
+                if (result == null && string.Equals(line, internalFilename, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    result = line;
+                }
+            }
+
             process.WaitForExit();
 
-            return process.StandardOutput.ReadLine();
+            return result;
         }
 
         private static string EscapeArgument(string value)
