@@ -111,7 +111,11 @@ namespace Daldevel.RemoteDesktopManager.Services
             if (!isGB && !isMB && !isKB && !isBytes)
                 return 0;
 
-            str = str.Remove(str.LastIndexOf(' '));
+            var spaceIndex = str.LastIndexOf(' ');
+            if (spaceIndex < 0)
+                return 0;
+
+            str = str.Remove(spaceIndex);
 
             float val;
             try
