@@ -165,8 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             GroupConnectionTypeManager.EnsureNonVirtualGroup(connection);
 
-            var todoUsers = todoAdapter.TodoUsers.FirstOrDefault();
-            if (todoUsers != null)
+            foreach (var todoUsers in todoAdapter.TodoUsers)
             {
                 if (todoUsers.TodoID == Guid.Empty)
                 {
@@ -186,7 +185,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
             }
-            SaveTodo(todoAdapter.Todo, todoUsers);
+            SaveTodo(todoAdapter.Todo, todoAdapter.TodoUsers.FirstOrDefault());
+            if (todoAdapter.Todo != null)
+            {
+                foreach (var otherTodoUsers in todoAdapter.TodoUsers.Skip(1))
+                {
+                    ConnectionManager.DataSource.Todo.SaveTodoUsers(otherTodoUsers);
+                }
+            }
         }
 
         private static void AdjustUserFilter(TodoFilter todoFilter)
