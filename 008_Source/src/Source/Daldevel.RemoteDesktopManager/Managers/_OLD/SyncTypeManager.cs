@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 item.CreationSource = string.Empty;
                                 ConnectionManager.SaveConnection(ConnectionManager.DataSource, item);
 
-                                string logMessage = string.Format(string.Format(BusinessResources.LogMessage_SyncMovedConnectionXToY, item.NameExpanded, action.Source.Sync.EntryMismatchDestinationGroup), item.NameExpanded);
+                                string logMessage = string.Format(BusinessResources.LogMessage_SyncMovedConnectionXToY, item.NameExpanded, action.Source.Sync.EntryMismatchDestinationGroup);
 
                                 LogManager.LogConnectionInformation(action.Source, logMessage);
                                 log.AddMessage(logMessage);
