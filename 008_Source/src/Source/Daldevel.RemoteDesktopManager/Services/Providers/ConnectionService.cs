@@ -63,7 +63,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 
         public Business.Connection CreateConnectionInstance(ConnectionType connectionType = ConnectionType.RDP, bool useDefaultSettings = false)
         {
-            return ConnectionManager.CreateConnectionInstance(connectionType, false);
+            return ConnectionManager.CreateConnectionInstance(connectionType, useDefaultSettings);
         }
 
         public Business.Connection CreateDataEntryConnection(IConnectionSource source)
