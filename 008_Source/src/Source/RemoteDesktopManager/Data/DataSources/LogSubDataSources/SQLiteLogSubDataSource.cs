@@ -359,14 +359,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 query.Add("Log_DateTime > @FromDate");
                 var parameter = DataSource.CreateParameter("@FromDate", SqlDbType.DateTime);
-                parameter.Value = filter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                parameter.Value = filter.FromDate.Value;
                 arguments.Add(parameter);
             }
             else if (filter.ToDate != null)
             {
                 query.Add("Log_DateTime < @ToDateTime");
                 var parameter = DataSource.CreateParameter("@ToDateTime", SqlDbType.DateTime);
-                parameter.Value = filter.ToDate.Value;
+                parameter.Value = filter.ToDate.Value.AddDays(1).AddMilliseconds(-1);
                 arguments.Add(parameter);
             }
 
@@ -487,13 +487,18 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             new[]
                             {
                                 DataSource.CreateParameter("@DateDeleted", date),
+                                DataSource.CreateParameter("@Deleted", "1"),
 
                             },
                             -1);
 
-                    ((DatabaseConnectionDataSource)DataSource).ExecuteNonQuery("VACUUM", transaction, null, -1);
-
                     transaction.Commit();
+
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = "VACUUM";
+                        command.ExecuteNonQuery();
+                    }
                 }
                 catch (Exception e)
                 {
@@ -519,7 +524,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     var arguments = new List<IDbDataParameter>();
 
-                    var query = "INSERT INTO Deleted_History SELECT * FROM History WHERE Deleted = 1";
+                    var query = "DELETE FROM History WHERE Deleted = 1";
                     var separator = " AND ";
 
                     if (!connectionID.HasValue)
@@ -531,6 +536,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                                 query += separator;
                                 query += "Deleted = @Deleted";
                                 separator = " AND ";
+                                arguments.Add(DataSource.CreateParameter("@Deleted", "1"));
 
                                 // delete pur et simple
                                 try
@@ -567,6 +573,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             query += separator;
                             query += "Deleted = @Deleted";
                             separator = " AND ";
+                            arguments.Add(DataSource.CreateParameter("@Deleted", "1"));
 
                             try
                             {
@@ -591,9 +598,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                     try
                     {
-                        ((DatabaseConnectionDataSource)DataSource).ExecuteNonQuery("VACUUM", transaction, null, -1);
                         var result = DataSource.ExecuteNonQuery(query, transaction, arguments.ToArray(), -1);
                         transaction.Commit();
+                        using (var command = connection.CreateCommand())
+                        {
+                            command.CommandText = "VACUUM";
+                            command.ExecuteNonQuery();
+                        }
                     }
                     catch (Exception e)
                     {
