@@ -469,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                     userInfoId = user.UserSecurity.ID;
                     query = "DELETE FROM dbo.UserInfoProperties WHERE (TopParentID = ?TopParentID OR GroupID = ?GroupID) AND PropName IN ('RecentConnections','Editor')";
-                    result = DataSource.ExecuteNonQuery(query, dbTransaction, DataSource.CreateParameter("TopParentID", SecurityManager.UserInfoID), DataSource.CreateParameter("GroupID", user.UserAccount.ID));
+                    result = DataSource.ExecuteNonQuery(query, dbTransaction, DataSource.CreateParameter("TopParentID", userInfoId), DataSource.CreateParameter("GroupID", user.UserAccount.ID));
 
                     query = "DELETE FROM dbo.UserInfo_UserGroups WHERE UserInfoID = ?UserInfoID";
                     result = DataSource.ExecuteNonQuery(query, dbTransaction, DataSource.CreateParameter("UserInfoID", userInfoId));
@@ -1037,7 +1037,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     dbConnection.Open();
 
                     this.dbProtocol = DataSource.ExecuteScalar<string>("SELECT PROTOCOL_VERSION FROM performance_schema.session_status WHERE VARIABLE_NAME = 'Mysqlx_ssl_active'", dbConnection, null);
-                    this.dbIsConnectionSecured = new Nullable<bool>(string.Compare(this.dbProtocol, "TLSv1", StringComparison.InvariantCultureIgnoreCase) == 0);
+                    this.dbIsConnectionSecured = new Nullable<bool>(!string.IsNullOrEmpty(this.dbProtocol) && this.dbProtocol.StartsWith("TLS", StringComparison.InvariantCultureIgnoreCase));
                 }
             }
             catch
