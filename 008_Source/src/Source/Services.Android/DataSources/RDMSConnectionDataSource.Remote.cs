@@ -275,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 	    public override string GetErrorMessageInformation()
 	    {
-	        return string.Format(MsgResources.YourDaldevelServerXIsNoLongerSupportedTheMinimalSupportedVersionIsY, ServerVersion);
+	        return string.Format(MsgResources.YourDaldevelServerXIsNoLongerSupportedTheMinimalSupportedVersionIsY, ServerVersion, new System.Version(4, 0));
 	    }
         #endregion
 
@@ -1159,6 +1159,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			{
 				if (OfflineManager.IsOffline)
 				{
+					cachedUsername = SecurityManager.OfflineUserName;
+					hash = loginResult.Password;
 					LoginInfo = LoginLocalSpecificUserCredentialsAndPassword(SecurityManager.OfflineUserName, loginResult.Password);
 
 					if (string.IsNullOrEmpty(LoginInfo.SessionKey))
