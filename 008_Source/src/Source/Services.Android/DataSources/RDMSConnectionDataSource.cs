@@ -328,7 +328,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             while (true);
 
-            if (loginResult.GoOffline)
+            if (loginResult != null && loginResult.GoOffline)
             {
                 throw new GoOfflineException();
             }
