@@ -114,13 +114,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ProcessDataSourceSystemMessage(DataSourceSettings dataSourceSettings, BaseConnectionDataSource connectionDataSource)
         {
-            if (string.IsNullOrEmpty(DataSourceSettings.SystemMessage))
+            if (string.IsNullOrEmpty(dataSourceSettings.SystemMessage))
             {
                 RemoveFromIgnoredSystemMessageList(dataSourceSettings.DBID);
                 return;
             }
 
-            if (DataSourceSettings.SystemMessage == connectionDataSource.LastSystemMessage)
+            if (dataSourceSettings.SystemMessage == connectionDataSource.LastSystemMessage)
                 return;
 
 
@@ -130,15 +130,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (systemMessageInfo?.Message == sha256Hash)
                 return;
 
-            if (UIService.ShowSystemMessage(DataSourceSettings.SystemMessage).DontShowMessageAgain)
+            if (UIService.ShowSystemMessage(dataSourceSettings.SystemMessage).DontShowMessageAgain)
             {
                 systemMessageInfo = GetIgnoredSystemMessage(dataSourceSettings, dataSourceSettings.DBID);
                 systemMessageInfo.Message = sha256Hash;
                 OptionManager.SaveOptionExtension();
             }
 
-            connectionDataSource.LastSystemMessage = DataSourceSettings.SystemMessage;
-            if (string.IsNullOrEmpty(DataSourceSettings.SystemMessage))
+            connectionDataSource.LastSystemMessage = dataSourceSettings.SystemMessage;
+            if (string.IsNullOrEmpty(dataSourceSettings.SystemMessage))
                 connectionDataSource.LastSystemMessage = string.Empty;
         }
 
