@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             string result;
             if (GetCertificate() == null)
             {
-                result = SerializationManager.SaveObjectToString(connection);
+                throw new CryptographicException(String.Format(MsgResources.UnableToFindCertificateThumbprint, Thumbprint));
             }
             else
             {
