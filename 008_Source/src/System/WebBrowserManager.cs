@@ -75,8 +75,8 @@ if (document.getElementById('{1}'))
 {{  document.getElementById('{1}').submit(); }} else {{ 
 	var forms = document.getElementsByTagName('form');
 	if (forms.length == 1){{ forms[0].submit(); }} 
-}});",
-                    submitCtrlID, formId);
+}}}}",
+                    System.Web.HttpUtility.JavaScriptStringEncode(submitCtrlID), System.Web.HttpUtility.JavaScriptStringEncode(formId));
             }
 
             if (string.IsNullOrEmpty(autoSubmitScript) && autoSubmit)
@@ -113,30 +113,32 @@ if (forms.length == 1){{ forms[0].submit(); }}", formId);//if there is one form 
                     return string.Empty;
                 }
                 value = VariableManager.ExpandVariables(value);
-                value = value.Replace("\\", "\\\\");
+                value = System.Web.HttpUtility.JavaScriptStringEncode(value);
+                controlId = System.Web.HttpUtility.JavaScriptStringEncode(controlId);
+                formId = System.Web.HttpUtility.JavaScriptStringEncode(formId);
                 if (controlId.ToUpper() == "NAME")
                 {
                     return String.Format(@"
-var elems = document.getElementsByName(""{0}"");
+var elems = document.getElementsByName(""{2}"");
 for (var i = 0; i < elems.length; ++i) {{ 
     if (elems[i].tagName.toUpperCase() === 'INPUT') {{ 
         var controlForms = elems[i].form;
         if (controlForms == null || controlForms.id == ""{1}"" || controlForms.id == """" || controlForms.id == null) {{elems[i].value = ""{0}"";}}
     }} else {{elems[i].value = ""{0}"";}}
 }}
-", value, formId);
+", value, formId, controlId);
                 }
                 if (controlId.ToUpper() == "CLASS")
                 {
                     return String.Format(@"
-var elems = document.getElementsByClassName(""{0}"");
+var elems = document.getElementsByClassName(""{2}"");
 for (var i = 0; i < elems.length; ++i) {{ 
     if (elems[i].tagName.toUpperCase() === 'INPUT') {{ 
         var controlForms = elems[i].form;
         if (controlForms == null || controlForms.id == ""{1}"" || controlForms.id == """" || controlForms.id == null) {{elems[i].value = ""{0}"";}}
     }} else {{elems[i].value = ""{0}"";}}
 }}
-", value, formId);
+", value, formId, controlId);
                 }
 
                 return string.Format(@"
