@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return null;
 			}
 
-			return GetTypeID(connection.Tools.ConnectionType, connection.ConnectionSubType);
+			return GetTypeID(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType);
 		}
 
 		public static string GetTypeID(SessionToolConnectionType connectionType, string connectionSubType)
