@@ -19,6 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             private readonly Dictionary<IntPtr, ThreadData> _modalData = new Dictionary<IntPtr, ThreadData>();
             private readonly Queue<Action> _queue = new Queue<Action>();
             private readonly IntPtr _modalSessionId = IntPtr.Zero;
+            private static readonly object _sync = new object();
 
             public ThreadData()
             {
@@ -39,44 +40,50 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public bool IsInQueue(Action action)
             {
-                if (_queue.Contains(action))
+                lock (_sync)
                 {
-                    return true;
-                }
-
-                foreach (ThreadData data in _modalData.Values)
-                {
-                    if (data.IsInQueue(action))
+                    if (_queue.Contains(action))
                     {
                         return true;
                     }
-                }
 
-                return false;
+                    foreach (ThreadData data in _modalData.Values)
+                    {
+                        if (data.IsInQueue(action))
+                        {
+                            return true;
+                        }
+                    }
+
+                    return false;
+                }
             }
 
             public void Add(Action action)
             {
-                var modalSession = UIService.ModalSession;
-
-                if (modalSession == _modalSessionId)
+                lock (_sync)
                 {
-                    _queue.Enqueue(action);
+                    var modalSession = UIService.ModalSession;
 
-                    if (_thread == null)
+                    if (modalSession == _modalSessionId)
                     {
-                        _thread = new Thread(() => RunAction());
-                        _thread.Start();
-                    }
-                }
-                else
-                {
-                    if (!_modalData.ContainsKey(modalSession))
-                    {
-                        _modalData.Add(modalSession, new ThreadData(modalSession, this));
-                    }
+                        _queue.Enqueue(action);
 
-                    _modalData[modalSession].Add(action);
+                        if (_thread == null)
+                        {
+                            _thread = new Thread(() => RunAction());
+                            _thread.Start();
+                        }
+                    }
+                    else
+                    {
+                        if (!_modalData.ContainsKey(modalSession))
+                        {
+                            _modalData.Add(modalSession, new ThreadData(modalSession, this));
+                        }
+
+                        _modalData[modalSession].Add(action);
+                    }
                 }
             }
 
@@ -91,7 +98,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     try
                     {
-                        var action = _queue.Peek();
+                        Action action;
+                        lock (_sync)
+                        {
+                            action = _queue.Peek();
+                        }
 
                         if (action != null)
                         {
@@ -110,19 +121,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             
                         }
 
-                        _queue.Dequeue();
+                        lock (_sync)
+                        {
+                            _queue.Dequeue();
+                        }
                     }
                     catch
                     {
                     }
                 }
 
-                if (_modalSessionId != IntPtr.Zero && _checkQueueAction != null)
+                lock (_sync)
                 {
-                    _checkQueueAction();
-                }
+                    if (_queue.Count > 0)
+                    {
+                        _thread = new Thread(() => RunAction());
+                        _thread.Start();
+                        return;
+                    }
 
-                _thread = null;
+                    if (_modalSessionId != IntPtr.Zero && _checkQueueAction != null)
+                    {
+                        _checkQueueAction();
+                    }
+
+                    _thread = null;
+                }
             }
         }
 
