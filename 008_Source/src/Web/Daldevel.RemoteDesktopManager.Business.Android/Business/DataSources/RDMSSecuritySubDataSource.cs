@@ -607,7 +607,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (result.Result == SaveResult.UserRepositoryLoginEmailDuplicate)
             {
                 UIService.ShowErrorMessage(MsgResources.UnableToSaveUserDuplicateLoginEmail, false);
-                return SaveDataRowResult.Updated;
+                return SaveDataRowResult.None;
             }
 
             UIService.ShowErrorMessage(MsgResources.UnableToSaveTheUser, result, false);
