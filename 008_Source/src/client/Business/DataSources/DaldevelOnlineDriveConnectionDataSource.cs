@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			get { return "OnlineDriveSource"; }
 		}
 
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		public bool UseDefaultDaldevelOnlineCredentials { get; set; }
 
 		public string UserName
@@ -1018,6 +1018,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				LogManager.LogDebug(
 					$"Starting a new autorefresh because the previous task was probably interrupted. taskID {Task.CurrentId}",
 					DebugLevel.Warning);
+				StartNewAutoRefresh();
 				
 			}, token);
 		}
