@@ -1387,7 +1387,7 @@ AND (@cacheId IS NULL OR Checksum = @cacheId)
 
                 if (string.IsNullOrEmpty(cacheId))
                 {
-                    cacheId = Guid.NewGuid().ToString();
+                    cacheId = null;
                 }
 
                 dbParameters.Add(CreateParameter("@userInfoID", GetGuidValue(SecurityManager.UserInfoID)));
