@@ -108,6 +108,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (result.Result == SaveResult.Success)
             {
                 BaseResultEntity resultUpload = DataSource.Client.UploadAttachmentDocument(attachmentItem.ID, data);
+                if (resultUpload == null || resultUpload.Result != SaveResult.Success)
+                {
+                    DeleteAttachment(attachmentItem);
+                    UIService.ShowErrorMessage(MsgResources.UnableToSaveTheDocumentErrorCode + (string)resultUpload);
+                }
             }
             else
             {
