@@ -27,6 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private DateTime cacheFileLastWriteTime;
         private long cacheFileSize;
         private string fullFileName;
+        [NonSerialized]
+        private string fullFileNameSource;
 
         public XmlConnectionDataSource()
         {
@@ -46,8 +48,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get
             {
-                if (string.IsNullOrEmpty(fullFileName))
+                if (string.IsNullOrEmpty(fullFileName) || fullFileNameSource != FileName)
                 {
+                    fullFileNameSource = FileName;
                     if (FileName.Contains(PowerShellManager.CurrentDriveChar.ToString() + ":") || FileName.Contains("%") || FileName.StartsWith(@"\\"))
                         fullFileName = Managers.FileManager.GetFullPath(FileName);
 
