@@ -125,6 +125,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
             }
+
+            if (!includeCredentials)
+            {
+                for (int i = cons.Length; i < connections.Count; i++)
+                {
+                    ClearCredentialFor(connections[i]);
+                }
+            }
         }
 
         private static void AddRelatedConnection(string connectionID, List<Business.Connection> connections)
@@ -529,7 +537,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region RDPFiles
         private static bool IsStartIpWithLabel(string s, string label)
         {
-            int length = (label + "=").Length;
+            int length = label.Length;
 
             if (s.Length <= length)
                 return false;
@@ -539,7 +547,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static string GetStringStartingWithLabel(string s, string label)
         {
-            int length = (label + "=").Length;
+            int length = label.Length;
 
             if (s.Length <= length)
                 return string.Empty;
@@ -549,7 +557,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static string GetStringStartingWithLabelTrimStartCharacter(string s, string label)
         {
-            int length = (label + "=").Length;
+            int length = label.Length;
 
             if (s.Length <= length)
                 return string.Empty;
