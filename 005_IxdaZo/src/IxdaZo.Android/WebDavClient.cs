@@ -177,13 +177,22 @@ namespace IxdaZo
 
         public static WebDavClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                var count = instances.Count;
+                snapshot = instances.ToArray();
+            }
+
+            {
+                var count = snapshot.Length;
 
                 for (var index = 0; index < count; index++)
                 {
-                    var instance = (WebDavClient)instances[index];
+                    var instance = (WebDavClient)snapshot[index];
+                    if (instance == null)
+                    {
+                        continue;
+                    }
 
                     lock (instance)
                     {

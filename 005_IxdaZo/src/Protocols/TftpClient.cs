@@ -142,12 +142,17 @@ namespace IxdaZo
 
         public static TftpClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                int count = instances.Count;
+                snapshot = instances.ToArray();
+            }
+
+            {
+                int count = snapshot.Length;
                 for (int i = 0; i < count; i++)
                 {
-                    var value = (TftpClient)instances[i];
+                    var value = (TftpClient)snapshot[i];
                     if (value == null)
                         continue;
 

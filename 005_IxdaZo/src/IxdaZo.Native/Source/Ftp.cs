@@ -209,11 +209,16 @@ namespace IxdaZo
 
         public static FtpClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                for (var n = 0; n < instances.Count; ++n)
+                snapshot = instances.ToArray();
+            }
+
+            {
+                for (var n = 0; n < snapshot.Length; ++n)
                 {
-                    var instance = (FtpClient)instances[n];
+                    var instance = (FtpClient)snapshot[n];
                     if (instance == null)
                     {
                         continue;

@@ -228,12 +228,17 @@ namespace IxdaZo
 
         public static ScpClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                int end = instances.Count;
+                snapshot = instances.ToArray();
+            }
+
+            {
+                int end = snapshot.Length;
                 for (int indx = 0; indx < end; indx++)
                 {
-                    ScpClient instance = (ScpClient)instances[indx];
+                    ScpClient instance = (ScpClient)snapshot[indx];
                     if (instance == null)
                     {
                         continue;

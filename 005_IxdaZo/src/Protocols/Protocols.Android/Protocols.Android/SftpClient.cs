@@ -225,13 +225,18 @@ namespace IxdaZo
 
 		public static SftpClient InstanceFromContext(IntPtr context)
 		{
+			object[] snapshot;
 			lock (instances)
 			{
-				int count = instances.Count;
+				snapshot = instances.ToArray();
+			}
+
+			{
+				int count = snapshot.Length;
 
 				for (int i = 0; i < count; i++)
 				{
-					var client = (SftpClient) instances[i];
+					var client = (SftpClient) snapshot[i];
 					if (client == null)
 					{
 						continue;
