@@ -631,6 +631,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             ProcessMessages(_RDMOLoginInfo);
 
+            if (_RDMOLoginInfo == null)
+            {
+                return false;
+            }
+
             RDMOLoginResult result = _RDMOLoginInfo.Result;
             if (result == RDMOLoginResult.Success)
             {

@@ -548,8 +548,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				{
 					rdmoLoginInfo = WebProxy.Login(userName, password, null);
 
-					if (rdmoLoginInfo.Result == RDMOLoginResult.Success || 
-					    rdmoLoginInfo.Result == RDMOLoginResult.GracePeriodActive)
+					if (rdmoLoginInfo != null && (rdmoLoginInfo.Result == RDMOLoginResult.Success || 
+					    rdmoLoginInfo.Result == RDMOLoginResult.GracePeriodActive))
 					{
 						needPassword = false;
 					}
@@ -591,6 +591,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				}
 
 				RDMOManager.ProcessMessages(rdmoLoginInfo);
+
+				if (rdmoLoginInfo == null)
+					return;
 
 				switch (rdmoLoginInfo.Result)
 				{
