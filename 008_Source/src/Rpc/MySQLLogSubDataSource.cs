@@ -733,7 +733,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 predicates.Add(@"[Date] <= @ToDate ");
 
                 IDbDataParameter toDateparameter = DataSource.CreateParameter("ToDate", MySql.Data.MySqlClient.MySqlDbType.DateTime, -1);
-                toDateparameter.Value = filter.ToDate.Value;
+                toDateparameter.Value = filter.ToDate.Value.AddDays(1).AddMilliseconds(-1);
                 parameters.Add(toDateparameter);
             }
 

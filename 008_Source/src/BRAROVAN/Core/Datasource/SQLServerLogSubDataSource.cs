@@ -818,7 +818,7 @@ Order by StartDateTime desc";
                 predicateEntries.Add("DateTime <= ?");
 
                 IDbDataParameter toDateParameter = DataSource.CreateParameter("DateTimeTo", SqlDbType.DateTime, -1);
-                toDateParameter.Value = filter.ToDate.Value;
+                toDateParameter.Value = filter.ToDate.Value.AddDays(1).AddMilliseconds(-1);
                 parameters.Add(toDateParameter);
             }
 
