@@ -132,6 +132,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool DeleteConnection(Connection connection)
         {
             _connections = GetConnections();
+            if (_connections == null)
+            {
+                return false;
+            }
+
             var cons = _connections.ToList();
             int i = cons.RemoveAll(c => c.ID == connection.ID);
             string content = WriteXml(cons.ToArray());
@@ -202,6 +207,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool? SaveConnection(Connection connection)
         {
             _connections = GetConnections();
+            if (_connections == null)
+            {
+                return false;
+            }
+
             var cons = _connections.ToList();
 
             if (connection != null)
