@@ -233,7 +233,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             if (SupportInfo.ContainsKey(descriptor.TypeValue))
             {
-                if (descriptor.TypeValue.ToString() == "Daldevel.RemoteDesktopManager.ConnectionType.AddOn")
+                if (descriptor.TypeValue is ConnectionType && descriptor.TypeValue.ToString() == "AddOn")
                 {
                     string key = descriptor.SubType.ToLower();
                     if (AddOnsSupport.ContainsKey(key))

@@ -245,7 +245,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return 0;    //no suffixe found
             }
 
-            str = str.Remove(str.LastIndexOf(' '));
+            var spaceIndex = str.LastIndexOf(' ');
+            if (spaceIndex < 0)
+            {
+                return 0;
+            }
+
+            str = str.Remove(spaceIndex);
 
             float value;
 
