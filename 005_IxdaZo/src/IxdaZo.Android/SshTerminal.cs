@@ -154,7 +154,13 @@ namespace IxdaZo
 
 					var clipboardManager =
 						(ClipboardManager)parent.Context.GetSystemService(Context.ClipboardService);
-					var text = clipboardManager.PrimaryClip.GetItemAt(0);
+					var clip = clipboardManager.PrimaryClip;
+					if (clip == null || clip.ItemCount == 0 || clip.GetItemAt(0).Text == null)
+					{
+						return false;
+					}
+
+					var text = clip.GetItemAt(0);
 					var textUtf8 = IxdaZoHelper.NativeUtf8FromString(text.Text);
 
 					byte r = TerminalNativeAPI.Send(parent.terminalContext, textUtf8, -1, 0, 0, 0);

@@ -1050,7 +1050,10 @@ namespace IxdaZo
                             return false;
                         if (parent.terminalContext == System.IntPtr.Zero)
                             return false;
-                        IntPtr str = IxdaZoHelper.NativeUtf8FromString(((Android.Content.ClipboardManager)(parent.Context.GetSystemService(Context.ClipboardService))).PrimaryClip.GetItemAt(0).Text);
+                        var clip = ((Android.Content.ClipboardManager)(parent.Context.GetSystemService(Context.ClipboardService))).PrimaryClip;
+                        if (clip == null || clip.ItemCount == 0 || clip.GetItemAt(0).Text == null)
+                            return false;
+                        IntPtr str = IxdaZoHelper.NativeUtf8FromString(clip.GetItemAt(0).Text);
                         var cnt = TerminalNativeAPI.Send(parent.terminalContext, str, -1, 0, 0, 0);
                         IxdaZoHelper.FreeNativeUtf8(str);
                         return true;
@@ -1100,7 +1103,10 @@ namespace IxdaZo
                         {
                             return false;
                         }
-                        IntPtr str = IxdaZoHelper.NativeUtf8FromString(((Android.Content.ClipboardManager)(parent.Context.GetSystemService(Context.ClipboardService))).PrimaryClip.GetItemAt(0).Text);
+                        var clip = ((Android.Content.ClipboardManager)(parent.Context.GetSystemService(Context.ClipboardService))).PrimaryClip;
+                        if (clip == null || clip.ItemCount == 0 || clip.GetItemAt(0).Text == null)
+                            return false;
+                        IntPtr str = IxdaZoHelper.NativeUtf8FromString(clip.GetItemAt(0).Text);
                         var cnt = TerminalNativeAPI.Send(parent.terminalContext, str, -1, 0, 0, 0);
                         IxdaZoHelper.FreeNativeUtf8(str);
                         return true;
