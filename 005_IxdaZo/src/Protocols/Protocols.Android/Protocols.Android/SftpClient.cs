@@ -775,7 +775,7 @@ namespace IxdaZo
 			lock (this)
 			{
 				IntPtr transferHandle;
-				if (idTransferMap.TryGetValue(transferId, out transferHandle))
+				if (context != IntPtr.Zero && idTransferMap.TryGetValue(transferId, out transferHandle))
 				{
 					transferHandle = SftpNativeAPI.Resume(context, transferHandle, 0);
 					transferId = AddProgressTransfer(transferHandle);
