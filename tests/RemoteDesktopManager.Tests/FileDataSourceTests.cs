@@ -98,10 +98,17 @@ namespace RemoteDesktopManager.Tests
             rdp.Host = "10.0.0.3";
             ConnectionManager.SaveConnection(ds, rdp);
             Assert.True(ConnectionManager.DeleteConnection(ds, note));
+            // a second folder leaves the first one in the file
+            foreach (var name in new[] { "Lab", "Office" })
+            {
+                var group = ConnectionManager.CreateGroupConnection(name);
+                group.Name = name;
+                ConnectionManager.AddConnection(ds, group);
+            }
 
             Select(create());
             Assert.True(ConnectionManager.RefreshConnections());
-            Assert.Equal(new[] { "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Lab", "Office", "Router", "Server" }, ConnectionManager.Connections.Select(c => c.Name).OrderBy(n => n));
             Assert.Equal("10.0.0.3", ConnectionManager.FindConnection(rdp.ID).Host);
         }
 
@@ -268,7 +275,7 @@ namespace RemoteDesktopManager.Tests
             Answer("y");
             RoundTrip(() => new AddOnConnectionDataSource { ID = Guid.NewGuid(), Name = "Add-on", AddOnID = addOn.AddOnID, Properties = "store" });
             PackDataSourceManager.ShowPackDataSource();
-            Assert.Contains("Pack data source: Add-on, 2 entries", uiOutput.ToString());
+            Assert.Contains("Pack data source: Add-on, 4 entries", uiOutput.ToString());
         }
 
         [Fact]

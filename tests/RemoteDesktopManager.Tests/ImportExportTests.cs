@@ -75,6 +75,25 @@ namespace RemoteDesktopManager.Tests
         }
 
         [Fact]
+        public void AnExportWithoutCredentialsClearsTheRelatedCredentialEntryToo()
+        {
+            var source = Select("source");
+            var admin = Add(source, ConnectionType.Credential, "Admin", null, null);
+            admin.Credentials.Password = "s3cret";
+            ConnectionManager.SaveConnection(source, admin);
+            var server = Add(source, ConnectionType.RDPConfigured, "Server", null, "10.0.0.1");
+            server.CredentialConnectionID = admin.ID.ToString();
+            ConnectionManager.SaveConnection(source, server);
+            string file = Path.Combine(folder, "export.rdm");
+            Kernel.ImportExportService.ExportToRDMFile(file, new[] { server }, false, false, true);
+
+            var target = Select("target");
+            Assert.Equal(2, ImportExportManager.ImportFromRDMFile(null, file).AddCount);
+            var imported = new XmlConnectionDataSource { FileName = target.FileName }.GetConnections().Single(c => c.ID == admin.ID);
+            Assert.True(string.IsNullOrEmpty(imported.Credentials.Password));
+        }
+
+        [Fact]
         public void RdpFileSettingsAreReadIntoTheEntry()
         {
             string file = Path.Combine(folder, "server.rdp");
@@ -82,7 +101,8 @@ namespace RemoteDesktopManager.Tests
             {
                 "full address:s:fe80::1%eth0", "server port:i:3390", "username:s:bob", "domain:s:LAB", "desktopwidth:i:1024", "desktopheight:i:768",
                 "session bpp:i:16", "bitmapcachepersistenable:i:1", "redirectclipboard:i:0", "audiomode:i:2", "gatewayhostname:s:gw.lab",
-                "keyboardhook:i:1", "authentication level:i:2"
+                "keyboardhook:i:1", "authentication level:i:2", "alternate full address:s:gw2.lab", "use redirection server name:i:1",
+                "remoteapplicationprogram:s:C:\\apps\\tool.exe"
             });
             var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
 
@@ -94,6 +114,8 @@ namespace RemoteDesktopManager.Tests
             Assert.False(entry.DisableBitmapCache);
             Assert.False(entry.UsesClipboard);
             Assert.Equal(SoundHook.DoNotPlay, entry.SoundHook);
+            Assert.Equal(new[] { "gw2.lab", "C:\\apps\\tool.exe" }, new[] { entry.RDP.AlternateFullAddress, entry.RDP.RemoteApplicationProgram });
+            Assert.True(entry.RDP.UseRedirectionServerName);
 
             // the remote desktop client writes the settings back with the values the file had
             Assert.Equal(new[] { 2, 1, 16 }, new[] { Client.ClientDefinition.ConvertEnum(entry.SoundHook), Client.ClientDefinition.ConvertEnum(entry.KeyboardHook), Client.ClientDefinition.ConvertScreenColor(entry.ScreenColor) });

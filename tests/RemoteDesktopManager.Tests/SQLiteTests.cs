@@ -179,6 +179,10 @@ namespace RemoteDesktopManager.Tests
 
             Assert.True(ConnectionManager.DeleteConnection(ds, rdp));
             Assert.Equal(rdp.ID, ds.Log.GetHistoryDeleted().Single().ConnectionID);
+
+            // emptying the history of deleted entries removes it
+            ds.Log.DeleteHistory();
+            Assert.Empty(ds.Log.GetHistoryDeleted());
         }
 
         [Fact]

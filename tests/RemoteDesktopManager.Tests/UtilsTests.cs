@@ -298,6 +298,7 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal("12345", File.ReadAllText(Path.Combine(copy, "sub", "x.txt")));
             Assert.Equal(new FileInfo(Path.Combine(source, "sub", "x.txt")).Length + new FileInfo(Path.Combine(source, "y.txt")).Length, FileUtils.GetDirectorySize(copy, true));
             Assert.False(FileUtils.CopyFiles(source, null));
+            Assert.Equal("512 B", FileUtils.GetDisplayFileSize(512));
             Assert.Equal(Path.Combine("..", "src", "y.txt"), FileUtils.GetRelativePath(copy, Path.Combine(source, "y.txt")));
 
             Assert.Equal("/tmp/", FileUtils.IncludeTraillingSlash("/tmp"));
