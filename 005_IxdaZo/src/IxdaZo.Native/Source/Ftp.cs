@@ -209,11 +209,16 @@ namespace IxdaZo
 
         public static FtpClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                for (var n = 0; n < instances.Count; ++n)
+                snapshot = instances.ToArray();
+            }
+
+            {
+                for (var n = 0; n < snapshot.Length; ++n)
                 {
-                    var instance = (FtpClient)instances[n];
+                    var instance = (FtpClient)snapshot[n];
                     if (instance == null)
                     {
                         continue;
@@ -1017,7 +1022,10 @@ namespace IxdaZo
                 else if (this.SshServerAuthentication != null)
                 {
                     var action = this.SshServerAuthentication(this, (SshServerAuthenticationCode)code, fingerPrint);
-                    this.sshFingerPrint = fingerPrint;
+                    if ((short)action != 4)
+                    {
+                        this.sshFingerPrint = fingerPrint;
+                    }
                     return (short)action;
                 }
             }

@@ -228,12 +228,17 @@ namespace IxdaZo
 
         public static ScpClient InstanceFromContext(IntPtr context)
         {
+            object[] snapshot;
             lock (instances)
             {
-                int end = instances.Count;
+                snapshot = instances.ToArray();
+            }
+
+            {
+                int end = snapshot.Length;
                 for (int indx = 0; indx < end; indx++)
                 {
-                    ScpClient instance = (ScpClient)instances[indx];
+                    ScpClient instance = (ScpClient)snapshot[indx];
                     if (instance == null)
                     {
                         continue;
@@ -727,7 +732,7 @@ namespace IxdaZo
             lock (this)
             {
                 IntPtr idTransfer;
-                if (this.idTransferMap.TryGetValue(transferId, out idTransfer))
+                if (this.context != IntPtr.Zero && this.idTransferMap.TryGetValue(transferId, out idTransfer))
                 {
                     idTransfer = ScpNativeAPI.Resume(this.context, idTransfer, 0);
                     transferId = this.AddProgressTransfer(idTransfer);

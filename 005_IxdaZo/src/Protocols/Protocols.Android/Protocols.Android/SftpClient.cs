@@ -225,13 +225,23 @@ namespace IxdaZo
 
 		public static SftpClient InstanceFromContext(IntPtr context)
 		{
+			object[] snapshot;
 			lock (instances)
 			{
-				int count = instances.Count;
+				snapshot = instances.ToArray();
+			}
+
+			{
+				int count = snapshot.Length;
 
 				for (int i = 0; i < count; i++)
 				{
-					var client = (SftpClient) instances[i];
+					var client = (SftpClient) snapshot[i];
+					if (client == null)
+					{
+						continue;
+					}
+
 					lock (client)
 					{
 						if (client.context == context)
@@ -765,7 +775,7 @@ namespace IxdaZo
 			lock (this)
 			{
 				IntPtr transferHandle;
-				if (idTransferMap.TryGetValue(transferId, out transferHandle))
+				if (context != IntPtr.Zero && idTransferMap.TryGetValue(transferId, out transferHandle))
 				{
 					transferHandle = SftpNativeAPI.Resume(context, transferHandle, 0);
 					transferId = AddProgressTransfer(transferHandle);
@@ -1192,7 +1202,10 @@ namespace IxdaZo
 				if (SshServerAuthentication != null)
 				{
 					var response = SshServerAuthentication(this, (SshServerAuthenticationCode) code, fingerPrint);
-					sshFingerPrint = fingerPrint;
+					if ((short) response != 4)
+					{
+						sshFingerPrint = fingerPrint;
+					}
 					return (short) response;
 				}
 			}

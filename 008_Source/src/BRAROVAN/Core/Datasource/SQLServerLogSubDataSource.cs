@@ -807,10 +807,10 @@ Order by StartDateTime desc";
             }
             else if (filter.FromDate != null)
             {
-                predicateEntries.Add("DateTime <= ?");
+                predicateEntries.Add("DateTime >= ?");
 
                 IDbDataParameter fromDateParameter = DataSource.CreateParameter("DateTimeFrom", SqlDbType.DateTime);
-                fromDateParameter.Value = filter.FromDate.Value.AddDays(1).AddMilliseconds(-1);
+                fromDateParameter.Value = filter.FromDate.Value;
                 parameters.Add(fromDateParameter);
             }
             else if (filter.ToDate != null)
@@ -818,7 +818,7 @@ Order by StartDateTime desc";
                 predicateEntries.Add("DateTime <= ?");
 
                 IDbDataParameter toDateParameter = DataSource.CreateParameter("DateTimeTo", SqlDbType.DateTime, -1);
-                toDateParameter.Value = filter.ToDate.Value;
+                toDateParameter.Value = filter.ToDate.Value.AddDays(1).AddMilliseconds(-1);
                 parameters.Add(toDateParameter);
             }
 

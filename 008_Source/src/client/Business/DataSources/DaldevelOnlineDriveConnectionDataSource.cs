@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			get { return "OnlineDriveSource"; }
 		}
 
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		public bool UseDefaultDaldevelOnlineCredentials { get; set; }
 
 		public string UserName
@@ -548,8 +548,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				{
 					rdmoLoginInfo = WebProxy.Login(userName, password, null);
 
-					if (rdmoLoginInfo.Result == RDMOLoginResult.Success || 
-					    rdmoLoginInfo.Result == RDMOLoginResult.GracePeriodActive)
+					if (rdmoLoginInfo != null && (rdmoLoginInfo.Result == RDMOLoginResult.Success || 
+					    rdmoLoginInfo.Result == RDMOLoginResult.GracePeriodActive))
 					{
 						needPassword = false;
 					}
@@ -591,6 +591,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				}
 
 				RDMOManager.ProcessMessages(rdmoLoginInfo);
+
+				if (rdmoLoginInfo == null)
+					return;
 
 				switch (rdmoLoginInfo.Result)
 				{
@@ -1018,6 +1021,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				LogManager.LogDebug(
 					$"Starting a new autorefresh because the previous task was probably interrupted. taskID {Task.CurrentId}",
 					DebugLevel.Warning);
+				StartNewAutoRefresh();
 				
 			}, token);
 		}
