@@ -112,7 +112,7 @@ namespace RemoteDesktopManager.Tests
             ConnectionManager.ClearLoadedDataSource();
             SecurityManager.ResetUserSecurityContextAndCaches();
             // nothing selected yet: the app takes the data source from the options
-            typeof(ConnectionManager).GetField("c684b64fed12191844efbce9842bc1320", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(ConnectionManager).GetField("_dataSource", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Assert.Same(ds, ConnectionManager.DataSource);
             return ds;
         }

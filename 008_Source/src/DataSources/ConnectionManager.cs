@@ -27,18 +27,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return null;
                 }
 
-                if (c684b64fed12191844efbce9842bc1320 == null)
+                if (_dataSource == null)
                 {
-                    c684b64fed12191844efbce9842bc1320 = DataSources[0];
+                    _dataSource = DataSources[0];
                 }
 
-                return c684b64fed12191844efbce9842bc1320;
+                return _dataSource;
             }
             set
             {
-                c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = false;
+                _autoRefreshTimer.Enabled = false;
 
-                if (value != null && value != c684b64fed12191844efbce9842bc1320)
+                if (value != null && value != _dataSource)
                 {
                     if (value.IsEnterpriseDataSource && !RDMOLicenseChecker.IsEnterpriseEdition)
                     {
@@ -48,13 +48,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     try
                     {
-                        if (c684b64fed12191844efbce9842bc1320 != null)
+                        if (_dataSource != null)
                         {
-                            c684b64fed12191844efbce9842bc1320.BeforeUnselect();
-                            c684b64fed12191844efbce9842bc1320.ResetConnectionCache();
+                            _dataSource.BeforeUnselect();
+                            _dataSource.ResetConnectionCache();
                         }
 
-                        c684b64fed12191844efbce9842bc1320 = value;
+                        _dataSource = value;
 
                         if (SecurityManager.CustomSecurity != null)
                         {
@@ -65,8 +65,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         try
                         {
-                            c684b64fed12191844efbce9842bc1320.UserCancelled = false;
-                            c684b64fed12191844efbce9842bc1320.RestUserCache();
+                            _dataSource.UserCancelled = false;
+                            _dataSource.RestUserCache();
                             RepositoryManager.ResetCache();
                         }
                         finally
@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     finally
                     {
-                        DataSourceManager.OnDataSourceChanged(c684b64fed12191844efbce9842bc1320, EventArgs.Empty);
+                        DataSourceManager.OnDataSourceChanged(_dataSource, EventArgs.Empty);
                     }
                 }
             }
@@ -84,8 +84,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool RefreshingConnections
         {
-            get { return c1c39e8ac0069a0a70e26b984edb97428; }
-            private set { c1c39e8ac0069a0a70e26b984edb97428 = value; }
+            get { return _refreshingConnections; }
+            private set { _refreshingConnections = value; }
         }
 
         public static void AddConnection(Business.DataSources.BaseConnectionDataSource connectionDataSource, Connection connection, bool isSharedTemplate)
@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         OfflineManager.AddOrUpdate(connection, connectionDataSource);
 
-                        c62273871ea77f8b16084f29ff92180a6.AddConnection(connection);
+                        _loadedEntries.AddConnection(connection);
                     }
 
                     UIService.LoadAllConnectionView(true);
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Connection alreadyExistConnection = FindConnection(connection.ID);
                 if (alreadyExistConnection != null)
                 {
-                    c62273871ea77f8b16084f29ff92180a6.RemoveConnection(alreadyExistConnection);
+                    _loadedEntries.RemoveConnection(alreadyExistConnection);
                     alreadyExistConnection.Dispose();
                 }
 
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         if (!isSharedTemplate)
                         {
-                            c62273871ea77f8b16084f29ff92180a6.AddConnection(connection);
+                            _loadedEntries.AddConnection(connection);
                         }
 
                         OfflineManager.Merge(connection, null);
@@ -341,12 +341,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool isConnectionLoad(BaseConnectionDataSource dataSource)
         {
-            if (!cd80c2dd97b3d6acaf4a15ba0623dd576.ContainsKey(dataSource))
+            if (!_connectionLoadByDataSource.ContainsKey(dataSource))
             {
-                cd80c2dd97b3d6acaf4a15ba0623dd576.AddOrUpdate(dataSource, true);
+                _connectionLoadByDataSource.AddOrUpdate(dataSource, true);
             }
 
-            return cd80c2dd97b3d6acaf4a15ba0623dd576[dataSource];
+            return _connectionLoadByDataSource[dataSource];
         }
 
         private static bool ProcessBeforeConnectionMode(Connection connection, OpenConnectionMode mode)
@@ -432,7 +432,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ItemCount = 0;
             try
             {
-                foreach (Connection connection in c62273871ea77f8b16084f29ff92180a6.GetConnections())
+                foreach (Connection connection in _loadedEntries.GetConnections())
                 {
                     if (connection == null)
                     {
@@ -529,8 +529,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             ThreadManager.Invoke(() =>
             {
-                c7173c39c36a58f9bdb3f485a69e77ee1.Interval = c7173c39c36a58f9bdb3f485a69e77ee1.Interval = (interval * 1000);
-                c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = true;
+                _autoRefreshTimer.Interval = _autoRefreshTimer.Interval = (interval * 1000);
+                _autoRefreshTimer.Enabled = true;
             }, false);
         }
         private static ConnectionLogCloseMode GetConnectionLogCloseMode(Connection connection, ConnectionResult result)
@@ -566,7 +566,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     RefreshConnection(true);
                     IsReady = false;
                     
-                    cc3d35228bfedc7fff78b1bbe7211c464 = null;
+                    _loadedDataSourceID = null;
                 }
             }
         }
@@ -626,7 +626,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
 
             bool doSetEnabled = false;
-            c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = false;
+            _autoRefreshTimer.Enabled = false;
             try
             {
                 if (DataSource != null && DataSource.NeedsAutoRefresh)
@@ -643,7 +643,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (!doSetEnabled)
                 {
-                    c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = true;
+                    _autoRefreshTimer.Enabled = true;
                 }
             }
         }
@@ -653,7 +653,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void setRefreshingConnections(BaseConnectionDataSource dataSource, bool newValue)
         {
-            cd80c2dd97b3d6acaf4a15ba0623dd576.AddOrUpdate(dataSource, newValue);
+            _connectionLoadByDataSource.AddOrUpdate(dataSource, newValue);
         }
 
         private static bool CheckDataSourceAllowedToConnect(BaseConnectionDataSource datasource)
@@ -719,7 +719,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (new Version(Kernel.SystemService.AssemblyVersion) > new Version(maximalMacVersion))
                 {
                     //Show  warning messsage
-                    if (string.IsNullOrEmpty(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage))
+                    if (string.IsNullOrEmpty(_dataSourceSettings.MaximalMacVersionMessage))
                     {
                         UIService.ShowWarningMessage(
                             string.Format(MsgResources.DataSourceMaximalVersionCheckFailed, maximalMacVersion, DataSource.Name),
@@ -727,7 +727,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     else
                     {
-                        UIService.ShowWarningMessage(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage, false);
+                        UIService.ShowWarningMessage(_dataSourceSettings.MaximalMacVersionMessage, false);
                     }
 
                     // Open URL to download proper or old version

@@ -15,8 +15,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public List<Connection> ConnectionList => List;
 
-            public List<Connection> c2604c915f10561d93567c75c97b8e73a => List;
-
             public Connection[] Items => ToArray();
 
             public Dictionary<string, Connection> AllGroups => GroupDictionary;
@@ -52,11 +50,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public void RemoveConnection(Predicate<Connection> match)
             {
                 RemoveAll(match);
-            }
-
-            public void cb5a892ddf6982ddb208fd5959697b2b4(Connection connection)
-            {
-                Remove(connection);
             }
 
             public void ClearConnections()
@@ -136,34 +129,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #region State
 
-        /// <summary>The loaded entries; one cache reached under the names the fragments use.</summary>
-        private static UIConnectionList c62273871ea77f8b16084f29ff92180a6 => _loadedEntries;
+        private static BaseConnectionDataSource _dataSource;
 
-        private static BaseConnectionDataSource c684b64fed12191844efbce9842bc1320;
+        private static string _loadedDataSourceID;
 
-        private static string cc3d35228bfedc7fff78b1bbe7211c464;
+        private static string _loadedRepositoryID;
 
-        private static string c8b972822ac9a1b7edb55b5c74ab7cb4d;
+        private static readonly System.Timers.Timer _autoRefreshTimer = new System.Timers.Timer();
 
-        private static readonly System.Timers.Timer c7173c39c36a58f9bdb3f485a69e77ee1 = new System.Timers.Timer();
+        private static readonly Dictionary<BaseConnectionDataSource, bool> _connectionLoadByDataSource = new Dictionary<BaseConnectionDataSource, bool>();
 
-        private static readonly Dictionary<BaseConnectionDataSource, bool> cd80c2dd97b3d6acaf4a15ba0623dd576 = new Dictionary<BaseConnectionDataSource, bool>();
+        private static bool _refreshingConnections;
 
-        private static bool c1c39e8ac0069a0a70e26b984edb97428;
+        private static int _subConnectionCount;
 
-        private static int ccce20c266dea363ea056a79337965103;
+        private static readonly Dictionary<string, WeakReference> _cachedGroups = new Dictionary<string, WeakReference>();
 
-        private static readonly Dictionary<string, WeakReference> c4795ea774b61ec4b58467ee862c226b7 = new Dictionary<string, WeakReference>();
+        private static readonly Dictionary<string, WeakReference> _sessionEvents = new Dictionary<string, WeakReference>();
 
-        private static readonly Dictionary<string, WeakReference> c681ab36b7b823304003fceb538ec46ee = new Dictionary<string, WeakReference>();
-
-        private static Connection ce6beac59da79e6a6bdad174e0ddb87f6;
-
-        private static DataSourceSettings ceae785bdc2c065f20c54d51de2361b9e
-        {
-            get { return _dataSourceSettings; }
-            set { _dataSourceSettings = value; }
-        }
+        private static Connection _virtualRootGroup;
 
         private static DataSourceSettings dataSourceSettingsCache => _dataSourceSettings;
 
@@ -218,10 +202,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var existing = FindConnection(connection.ID);
                 if (existing != null)
                 {
-                    c62273871ea77f8b16084f29ff92180a6.Remove(existing);
+                    _loadedEntries.Remove(existing);
                 }
 
-                c62273871ea77f8b16084f29ff92180a6.Add(connection);
+                _loadedEntries.Add(connection);
                 if (save)
                 {
                     Save(connection, existing, dataSource);
@@ -231,20 +215,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void RemoveConnectionByID(Guid connectionID)
         {
-            c62273871ea77f8b16084f29ff92180a6.RemoveAll(c => c.ID == connectionID);
+            _loadedEntries.RemoveAll(c => c.ID == connectionID);
         }
 
         public static bool RemoveConnectionsInGroup(Connection connectionGroup, List<Connection> result, bool dispose)
         {
-            var count = c62273871ea77f8b16084f29ff92180a6.List.Count();
+            var count = _loadedEntries.List.Count();
             RemoveConnectionsInGroup(connectionGroup.Group, result, dispose);
-            return c62273871ea77f8b16084f29ff92180a6.List.Count() < count;
+            return _loadedEntries.List.Count() < count;
         }
 
         public static void RemoveConnectionsInGroup(string group, List<Connection> result, bool dispose)
         {
-            var inGroup = c62273871ea77f8b16084f29ff92180a6.List.Where(c => c.Groups.Contains(group)).ToArray();
-            c62273871ea77f8b16084f29ff92180a6.RemoveAll(c => inGroup.Contains(c));
+            var inGroup = _loadedEntries.List.Where(c => c.Groups.Contains(group)).ToArray();
+            _loadedEntries.RemoveAll(c => inGroup.Contains(c));
             foreach (var connection in inGroup)
             {
                 result?.Add(connection);
@@ -313,7 +297,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         // The data source loaded last, or none loaded yet: its offline cache is not reset at the first load after a start
         private static bool SameDataSource(BaseConnectionDataSource dataSource)
         {
-            return string.IsNullOrEmpty(cc3d35228bfedc7fff78b1bbe7211c464) || IsSameDataSource(dataSource);
+            return string.IsNullOrEmpty(_loadedDataSourceID) || IsSameDataSource(dataSource);
         }
 
         private static bool IsRootConnection(Connection connection)
@@ -373,9 +357,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (!c62273871ea77f8b16084f29ff92180a6.List.Contains(connection))
+            if (!_loadedEntries.List.Contains(connection))
             {
-                c62273871ea77f8b16084f29ff92180a6.Add(connection);
+                _loadedEntries.Add(connection);
             }
 
             return true;
@@ -461,7 +445,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static void RefreshTemplateCache()
         {
             TemplateManager.SharedTemplates.Clear();
-            foreach (var template in c62273871ea77f8b16084f29ff92180a6.GetConnections().Where(c => c.SharedTemplate))
+            foreach (var template in _loadedEntries.GetConnections().Where(c => c.SharedTemplate))
             {
                 TemplateManager.AddSharedTemplate(template, false);
             }
@@ -556,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool LoadFromCache(BaseConnectionDataSource dataSource)
         {
-            return IsSameDataSource(dataSource) && c62273871ea77f8b16084f29ff92180a6.Count > 0;
+            return IsSameDataSource(dataSource) && _loadedEntries.Count > 0;
         }
 
         private static Connection[] DispatchGroups(Connection[] connections)
@@ -599,7 +583,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void SaveFile(BaseConnectionDataSource dataSource, bool force)
         {
-            dataSource.RestoreConnections(c62273871ea77f8b16084f29ff92180a6.ToArray());
+            dataSource.RestoreConnections(_loadedEntries.ToArray());
         }
 
         private static Connection FindPrimitiveJumpConnection(Connection connection)
@@ -697,7 +681,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void RegisterSessionEvent(Connection connection)
         {
-            RegisterSessionEvent(c681ab36b7b823304003fceb538ec46ee, connection.ID.ToString(), connection);
+            RegisterSessionEvent(_sessionEvents, connection.ID.ToString(), connection);
         }
 
         private static bool ConnectVpnForConnection(Connection connection)
@@ -724,7 +708,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                var parent = c62273871ea77f8b16084f29ff92180a6.List.FirstOrDefault(c => c.ID == connection.ID);
+                var parent = _loadedEntries.List.FirstOrDefault(c => c.ID == connection.ID);
                 parent?.AddChild(connection);
             }
         }

@@ -16,10 +16,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private RDMSWebClient Client => WebClient;
 
-        private RDMSWebClient cf6928a59974f06f9967db300a34c2127 => WebClient;
-
-        private bool cf77b944a4186f67ff927828ba26a5749 => _useLastStoredToken;
-
         // between the start of a log-in and its end
         private bool _loggingIn;
 

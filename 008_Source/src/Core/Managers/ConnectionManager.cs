@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ResetCache()
         {
-            cc3d35228bfedc7fff78b1bbe7211c464 = null;
+            _loadedDataSourceID = null;
             DataSource.ResetConnectionCache();
             GroupInfoManager.ResetCache();
             RoleManager.ResetCache();
@@ -465,20 +465,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Connection[] connections;
                 using (_ = DebugStopwatchManager.Create("FAIL_SAFE_CONNECTIONS", true, ProfilerLevel.Statistics))
                 {
-                    connections = RebuildTree(c62273871ea77f8b16084f29ff92180a6.ToArray(), OfflineManager.IsOffline);
+                    connections = RebuildTree(_loadedEntries.ToArray(), OfflineManager.IsOffline);
 
                     connections = SecurityRoleManager.FilterSecurity(connections);
                     connections = ApplyDataSourceFilter(connections);
                 }
 
                 BeginLoadConnectionCache(false);
-                c62273871ea77f8b16084f29ff92180a6.AddRange(connections);
+                _loadedEntries.AddRange(connections);
 
                 #endregion
 
                 using (_ = DebugStopwatchManager.Create("ADDON_VERIFICATION", true, ProfilerLevel.Statistics))
                 {
-                    AddOnManager.VerifyMissingAddons(c62273871ea77f8b16084f29ff92180a6.Items, false);
+                    AddOnManager.VerifyMissingAddons(_loadedEntries.Items, false);
                 }
 
                 RootConnectionManager.EnsureRootConnectionExists();
@@ -496,7 +496,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            c62273871ea77f8b16084f29ff92180a6.RemoveAll(con =>
+            _loadedEntries.RemoveAll(con =>
             {
                 do
                 {
@@ -553,7 +553,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void AddConnectionToCache(Connection connection, bool allowMigration)
         {
-            c62273871ea77f8b16084f29ff92180a6.Add(connection);
+            _loadedEntries.Add(connection);
             
             if (allowMigration)
             {

@@ -163,15 +163,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (reload)
                 {
-                    c62273871ea77f8b16084f29ff92180a6.Clear();
+                    _loadedEntries.Clear();
                 }
 
-                c62273871ea77f8b16084f29ff92180a6.AddRange(NeedCreateVaultFile(conList, true));
+                _loadedEntries.AddRange(NeedCreateVaultFile(conList, true));
 
                 TemplateManager.SharedTemplates.Clear();
                 TemplateManager.SharedTemplates.AddRange(lstConnections.Where(x => x.ConnectionType == ConnectionType.MultiRDPConnection));
 
-                LogManager.LogDebug(DebugStopwatchManager.IndentMessage($"Session Count: {c62273871ea77f8b16084f29ff92180a6.Count}"), DebugLevel.Release);
+                LogManager.LogDebug(DebugStopwatchManager.IndentMessage($"Session Count: {_loadedEntries.Count}"), DebugLevel.Release);
 
                 if (ds.CachingEnabled)
                 {

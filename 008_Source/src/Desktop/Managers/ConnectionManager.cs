@@ -27,13 +27,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (new Version(SystemService.AssemblyVersion) > new Version(maximalVersion))
                 {
-                    if (string.IsNullOrEmpty(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage))
+                    if (string.IsNullOrEmpty(_dataSourceSettings.MaximalMacVersionMessage))
                     {
                         UIService.ShowWarningMessage(string.Format(MsgResources.DataSourceMaximalVersionCheckFailed, maximalVersion, DataSource.Name), false);
                     }
                     else
                     {
-                        UIService.ShowWarningMessage(ceae785bdc2c065f20c54d51de2361b9e.MaximalMacVersionMessage, false);
+                        UIService.ShowWarningMessage(_dataSourceSettings.MaximalMacVersionMessage, false);
                     }
 
                     Uri linkUri;
@@ -101,15 +101,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (string.IsNullOrEmpty(cc3d35228bfedc7fff78b1bbe7211c464))
+            if (string.IsNullOrEmpty(_loadedDataSourceID))
             {
                 return false;
             }
-            if (!string.Equals(cc3d35228bfedc7fff78b1bbe7211c464, inputSource.ID.ToString(), StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(_loadedDataSourceID, inputSource.ID.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
-            if (!string.Equals(c8b972822ac9a1b7edb55b5c74ab7cb4d, inputSource.RepositoryID, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(_loadedRepositoryID, inputSource.RepositoryID, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
@@ -119,8 +119,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ClearLoadedDataSource()
         {
-            cc3d35228bfedc7fff78b1bbe7211c464 = String.Empty;
-            c8b972822ac9a1b7edb55b5c74ab7cb4d = String.Empty;
+            _loadedDataSourceID = String.Empty;
+            _loadedRepositoryID = String.Empty;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 try
                 {
-                    c7173c39c36a58f9bdb3f485a69e77ee1.Enabled = false;
+                    _autoRefreshTimer.Enabled = false;
 
                     System.Collections.Generic.List<OfflineChange> offLineData = null;
                     bool needRefreshConnectionList = false;
@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             SecurityProviderManager.Clear();
                             DataSourceManager.DataSource.ClearSecurityProvider();
-                            ceae785bdc2c065f20c54d51de2361b9e = null;
+                            _dataSourceSettings = null;
                         }
 
                         if (IsTokenNeeded(dataSource))
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         if (OfflineManager.IsOffline)
                         {
-                            if ((!SameDataSource(dataSource) && needRefreshConnectionList) || (c62273871ea77f8b16084f29ff92180a6 == null || c62273871ea77f8b16084f29ff92180a6.Count == 0))
+                            if ((!SameDataSource(dataSource) && needRefreshConnectionList) || (_loadedEntries == null || _loadedEntries.Count == 0))
                             {
                                 ClearOldDataSource(true);
                                 ClearLoadedDataSource();
@@ -181,7 +181,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             var isCloudDataSource = IsCloudDataSource(dataSource);
 
-                            var mustCheckProvider = isCloudDataSource || IsLocalFileDataSource(dataSource) || c62273871ea77f8b16084f29ff92180a6.Count == 0 || HasSessionChanged(dataSource);
+                            var mustCheckProvider = isCloudDataSource || IsLocalFileDataSource(dataSource) || _loadedEntries.Count == 0 || HasSessionChanged(dataSource);
 
                             LogManager.LogDebug($"Refresh connection session null {needRefreshConnectionList}, cloud {isCloudDataSource == true}, mustCheckProvider {mustCheckProvider}", DebugLevel.Information, false);
 
@@ -238,22 +238,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         if (IsReady)
                         {
-                            cc3d35228bfedc7fff78b1bbe7211c464 = dataSource.ID.ToString();
-                            c8b972822ac9a1b7edb55b5c74ab7cb4d = dataSource.RepositoryID.ToLowerInvariant();
+                            _loadedDataSourceID = dataSource.ID.ToString();
+                            _loadedRepositoryID = dataSource.RepositoryID.ToLowerInvariant();
 
                             //repositories can be different
                             RepositoryManager.InvokeRepositoryChanged(null);
 
-                            if (c62273871ea77f8b16084f29ff92180a6 != null)
+                            if (_loadedEntries != null)
                             {
-                                var connections = AttachCachedRecordings(c62273871ea77f8b16084f29ff92180a6.GetConnections(), OfflineManager.IsOffline);
+                                var connections = AttachCachedRecordings(_loadedEntries.GetConnections(), OfflineManager.IsOffline);
                                 connections = SecurityRoleManager.FilterSecurity(connections);
                                 connections = FilterByRepositoryPermission(connections);
                                 ClearOldDataSource(false);
 
                                 if (!ArrayUtils.IsNullOrEmpty(connections))
                                 {
-                                    c62273871ea77f8b16084f29ff92180a6.Load(connections);
+                                    _loadedEntries.Load(connections);
                                 }
                             }
 
@@ -291,7 +291,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             using (DebugStopwatchManager.Create(StringDecryptor.Get(13219), true, ProfilerLevel.Normal))
             {
                 ConnectionOverrideCache.Overrides = dataSource.Security.GetConnectionOverrides();
-                c62273871ea77f8b16084f29ff92180a6.Connections.ForEach(ApplyConnectionOverride);
+                _loadedEntries.Connections.ForEach(ApplyConnectionOverride);
                 return true;
             }
         }

@@ -473,12 +473,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         static void SetDirty()
         {
-            if (DataSource.IsInBatch || c62273871ea77f8b16084f29ff92180a6.IsForcedDirty)
+            if (DataSource.IsInBatch || _loadedEntries.IsForcedDirty)
             {
                 return;
             }
 
-            c62273871ea77f8b16084f29ff92180a6.SetDirty();
+            _loadedEntries.SetDirty();
         }
 
         static void RefreshMissingGroups(BaseConnectionDataSource source, Connection connection, bool forceRefresh)
@@ -505,9 +505,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var connectionList = MergeTemplate(new[] { connection });
             if (connectionList != null && connectionList.Length > 1)
             {
-                var connectionsToDelete = c62273871ea77f8b16084f29ff92180a6.ConnectionList.Where(c => c.Groups.Contains(connection.GroupMain)).ToArray();
+                var connectionsToDelete = _loadedEntries.ConnectionList.Where(c => c.Groups.Contains(connection.GroupMain)).ToArray();
 
-                c62273871ea77f8b16084f29ff92180a6.RemoveConnection(con => con.Groups.Contains(connection.GroupMain));
+                _loadedEntries.RemoveConnection(con => con.Groups.Contains(connection.GroupMain));
 
                 connectionsToDelete.ForEach(c =>
                 {
@@ -519,7 +519,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 });
 
-                c62273871ea77f8b16084f29ff92180a6.AddConnections(connectionList);
+                _loadedEntries.AddConnections(connectionList);
             }
 
             SetDirty();

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 try
                 {
-                    return c62273871ea77f8b16084f29ff92180a6.c2604c915f10561d93567c75c97b8e73a.Where(t => t.ConnectionType == ConnectionType.SSHTunnel && t.AllowConnectionSharingSource).ToArray();
+                    return _loadedEntries.Connections.Where(t => t.ConnectionType == ConnectionType.SSHTunnel && t.AllowConnectionSharingSource).ToArray();
                 }
                 catch (Exception ex)
                 {
@@ -38,11 +38,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                return ccce20c266dea363ea056a79337965103;
+                return _subConnectionCount;
             }
             private set
             {
-                ccce20c266dea363ea056a79337965103 = value;
+                _subConnectionCount = value;
             }
         }
 
@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 try
                 {
-                    return c62273871ea77f8b16084f29ff92180a6.c2604c915f10561d93567c75c97b8e73a.Where(t => t.ConnectionType == ConnectionType.VPN).ToArray();
+                    return _loadedEntries.Connections.Where(t => t.ConnectionType == ConnectionType.VPN).ToArray();
                 }
                 catch (Exception ex)
                 {
@@ -482,7 +482,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // must add especially if deleted without check-out
                 OfflineManager.AddOrUpdate(connection, connectionDataSource);
-                c62273871ea77f8b16084f29ff92180a6.cb5a892ddf6982ddb208fd5959697b2b4(connection);
+                _loadedEntries.RemoveConnection(connection);
                 LogManager.LogConnectionDeleted(connection);
                 connection.Dispose();
                 UIService.LoadAllConnectionView(true);
@@ -491,7 +491,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!IsReady) return false;
 
-            c62273871ea77f8b16084f29ff92180a6.cb5a892ddf6982ddb208fd5959697b2b4(connection);
+            _loadedEntries.RemoveConnection(connection);
 
             // Adjust based on destination
             switch (destination)
@@ -540,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            c62273871ea77f8b16084f29ff92180a6.cb5a892ddf6982ddb208fd5959697b2b4(connection);
+            _loadedEntries.RemoveConnection(connection);
             LogManager.LogConnectionShortcutDeleted(connection);
             GroupConnectionTypeManager.DeleteMultiGroups(connection, connection.GroupMain);
             SaveConnection(connectionDataSource, connection, null, ConnectionDataSourceDestination.None, true);
@@ -960,10 +960,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         return null;
                     }
 
-                    return ce6beac59da79e6a6bdad174e0ddb87f6 ?? (ce6beac59da79e6a6bdad174e0ddb87f6 = CreateVirtualGroupConnection(null));
+                    return _virtualRootGroup ?? (_virtualRootGroup = CreateVirtualGroupConnection(null));
                 }
 
-                var group = GetCachedGroup(c4795ea774b61ec4b58467ee862c226b7, groupName);
+                var group = GetCachedGroup(_cachedGroups, groupName);
                 if (group != null)
                     return group;
 
@@ -985,7 +985,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (group != null)
                 {
-                    SetCachedGroup(c4795ea774b61ec4b58467ee862c226b7, groupName, group);
+                    SetCachedGroup(_cachedGroups, groupName, group);
                     return group;
                 }
 

@@ -24,11 +24,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Client manager Methods
 
         private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<Daldevel.RemoteDesktopManager.Business.Entities.RoleEntity>
-            UnsafeGetRoles() => cf6928a59974f06f9967db300a34c2127.GetRoles();
+            UnsafeGetRoles() => WebClient.GetRoles();
 
-        private Entities.InfoMultipleDataEntity<byte[]> UnsafeGetServerVersions() => cf6928a59974f06f9967db300a34c2127.GetServerVersions();
+        private Entities.InfoMultipleDataEntity<byte[]> UnsafeGetServerVersions() => WebClient.GetServerVersions();
 
-        private Entities.InfoMultipleDataEntity<RemoteCommandDefinition> UnsafeGetRemoteCommandDefinitions() => cf6928a59974f06f9967db300a34c2127.GetRemoteCommandDefinitions();
+        private Entities.InfoMultipleDataEntity<RemoteCommandDefinition> UnsafeGetRemoteCommandDefinitions() => WebClient.GetRemoteCommandDefinitions();
 
         #endregion
         #region Users Methods
@@ -37,19 +37,19 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private Entities.InfoMultipleDataEntity<TwoFactorAuthenticationType> UnsafeGetTwoFactorSupportedType() => webClient.GetTwoFactorSupportedType();
 
-        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<UserInfoEntity> UnsafeGetUserInfos() => cf6928a59974f06f9967db300a34c2127.GetUserInfos();
+        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<UserInfoEntity> UnsafeGetUserInfos() => WebClient.GetUserInfos();
 
-        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<string> UnsafeGetUserNames() => cf6928a59974f06f9967db300a34c2127.GetUserNames();
+        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<string> UnsafeGetUserNames() => WebClient.GetUserNames();
 
-        private Entities.InfoMultipleDataEntity<UserEntity> UnsafeGetUsers() => cf6928a59974f06f9967db300a34c2127.GetUsers();
+        private Entities.InfoMultipleDataEntity<UserEntity> UnsafeGetUsers() => WebClient.GetUsers();
 
-        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<string> UnsafeGetUsersLocked() => cf6928a59974f06f9967db300a34c2127.GetUsersLocked();
+        private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<string> UnsafeGetUsersLocked() => WebClient.GetUsersLocked();
 
-        private Entities.InfoMultipleDataEntity<Guid> UnsafeGetUsersWithSubscription() => cf6928a59974f06f9967db300a34c2127.GetUsersWithSubscription();
+        private Entities.InfoMultipleDataEntity<Guid> UnsafeGetUsersWithSubscription() => WebClient.GetUsersWithSubscription();
 
         private Entities.InfoDataEntity<bool> UnsafeKeepAlive()
         {
-            cf6928a59974f06f9967db300a34c2127.KeepAlive();
+            WebClient.KeepAlive();
 
             return null;
         }
@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return RunSafe(() => webClient.SendValidationCodeSms());
         }
 
-        private Entities.InfoMultipleDataEntity<ServerUserType> UnsafeSupportedServerUserTypes() => cf6928a59974f06f9967db300a34c2127.SupportedServerUserTypes();
+        private Entities.InfoMultipleDataEntity<ServerUserType> UnsafeSupportedServerUserTypes() => WebClient.SupportedServerUserTypes();
 
         #endregion
 
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeAddLogEntry(Daldevel.RemoteDesktopManager.Business.Entities.LogEntryEntity logEntry)
         {
-            return cf6928a59974f06f9967db300a34c2127.AddLogEntry(logEntry);
+            return WebClient.AddLogEntry(logEntry);
         }
 
         #endregion
@@ -82,34 +82,34 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeAddUser(Daldevel.RemoteDesktopManager.Business.Entities.UserEntity user
             , string password)
         {
-            return cf6928a59974f06f9967db300a34c2127.AddUser(user, password);
+            return WebClient.AddUser(user, password);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeChangePassword(Guid userID, string password)
         {
-            return cf6928a59974f06f9967db300a34c2127.ChangePassword(userID, password);
+            return WebClient.ChangePassword(userID, password);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeChangePassword(string username, string password)
         {
-            return cf6928a59974f06f9967db300a34c2127.ChangePassword(username, password);
+            return WebClient.ChangePassword(username, password);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeCheckIn(Guid connectionId)
         {
-            return cf6928a59974f06f9967db300a34c2127.CheckIn(connectionId);
+            return WebClient.CheckIn(connectionId);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeCheckOut(Guid connectionId, string comment, DateTime? expirationDate)
         {
-            return cf6928a59974f06f9967db300a34c2127.CheckOut(connectionId, comment, expirationDate);
+            return WebClient.CheckOut(connectionId, comment, expirationDate);
         }
 
         #endregion
 
         #region ConnectionHandbookPages
 
-        private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<ConnectionHandbookPage> UnsafeCreateConnectionHandbookPage(ConnectionHandbookPage handbook) => cf6928a59974f06f9967db300a34c2127.CreateConnectionHandbookPage(handbook);
+        private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<ConnectionHandbookPage> UnsafeCreateConnectionHandbookPage(ConnectionHandbookPage handbook) => WebClient.CreateConnectionHandbookPage(handbook);
 
         #endregion
 
@@ -117,73 +117,73 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private Daldevel.RemoteDesktopManager.Business.Entities.DeleteInfoEntity UnsafeDeleteAttachment(Daldevel.RemoteDesktopManager.Business.Entities.RDMOAttachmentItem attachmentItem)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteAttachment(attachmentItem.ToAttachmentItem());
+            return WebClient.DeleteAttachment(attachmentItem.ToAttachmentItem());
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.DeleteInfoEntity UnsafeDeleteConnection(Connection connection)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteConnection(connection.ID.ToString());
+            return WebClient.DeleteConnection(connection.ID.ToString());
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.DeleteInfoEntity UnsafeDeleteConnectionHandbookHistory(
             string hashValueData)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteConnectionHandbookHistory(hashValueData);
+            return WebClient.DeleteConnectionHandbookHistory(hashValueData);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.DeleteInfoEntity UnsafeDeleteConnectionHandbookPage(
             Guid handbookId)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteConnectionHandbookPage(handbookId);
+            return WebClient.DeleteConnectionHandbookPage(handbookId);
         }
 
-        private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<bool> UnsafeDeleteConnectionLogs(DeleteConnectionLogFilter filter) => cf6928a59974f06f9967db300a34c2127.DeleteConnectionLogs(filter);
+        private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<bool> UnsafeDeleteConnectionLogs(DeleteConnectionLogFilter filter) => WebClient.DeleteConnectionLogs(filter);
 
         private Daldevel.RemoteDesktopManager.Business.Entities.DeleteInfoEntity UnsafeDeleteDataSourceSettingHistory(
             int id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteDataSourceSettingHistory(id);
+            return WebClient.DeleteDataSourceSettingHistory(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteGroupInfo(Guid id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteGroupInfo(id);
+            return WebClient.DeleteGroupInfo(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteGroupInfoHistory(int id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteGroupInfoHistory(id);
+            return WebClient.DeleteGroupInfoHistory(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity UnsafeDeleteHistory(Guid? connectionId, int? historyId, DateTime? modificationTime)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteHistory(connectionId, historyId, modificationTime);
+            return WebClient.DeleteHistory(connectionId, historyId, modificationTime);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteRepository(
             Guid repositoryId, Guid? dataSourceId)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteRepository(repositoryId, dataSourceId);
+            return WebClient.DeleteRepository(repositoryId, dataSourceId);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteRoleInfo(Guid id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteRoleInfo(id);
+            return WebClient.DeleteRoleInfo(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteUserInfo(Guid id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteUserInfo(id);
+            return WebClient.DeleteUserInfo(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteUserInfoHistory(int id)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteUserInfoHistory(id);
+            return WebClient.DeleteUserInfoHistory(id);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity UnsafeDeleteUserRoamingSetting(Guid userID)
         {
-            return cf6928a59974f06f9967db300a34c2127.DeleteUserRoamingSetting(userID);
+            return WebClient.DeleteUserRoamingSetting(userID);
         }
 
         #endregion
@@ -191,46 +191,46 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Document download operations
         private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<byte[]> UnsafeDownloadAttachmentDocument(Guid attachmentItemId)
         {
-            return cf6928a59974f06f9967db300a34c2127.DownloadAttachmentDocument(attachmentItemId);
+            return WebClient.DownloadAttachmentDocument(attachmentItemId);
         }
 
         #endregion
 
         private Entities.SaveInfoEntity UnsafeEntriesDeleteHistory(Guid? connectionId, int? historyId, DateTime? modificationTime)
         {
-            return cf6928a59974f06f9967db300a34c2127.EntriesDeleteHistory(connectionId, historyId, modificationTime);
+            return WebClient.EntriesDeleteHistory(connectionId, historyId, modificationTime);
         }
 
-        private Entities.InfoDataEntity<RemoteCommandBatchResult> UnsafeExecuteBatchRemoteCommands(RemoteCommandBatchInput commands) => cf6928a59974f06f9967db300a34c2127.ExecuteBatchRemoteCommands(commands);
+        private Entities.InfoDataEntity<RemoteCommandBatchResult> UnsafeExecuteBatchRemoteCommands(RemoteCommandBatchInput commands) => WebClient.ExecuteBatchRemoteCommands(commands);
 
-        private Entities.InfoDataEntity<RemoteCommandResult> UnsafeExecuteRemoteCommand(string remoteCommand, RemoteCommandInput commandInput) => cf6928a59974f06f9967db300a34c2127.ExecuteRemoteCommand(remoteCommand, commandInput);
+        private Entities.InfoDataEntity<RemoteCommandResult> UnsafeExecuteRemoteCommand(string remoteCommand, RemoteCommandInput commandInput) => WebClient.ExecuteRemoteCommand(remoteCommand, commandInput);
 
-        private Entities.InfoMultipleDataEntity<LogEntryEntity> UnsafeGetAdministrationLogs(LogAdministrationFilter filter) => cf6928a59974f06f9967db300a34c2127.GetAdministrationLogs(filter);
+        private Entities.InfoMultipleDataEntity<LogEntryEntity> UnsafeGetAdministrationLogs(LogAdministrationFilter filter) => WebClient.GetAdministrationLogs(filter);
 
         private Entities.InfoMultipleDataEntity<AttachmentItem> UnsafeGetAttachments(string connectionId)
         {
-            return cf6928a59974f06f9967db300a34c2127.GetAttachments(connectionId);
+            return WebClient.GetAttachments(connectionId);
         }
 
         private Entities.InfoDataEntity<ConnectionStateInformationDetail> UnsafeGetCheckOut(Guid connectionid)
         {
-            return cf6928a59974f06f9967db300a34c2127.GetCheckOut(connectionid);
+            return WebClient.GetCheckOut(connectionid);
         }
 
-        private Entities.InfoDataEntity<CacheValues> UnsafeGetConnectionCacheIDAndVersion(Guid idUuid) => cf6928a59974f06f9967db300a34c2127.GetConnectionCacheIDAndVersion(idUuid.ToString());
+        private Entities.InfoDataEntity<CacheValues> UnsafeGetConnectionCacheIDAndVersion(Guid idUuid) => WebClient.GetConnectionCacheIDAndVersion(idUuid.ToString());
 
         private Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<ConnectionHandbookPage>
             UnsafeGetConnectionHandbookPage(
             Guid connectionId, Guid handbookId)
         {
-            return cf6928a59974f06f9967db300a34c2127.GetConnectionHandbookPage(connectionId, handbookId);
+            return WebClient.GetConnectionHandbookPage(connectionId, handbookId);
         }
 
         private Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<ConnectionHandbookPage>
             UnsafeGetConnectionHandbookPages(
             Guid connectionId)
         {
-            return cf6928a59974f06f9967db300a34c2127.GetConnectionHandbookPages(connectionId);
+            return WebClient.GetConnectionHandbookPages(connectionId);
         }
         #endregion
     }

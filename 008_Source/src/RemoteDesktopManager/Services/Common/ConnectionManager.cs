@@ -47,9 +47,9 @@ using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
 
         private static void ClearInMemoryConnections()
         {
-            c4795ea774b61ec4b58467ee862c226b7.Clear();
-            c681ab36b7b823304003fceb538ec46ee.Clear();
-            ce6beac59da79e6a6bdad174e0ddb87f6 = null;
+            _cachedGroups.Clear();
+            _sessionEvents.Clear();
+            _virtualRootGroup = null;
         }
 
         private static void Clear(bool logEvent = true)
@@ -58,10 +58,10 @@ using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
             {
                 if (logEvent)
                 {
-                    c62273871ea77f8b16084f29ff92180a6.Connections.ForEach((c) => SessionLogManager.LogEvent(SessionLogType.Terminated, c));
+                    _loadedEntries.Connections.ForEach((c) => SessionLogManager.LogEvent(SessionLogType.Terminated, c));
                 }
 
-                c62273871ea77f8b16084f29ff92180a6.Clear();
+                _loadedEntries.Clear();
                 ClearInMemoryConnections();
             }
         }
@@ -595,15 +595,15 @@ using Daldevel.RemoteDesktopManager.Services.Managers.SystemManager;
                 return;
             }
 
-            var delegators = c62273871ea77f8b16084f29ff92180a6.Connections.Where(x => x.Name == connection.Name).ToList();
+            var delegators = _loadedEntries.Connections.Where(x => x.Name == connection.Name).ToList();
 
             if(connection.IntelligentCacheAction == IntelligentCacheAction.AddAndSave)
             {
-                c62273871ea77f8b16084f29ff92180a6.ConnectionOutsideWhiteList(connection);
+                _loadedEntries.ConnectionOutsideWhiteList(connection);
             }
             else if (ConnectionDefinitionManager.IsGroupType(connection))
             {
-                HideChildConnections(connection, c62273871ea77f8b16084f29ff92180a6, true);
+                HideChildConnections(connection, _loadedEntries, true);
             }
 
             delegators.ForEach((cn) => FetchConnections(cn));

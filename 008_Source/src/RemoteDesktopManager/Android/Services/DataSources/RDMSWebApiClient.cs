@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     {
         public BaseResultEntity UpdateLogEntryEnd(LogConnectionClosedInfo logEntryId, DateTime endDateTime, string closePrompt)
         {
-            return RetrieveResult(() => cf6928a59974f06f9967db300a34c2127.UpdateLogEntryEnd(logEntryId.ToEntity()));
+            return RetrieveResult(() => WebClient.UpdateLogEntryEnd(logEntryId.ToEntity()));
         }
 
         static void LogServerProfiles(RDMSLoginInfo loginInfo)
@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         return null;
                     }
 
-                    if (cf77b944a4186f67ff927828ba26a5749)
+                    if (_useLastStoredToken)
                     {
                         if (val.Result == SaveResult.AccessDenied)
                         {
@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                     if (val.ErrorMessage == "UserCanceled")
                     {
-                        if (!cf77b944a4186f67ff927828ba26a5749)
+                        if (!_useLastStoredToken)
                         {
                             throw new UserCancelConnectionException();
                         }
@@ -273,13 +273,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             InfoDataEntity<bool> BackupDatabaseSettings()
             {
-                cf6928a59974f06f9967db300a34c2127.BackupNow();
+                WebClient.BackupNow();
                 return null;
             }
 
             InfoDataEntity<string[]> GetAlternateBackupCodes()
             {
-                return cf6928a59974f06f9967db300a34c2127.GenerateAlternateBackupCodes();
+                return WebClient.GenerateAlternateBackupCodes();
             }
 
             #endregion Backup
@@ -309,7 +309,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         InfoMultipleDataEntity<ConnectionStateInformation> CallGetAllConnectionStates()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetAllConnectionStates();
+            return WebClient.GetAllConnectionStates();
         }
 
 
@@ -320,28 +320,28 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         InfoDataEntity<BackupJobEntity> CallGetBackupJob()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetBackupJob();
+            return WebClient.GetBackupJob();
         }
 
         InfoDataEntity<string> CallGetConnectionCacheID()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetConnectionCacheID();
+            return WebClient.GetConnectionCacheID();
         }
 
 
         InfoDataEntity<string> CallGetConnectionOverridesHash()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetConnectionOverridesHash();
+            return WebClient.GetConnectionOverridesHash();
         }
 
         InfoDataEntity<DataSourceInfoEntity> CallGetDataSourceInfo()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetDataSourceInfo();
+            return WebClient.GetDataSourceInfo();
         }
 
         InfoMultipleDataEntity<DataSourceSettingHistoryEntity> CallGetDataSourceSettingHistories()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetDataSourceSettingHistories();
+            return WebClient.GetDataSourceSettingHistories();
         }
 
 
@@ -368,57 +368,57 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         InfoMultipleDataEntity<GroupInfoEntity> CallGetGroupInfos()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetGroupInfos();
+            return WebClient.GetGroupInfos();
         }
 
         InfoMultipleDataEntity<string> CallGetGroupNames()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetGroupNames();
+            return WebClient.GetGroupNames();
         }
 
         InfoMultipleDataEntity<ConnectionHistoryEntity> CallGetHistoryDeleted()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetHistoryDeleted();
+            return WebClient.GetHistoryDeleted();
         }
 
         InfoMultipleDataEntity<string> CallGetLoggedUserNames()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetLoggedUserNames();
+            return WebClient.GetLoggedUserNames();
         }
 
         InfoMultipleDataEntity<string> CallGetLogProfilers()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetLogProfilers();
+            return WebClient.GetLogProfilers();
         }
 
         InfoMultipleDataEntity<string> CallGetMachineNames()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetMachineNames();
+            return WebClient.GetMachineNames();
         }
 
         InfoMultipleDataEntity<ConnectionLogEntity> CallGetOpenedConnections()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetOpenedConnections();
+            return WebClient.GetOpenedConnections();
         }
 
         InfoDataEntity<string> CallGetPersonnalConnectionCacheID()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetPersonnalConnectionCacheID();
+            return WebClient.GetPersonnalConnectionCacheID();
         }
 
         InfoDataEntity<string> CallGetPersonnalConnections()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetPersonnalConnections();
+            return WebClient.GetPersonnalConnections();
         }
 
         InfoMultipleDataEntity<RepositoryEntity> CallGetRepositories()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetRepositories();
+            return WebClient.GetRepositories();
         }
 
         InfoMultipleDataEntity<RoleInfoEntity> CallGetRoleInfos()
         {
-            return cf6928a59974f06f9967db300a34c2127.GetRoleInfos();
+            return WebClient.GetRoleInfos();
         }
 
 
