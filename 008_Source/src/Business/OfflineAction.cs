@@ -1,8 +1,8 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// What was done to an entry while offline; Added and Updated are the names one fragment gives to Add and Edit, Update
-    /// the name the OpenMCDF v1 engine gives to Edit.
+    /// What was done to an entry while offline; Added and Updated are other names of Add and Edit, Update the name the
+    /// OpenMCDF v1 engine gives to Edit.
     /// </summary>
     public enum OfflineAction
     {

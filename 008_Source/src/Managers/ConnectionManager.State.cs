@@ -247,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #endregion
 
-        #region Helpers called under another name than the one they are written under
+        #region Helpers under other names
 
         private static void DoPropertiesChange(Connection connection, Connection original, BaseConnectionDataSource dataSource)
         {
@@ -348,7 +348,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #endregion
 
-        #region Small helpers no fragment holds
+        #region Small helpers
 
         private static bool AddConnectionToConnectionCollection(Connection connection)
         {
@@ -677,7 +677,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #endregion
 
-        #region Forms called with other arguments than written
+        #region Overloads
 
         private static void RegisterSessionEvent(Connection connection)
         {
