@@ -1161,7 +1161,7 @@ namespace IxdaZo
                 {
                     var response = SshServerAuthentication(this, (SshServerAuthenticationCode)code, fingerPrint);
 
-                    if ((Int16)response != 4)
+                    if (response != SshServerAuthenticationResponse.SSH_DENY)
                     {
                         sshFingerPrint = fingerPrint;
                     }

@@ -1022,7 +1022,7 @@ namespace IxdaZo
                 else if (this.SshServerAuthentication != null)
                 {
                     var action = this.SshServerAuthentication(this, (SshServerAuthenticationCode)code, fingerPrint);
-                    if ((short)action != 4)
+                    if (action != SshServerAuthenticationResponse.SSH_DENY)
                     {
                         this.sshFingerPrint = fingerPrint;
                     }

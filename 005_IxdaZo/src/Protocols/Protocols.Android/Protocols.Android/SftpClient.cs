@@ -1202,7 +1202,7 @@ namespace IxdaZo
 				if (SshServerAuthentication != null)
 				{
 					var response = SshServerAuthentication(this, (SshServerAuthenticationCode) code, fingerPrint);
-					if ((short) response != 4)
+					if (response != SshServerAuthenticationResponse.SSH_DENY)
 					{
 						sshFingerPrint = fingerPrint;
 					}
