@@ -187,6 +187,11 @@ namespace RemoteDesktopManager.Tests
             Assert.Contains("Offline Add: Switch", output.ToString());
             Assert.Equal("10.0.0.2", ConnectionManager.FindConnection(rdp.ID).Host);
             Assert.NotNull(ConnectionManager.FindConnection(added.ID));
+            // the queue of offline data lists its own files, not the cache beside them
+            var queued = Path.Combine(FileManager.OfflineDataDirectory, "queued.dat");
+            File.WriteAllText(queued, string.Empty);
+            Assert.Equal(new[] { queued }, FileManager.GetOfflineDataFileNames());
+            File.Delete(queued);
             var other = DataSource(onlineService);
             other.Login();
             other.GetDataSourceSettings();
