@@ -494,11 +494,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                     transaction.Commit();
 
-                    using (var command = connection.CreateCommand())
-                    {
-                        command.CommandText = "VACUUM";
-                        command.ExecuteNonQuery();
-                    }
+                    DataSource.ExecuteNonQuery("VACUUM", connection, null, -1);
                 }
                 catch (Exception e)
                 {
@@ -600,11 +596,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     {
                         var result = DataSource.ExecuteNonQuery(query, transaction, arguments.ToArray(), -1);
                         transaction.Commit();
-                        using (var command = connection.CreateCommand())
-                        {
-                            command.CommandText = "VACUUM";
-                            command.ExecuteNonQuery();
-                        }
+                        DataSource.ExecuteNonQuery("VACUUM", connection, null, -1);
                     }
                     catch (Exception e)
                     {
