@@ -431,7 +431,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (dialog.Edited)
                 {
-                    ImportExportManager.ExportToRDMFile(GetDefaultTypeTemplatePath(defaultTemplateTypeId, subTemplateId), new[] { defaultTypeConnection });
+                    SaveDefaultTypeTemplate(defaultTemplateTypeId, subTemplateId, defaultTypeConnection);
                     return true;
                 }
             }
@@ -877,10 +877,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return Path.Combine(FileManager.LocalApplicationDirectory, Cytm);
         }
 
-        private static void SaveDefaultTypeTemplate(string typeId, Connection connection)
+        private static void SaveDefaultTypeTemplate(string typeId, string subTemplateId, Connection connection)
         {
             Connection[] connectionArray = { connection };
-            ImportExportManager.ExportToRDMFile(GetDefaultTypeTemplatePath(typeId, null), connectionArray);
+            ImportExportManager.ExportToRDMFile(GetDefaultTypeTemplatePath(typeId, subTemplateId), connectionArray);
         }
     }
 }
