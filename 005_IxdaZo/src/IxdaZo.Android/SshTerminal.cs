@@ -632,10 +632,7 @@ namespace IxdaZo
 						SshNativeAPI.Disconnect(sshContext);
 						SshNativeAPI.Release(sshContext);
 
-						var stopSshService = new Intent(Context, typeof(Service));
-						stopSshService.SetAction(Service.ACTION_STOP);
-						stopSshService.PutExtra(Service.SSH_CONTEXT, (long)sshContext);
-						Context.StartService(stopSshService);
+						UnregisterFromService(sshContext);
 
 						sshContext = IntPtr.Zero;
 
@@ -653,10 +650,7 @@ namespace IxdaZo
 
 						SshNativeAPI.Release(sshContext);
 
-						var stopSshService = new Intent(Context, typeof(Service));
-						stopSshService.SetAction(Service.ACTION_STOP);
-						stopSshService.PutExtra(Service.SSH_CONTEXT, (long)sshContext);
-						Context.StartService(stopSshService);
+						UnregisterFromService(sshContext);
 
 						sshContext = IntPtr.Zero;
 
@@ -900,6 +894,13 @@ namespace IxdaZo
 		private static void ReleaseContext (object info)
 		{
 			SshNativeAPI.Release((IntPtr)info);
+		}
+		private void UnregisterFromService (IntPtr context)
+		{
+			var stopSshService = new Intent(Context, typeof(Service));
+			stopSshService.SetAction(Service.ACTION_STOP);
+			stopSshService.PutExtra(Service.SSH_CONTEXT, (long)context);
+			Context.StartService(stopSshService);
 		}
 
 		private string MakeTunnelString ()
