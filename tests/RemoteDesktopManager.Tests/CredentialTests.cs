@@ -31,6 +31,7 @@ namespace RemoteDesktopManager.Tests
             admin.Credentials.UserName = "admin";
             admin.Credentials.Domain = "LAB";
             admin.Credentials.Password = "s3cret";
+            admin.Credentials.CanUseInsecure = true;
             var folder = new Connection { ID = Guid.NewGuid(), Name = "Servers", Group = "Servers", ConnectionType = ConnectionType.Group, CredentialConnectionID = admin.ID.ToString() };
             var server = new Connection { ID = Guid.NewGuid(), Name = "srv1", Group = "Servers", ConnectionType = ConnectionType.RDPConfigured, CredentialConnectionID = Connection.CREDENTIAL_ID_INHERITED };
             var own = new Connection { ID = Guid.NewGuid(), Name = "srv2", ConnectionType = ConnectionType.RDPConfigured, CredentialConnectionID = Connection.CREDENTIAL_ID_ATTACHED };
@@ -50,6 +51,7 @@ namespace RemoteDesktopManager.Tests
 
             CredentialInfo inherited = credentialTypes.GetCredentialResolved(server, server.CredentialConnectionID, CredentialRepositoryDestination.Host);
             Assert.Equal(new[] { "admin", "LAB", "s3cret" }, new[] { inherited.UserName, inherited.Domain, inherited.Password });
+            Assert.True(inherited.CanUseInsecure);
 
             CredentialInfo self = credentialTypes.GetCredentialResolved(own, own.CredentialConnectionID, CredentialRepositoryDestination.Host);
             Assert.Equal(new[] { "me", "mine" }, new[] { self.UserName, self.Password });

@@ -45,10 +45,17 @@ namespace RemoteDesktopManager.Tests
             using (var sink = new SmtpSink())
             {
                 var rdms = ServiceContainer.Resolve<IRDMSService>();
-                Assert.True(rdms.SendTwoFactorValidationCode("127.0.0.1", sink.Port, false, null, null, "493817", "admin@example.test", null));
+                Assert.True(rdms.SendTwoFactorValidationCode("127.0.0.1", sink.Port, false, null, null, "493817", "admin@example.test", "rdm@example.test"));
                 Assert.True(sink.Received.Wait(10000));
                 Assert.Equal(new[] { "admin@example.test" }, sink.Recipients);
                 Assert.Contains("493817", sink.Received.Result);
+                Assert.Contains("From: rdm@example.test", sink.Received.Result);
+            }
+
+            // with SSL asked, a mail server that offers no TLS gets no message
+            using (var sink = new SmtpSink())
+            {
+                Assert.Throws<System.Net.Mail.SmtpException>(() => ServiceContainer.Resolve<IRDMSService>().SendTwoFactorValidationCode("127.0.0.1", sink.Port, true, null, null, "493817", "admin@example.test", null));
             }
 
             var domains = ServiceContainer.Resolve<IDomainService>();

@@ -51,6 +51,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             UserName = info.UserName;
             Domain = info.Domain;
             Password = info.Password;
+            Description = info.Description;
+            CanUseInsecure = info.CanUseInsecure;
+            var key = new DataPrivateKey { PrivateKeyConnectionID = info.PrivateKeyConnectionID, PrivateKeyFileName = info.PrivateKeyFileName, PrivateKeyData = info.PrivateKeyData, PrivateKeyOverridePassword = info.PrivateKeyOverridePassword, PrivateKeyOverrideUsername = info.PrivateKeyOverrideUsername, PrivateKeyPassPhrase = info.PrivateKeyPassPhrase, PrivateKeyPromptForPassPhrase = info.PrivateKeyPromptForPassPhrase, PrivateKeyType = (PrivateKeyType)info.PrivateKeyType };
+            DataPrivateKey = DataPrivateKey.IsEqual(key, new DataPrivateKey()) ? null : key;
             return true;
         }
     }

@@ -55,7 +55,9 @@ namespace Daldevel.Utils
                         EscapeSqlLiteral(databaseName));
                     int results = sqlCommand.ExecuteNonQuery();
 
-                    if (File.Exists(outputFilename))
+                    // the server writes the file on its own machine; it can be looked for only when that is this one
+                    sqlCommand.CommandText = "SELECT SERVERPROPERTY('MachineName')";
+                    if (File.Exists(outputFilename) || !StringUtils.AreCaseInsensitiveEquals(Convert.ToString(sqlCommand.ExecuteScalar()), Environment.MachineName))
                     {
                         return true;
                     }
@@ -677,23 +679,34 @@ namespace Daldevel.Utils
                     for (int i = 0; i < dataSet.Tables[0].Rows.Count; i++)
                     {
                         stringBuilder.Append("NAME = '");
-                        stringBuilder.Append(i + 1);
+                        stringBuilder.Append(EscapeSqlLiteral(dataSet.Tables[0].Rows[i]["name"].ToString().Trim()));
                         stringBuilder.Append("', FILENAME = '");
                         stringBuilder.Append(EscapeSqlLiteral(newFileDirectory + "\\" + Path.GetFileName(dataSet.Tables[0].Rows[i]["physical_name"].ToString().Trim())));
                         stringBuilder.Append("')");
 
                         if (i != dataSet.Tables[0].Rows.Count - 1)
                         {
-                            stringBuilder.Append(", ");
+                            stringBuilder.Append("; ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] MODIFY FILE (");
                         }
                     }
 
                     sqlCommand.CommandText = stringBuilder.ToString().Trim();
                     sqlCommand.CommandType = CommandType.Text;
                     rowsAffected = sqlCommand.ExecuteNonQuery();
+
+                    sqlCommand.CommandText = "ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] SET ONLINE";
+                    rowsAffected = sqlCommand.ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
+                    try
+                    {
+                        new SqlCommand("ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] SET ONLINE", connection).ExecuteNonQuery();
+                    }
+                    catch (Exception)
+                    {
+                    }
+
                     return ex.Message;
                 }
                 finally
@@ -718,10 +731,10 @@ namespace Daldevel.Utils
             }
 
             string connectionStringMaster = SqlClientUtils.ChangeConnectionStringDatabaseToMaster(connectionString);
-            //Attempt to kill all the connections to the database we want to restore... But there will always be one, ours at least!
+            //Attempt to kill all the connections to the database we want to restore; ours goes through master, so it is not one of them
             bool success = SqlClientUtils.KillDatabaseConnections(databaseName, connectionStringMaster);
 
-            using (SqlConnection connection = new SqlConnection(connectionString))
+            using (SqlConnection connection = new SqlConnection(connectionStringMaster))
             {
                 connection.Open();
 
@@ -731,10 +744,9 @@ namespace Daldevel.Utils
                     sqlCommand.CommandType = CommandType.Text;
                     sqlCommand.CommandTimeout = commandTimeout;
                     sqlCommand.CommandText = string.Format(
-                        "RESTORE DATABASE [{1}] FROM DISK = '{0}' WITH FORMAT, FILE = 1, MEDIANAME = 'SQLServerBackups', MOVE '{2}.mdf' TO '{2}.mdf', MOVE '{2}_Log.ldf' TO '{2}_Log.ldf', REPLACE, NOUNLOAD, STATS = 10",
+                        "RESTORE DATABASE [{1}] FROM DISK = '{0}' WITH FILE = 1, MEDIANAME = 'SQLServerBackups', REPLACE, NOUNLOAD, STATS = 10",
                         EscapeSqlLiteral(inputFilename),
-                        EscapeSqlIdentifier(databaseName),
-                        EscapeSqlLiteral(databaseName));
+                        EscapeSqlIdentifier(databaseName));
 
                     int rowsAffected = sqlCommand.ExecuteNonQuery();
 

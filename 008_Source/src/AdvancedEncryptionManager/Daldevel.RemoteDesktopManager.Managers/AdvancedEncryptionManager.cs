@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private const int fApplicationPasswordKeyDeriveLoopIteration = 131;
         private const int fApplicationPasswordKeyDeriveLoopIterationInfo = 1132;
         private const int fApplicationPasswordKeyDeriveLoopIteration2 = 256;
-        private const int BruteIterations = 1021;
+        private const int BruteIterations = 100000;
         private const int BruteIterationsInfo = 13242;
         private const int BruteForceLoop = 5;
         private const int SaltKeyIterationDefault = 1000;

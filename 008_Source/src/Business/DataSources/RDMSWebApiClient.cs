@@ -46,6 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             PrepareLogin();
             var answer = webClient.LoginRsa(userName, parameters);
+            _loggingIn = false;
             var info = new RDMSLoginInfo { ErrorMessage = answer.ErrorMessage };
             switch (answer.Result)
             {
@@ -62,7 +63,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             info.SessionKey = webClient.TokenId;
             _useLastStoredToken = true;
-            _loggingIn = false;
             var user = webClient.GetCurrentUser(new RDMOLoginParameters { Password = parameters.Password, SafePassword = parameters.SafePassword, RepositoryID = parameters.RepositoryID });
             info.User = user == null ? null : user.Data;
             info.ServerVersion = webClient.GetServerInformation()?.Data?.Version;

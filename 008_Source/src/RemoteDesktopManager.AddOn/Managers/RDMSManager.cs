@@ -385,10 +385,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return new Message { ErrorMessage = "No TwilioCredentials was not properly set" };
         }
 
-        public static bool SendTwoFactorValidationCode(string host, int port, string userName, string password, string twoFactorValidationCode, string specificEmail)
+        public static bool SendTwoFactorValidationCode(string host, int port, string userName, string password, string twoFactorValidationCode, string specificEmail, bool enableSsl = false, string fromEmail = null)
         {
             string body = string.Format(MsgResources.TwoFactorValidationCodeBody, twoFactorValidationCode);
-            return SendEmail(host, port, userName, password, specificEmail, body, true);
+            return SendEmail(host, port, userName, password, specificEmail, body, true, enableSsl, fromEmail);
         }
 
         public static TestDatabaseConnectionResult TestConnection(string connectionString)
@@ -464,9 +464,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return dbsource.Upgrade(true, logMessage);
         }
 
-        private static bool ExecuteEmailSending(MailMessage message, string host, int port, string userName, string password)
+        private static bool ExecuteEmailSending(MailMessage message, string host, int port, string userName, string password, bool enableSsl = false)
         {
             SmtpClient client = new SmtpClient(host, port);
+            client.EnableSsl = enableSsl;
 
             client.UseDefaultCredentials = false;
             if (!string.IsNullOrEmpty(userName))
@@ -482,20 +483,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return "DVLSStrongEncryptionKey";
         }
 
-        private static bool SendEmail(string host, int port, string userName, string password, string to, string body, bool htmlBody = false)
+        private static bool SendEmail(string host, int port, string userName, string password, string to, string body, bool htmlBody = false, bool enableSsl = false, string from = null)
         {
             if (string.IsNullOrEmpty(to))
                 return false;
 
             MailMessage mail = new MailMessage();
-            mail.From = new MailAddress(SenderEmail);
+            mail.From = new MailAddress(string.IsNullOrEmpty(from) ? SenderEmail : from);
             if (!string.IsNullOrEmpty(to))
                 mail.To.Add(new MailAddress(to));
             mail.Subject = "Daldevel Server Authentication";
             mail.IsBodyHtml = htmlBody;
             mail.Body = body;
 
-            return ExecuteEmailSending(mail, host, port, userName, password);
+            return ExecuteEmailSending(mail, host, port, userName, password, enableSsl);
         }
     }
 }

@@ -110,6 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             _ftpConnection = ftpCon;
             var builder = new SftpClientBuilder(ftpCon);
             _sftpConnection = builder.ProtocolConnection((SftpClient)_sftpConnection);
+            _waitHandle.Reset();
             var result = _sftpConnection.Connect();
             if (result != CompletionCode.SUCCESS && result != CompletionCode.SSH_FAIL_LOST_CONNETION)
             {
@@ -117,7 +118,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             //We have to wait for the callback to be completed to continue (ie: For the Password prompt)
-            _waitHandle.Reset();
             _waitHandle.WaitOne();
 
             if (!_isConnected)

@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public bool SendTwoFactorValidationCode(string host, int port, bool emailEnableSSL, string userName, string password, string twoFactorValidationCode, string specificEmail, string fromEmail)
         {
-            return RemoteDesktopManager.Managers.RDMSManager.SendTwoFactorValidationCode(host, port, userName, password, twoFactorValidationCode, specificEmail);
+            return RemoteDesktopManager.Managers.RDMSManager.SendTwoFactorValidationCode(host, port, userName, password, twoFactorValidationCode, specificEmail, emailEnableSSL, fromEmail);
         }
     }
 }

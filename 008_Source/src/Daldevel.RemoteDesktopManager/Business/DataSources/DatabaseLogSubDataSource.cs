@@ -105,8 +105,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (!filter.AllRepositories && ds.Security.IsRepositorySupported)
             {
                 sql = sql +
-                        @" AND 
-                        ([CreationRepositoryID] != @DefaultRepositoryID OR [{1}UserInfo].[IsAdministrator] != 1)";
+                        @" AND [RepositoryID] = @RepositoryID
+                        {0} AND ([RepositoryID] != @DefaultRepositoryID OR [UserInfoID] NOT IN (SELECT [ID] FROM [{1}UserInfo] WHERE [IsAdministrator] = 1))";
 
                 sql = string.Format(sql, filter.IncludeAdministrationLogs ? "--" : String.Empty, ds.SQLTablePrefix);
                 parameters.Add(ds.CreateParameter("@DefaultRepositoryID", ConnectionDefinitionManager.DefaultRepositoryID.ToString()));

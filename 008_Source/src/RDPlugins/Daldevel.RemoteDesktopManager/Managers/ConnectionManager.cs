@@ -234,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            return currentConnections.Any(t => t.ConnectionType == ConnectionType.RDPConfigured || t.ConnectionType == ConnectionType.RDPConfigured);
+            return currentConnections.Any(t => t.ConnectionType == ConnectionType.RemoteDesktop || t.ConnectionType == ConnectionType.RDPConfigured);
         }
 
         /// <summary>

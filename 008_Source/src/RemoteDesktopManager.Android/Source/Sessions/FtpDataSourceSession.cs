@@ -104,12 +104,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Data
             var builder = new FtpNativeClientBuilder(ftpConn);
             _protocolClient = builder.ProtocolConnection((FtpClient)_protocolClient);
 
+            ConnectionWitAutoResetEvent.Reset();
             var result = _protocolClient.Connect();
             switch (result)
             {
                 case CompletionCode.SUCCESS:
                 case CompletionCode.FAIL_NEED_PASSWORD:
-                    ConnectionWitAutoResetEvent.Reset();
                     ConnectionWitAutoResetEvent.WaitOne();
                     if (_isConnectionAlive)
                     {
