@@ -42,9 +42,9 @@ namespace RemoteDesktopManager.Tests
             Assert.Equal(0, Program.Run(new StringReader(string.Empty), TextWriter.Null));
             CoreServices.Initialize();
 
+            var rdms = ServiceContainer.Resolve<IRDMSService>();
             using (var sink = new SmtpSink())
             {
-                var rdms = ServiceContainer.Resolve<IRDMSService>();
                 Assert.True(rdms.SendTwoFactorValidationCode("127.0.0.1", sink.Port, false, null, null, "493817", "admin@example.test", "rdm@example.test"));
                 Assert.True(sink.Received.Wait(10000));
                 Assert.Equal(new[] { "admin@example.test" }, sink.Recipients);
@@ -55,7 +55,7 @@ namespace RemoteDesktopManager.Tests
             // with SSL asked, a mail server that offers no TLS gets no message
             using (var sink = new SmtpSink())
             {
-                Assert.Throws<System.Net.Mail.SmtpException>(() => ServiceContainer.Resolve<IRDMSService>().SendTwoFactorValidationCode("127.0.0.1", sink.Port, true, null, null, "493817", "admin@example.test", null));
+                Assert.Throws<System.Net.Mail.SmtpException>(() => rdms.SendTwoFactorValidationCode("127.0.0.1", sink.Port, true, null, null, "493817", "admin@example.test", null));
             }
 
             var domains = ServiceContainer.Resolve<IDomainService>();

@@ -653,6 +653,8 @@ namespace Daldevel.Utils
                 return string.Empty;
             }
 
+            string setOnline = "ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] SET ONLINE";
+
             using (SqlConnection connection = new SqlConnection(connectionStringMaster))
             {
                 connection.Open();
@@ -694,14 +696,14 @@ namespace Daldevel.Utils
                     sqlCommand.CommandType = CommandType.Text;
                     rowsAffected = sqlCommand.ExecuteNonQuery();
 
-                    sqlCommand.CommandText = "ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] SET ONLINE";
+                    sqlCommand.CommandText = setOnline;
                     rowsAffected = sqlCommand.ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
                     try
                     {
-                        new SqlCommand("ALTER DATABASE [" + EscapeSqlIdentifier(databaseName) + "] SET ONLINE", connection).ExecuteNonQuery();
+                        new SqlCommand(setOnline, connection).ExecuteNonQuery();
                     }
                     catch (Exception)
                     {
